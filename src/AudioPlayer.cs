@@ -1,0 +1,8 @@
+using UnityEngine;
+
+// オーディオプレイヤー
+// ver 1.0.0
+
+public class AudioPlayer : MonoBehaviour {
+
+}

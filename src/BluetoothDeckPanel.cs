@@ -1,0 +1,28 @@
+using Jalrivia.GameSystem.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One deck entry in move selection. Index identifies it to the parent on click, and flag shows the
+/// check mark.
+/// </summary>
+public class BluetoothDeckPanel : MonoBehaviour
+{
+    public GameObject checkObject;
+    public Text deckTextUI;
+    public int Index;
+    public BluetoothWazaSelectView Parent;
+
+    public void Setup(int index, BluetoothWazaSelectView parent, string text, bool flag)
+    {
+        Index = index;
+        Parent = parent;
+        deckTextUI.text = text;
+        checkObject.SetActive(flag);
+    }
+
+    public void OnClicked()
+    {
+        Parent.OnDeckPanelClicked(this);
+    }
+}

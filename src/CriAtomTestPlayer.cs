@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// 再生テスト用のサンプル
+/// </summary>
+public class CriAtomTestPlayer : MonoBehaviour
+{
+}

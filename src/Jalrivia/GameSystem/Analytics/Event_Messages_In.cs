@@ -1,0 +1,34 @@
+using Jalrivia.GameSystem.Services;
+using Jalrivia.Shared.Base;
+using Jalrivia.Shared.GameAPIService;
+using Jalrivia.Shared.Module_Analytics;
+using UnityEngine;
+
+
+namespace Jalrivia.GameSystem.Analytics
+{
+    public class Event_Messages_In : BaseElbeToEvent
+    {
+        /// <summary>
+        /// No wallet field; only item, amounts and source are recorded.
+        /// </summary>
+        public string item_id = string.Empty;
+        public string item_name = string.Empty;
+        public int quantity = -1;
+        public int amount = -1;
+        public string source = string.Empty;
+        public string subsource = string.Empty;
+
+        public Event_Messages_In() : base()
+        {
+            // Priority Normal, matching messages_out.
+            priority = (int)EventPriority.Normal;
+        }
+
+
+        public override string GetEventName()
+        {
+            return "messages_in";
+        }
+    }
+}

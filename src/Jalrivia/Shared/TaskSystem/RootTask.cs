@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Jalrivia.Shared.TaskSystem
+{
+    public class RootTask : MonoBehaviour
+    {
+        public Task task = new Task(false, true, true);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+using UnityEngine.UI;
+
+namespace ZalviDor.ElbeTo
+{
+	public class MotionViewer : MonoBehaviour {
+	}
+}

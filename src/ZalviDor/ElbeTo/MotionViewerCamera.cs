@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace ZalviDor.ElbeTo
+{
+	public class MotionViewerCamera : MonoBehaviour {
+	}
+}
