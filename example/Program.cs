@@ -1,0 +1,118 @@
+// The engine's part, short: loads the settings, creates the boot object with
+// SystemStartupController and its prefab fields, then runs the engine loop at a fixed step and
+// takes the user's input as typed commands on standard input:
+//   frames N                     runs N frames
+//   click PATH                   a Button's onClick (PATH as GameObject.Find takes it)
+//   call PATH Type.Method [arg]  what an event wired in the engine's inspector does
+//   tree                         prints the active hierarchy with its texts (the screen)
+//   quit
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        var settingsPath = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "settings.json");
+        var settings = JObject.Parse(File.ReadAllText(settingsPath));
+        EngineHost.FrameStep = 1f / 60f;
+        if (settings["persistentDataPath"] != null)
+            EngineHost.PersistentDataPath = Path.GetFullPath((string)settings["persistentDataPath"]);
+
+        Boot(settings);
+
+        // A terminal gets a running loop; piped input advances only on "frames N".
+        bool live = !Console.IsInputRedirected;
+        while (!EngineHost.QuitRequested)
+        {
+            if (live && !Console.KeyAvailable)
+            {
+                EngineHost.Frame();
+                System.Threading.Thread.Sleep((int)(EngineHost.FrameStep * 1000));
+                continue;
+            }
+            var line = Console.ReadLine();
+            if (line == null) break;
+            try { if (!Command(line.Trim())) break; }
+            catch (Exception e) { Console.WriteLine("! " + e.Message); }
+        }
+        return 0;
+    }
+
+    static void Boot(JObject settings)
+    {
+        // The boot class is looked up by name: the example runs the loop even while it is out of the build.
+        var type = Type.GetType("Jalrivia.GameSystem.Startup.SystemStartupController, Game");
+        if (type == null) { Console.WriteLine("! the boot class is not in the build"); return; }
+        var boot = new GameObject("SystemStartup");
+        boot.SetActive(false);
+        var startup = boot.AddComponent(type);
+        if (settings["startupType"] != null)
+            type.GetField("StartupType").SetValue(startup, Enum.Parse(type.GetField("StartupType").FieldType, (string)settings["startupType"]));
+        foreach (var field in (JObject)settings["bootPrefabs"])
+        {
+            var info = type.GetField(field.Key, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            info.SetValue(startup, Resources.Load<GameObject>((string)field.Value));
+        }
+        boot.SetActive(true);
+    }
+
+    static bool Command(string line)
+    {
+        var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return true;
+        switch (words[0])
+        {
+            case "frames":
+                for (int i = int.Parse(words[1]); i > 0 && !EngineHost.QuitRequested; i--) EngineHost.Frame();
+                break;
+            case "click":
+                var button = Find(words[1]).GetComponent<Button>();
+                if (button.interactable && button.isActiveAndEnabled) button.onClick.Invoke();
+                else Console.WriteLine("! not clickable: " + words[1]);
+                break;
+            case "call":
+                Call(Find(words[1]), words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+                break;
+            case "tree":
+                foreach (var root in EngineHost.RootObjects.ToList()) Print(root.transform, 0);
+                break;
+            case "quit":
+                return false;
+            default:
+                Console.WriteLine("! unknown command: " + words[0]);
+                break;
+        }
+        return true;
+    }
+
+    static GameObject Find(string path)
+    {
+        return GameObject.Find(path) ?? throw new Exception("no active object at " + path);
+    }
+
+    static void Call(GameObject target, string typeAndMethod, string arg)
+    {
+        int dot = typeAndMethod.LastIndexOf('.');
+        string typeName = typeAndMethod.Substring(0, dot), methodName = typeAndMethod.Substring(dot + 1);
+        var component = target.GetComponents<Component>().First(c => c.GetType().Name == typeName || c.GetType().FullName == typeName);
+        var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .First(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1));
+        var parameters = arg == null ? null : new[] { JToken.FromObject(arg).ToObject(method.GetParameters()[0].ParameterType) };
+        method.Invoke(component, parameters);
+    }
+
+    static void Print(Transform t, int depth)
+    {
+        if (!t.gameObject.activeSelf) return;
+        var text = t.GetComponent<Text>();
+        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : ""));
+        for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), depth + 1);
+    }
+}

@@ -1,0 +1,6 @@
+// Stand-in for the DOTween tweening plug-in: src only imports its namespace and calls none of its members (a marker type makes the namespace exist).
+namespace DG.Tweening
+{
+	// A namespace exists in a referenced assembly only with a type in it.
+	internal static class NamespaceMarker { }
+}

@@ -1,0 +1,529 @@
+// Stand-in for the game's backend service: the title's cloud-script functions, answered from the service's state.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using PlayFab.ClientModels;
+
+namespace PlayFab.Internal
+{
+    /// <summary>
+    /// ExecuteCloudScript dispatches by FunctionName to the handlers below. A handler gets the
+    /// player and the FunctionParameter as JSON and gives back the "response"; the answer is the
+    /// envelope {"response": ..., "auxiliar": null} the game unwraps. A function without a handler,
+    /// or a handler that refuses, answers a ScriptExecutionError.
+    /// </summary>
+    public static partial class CloudScript
+    {
+        public static readonly Dictionary<string, Func<Account, JToken, JToken>> Handlers = new Dictionary<string, Func<Account, JToken, JToken>>
+        {
+            // ---- start-up and account
+            { "getPlayerInfo", GetPlayerInfo },
+            { "getAccountInfo", GetAccountInfo },
+            { "openStarterPack", OpenStarterPack },
+            { "segmentsReceived", (me, p) => new JObject() },
+            // ---- inventory, characters, purchases
+            { "getCharacterInventory", (me, p) => JArray.FromObject(PlayFabServer.CharacterOf(me, (string)p["CharacterId"]).Inventory) },
+            { "getCharactersInfo", (me, p) => new JObject(me.Characters.Select(c => new JProperty(c.CharacterId, c.Info.DeepClone()))) },
+            { "consumeItem", ConsumeItem },
+            { "postPurchase", (me, p) => Process(me, p["purchasedItems"]) },
+            { "purchaseMultipleItems", PurchaseMultipleItems },
+            { "purchaseFeaturedStoreItem", PurchaseFeaturedStoreItem },
+            { "getUnlockKey", GetUnlockKey },
+            { "unlockChest", (me, p) => Grants(PlayFabServer.Unlock((string)p["chestId"], (string)p["keyId"]).GrantedItems) },
+            { "craftWaza", CraftWaza },
+            { "sellWaza", SellWaza },
+            { "grantFighter", (me, p) => Process(me, Grants(PlayFabServer.Grant(me, me.Inventory, (string)p["fighterId"]))) },
+            { "getInventoryInstanceIds", (me, p) => new JArray(me.Inventory.Select(i => i.ItemInstanceId)) },
+            { "removeInventoryItem", (me, p) => { var ids = Ids(p["instanceIds"]); me.Inventory.RemoveAll(i => ids.Contains(i.ItemInstanceId)); return new JObject(); } },
+            { "getCharacterIds", (me, p) => new JArray(me.Characters.Select(c => c.CharacterId)) },
+            { "removeCharacters", (me, p) => { var ids = Ids(p["instanceIds"]); me.Characters.RemoveAll(c => ids.Contains(c.CharacterId)); return new JObject(); } },
+            { "clearPlayer", ClearPlayer },
+            { "clearCurrency", (me, p) => { foreach (var code in me.Currency.Keys.ToList()) me.Currency[code] = 0; return new JObject(); } },
+            // ---- fighters: health, levels, masteries
+            { "arbitrateAttacker", ArbitrateAttacker },
+            { "arbitrateRoundNoPost", ArbitrateRound },
+            { "unlockFighterLevel", UnlockFighterLevel },
+            { "getMasteries", (me, p) => Masteries(PlayFabServer.CharacterOf(me, (string)p["characterId"])) },
+            { "grantMastery", GrantMastery },
+            // ---- decks
+            { "createStarterDecks", CreateStarterDecks },
+            { "getDeckData", (me, p) => new JObject { ["decks"] = Decks(me) } },
+            { "addDeck", AddDeck },
+            { "updateDecks", UpdateDecks },
+            // ---- dojo and attacks
+            { "createDojo", CreateDojo },
+            { "getDojo", (me, p) => me.Script["dojo"] ?? "" },
+            { "updateDojo", UpdateDojo },
+            { "getOpponentDojos", (me, p) => new JArray() },
+            { "getOpponents", (me, p) => new JObject() },
+            { "getDefenseBarState", (me, p) => JObject.FromObject(new { dojoKey = (string)null, accumulatedPoints = 0, damagePoints = 0, expectedTime = 0, maxPoint = 0, isMax = false, defendingWins = 0 }) },
+            { "claimDefenseBarKey", (me, p) => { throw new ServerException(PlayFabErrorCode.InvalidParams, "The defense bar is not full"); } },
+            { "getAttackerStats", (me, p) => JObject.FromObject(new { Stats = new { attacking_victories = 0, attacking_fights = 0, attacking_damages = 0 } }) },
+            { "lockAttackers", LockAttackers },
+            { "clearAttackers", (me, p) => { Modes(me).Remove((string)p["mode"]); return new JObject(); } },
+            { "clearAttackInfo", (me, p) => { me.Script.Remove("attackers"); return new JObject(); } },
+            { "getAttackers", (me, p) => new JObject { ["modes"] = Modes(me).DeepClone() } },
+            // ---- story, events, inbox, friends
+            { "getStoryInfo", (me, p) => Story(me).DeepClone() },
+            { "getLiveEvents", (me, p) => PlayFabServer.TitleData["LiveEvents"] ?? JObject.Parse("{\"activeLiveEvent\":null,\"liveEvents\":[]}") },
+            { "getFeaturedStores", (me, p) => PlayFabServer.TitleData["FeaturedStores"] ?? JObject.Parse("{\"activeFeaturedStores\":[]}") },
+            { "getInboxMsgs", (me, p) => Inbox(me).DeepClone() },
+            { "updateInboxMsgs", UpdateInbox },
+            { "getFriendsList", (me, p) => new JArray(Friends(me).Select(id => PlayFabServer.State.Accounts[(string)id]).Where(a => a.Characters.Count > 0).Select(BackendFriend)) },
+            { "getSuggestedFriendsList", (me, p) => new JArray(PlayFabServer.State.Accounts.Values.Where(a => a != me && a.Characters.Count > 0 && !Friends(me).Any(f => (string)f == a.PlayFabId)).Select(BackendFriend)) },
+            { "addFriend", AddFriend },
+            { "addSuggestedFriend", AddFriend },
+            { "removeFriend", (me, p) => { var f = Friends(me).FirstOrDefault(t => (string)t == (string)p["friendId"]); if (f != null) f.Remove(); return new JObject(); } },
+        };
+
+        public static ExecuteCloudScriptResult Execute(ExecuteCloudScriptRequest request)
+        {
+            var me = PlayFabServer.Me;
+            var result = new ExecuteCloudScriptResult();
+            Func<Account, JToken, JToken> handler;
+            if (request.FunctionName == null || !Handlers.TryGetValue(request.FunctionName, out handler))
+            {
+                string message = "No function named " + request.FunctionName + " was found to execute";
+                result.Error = new ScriptExecutionError { Error = "CloudScriptNotFound", StackTrace = message };
+                return result;
+            }
+            try
+            {
+                var args = request.FunctionParameter == null ? new JObject() : JToken.FromObject(request.FunctionParameter);
+                var response = handler(me, args) ?? JValue.CreateNull();
+                PlayFabServer.Save();
+                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = JValue.CreateNull() };
+            }
+            catch (Exception e)
+            {
+                string message = request.FunctionName + ": " + e.Message;
+                result.Error = new ScriptExecutionError { Error = "JavascriptException", StackTrace = message };
+            }
+            return result;
+        }
+
+        // ---- helpers ------------------------------------------------------------------------------
+
+        private static JObject Grant(string instanceId, string itemId, string itemClass)
+        {
+            return new JObject { ["ItemInstanceId"] = instanceId, ["ItemId"] = itemId, ["ItemClass"] = itemClass };
+        }
+
+        /// <summary>The grant list the game reads (GrantResponse): one entry per item granted.</summary>
+        private static JArray Grants(IEnumerable<ItemInstance> items)
+        {
+            return new JArray(items.Select(i => Grant(i.ItemInstanceId, i.ItemId, i.ItemClass)));
+        }
+
+        private static List<string> Ids(JToken list)
+        {
+            return list == null || list.Type == JTokenType.Null ? new List<string>() : list.ToObject<List<string>>();
+        }
+
+        private static JObject Section(Account me, string key, string initial)
+        {
+            if (!(me.Script[key] is JObject)) me.Script[key] = JObject.Parse(initial);
+            return (JObject)me.Script[key];
+        }
+
+        private static JArray Decks(Account me)
+        {
+            if (!(me.Script["decks"] is JArray)) me.Script["decks"] = new JArray();
+            return (JArray)me.Script["decks"];
+        }
+
+        private static JArray Friends(Account me)
+        {
+            if (!(me.Script["friends"] is JArray)) me.Script["friends"] = new JArray();
+            return (JArray)me.Script["friends"];
+        }
+
+        private static JObject Modes(Account me) { return Section(me, "attackers", "{}"); }
+        private static JObject Inbox(Account me) { return Section(me, "inbox", "{}"); }
+
+        private static JObject Story(Account me)
+        {
+            var first = PlayFabServer.TitleData["FirstStoryChapter"];
+            return Section(me, "story", "{\"activeChapter\":" + (first != null ? (int)first : 0) + ",\"currentPath\":[],\"chapters\":{}}");
+        }
+
+        private static JObject Fighter(Character c)
+        {
+            return new JObject { ["productid"] = c.CharacterType, ["instanceid"] = c.CharacterId };
+        }
+
+        private static int CustomInt(CatalogItem item, string key, int fallback)
+        {
+            var value = PlayFabServer.CustomValue(item, key);
+            return value != null ? int.Parse(value) : fallback;
+        }
+
+        /// <summary>
+        /// Makes a character of a fighter item: its sheet starts at full health (the catalog
+        /// item's "_maxHp" and "_regenRate"), level 1 with 1 skill point, and it gets the title
+        /// data's FighterStarterItems for that fighter in its own inventory.
+        /// </summary>
+        private static Character NewCharacter(Account me, string fighterItemId)
+        {
+            var item = PlayFabServer.Item(fighterItemId);
+            int maxHp = CustomInt(item, "_maxHp", 1000);
+            var c = new Character { CharacterId = PlayFabServer.NewId(), CharacterName = item.DisplayName, CharacterType = item.ItemId };
+            c.Info = JObject.FromObject(new
+            {
+                health = new { hp = maxHp, isKnockedOut = false, timeStamp = PlayFabServer.NowMs() },
+                cachedInfo = new { maxHp = maxHp, regenRate = CustomInt(item, "_regenRate", 0) },
+                masteries = new { }, boosts = new { },
+                progression = new { level = 1, skillPoints = 1 },
+                masteryGuid = Guid.NewGuid().ToString(), masteryIds = new string[0],
+            });
+            me.Characters.Add(c);
+            var starter = PlayFabServer.TitleData["FighterStarterItems"] != null ? PlayFabServer.TitleData["FighterStarterItems"][fighterItemId] : null;
+            foreach (var id in Ids(starter)) PlayFabServer.Grant(me, c.Inventory, id);
+            return c;
+        }
+
+        /// <summary>The character a card goes to: the first whose fighter item's "_id" is the card's "_fighterId".</summary>
+        private static Character CardOwner(Account me, string cardItemId)
+        {
+            var fighterId = PlayFabServer.CustomValue(PlayFabServer.Item(cardItemId), "_fighterId");
+            if (fighterId == null) return null;
+            return me.Characters.FirstOrDefault(c => PlayFabServer.CustomValue(PlayFabServer.Item(c.CharacterType), "_id") == fighterId);
+        }
+
+        /// <summary>
+        /// What postPurchase does with granted items still in the player's inventory: a fighter
+        /// item becomes a character (the grant then names the character id), and a card moves to
+        /// its fighter's character. Other grants pass unchanged.
+        /// </summary>
+        private static JArray Process(Account me, JToken grants)
+        {
+            var result = new JArray();
+            foreach (var g in grants ?? new JArray())
+            {
+                string instanceId = (string)g["ItemInstanceId"], itemId = (string)g["ItemId"], itemClass = (string)g["ItemClass"];
+                var held = me.Inventory.FirstOrDefault(i => i.ItemInstanceId == instanceId);
+                if (held != null && itemClass == "Fighter")
+                {
+                    me.Inventory.Remove(held);
+                    instanceId = NewCharacter(me, itemId).CharacterId;
+                }
+                else if (held != null && itemClass == "Card")
+                {
+                    var owner = CardOwner(me, itemId);
+                    if (owner != null)
+                    {
+                        PlayFabServer.Consume(me.Inventory, held, 1);
+                        instanceId = PlayFabServer.Grant(me, owner.Inventory, itemId)[0].ItemInstanceId;
+                    }
+                }
+                result.Add(Grant(instanceId, itemId, itemClass));
+            }
+            return result;
+        }
+
+        // ---- handlers -----------------------------------------------------------------------------
+
+        /// <summary>The title data's PlayerInfo (metadata and asset URLs, catalog and store versions) plus the player's own counts.</summary>
+        private static JToken GetPlayerInfo(Account me, JToken p)
+        {
+            var info = (JObject)(PlayFabServer.TitleData["PlayerInfo"] ?? new JObject()).DeepClone();
+            info["externalIds"] = new JObject { ["customId"] = me.CustomId, ["fbId"] = JValue.CreateNull() };
+            info["sessionCount"] = me.Sessions;
+            info["totalCardsUnlocked"] = me.Characters.SelectMany(c => c.Inventory).Concat(me.Inventory).Where(i => i.ItemClass == "Card").Select(i => i.ItemId).Distinct().Count();
+            info["segmentInfo"] = JObject.Parse("{\"entered\":[],\"exited\":[],\"current\":[]}");
+            return info;
+        }
+
+        private static JToken GetAccountInfo(Account me, JToken p)
+        {
+            string status = me.Script["starterPackOpened"] == null ? "NewPlayer"
+                : me.Characters.Count == 0 ? "MissingFighters"
+                : me.Script["decks"] == null ? "NoDecks"
+                : me.Script["dojo"] == null ? "NoDojo" : "Pass";
+            return new JObject { ["accountStatus"] = status };
+        }
+
+        /// <summary>Grants the title data's StarterPack (Items, VirtualCurrency) once.</summary>
+        private static JToken OpenStarterPack(Account me, JToken p)
+        {
+            if (me.Script["starterPackOpened"] != null) throw new ServerException(PlayFabErrorCode.InvalidParams, "The starter pack was already opened");
+            var pack = PlayFabServer.TitleData["StarterPack"] ?? new JObject();
+            var granted = new List<ItemInstance>();
+            PlayFabServer.GrantContents(me, me.Inventory, Ids(pack["Items"]), null, pack["VirtualCurrency"] != null ? pack["VirtualCurrency"].ToObject<Dictionary<string, uint>>() : null, granted);
+            me.Script["starterPackOpened"] = true;
+            return Process(me, Grants(granted));
+        }
+
+        /// <summary>{ItemInstanceId, CharacterId (owner), TargetCharacterId, Mode, Count}: a timed power-up starts its boost on the target.</summary>
+        private static JToken ConsumeItem(Account me, JToken p)
+        {
+            var inventory = PlayFabServer.InventoryOf(me, (string)p["CharacterId"]);
+            var item = PlayFabServer.Find(inventory, (string)p["ItemInstanceId"]);
+            var target = me.Characters.FirstOrDefault(c => c.CharacterId == (string)p["TargetCharacterId"]);
+            if (target != null && item.ItemClass == "TimedPowerup")
+                target.Info["boosts"][item.ItemId] = new JObject { ["timeStamp"] = (long)PlayFabServer.NowMs() };
+            int left = PlayFabServer.Consume(inventory, item, (int?)p["Count"] ?? 1);
+            return new JObject { ["success"] = true, ["remainingUses"] = left, ["timeStamp"] = (long)PlayFabServer.NowMs() };
+        }
+
+        /// <summary>The unit price of an item in a currency: the catalog's, else the first store's that lists it.</summary>
+        private static uint UnitPrice(string itemId, string currency)
+        {
+            uint price;
+            var item = PlayFabServer.Item(itemId);
+            if (item.VirtualCurrencyPrices != null && item.VirtualCurrencyPrices.TryGetValue(currency, out price)) return price;
+            foreach (var store in PlayFabServer.TitleStores())
+                foreach (var s in store.Where(s => s.ItemId == itemId && s.VirtualCurrencyPrices != null))
+                    if (s.VirtualCurrencyPrices.TryGetValue(currency, out price)) return price;
+            throw new ServerException(PlayFabErrorCode.WrongVirtualCurrency, "Item " + itemId + " is not sold for " + currency);
+        }
+
+        /// <summary>{productId, amount, purchaseCurrencyAmount (unit price), purchaseCurrencyCode}</summary>
+        private static JToken PurchaseMultipleItems(Account me, JToken p)
+        {
+            string itemId = (string)p["productId"], currency = (string)p["purchaseCurrencyCode"];
+            int amount = (int)p["amount"];
+            uint unit = UnitPrice(itemId, currency);
+            if (amount < 1) throw new ServerException(PlayFabErrorCode.InvalidParams, "Amount must be at least 1");
+            if ((int)p["purchaseCurrencyAmount"] != unit) throw new ServerException(PlayFabErrorCode.WrongPrice, "Price does not match " + unit);
+            PlayFabServer.Spend(me, currency, (int)unit * amount);
+            var granted = new List<ItemInstance>();
+            for (int i = 0; i < amount; i++) granted.AddRange(PlayFabServer.Grant(me, me.Inventory, itemId));
+            return Process(me, Grants(granted));
+        }
+
+        /// <summary>{featuredStoreId, amount (the price), purchaseCurrencyCode, productId}: the featured price is the one the game shows.</summary>
+        private static JToken PurchaseFeaturedStoreItem(Account me, JToken p)
+        {
+            PlayFabServer.Item((string)p["productId"]);
+            PlayFabServer.Spend(me, (string)p["purchaseCurrencyCode"], (int)p["amount"]);
+            return Grants(PlayFabServer.Grant(me, me.Inventory, (string)p["productId"]));
+        }
+
+        /// <summary>{chestId} -> {UnlockProductId}: the catalog's key item for the chest, or an Error.</summary>
+        private static JToken GetUnlockKey(Account me, JToken p)
+        {
+            var chest = PlayFabServer.Find(me.Inventory, (string)p["chestId"]);
+            var container = PlayFabServer.Item(chest.ItemId).Container;
+            if (container == null || string.IsNullOrEmpty(container.KeyItemId)) return new JObject { ["Error"] = chest.ItemId + " needs no key" };
+            return new JObject { ["UnlockProductId"] = container.KeyItemId };
+        }
+
+        /// <summary>{fighterInstanceId, wazaProductId}: pays the card's "CC" catalog price and puts the card in the fighter's inventory.</summary>
+        private static JToken CraftWaza(Account me, JToken p)
+        {
+            var c = PlayFabServer.CharacterOf(me, (string)p["fighterInstanceId"]);
+            string itemId = (string)p["wazaProductId"];
+            PlayFabServer.Spend(me, "CC", (int)UnitPrice(itemId, "CC"));
+            return Grants(PlayFabServer.Grant(me, c.Inventory, itemId));
+        }
+
+        /// <summary>{ownerInstanceId, itemInstanceId}: takes one card from the fighter and pays its "_sellValue" in "CC".</summary>
+        private static JToken SellWaza(Account me, JToken p)
+        {
+            var inventory = PlayFabServer.InventoryOf(me, (string)p["ownerInstanceId"]);
+            var card = PlayFabServer.Find(inventory, (string)p["itemInstanceId"]);
+            PlayFabServer.Consume(inventory, card, 1);
+            PlayFabServer.AddCurrency(me, new Dictionary<string, uint> { { "CC", (uint)CustomInt(PlayFabServer.Item(card.ItemId), "_sellValue", 0) } });
+            return new JObject();
+        }
+
+        private static JToken ClearPlayer(Account me, JToken p)
+        {
+            me.Inventory.Clear();
+            me.Characters.Clear();
+            me.Data.Clear();
+            me.Script = new JObject();
+            return new JObject();
+        }
+
+        private static void SetHealth(Character c, int hp)
+        {
+            var health = (JObject)c.Info["health"];
+            health["hp"] = Math.Max(hp, 0);
+            health["isKnockedOut"] = hp <= 0;
+            health["timeStamp"] = PlayFabServer.NowMs();
+        }
+
+        /// <summary>{origin, instanceId, savedHP} -> {SavedHP, TimeStamp, IsKnockedOut}</summary>
+        private static JToken ArbitrateAttacker(Account me, JToken p)
+        {
+            var c = PlayFabServer.CharacterOf(me, (string)p["instanceId"]);
+            SetHealth(c, (int)p["savedHP"]);
+            var health = c.Info["health"];
+            return new JObject { ["SavedHP"] = health["hp"], ["TimeStamp"] = health["timeStamp"], ["IsKnockedOut"] = health["isKnockedOut"] };
+        }
+
+        /// <summary>
+        /// {arbitrateInfo}: keeps the player fighter's health; a won story fight (matchResult 0)
+        /// records its node in the chapter and the current path. No rewards are granted.
+        /// </summary>
+        private static JToken ArbitrateRound(Account me, JToken p)
+        {
+            var info = p["arbitrateInfo"];
+            var c = me.Characters.FirstOrDefault(ch => ch.CharacterId == (string)info["fighterInstanceId"]);
+            var health = info["health"] as JObject;
+            if (c != null && health != null) SetHealth(c, (int)health["playerCurrentHp"]);
+            JObject storyResult = null;
+            var story = info["story"] as JObject;
+            if (story != null)
+            {
+                var record = Story(me);
+                string chapterId = (string)story["chapterId"];
+                var chapters = (JObject)record["chapters"];
+                if (!(chapters[chapterId] is JObject)) chapters[chapterId] = JObject.Parse("{\"numberPlays\":0,\"nodes\":[]}");
+                var chapter = (JObject)chapters[chapterId];
+                chapter["numberPlays"] = (int)chapter["numberPlays"] + 1;
+                if ((int)info["matchResult"] == 0)
+                {
+                    var node = story["nodeId"];
+                    if (!chapter["nodes"].Any(n => (int)n == (int)node)) ((JArray)chapter["nodes"]).Add(node);
+                    if ((int)record["activeChapter"] != (int)story["chapterId"]) record["currentPath"] = new JArray();
+                    record["activeChapter"] = story["chapterId"];
+                    ((JArray)record["currentPath"]).Add(node);
+                }
+                storyResult = new JObject { ["nextChapters"] = new JArray(), ["currentPath"] = record["currentPath"].DeepClone() };
+            }
+            return new JObject
+            {
+                ["fightGranted"] = new JArray(), ["fightCurrencyGranted"] = new JObject(), ["granted"] = new JArray(), ["currencyGranted"] = new JObject(),
+                ["completed"] = false, ["story"] = storyResult,
+            };
+        }
+
+        /// <summary>{fighterInstanceId}: one level and one skill point more; answers the character sheet.</summary>
+        private static JToken UnlockFighterLevel(Account me, JToken p)
+        {
+            var c = PlayFabServer.CharacterOf(me, (string)p["fighterInstanceId"]);
+            var progression = c.Info["progression"];
+            progression["level"] = (int)progression["level"] + 1;
+            progression["skillPoints"] = (int)progression["skillPoints"] + 1;
+            return c.Info.DeepClone();
+        }
+
+        private static JObject Masteries(Character c)
+        {
+            return new JObject { ["guid"] = c.Info["masteryGuid"], ["masteryIds"] = c.Info["masteryIds"].DeepClone() };
+        }
+
+        /// <summary>{Item1: fighter instance id, Item2: node id, Item3: sub node id}: costs one skill point.</summary>
+        private static JToken GrantMastery(Account me, JToken p)
+        {
+            var c = PlayFabServer.CharacterOf(me, (string)p["Item1"]);
+            var progression = c.Info["progression"];
+            if ((int)progression["skillPoints"] < 1) throw new ServerException(PlayFabErrorCode.InsufficientFunds, "Not enough skill points");
+            progression["skillPoints"] = (int)progression["skillPoints"] - 1;
+            var ids = (JArray)c.Info["masteryIds"];
+            foreach (var id in new[] { (string)p["Item2"], (string)p["Item3"] })
+                if (!ids.Any(t => (string)t == id)) ids.Add(id);
+            return new JObject { ["CharInfo"] = c.Info.DeepClone(), ["MasteryInfo"] = Masteries(c) };
+        }
+
+        /// <summary>One deck per character that has none: "Deck 1", active, holding the character's cards (at most the title data's DeckSize).</summary>
+        private static JToken CreateStarterDecks(Account me, JToken p)
+        {
+            var decks = Decks(me);
+            int size = (int?)PlayFabServer.TitleData["DeckSize"] ?? int.MaxValue;
+            foreach (var c in me.Characters.Where(ch => !decks.Any(d => (string)d["fighter"] == ch.CharacterId)))
+            {
+                var cards = c.Inventory.Where(i => i.ItemClass == "Card").Select(i => i.ItemInstanceId).Take(size);
+                decks.Add(new JObject { ["guid"] = Guid.NewGuid().ToString(), ["id"] = 1, ["name"] = "Deck 1", ["fighter"] = c.CharacterId, ["active"] = true, ["cards"] = new JArray(cards) });
+            }
+            return new JObject { ["decks"] = decks.DeepClone() };
+        }
+
+        /// <summary>{deck: JSON text}: stored with a new guid and the fighter's next id.</summary>
+        private static JToken AddDeck(Account me, JToken p)
+        {
+            var deck = JObject.Parse((string)p["deck"]);
+            var decks = Decks(me);
+            deck["guid"] = Guid.NewGuid().ToString();
+            deck["id"] = decks.Where(d => (string)d["fighter"] == (string)deck["fighter"]).Select(d => (int)d["id"]).DefaultIfEmpty(0).Max() + 1;
+            decks.Add(deck);
+            return deck.DeepClone();
+        }
+
+        /// <summary>{decks: JSON text of a list}: each replaces the stored deck with its guid.</summary>
+        private static JToken UpdateDecks(Account me, JToken p)
+        {
+            var decks = Decks(me);
+            foreach (JObject deck in JArray.Parse((string)p["decks"]))
+            {
+                var old = decks.FirstOrDefault(d => (string)d["guid"] == (string)deck["guid"]);
+                if (old != null) old.Replace(deck);
+                else decks.Add(deck);
+            }
+            return new JObject { ["decks"] = decks.DeepClone() };
+        }
+
+        /// <summary>The player's dojo, defended by its first characters (at most the title data's DojoSize, 3 by default).</summary>
+        private static JToken CreateDojo(Account me, JToken p)
+        {
+            if (me.Script["dojo"] == null)
+            {
+                int size = (int?)PlayFabServer.TitleData["DojoSize"] ?? 3;
+                me.Script["dojo"] = new JObject
+                {
+                    ["guid"] = Guid.NewGuid().ToString(), ["name"] = me.DisplayName ?? "Dojo",
+                    ["fighters"] = new JArray(me.Characters.Take(size).Select(Fighter)), ["upgrades"] = new JArray(),
+                };
+            }
+            return me.Script["dojo"].DeepClone();
+        }
+
+        /// <summary>{fighterInstanceIds} -> {dojoGuid, dojoRating}</summary>
+        private static JToken UpdateDojo(Account me, JToken p)
+        {
+            var dojo = (JObject)CreateDojo(me, p);
+            dojo["fighters"] = new JArray(Ids(p["fighterInstanceIds"]).Select(id => Fighter(PlayFabServer.CharacterOf(me, id))));
+            me.Script["dojo"] = dojo;
+            return new JObject { ["dojoGuid"] = dojo["guid"], ["dojoRating"] = "0" };
+        }
+
+        /// <summary>{attackers: {playerAttackers, friendId}, mode} -> the locked team (guid, playerTeam, friendTeam).</summary>
+        private static JToken LockAttackers(Account me, JToken p)
+        {
+            var attackers = p["attackers"];
+            JObject friendTeam = null;
+            string friendId = (string)attackers["friendId"];
+            if (friendId != null)
+            {
+                Account friend;
+                if (!PlayFabServer.State.Accounts.TryGetValue(friendId, out friend) || friend.Characters.Count == 0) throw new ServerException(PlayFabErrorCode.AccountNotFound, "Friend not found: " + friendId);
+                friendTeam = new JObject { ["playerId"] = friendId, ["attackers"] = new JArray(Fighter(friend.Characters[0])) };
+            }
+            var team = new JObject
+            {
+                ["guid"] = Guid.NewGuid().ToString(),
+                ["playerTeam"] = new JObject { ["playerId"] = me.PlayFabId, ["attackers"] = new JArray(Ids(attackers["playerAttackers"]).Select(id => Fighter(PlayFabServer.CharacterOf(me, id)))) },
+                ["friendTeam"] = friendTeam,
+            };
+            Modes(me)[(string)p["mode"]] = team;
+            return team.DeepClone();
+        }
+
+        /// <summary>{ToRead, ToDelete}: instance ids of inbox messages to mark read or to drop.</summary>
+        private static JToken UpdateInbox(Account me, JToken p)
+        {
+            var inbox = Inbox(me);
+            foreach (var id in Ids(p["ToRead"])) if (inbox[id] != null) inbox[id]["isRead"] = true;
+            foreach (var id in Ids(p["ToDelete"])) inbox.Remove(id);
+            return new JObject();
+        }
+
+        private static JToken BackendFriend(Account a)
+        {
+            return new JObject { ["playerId"] = a.PlayFabId, ["name"] = a.DisplayName ?? a.PlayFabId, ["level"] = 1, ["coolDownEnd"] = 0, ["fighter"] = Fighter(a.Characters[0]) };
+        }
+
+        /// <summary>{friendId}: another player of this service.</summary>
+        private static JToken AddFriend(Account me, JToken p)
+        {
+            string id = (string)p["friendId"];
+            if (id == me.PlayFabId || !PlayFabServer.State.Accounts.ContainsKey(id)) throw new ServerException(PlayFabErrorCode.AccountNotFound, "Player not found: " + id);
+            if (!Friends(me).Any(f => (string)f == id)) Friends(me).Add(id);
+            return new JObject();
+        }
+    }
+}
