@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using ZalviDor.BattleCore;
 
+public delegate void EventDelegateFunction(int request_player_no, System.IntPtr data, uint data_size);
+
 /// <summary>
 /// イベントアクション継承元の情報アセットクラス
 /// </summary>

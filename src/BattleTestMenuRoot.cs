@@ -16,14 +16,14 @@ public class BattleTestMenuRoot : MonoBehaviour
 
 		//念のためスモールポートレートを読み込んで引数指定キャラのポートレートを使用する場所を確保しておく。
 		string wk_portrait       = "Portraits_small_01";
-		Jalrivia.GameSystem.FighterInfo.LoadSmallPortraits(wk_portrait, lcb: () => {
+		Jalrivia.GameSystem.FighterInfo.LoadSmallPortraits(wk_portrait, () => {
 			string wk_portrait2 = "Portraits_small_02";
 			// The second portrait set loads only after the first finishes.
-			Jalrivia.GameSystem.FighterInfo.LoadSmallPortraits(wk_portrait2, lcb: () => {
+			Jalrivia.GameSystem.FighterInfo.LoadSmallPortraits(wk_portrait2, () => {
 				
 			} );
 		} );
-		ZalviDor.Common.UIResourceService.Instance.LoadSpriteDictionaries(lcb: () => {
+		ZalviDor.Common.UIResourceService.Instance.LoadSpriteDictionaries(() => {
 
 		});
 

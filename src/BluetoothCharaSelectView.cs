@@ -8,7 +8,7 @@ using Jalrivia.Shared.DefinitionServices;
 using Jalrivia.Shared.Models;
 using Jalrivia.Shared.MVC.Events;
 using ZalviDor.Common;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using Jalrivia.Shared.MVC.Controllers;
 using Jalrivia.GameSystem.Services;
 using ZalviDor.Common.UIResourceManagement;

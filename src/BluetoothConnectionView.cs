@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using Jalrivia.GameSystem.UI;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using System.Collections.Generic;
 using Jalrivia.GameSystem.UI;
 

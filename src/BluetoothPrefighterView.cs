@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ZalviDor.Common;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using ZalviDor.Common.UIResourceManagement;
 using ZalviDor.ElbeTo;
 using ZalviDor.BattleCore;

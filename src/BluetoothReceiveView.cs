@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Jalrivia.GameSystem.UI;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 
 public class BluetoothReceiveView : BluetoothViewBase
 {

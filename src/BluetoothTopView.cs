@@ -1,6 +1,6 @@
 using UnityEngine;
 using Jalrivia.GameSystem.UI;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using Jalrivia.Shared.Base;
 
 public class BluetoothTopView : BluetoothViewBase {

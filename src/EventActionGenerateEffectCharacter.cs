@@ -41,7 +41,7 @@ public class EventActionGenerateEffectCharacter : EventActionGenerateEffect
             GenerateBone = enGenerateBone.BASE;
         }
 
-        Transform[] character_transforms = BattleCoreMain.instance.getPlayerTransform(request_player_no);
+        ZalviDor.BattleCore.Transform[] character_transforms = BattleCoreMain.instance.getPlayerTransform(request_player_no);
         if (character_transforms == null)
         {
             return;

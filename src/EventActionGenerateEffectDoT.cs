@@ -48,7 +48,7 @@ public class EventActionGenerateEffectDoT : EventActionGenerateEffect
         foreach (enGenerateBone generatebone in PositionSet.listPosition)
         {
             //そのキャラクターのGenerateBone部位の座標を取ってプレハブを生成
-            Transform[] character_transforms = BattleCoreMain.instance.getPlayerTransform(request_player_no);
+            ZalviDor.BattleCore.Transform[] character_transforms = BattleCoreMain.instance.getPlayerTransform(request_player_no);
             if (character_transforms == null)
             {
                 return;

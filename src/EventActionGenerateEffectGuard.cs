@@ -40,7 +40,7 @@ public class EventActionGenerateEffectGuard : EventActionGenerateEffect
 
 
         //そのキャラクターのGenerateBone部位の座標を取ってプレハブを生成
-        Transform[] character_transforms = BattleCoreMain.instance.getPlayerTransform(request_player_no);
+        ZalviDor.BattleCore.Transform[] character_transforms = BattleCoreMain.instance.getPlayerTransform(request_player_no);
         if (character_transforms == null)
         {
             return;

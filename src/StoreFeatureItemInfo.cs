@@ -1,7 +1,7 @@
 using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.DataAccess;
 using Jalrivia.GameSystem.Definitions;
-using Jalrivia.GameSystem.Services.LiveEventsService;
+using static Jalrivia.GameSystem.Services.LiveEventsService;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared;
 using Jalrivia.Shared.GameAPIService.StoreAPI;

@@ -1,6 +1,7 @@
 // Stand-in for the AssetBundle manager plug-in: a bundle is the Resources folder AssetBundles/<bundle name>; loads finish at once.
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -38,6 +39,17 @@ namespace AssetBundles
 	public static partial class AssetBundleManager
 	{
 		public const string ResourcesFolder = "AssetBundles/";
+
+		// The bundles: every folder under Resources/AssetBundles that holds files ('/' separated names).
+		public static string[] GetAllAssetBundles()
+		{
+			string root = Path.Combine(EngineHost.ResourcesRoot, ResourcesFolder);
+			if (!Directory.Exists(root))
+				return new string[0];
+			return Directory.GetDirectories(root, "*", SearchOption.AllDirectories)
+				.Where(d => Directory.GetFiles(d).Length > 0)
+				.Select(d => Path.GetRelativePath(root, d).Replace('\\', '/')).ToArray();
+		}
 
 		public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, Type type)
 		{

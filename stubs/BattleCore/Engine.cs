@@ -540,7 +540,7 @@ namespace ZalviDor.BattleCore
 					damage *= 1.5f;
 			}
 			int value = Math.Max(1, (int)Math.Round(damage));
-			d.life -= value;
+			d.life = Math.Max(0f, d.life - value);
 			if (d.auto_recover && d.life < 1f)
 				d.life = 1f;
 			d.damages.Add(value);
@@ -609,7 +609,7 @@ namespace ZalviDor.BattleCore
 
 		static Slot NewSlot(EngineEvent.DeckCardInfo c)
 		{
-			return new Slot { card = c, point = 0, point_max = c.cool_time > 0 ? c.cool_time : 300 };
+			return new Slot { card = c, point = 0, point_max = (c.cool_time > 0 ? c.cool_time : 5) * 60 };
 		}
 
 		// ---- events to the game ----

@@ -10,7 +10,7 @@ namespace ZalviDor.BattleCore
 		{
 			public uint card_id;
 			public string mothead_name;
-			/// <summary>Frames the card takes to charge.</summary>
+			/// <summary>Seconds the card takes to charge.</summary>
 			public int cool_time;
 			public int rarity;
 			public int waza_type;

@@ -139,7 +139,15 @@ public partial struct CriAtomExPlayback
 
 	internal State state { get { State s; return playing.TryGetValue(id, out s) ? s : null; } }
 
+	public string cueSheet { get { return state != null ? state.cueSheet : null; } }
+
 	public string cueName { get { return state != null ? state.cueName : null; } }
+
+	// The playbacks still playing, oldest first: what the device is sounding now (for the host).
+	public static List<CriAtomExPlayback> Playing
+	{
+		get { var ids = new List<uint>(playing.Keys); ids.Sort(); return ids.ConvertAll(i => new CriAtomExPlayback(i)); }
+	}
 
 	// Plays until stopped (the device knows no cue lengths).
 	public Status GetStatus() { return state != null ? Status.Playing : Status.Removed; }

@@ -17,13 +17,19 @@ namespace Flux
 		public bool Loop;
 		public FSequenceEvent OnFinishedCallback = new FSequenceEvent();
 
-		public bool IsPlaying { get; private set; }
-		public float CurrentTime { get; private set; }
+		bool playing;
+		float time;
 
 		public void Play()
 		{
-			CurrentTime = 0f;
-			IsPlaying = true;
+			Play(0f);
+		}
+
+		// startTime: seconds into the sequence to play from.
+		public void Play(float startTime)
+		{
+			time = startTime;
+			playing = true;
 		}
 
 		public void Stop()
@@ -34,17 +40,17 @@ namespace Flux
 		// reset: back to the start as well.
 		public void Stop(bool reset)
 		{
-			IsPlaying = false;
-			if (reset) CurrentTime = 0f;
+			playing = false;
+			if (reset) time = 0f;
 		}
 
 		void Update()
 		{
-			if (!IsPlaying) return;
-			CurrentTime += Time.deltaTime;
-			if (CurrentTime < Length) return;
-			if (Loop) CurrentTime = 0f;
-			else IsPlaying = false;
+			if (!playing) return;
+			time += Time.deltaTime;
+			if (time < Length) return;
+			if (Loop) time = 0f;
+			else playing = false;
 			OnFinishedCallback.Invoke(this);
 		}
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the NodeCanvas visual scripting plug-in: a finite state machine of action and condition tasks, and its owner component.
 using System.Collections.Generic;
 using NodeCanvas.Framework;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace NodeCanvas.StateMachines
@@ -33,14 +34,28 @@ namespace NodeCanvas.StateMachines
 		public string currentStateName { get { return currentState != null ? currentState.name : null; } }
 		public bool isRunning { get { return currentState != null; } }
 
+		// Builds the states from the graph's saved JSON: {"states": [{"name", "actions": [task],
+		// "transitions": [{"condition": task, "to": state}]}]}; a task is {"type": class name, its fields...}.
+		public void Deserialize(string json)
+		{
+			foreach (JObject s in JObject.Parse(json)["states"])
+			{
+				var state = new FSMState { name = (string)s["name"] };
+				if (s["actions"] != null)
+					foreach (JObject a in s["actions"]) state.actions.Add((ActionTask)a.ToObject(EngineHost.FindType((string)a["type"])));
+				if (s["transitions"] != null)
+					foreach (JObject t in s["transitions"])
+					{
+						var c = t["condition"] as JObject;
+						state.transitions.Add(new FSMTransition { targetState = (string)t["to"], condition = c == null ? null : (ConditionTask)c.ToObject(EngineHost.FindType((string)c["type"])) });
+					}
+				states.Add(state);
+			}
+		}
+
 		public void StartGraph()
 		{
 			if (states.Count > 0) EnterState(states[0].name);
-		}
-
-		public void Stop()
-		{
-			EnterState(null);
 		}
 
 		// Leaves the current state (its running actions are stopped) and enters the named one; no such state stops the FSM.
@@ -87,20 +102,25 @@ namespace NodeCanvas.StateMachines
 		}
 	}
 
-	// Runs its FSM on the engine's frames once started, with the Blackboard beside it.
+	// Runs its FSM on the engine's frames once started (by StartBehaviour, or on enable when
+	// startOnEnable is set), with the Blackboard beside it; the graph comes from its saved JSON.
 	public partial class FSMOwner : MonoBehaviour
 	{
+		[SerializeField]
+		private TextAsset serializedGraph;
+		public bool startOnEnable;
 		public FSM graph = new FSM();
 
 		public void StartBehaviour()
 		{
+			if (graph.states.Count == 0 && serializedGraph != null) graph.Deserialize(serializedGraph.text);
 			graph.blackboard = GetComponent<Blackboard>();
 			graph.StartGraph();
 		}
 
-		public void StopBehaviour()
+		void OnEnable()
 		{
-			graph.Stop();
+			if (startOnEnable && !graph.isRunning) StartBehaviour();
 		}
 
 		void Update()

@@ -57,7 +57,8 @@ namespace PlayFab.Internal
             { "updateDojo", UpdateDojo },
             { "getOpponentDojos", (me, p) => new JArray() },
             { "getOpponents", (me, p) => new JObject() },
-            { "getDefenseBarState", (me, p) => JObject.FromObject(new { dojoKey = (string)null, accumulatedPoints = 0, damagePoints = 0, expectedTime = 0, maxPoint = 0, isMax = false, defendingWins = 0 }) },
+            // Nothing accumulates on the defense bar or the attack stats here: all zero.
+            { "getDefenseBarState", (me, p) => new JObject() },
             { "claimDefenseBarKey", (me, p) => { throw new ServerException(PlayFabErrorCode.InvalidParams, "The defense bar is not full"); } },
             { "getAttackerStats", (me, p) => JObject.FromObject(new { Stats = new { attacking_victories = 0, attacking_fights = 0, attacking_damages = 0 } }) },
             { "lockAttackers", LockAttackers },

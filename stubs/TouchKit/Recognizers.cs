@@ -7,8 +7,7 @@ using UnityEngine;
 public partial class TKTapRecognizer : TKAbstractGestureRecognizer
 {
 	public event Action<TKTapRecognizer> gestureRecognizedEvent;
-	public float maxDuration = 0.5f;
-	public float maxDistance = 20f;
+	const float maxDuration = 0.5f, maxDistance = 20f;
 	float startTime;
 	Vector2 start;
 
@@ -43,8 +42,9 @@ public partial class TKPanRecognizer : TKAbstractGestureRecognizer
 	public event Action<TKPanRecognizer> gestureRecognizedEvent;
 	public event Action<TKPanRecognizer> gestureCompleteEvent;
 	public int maximumNumberOfTouches = 2;
-	public float minimumDistance;
-	public Vector2 startPoint, endPoint;
+	float minimumDistance;
+	Vector2 startPoint;
+	public Vector2 endPoint;
 
 	public TKPanRecognizer(float minimumDistance = 0f) { this.minimumDistance = minimumDistance; }
 
@@ -105,36 +105,24 @@ public partial class TKPinchRecognizer : TKAbstractGestureRecognizer
 	}
 }
 
-// Two fingers; deltaRotation is the turn in degrees of the line between them since the last move.
+// Two fingers turning: recognized on each move of both; complete when they lift.
 public partial class TKRotationRecognizer : TKAbstractGestureRecognizer
 {
 	public event Action<TKRotationRecognizer> gestureRecognizedEvent;
 	public event Action<TKRotationRecognizer> gestureCompleteEvent;
-	public float deltaRotation;
-	float lastAngle;
 
 	internal override void fireRecognizedEvent() { if (gestureRecognizedEvent != null) gestureRecognizedEvent(this); }
-
-	float Angle()
-	{
-		Vector2 d = _trackingTouches[1].position - _trackingTouches[0].position;
-		return Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg;
-	}
 
 	internal override bool touchesBegan(List<TKTouch> touches)
 	{
 		foreach (var t in touches)
 			if (_trackingTouches.Count < 2) _trackingTouches.Add(t);
-		if (_trackingTouches.Count == 2) lastAngle = Angle();
 		return true;
 	}
 
 	internal override void touchesMoved(List<TKTouch> touches)
 	{
 		if (_trackingTouches.Count < 2) return;
-		float a = Angle();
-		deltaRotation = Mathf.DeltaAngle(lastAngle, a);
-		lastAngle = a;
 		state = TKGestureRecognizerState.RecognizedAndStillRecognizing;
 	}
 
@@ -150,7 +138,7 @@ public partial class TKLongPressRecognizer : TKAbstractGestureRecognizer
 	public event Action<TKLongPressRecognizer> gestureRecognizedEvent;
 	public event Action<TKLongPressRecognizer> gestureCompleteEvent;
 	public float minimumPressDuration = 0.5f;
-	public float allowableMovement = 20f;
+	const float allowableMovement = 20f;
 	float startTime;
 	Vector2 start;
 

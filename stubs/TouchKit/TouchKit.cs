@@ -33,7 +33,6 @@ public partial class TKTouch
 {
 	public readonly int fingerId;
 	public Vector2 position;
-	public Vector2 deltaPosition;
 	public TouchPhase phase;
 
 	public TKTouch(int fingerId) { this.fingerId = fingerId; }
@@ -143,7 +142,6 @@ public partial class TouchKit : MonoBehaviour
 			Touch touch = Input.GetTouch(i);
 			TKTouch t;
 			if (!touches.TryGetValue(touch.fingerId, out t)) touches[touch.fingerId] = t = new TKTouch(touch.fingerId) { position = touch.position };
-			t.deltaPosition = touch.position - t.position;
 			t.position = touch.position;
 			t.phase = touch.phase;
 			current.Add(t);

@@ -180,6 +180,8 @@ namespace UnityEngine
                         FillPlaceholders(value, owner, depth + 1, chain);
                     continue;
                 }
+                // A field hidden from the inspector is never wired there: it keeps its null.
+                if (f.IsDefined(typeof(HideInInspector), false)) continue;
                 if (ft == typeof(string)) value = "";
                 else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);

@@ -106,6 +106,8 @@ namespace UnityEngine
         public Vector4 GetVector(string name) => m_props.Get(name, Vector4.zero);
         public void SetTexture(string name, Texture value) => m_props.m_values[name] = value;
         public Texture GetTexture(string name) => m_props.Get<Texture>(name, null);
+        // Shader keywords come with material assets, which the stand-in has none of.
+        public bool IsKeywordEnabled(string keyword) => false;
     }
 
     public sealed partial class MaterialPropertyBlock

@@ -1,4 +1,4 @@
-// Stand-in for the Vectrosity line-drawing plug-in: a line keeps its points and look on its own UI object and draws nothing.
+// Stand-in for the Vectrosity line-drawing plug-in: a line keeps its points on its own UI object and draws nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,12 +10,7 @@ namespace Vectrosity
 
 	public partial class VectorLine
 	{
-		public string name;
 		public List<Vector2> points2;
-		public Texture texture;
-		public float lineWidth;
-		public LineType lineType;
-		public Joins joins;
 		public Material material;
 		public float textureOffset;
 		public float textureScale;
@@ -24,13 +19,8 @@ namespace Vectrosity
 		// An empty list is filled with its capacity of zero points.
 		public VectorLine(string name, List<Vector2> points, Texture texture, float width, LineType lineType, Joins joins)
 		{
-			this.name = name;
 			points2 = points;
 			if (points.Count == 0) points.AddRange(new Vector2[points.Capacity]);
-			this.texture = texture;
-			lineWidth = width;
-			this.lineType = lineType;
-			this.joins = joins;
 			rectTransform = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
 		}
 

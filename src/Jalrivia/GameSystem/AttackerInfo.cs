@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 
 namespace Jalrivia.GameSystem
 {

@@ -2,7 +2,7 @@ using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.CoreAPI;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using System;
 namespace Jalrivia.GameSystem
 {

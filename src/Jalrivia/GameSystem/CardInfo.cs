@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.DataAccess;
 using Jalrivia.GameSystem.Definitions;
@@ -13,7 +13,6 @@ using Jalrivia.Shared.Utilities;
 using ZalviDor.Common;
 using TableTop.BattleCore;
 using UnityEngine;
-using Card = Jalrivia.GameSystem.Definitions.Card;
 
 namespace Jalrivia.GameSystem
 {

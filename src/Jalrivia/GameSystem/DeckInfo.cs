@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalrivia.GameSystem.Services.FightingService;
+using static Jalrivia.GameSystem.Services.FightingService;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.Shared.GameAPIService.PlayerAPI;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;

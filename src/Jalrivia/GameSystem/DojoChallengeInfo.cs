@@ -5,7 +5,7 @@ using Jalrivia.GameSystem.Definitions;
 using Jalrivia.GameSystem.DataAccess;
 using Jalrivia.Shared.GameAPIService.StoreAPI;
 using Jalrivia.Shared.Base;
-using Jalrivia.GameSystem.Services.FightingService;
+using static Jalrivia.GameSystem.Services.FightingService;
 using Jalrivia.Shared.Utilities;
 using Newtonsoft.Json;
 using Jalrivia.GameSystem.Services;

@@ -15,7 +15,7 @@ using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.StoreAPI;
 using Jalrivia.Shared.Utilities;
 using ZalviDor.Common;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -358,7 +358,7 @@ namespace Jalrivia.GameSystem
                 int invested = 0;
                 foreach (MasteryNodeInfo node in MasteryNodes.Values)
                 {
-                    if (node.Definition.HierarchyType == MasteryNodeDefinition.eNodeHierarchyType.MasterNode)
+                    if (node.Definition.HierarchyType == MasteryNodeDefinition.eNodeHierarchyType.Node)
                     {
                         invested += node.Count;
                     }

@@ -1,6 +1,6 @@
 using Jalrivia.GameSystem.DataAccess;
 using Jalrivia.GameSystem.Definitions;
-using Jalrivia.GameSystem.Services.LiveEventsService;
+using static Jalrivia.GameSystem.Services.LiveEventsService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -137,10 +137,10 @@ namespace ZalviDor.BattleCore {
 				// Each line is drawn twice, first in black shifted by one pixel as a shadow, then
 				// in its own colour on top.
 				Rect rect = new Rect( 1, total_height + 1, Screen.width, current_height );
-				style.normal.textColor = Color.black;
+				style.normal.textColor = UnityEngine.Color.black;
 				GUI.Label( rect, guiContent, style );
 				rect = new Rect( 0, total_height, Screen.width, current_height );
-				style.normal.textColor = data.col;
+				style.normal.textColor = new UnityEngine.Color( data.col.r, data.col.g, data.col.b, data.col.a );
 				GUI.Label( rect, guiContent, style );
 				total_height += current_height;
 			}
@@ -163,10 +163,10 @@ namespace ZalviDor.BattleCore {
 				GUIStyle style = new GUIStyle( fontStyle );
 				float current_height = style.CalcHeight( guiContent, Screen.width );
 				Rect rect = new Rect( data.x+1, data.y+1, Screen.width, current_height );
-				style.normal.textColor = Color.black;
+				style.normal.textColor = UnityEngine.Color.black;
 				GUI.Label( rect, guiContent, style );
 				rect = new Rect( data.x, data.y, Screen.width, current_height );
-				style.normal.textColor = data.col;
+				style.normal.textColor = new UnityEngine.Color( data.col.r, data.col.g, data.col.b, data.col.a );
 				GUI.Label( rect, guiContent, style );
 			}
 			GUI.EndGroup();

@@ -179,11 +179,8 @@ namespace ZalviDor.Common
             {
                 if (instance == null)
                 {
-                    try
-                    {
-                        instance = ServiceLocator.Get<AudioService>();
-                    }
-                    catch
+                    instance = ServiceLocator.Get<AudioService>();
+                    if (instance == null)
                     {
                         // If the locator cannot supply the service, one is created on a new
                         // GameObject and registered. It is given both the Unity and the CRI

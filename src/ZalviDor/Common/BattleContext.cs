@@ -40,6 +40,42 @@ namespace ZalviDor.Common
             NumOrigins
         }
 
+        /// <summary>
+        /// The FightOrigin values as the int constants Origin holds.
+        /// </summary>
+        public static class ContextOrigin
+        {
+            public const int Story = (int)FightOrigin.Story;
+            public const int Dojo = (int)FightOrigin.DojoChallenge;
+            public const int LiveEvent = (int)FightOrigin.LiveEvent;
+        }
+
+        /// <summary>
+        /// Which side took a dojo challenge fight, as the challenge results hold it (the
+        /// BattleResults.ResultType of the attacker).
+        /// </summary>
+        public enum Result
+        {
+            ATTACKERS = (int)BattleResults.ResultType.Win,
+            DEFENDERS = (int)BattleResults.ResultType.Loss,
+        }
+
+        /// <summary>
+        /// CPU action set ids of the AI tables for fighters that set their own.
+        /// </summary>
+        public static class AIType
+        {
+            public const int DojoChallenge = 1;
+        }
+
+        /// <summary>
+        /// CPU management group ids of the AI tables for fighters that set their own.
+        /// </summary>
+        public static class AIGuardianType
+        {
+            public const int DojoChallenge = 1;
+        }
+
         public enum FightType
         {
             Regular = 0,
@@ -143,7 +179,7 @@ namespace ZalviDor.Common
         {
         }
 
-        public void UpdateFighters(InputManager inputManager)
+        public void UpdateFighters(ZalviDor.BattleCore.InputManager inputManager)
         {
             // Fighters update only while the fight is active, and each one gets its list index as
             // its fighter index.

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Jalrivia.GameSystem;
 
 using ZalviDor.BattleCore;
 

@@ -34,15 +34,12 @@ namespace ZalviDor.Common
         {
             get
             {
-                // If the locator lookup throws, a new GameObject with this component is created
+                // Without a registered service, a new GameObject with this component is created
                 // and registered in its place.
                 if (instance == null)
                 {
-                    try
-                    {
-                        instance = ServiceLocator.Get<CameraService>();
-                    }
-                    catch
+                    instance = ServiceLocator.Get<CameraService>();
+                    if (instance == null)
                     {
                         instance = new GameObject().AddComponent<CameraService>();
                         ServiceLocator.Add<CameraService>(instance);

@@ -5,6 +5,7 @@ using ZalviDor.BattleCore;
 using ZalviDor.ElbeTo;
 using ZalviDor.GameSystem.FighterCloning;
 using UnityEngine;
+using CharacterInput = ZalviDor.BattleCore.CharacterInput;
 
 namespace ZalviDor.Common
 {
@@ -102,7 +103,7 @@ namespace ZalviDor.Common
         /// or play back, apply the mask, then track the max chain. The mask runs after playback, so
         /// it also filters played-back keys.
         /// </summary>
-        public void UpdateFighter(InputManager inputManager, int fighterIndex)
+        public void UpdateFighter(ZalviDor.BattleCore.InputManager inputManager, int fighterIndex)
         {
             if (MostRecentAction != null)
             {

@@ -139,7 +139,7 @@ namespace ZalviDor.Common
                     loadRequest = new ImageRequest();
                     loadRequest.LoadedCallbacks.Add(onLoad);
                     loadList.Add(fighterId, loadRequest);
-                    FighterDefinition fighterDef = null;
+                    Jalrivia.GameSystem.Definitions.FighterDefinition fighterDef = null;
                     if (GameDataStore.Instance.FighterMap.TryGetValue(fighterId, out fighterDef))
                     {
                         IAssetBundleService assetBundleLoader = ServiceLocator.Get<IAssetBundleService>();

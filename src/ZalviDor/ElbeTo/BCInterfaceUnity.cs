@@ -821,7 +821,7 @@ namespace ZalviDor.ElbeTo
 			m_chara_model[player_no] = instance;
 
 			instance.transform.position = Vector3.zero;
-			instance.transform.rotation = Quaternion.identity;
+			instance.transform.rotation = UnityEngine.Quaternion.identity;
 			instance.transform.localScale = Vector3.one;
 
 			instance.GetComponent<ModelTest>().player_no = player_no;
@@ -911,7 +911,7 @@ namespace ZalviDor.ElbeTo
 
 			// Set after SetParent(…, false), so the offsets are relative to the bone.
 			instance.transform.localPosition = new Vector3(trans_offset.x, trans_offset.y, trans_offset.z) ;
-			instance.transform.localRotation = new Quaternion(rot_offset.x, rot_offset.y, rot_offset.z, rot_offset.w);
+			instance.transform.localRotation = new UnityEngine.Quaternion(rot_offset.x, rot_offset.y, rot_offset.z, rot_offset.w);
 			instance.transform.localScale = new Vector3(scale.x, scale.y, scale.z);
 		}
 

@@ -16,6 +16,8 @@ using Assets.Scripts.PVE.PVEStage;
 using BattleCore.Math;
 using ZalviDor.Common;
 using ZalviDor.BattleCore;
+using Transform = UnityEngine.Transform;
+using Quaternion = UnityEngine.Quaternion;
 using Jalrivia.Shared.AdvisorAPILib;
 
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using ZalviDor.BattleCore;
-using ZalviDor.BattleCore.EngineEvent;
+using static ZalviDor.BattleCore.EngineEvent;
 using ZalviDor.BattleCore.Constants;
 using AssetBundles;
 

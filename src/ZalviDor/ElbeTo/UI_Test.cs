@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Jalrivia.Shared.Localization;
 using Jalrivia.GameSystem.UI;
 using ZalviDor.BattleCore;
-using ZalviDor.BattleCore.EngineEvent;
+using static ZalviDor.BattleCore.EngineEvent;
 using ZalviDor.BattleCore.Constants;
 using AssetBundles;
 

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Jalrivia.GameSystem.UI;
 using ZalviDor.BattleCore;
-using ZalviDor.BattleCore.EngineEvent;
+using static ZalviDor.BattleCore.EngineEvent;
 using ZalviDor.BattleCore.Constants;
 
 namespace ZalviDor.ElbeTo

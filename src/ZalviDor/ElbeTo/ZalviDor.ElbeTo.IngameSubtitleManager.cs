@@ -109,12 +109,12 @@ namespace ZalviDor.ElbeTo
 
 		private void ShowSubtitle(string strSubtitleStringID)
 		{
-			m_refBattleCoreMain.SetSubtitle(bShow: true, strSubtitleStringID);
+			m_refBattleCoreMain.SetSubtitle(visible: true, strSubtitleStringID);
 		}
 
 		private void HideSubtitle()
 		{
-			m_refBattleCoreMain.SetSubtitle(bShow: false, string.Empty);
+			m_refBattleCoreMain.SetSubtitle(visible: false, string.Empty);
 		}
 
 		private void CheckFrame_Prepare()

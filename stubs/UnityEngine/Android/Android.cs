@@ -29,17 +29,26 @@ namespace UnityEngine
 
 	public static partial class AndroidPermissionsManager
 	{
-		// Host-side (tests and the example only): permissions the host grants; none by default.
+		// Host-side (tests and the example only): the permissions the user allows when the system asks; none by default.
 		public static readonly HashSet<string> GrantedByHost = new HashSet<string>();
+		static readonly HashSet<string> s_granted = new HashSet<string>();
 
-		public static bool IsPermissionGranted(string permission) { return GrantedByHost.Contains(permission); }
+		// Held only once a request granted it.
+		public static bool IsPermissionGranted(string permission) { return s_granted.Contains(permission); }
 
-		// Answers each permission at once: granted if the host grants it, else denied.
+		// Answers each permission at once: granted if the user allows it, else denied.
 		public static void RequestPermission(string[] permissions, AndroidPermissionCallback callback)
 		{
 			foreach (var p in permissions)
-				if (IsPermissionGranted(p)) callback.OnPermissionGranted(p);
-				else callback.OnPermissionDenied(p);
+			{
+				if (!GrantedByHost.Contains(p))
+				{
+					callback.OnPermissionDenied(p);
+					continue;
+				}
+				s_granted.Add(p);
+				callback.OnPermissionGranted(p);
+			}
 		}
 	}
 }

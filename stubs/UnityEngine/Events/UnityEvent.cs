@@ -24,6 +24,38 @@ namespace UnityEngine.Events
 
 		// A listener added or removed during Invoke takes effect from the next Invoke.
 		protected Delegate[] Snapshot() { return Calls.ToArray(); }
+
+		// The calls wired in the inspector (a prefab's "m_PersistentCalls"), run before the runtime ones.
+		[SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+		protected void InvokePersistent(object[] args)
+		{
+			foreach (var call in m_PersistentCalls.ToArray()) call.Invoke(args);
+		}
+	}
+
+	// One inspector-wired call: a method of m_Target (or, when m_Target is a GameObject, of its
+	// component named m_TargetAssemblyTypeName), with no parameter or the event's argument.
+	[Serializable]
+	public partial class PersistentCall
+	{
+		public Object m_Target;
+		public string m_TargetAssemblyTypeName;
+		public string m_MethodName;
+
+		internal void Invoke(object[] args)
+		{
+			object target = m_Target;
+			if (m_Target is GameObject go)
+				target = Array.Find(go.GetComponents<Component>(), c => c.GetType().Name == m_TargetAssemblyTypeName || c.GetType().FullName == m_TargetAssemblyTypeName);
+			if (target == null || (target is Object o && o == null)) return;
+			foreach (var m in target.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+			{
+				if (m.Name != m_MethodName) continue;
+				if (m.GetParameters().Length == 0) { m.Invoke(target, null); return; }
+				if (m.GetParameters().Length == args.Length) { m.Invoke(target, args); return; }
+			}
+		}
 	}
 
 	[Serializable]
@@ -31,7 +63,7 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
 		public void RemoveListener(UnityAction call) { RemoveCall(call); }
-		public void Invoke() { foreach (var c in Snapshot()) ((UnityAction)c)(); }
+		public void Invoke() { InvokePersistent(new object[0]); foreach (var c in Snapshot()) ((UnityAction)c)(); }
 	}
 
 	[Serializable]
@@ -39,6 +71,6 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
 		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0) { foreach (var c in Snapshot()) ((UnityAction<T0>)c)(arg0); }
+		public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); foreach (var c in Snapshot()) ((UnityAction<T0>)c)(arg0); }
 	}
 }

@@ -3,7 +3,7 @@
 using Jalrivia.GameSystem.Definitions;
 using Jalrivia.GameSystem.Model;
 using Jalrivia.GameSystem.Services;
-using Jalrivia.GameSystem.UI.MasteryTreeView;
+using static Jalrivia.GameSystem.UI.MasteryTreeView;
 using Jalrivia.Shared.Analytics.Events;
 using Jalrivia.Shared.Client;
 using Jalrivia.Shared.Utilities;
@@ -19,6 +19,7 @@ using Newtonsoft.Json.Linq;
 
 using ZalviDor.Common;
 using Jalrivia.Shared.GameAPIService.StoreAPI;
+using Product = Jalrivia.Shared.GameAPIService.StoreAPI.Product;
 
 namespace Jalrivia.GameSystem.Analytics
 {
@@ -803,7 +804,7 @@ namespace Jalrivia.GameSystem.Analytics
         /// </summary>
         public static void FightBeginSendEventCLYDE(BattleContext context)
         {
-            BattleContext.FightOrigin fightMode = context.Origin;
+            BattleContext.FightOrigin fightMode = (BattleContext.FightOrigin)context.Origin;
 
             // Returns before touching the shared event, so no begin event is sent while
             // AttackService is missing.
@@ -945,7 +946,7 @@ namespace Jalrivia.GameSystem.Analytics
             int difficultyLevel = -1;
             string dojoUuid = string.Empty;
 
-            switch (result.Context.Origin)
+            switch ((BattleContext.FightOrigin)result.Context.Origin)
             {
                 case (BattleContext.FightOrigin.Story):
                 {

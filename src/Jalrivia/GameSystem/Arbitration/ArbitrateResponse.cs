@@ -1,6 +1,6 @@
 using ZalviDor.Common;
-using ZalviDor.Common.BattleContext;
-using Jalrivia.GameSystem.Services.FightingService;
+using static ZalviDor.Common.BattleContext;
+using static Jalrivia.GameSystem.Services.FightingService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.LeaderboardAPI;
 using Newtonsoft.Json;

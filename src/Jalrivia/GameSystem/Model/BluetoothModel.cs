@@ -1,6 +1,6 @@
 namespace Jalrivia.GameSystem.Model
 {
-    using ZalviDor.Common.BattleContext;
+    using static ZalviDor.Common.BattleContext;
     using Definitions;
     using Services;
     using Shared.GameAPIService.InventoryAPI;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.Extensions;

@@ -5,7 +5,7 @@ using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
 using Jalrivia.Shared.Utilities;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

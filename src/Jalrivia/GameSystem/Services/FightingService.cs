@@ -9,7 +9,7 @@ using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
+using static Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
 using Jalrivia.Shared.GameAPIService.RemoteStorageAPI;
 using Jalrivia.Shared.GameAPIService.StoreAPI;
 using Jalrivia.Shared.TaskEngine;

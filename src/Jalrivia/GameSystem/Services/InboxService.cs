@@ -130,13 +130,13 @@ namespace Jalrivia.GameSystem.Services
                 {
                     var fightingService = FightingService.Instance;
                     fightingService.RunPostPurchase(
-                        ownedRewards: rewards,
+                        purchasedItems: rewards,
                         OnSuccess: (postResult) =>
                         {
                             fightingService.UpdateInventoryFromGrantResponse(postResult, RewardInfo.RewardOrigin.Container, OnSuccess, OnFail);
                         },
                         OnFail: OnFail,
-                        callingContext: "inbox");
+                        source: "inbox");
                 },
                 OnFail: OnFail
             );

@@ -212,7 +212,7 @@ namespace Jalrivia.GameSystem.Services
 			{
 				ClearAttackers(OnSuccess: () =>
 				{
-					Analytics.ClydeEventBuilder.ModeEndSendEventCLYDE(BattleContext.FightOrigin.LiveEvent);
+					Analytics.ClydeEventBuilder.ModeEndSendEventCLYDE(BattleContext.FightOrigin.LiveEvent, false);
 				},
 				OnFail: (error) =>
 				{

@@ -5,9 +5,9 @@ using Jalrivia.GameSystem.DataAccess;
 using Jalrivia.GameSystem.Definitions;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
+using static Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
 using Jalrivia.Shared.Views.Components;
-using FightingService;
+using static Jalrivia.GameSystem.Services.FightingService;
 using Newtonsoft.Json;
 using UnityEngine;
 

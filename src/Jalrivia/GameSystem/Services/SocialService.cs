@@ -10,7 +10,7 @@ using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.GameAPIService.Common;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
+using static Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
 using Jalrivia.Shared.GameAPIService.StoreAPI;
 using Jalrivia.Shared.Logging;
 using Jalrivia.Shared.Common;
@@ -409,7 +409,8 @@ namespace Jalrivia.GameSystem.Services
                         OnFail.Invoke("[PurchaseOffer] Failed to make the purchase!");
                     }
                 },
-                OnFail
+                OnFail,
+                "purchase"
             );
         }
 

@@ -90,7 +90,7 @@ namespace Jalrivia.GameSystem.Services
                 });
         }
 
-        public void HighlightGameObject(GameObject objectToHighlight, bool highlight, bool consumesClicks = true, int sortOrder = 20)
+        public void HighlightGameObject(GameObject objectToHighlight, bool highlight = true, bool consumesClicks = true, int sortOrder = 20)
         {
 			if(highlight)
 			{

@@ -4,7 +4,7 @@ using Jalrivia.Shared.Base;
 using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.PlayerAPI;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
+using static Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
 using Jalrivia.Shared.GameAPIService.RemoteStorageAPI;
 using Jalrivia.Shared.Storage;
 using Newtonsoft.Json;

@@ -5,7 +5,7 @@ using Jalrivia.Shared;
 using Jalrivia.Shared.TaskSystem;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.Managers;
-using Jalrivia.Shared.DataAccess.JsonAPIService;
+using static Jalrivia.Shared.DataAccess.JsonAPIService;
 using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.Extensions;
 using Jalrivia.Shared.GameAPIService;

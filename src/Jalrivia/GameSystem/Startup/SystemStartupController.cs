@@ -237,7 +237,7 @@ namespace Jalrivia.GameSystem.Startup
                 return true;
             }).then("Hockey App SDK", (t, dt) =>
             {
-                TekkenHockeyAppLoader.Init(_cgfInstance);
+                HockeyAppLoader.Init(_cgfInstance);
                 return true;
             });
         }

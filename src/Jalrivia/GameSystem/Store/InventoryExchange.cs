@@ -3,7 +3,7 @@ using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.StoreAPI;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
+using static Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.Analytics;
 

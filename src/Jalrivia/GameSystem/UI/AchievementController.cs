@@ -8,7 +8,6 @@ using System.Linq;
 using UnityEngine.UI;
 using Jalrivia.Analytics;
 using Jalrivia.Shared.Extensions;
-using Jalrivia.GameSystem.Animation;
 using Jalrivia.Shared.Views.Components;
 using Jalrivia.Shared.Views;
 using Jalrivia.GameSystem.Model;

@@ -12,7 +12,7 @@ using ZalviDor.BattleCore;
 using Jalrivia.Shared.Views.Components;
 using Jalrivia.Shared.Extensions;
 
-using AudioService = Jalrivia.GameSystem.Services.AudioService.AudioService;
+using AudioService = ZalviDor.Common.AudioService;
 
 namespace Jalrivia.GameSystem.UI
 {

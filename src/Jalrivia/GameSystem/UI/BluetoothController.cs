@@ -5,6 +5,7 @@ using UnityEngine;
 using ZalviDor.Common;
 using ZalviDor.ElbeTo;
 using Jalrivia.GameSystem.Services;
+using Jalrivia.GameSystem.Model;
 using Jalrivia.Shared.MVC.Controllers;
 using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.Managers;

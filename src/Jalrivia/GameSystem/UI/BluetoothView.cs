@@ -1,5 +1,5 @@
 namespace Jalrivia.GameSystem.UI {
-    using ZalviDor.Common.BattleContext;
+    using static ZalviDor.Common.BattleContext;
     using ZalviDor.Common.FighterDefinition;
     using ZalviDor.Common.FighterStateMachine;
     using ZalviDor.Common.UIResourceManagement;

@@ -8,7 +8,7 @@ using PlayMaker;
 using ZalviDor.Common;
 using Jalrivia.Shared.Utilities;
 
-using AudioService = Jalrivia.GameSystem.Services.AudioService.AudioService;
+using AudioService = ZalviDor.Common.AudioService;
 
 namespace Jalrivia.GameSystem.UI
 {

@@ -80,7 +80,7 @@ namespace Jalrivia.GameSystem.UI
 		{
 			base.Activate(wasInActive);
 			
-			Messenger.Broadcast("ShowBGTypeMsg", global::EffectCanvas.eBackgroundType.GreyTones);
+			Messenger.Broadcast("ShowBGTypeMsg", EffectCanvas.eBackgroundType.GreyTones);
 			
 			Singleton<ViewManager>.Instance.ShowPanel("pAccountInfo", null);
 			View.EnablePanel(CharacterBuilderModel.eBuilderState.SelectFighterGrid);

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.Shared.Extensions;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 
 namespace Jalrivia.GameSystem.UI
 {

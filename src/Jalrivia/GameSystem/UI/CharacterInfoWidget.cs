@@ -732,7 +732,7 @@ namespace Jalrivia.GameSystem.UI
 
 				// Win is judged from this card's side: an attacker wins on Victory and a defender
 				// wins on Loss.
-				bool win = (IsAttacker && resultType == ZalviDor.Common.BattleResults.ResultType.Victory) 
+				bool win = (IsAttacker && resultType == ZalviDor.Common.BattleResults.ResultType.Win) 
 							|| 
 							(!IsAttacker && resultType == ZalviDor.Common.BattleResults.ResultType.Loss);
 

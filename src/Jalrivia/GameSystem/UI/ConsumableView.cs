@@ -107,7 +107,7 @@ namespace Jalrivia.GameSystem.UI
             {
                 ItemCountContainer.SetActiveSafe(true);
 
-                if (ConsumableInfo.ConsumableDefinition.ConsumableType == ConsumableDefinition.eConsumableType.HEALTH)
+                if (ConsumableInfo.ConsumableDefinition.ConsumableType == ConsumableDefinition.eConsumableType.Healing)
                 {
                     // Health items show owned against the limit, e.g. "2/5".
                     ItemCount.text = String.Format("{0}/{1}", ItemInfo.Count, MaxUses);

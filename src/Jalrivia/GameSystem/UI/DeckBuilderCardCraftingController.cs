@@ -132,7 +132,7 @@ namespace Jalrivia.GameSystem.UI
         /// </summary>
         private void RecycleCard()
         {
-            int currentFighterInstanceId = currentFighter.InventoryItem.InstanceId;
+            string currentFighterInstanceId = currentFighter.InventoryItem.InstanceId;
             ServiceLocator.Get<Jalrivia.GameSystem.Store.IInventoryExchange>().ExchangeInventoryItem(currentFighterInstanceId, currentCard.CardInfo.InventoryItem, () =>
             {
                 currentFighter.InvalidateInventory();

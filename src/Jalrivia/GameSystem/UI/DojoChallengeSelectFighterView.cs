@@ -105,7 +105,7 @@ namespace Jalrivia.GameSystem.UI
       base.SetContext(() =>
       {
         context.ChallengeInfo = ChallengeInfo;
-        context.Origin = BattleContext.FightOrigin.DojoChallenge;
+        context.Origin = (int)BattleContext.FightOrigin.DojoChallenge;
 
         // Activated on the first fight only. Later fights in the same challenge skip this.
         if (!ChallengeInfo.ChallengeActive)

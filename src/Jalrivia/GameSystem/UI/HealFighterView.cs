@@ -7,6 +7,7 @@ using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.Definitions;
 using Jalrivia.Shared;
 using Jalrivia.Shared.Base;
+using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.PlayerAPI;
 using Jalrivia.Shared.Managers;
@@ -131,7 +132,7 @@ namespace Jalrivia.GameSystem.UI
                     }
                 }
             }
-            else if (consumableView.ConsumableInfo.ConsumableDefinition.ConsumableType == ConsumableDefinition.eConsumableType.Health)
+            else if (consumableView.ConsumableInfo.ConsumableDefinition.ConsumableType == ConsumableDefinition.eConsumableType.Healing)
             {
                 FighterInfo f = ActiveFighter.FighterInfo;
                 var healed = (int)f.MasteriesEffectCalculator.GetBonusEffectForValue(consumableView.ConsumableInfo.ConsumableDefinition.ConsumableValue, MasteryNodeDefinition.eEffectCategory.ItemEffect) * consumableView.UseCount;
@@ -369,7 +370,7 @@ namespace Jalrivia.GameSystem.UI
                         }
                         break;
                     }
-                case ConsumableDefinition.eConsumableType.Health:
+                case ConsumableDefinition.eConsumableType.Healing:
                     {
                         // Don't allow healing if the fighter is KOed or the fighter has full health
                         if (!ActiveFighter.FighterInfo.FighterKnockedOut && (ActiveFighter.FighterInfo.FighterHPCurrent < ActiveFighter.FighterInfo.FighterHPMax))
@@ -464,7 +465,7 @@ namespace Jalrivia.GameSystem.UI
                 storeHSCurrencySelector.CurrencyType = "HC";
                 storeHSCurrencySelector.gameObject.SetActiveSafe(true);
                 // Confirming the offer starts the refill purchase in gems.
-                storeHSCurrencySelector.Initialize(offer => { this.OnPurchaseRefill(consumable); }, null);
+                storeHSCurrencySelector.Initialize(offer => { this.OnPurchaseRefill(consumable); }, null, null);
             });
         }
 
@@ -538,32 +539,32 @@ namespace Jalrivia.GameSystem.UI
         }
 
         /// <summary>
-        /// Each tab method passes animate: false only to the panel it names, and true to the other
+        /// Each tab method passes false (show) only to the panel it names, and true to the other
         /// two.
         /// </summary>
         [ExposeMethodInEditor]
         public void OnShowHealthGrid()
         {
-            HealthItemPanel.Animate(animate: false);
-            ConsumableItemPanel.Animate(animate: true);
-            ReviveItemPanel.Animate(animate: true);
+            HealthItemPanel.Animate(false);
+            ConsumableItemPanel.Animate(true);
+            ReviveItemPanel.Animate(true);
 
         }
 
         [ExposeMethodInEditor]
         public void OnShowConsumableGrid()
         {
-            HealthItemPanel.Animate(animate: true);
-            ConsumableItemPanel.Animate(animate: false);
-            ReviveItemPanel.Animate(animate: true);
+            HealthItemPanel.Animate(true);
+            ConsumableItemPanel.Animate(false);
+            ReviveItemPanel.Animate(true);
         }
 
         [ExposeMethodInEditor]
         public void OnShowReviveGrid()
         {
-            HealthItemPanel.Animate(animate: true);
-            ConsumableItemPanel.Animate(animate: true);
-            ReviveItemPanel.Animate(animate: false);
+            HealthItemPanel.Animate(true);
+            ConsumableItemPanel.Animate(true);
+            ReviveItemPanel.Animate(false);
         }
     }
 }

@@ -11,7 +11,7 @@ using Jalrivia.Shared.Views.Widgets;
 using ZalviDor.BattleCore;
 using Jalrivia.Shared.Views.Components;
 
-using AudioService = Jalrivia.GameSystem.Services.AudioService.AudioService;
+using AudioService = ZalviDor.Common.AudioService;
 
 namespace Jalrivia.GameSystem.UI
 {

@@ -13,7 +13,7 @@ using Jalrivia.Shared.Views.Widgets;
 using ZalviDor.BattleCore;
 using Jalrivia.Shared.Views.Components;
 
-using AudioService = Jalrivia.GameSystem.Services.AudioService.AudioService;
+using AudioService = ZalviDor.Common.AudioService;
 using ZalviDor.BattleCore.Constants;
 
 namespace Jalrivia.GameSystem.UI

@@ -11,7 +11,7 @@ using Jalrivia.GameSystem.DataAccess;
 using Jalrivia.GameSystem.Definitions;
 using Jalrivia.GameSystem.Effects;
 using Jalrivia.GameSystem.Model;
-using ZalviDor.Common.BattleContext;
+using static ZalviDor.Common.BattleContext;
 
 namespace Jalrivia.GameSystem.UI
 {

@@ -31,7 +31,7 @@ namespace Jalrivia.GameSystem.UI
             base.Initialize();
             View.Initialize(Model);
         }
-        public void SetParameters(FighterInfo fighter1, FighterInfo fighter2, bool displayToolTip, Action onFadeOutComplete)
+        public void SetParameters(FighterInfo fighter1 = null, FighterInfo fighter2 = null, bool displayToolTip = false, Action onFadeOutComplete = null)
         {
             // The loading background is requested before any view setup.
             Messenger.Broadcast("ShowBGTypeMsg", EffectCanvas.eBackgroundType.Loading);

@@ -173,7 +173,7 @@ namespace Jalrivia.GameSystem.UI
                     System.Collections.Generic.List<FighterInfo> playerFighters = Model.PlayerInfo.GetAvailableFighters();
                     if (playerFighters.Count < minimumNeeded)
                     {
-                        DialogModel.ShowGenericOkDialog("Not Enough Fighters", "You don't have enough non-locked fighters");
+                        DialogModel.ShowGenericOkDialog("Not Enough Fighters", "You don't have enough non-locked fighters", "OK");
                         return;
                     }
                 }

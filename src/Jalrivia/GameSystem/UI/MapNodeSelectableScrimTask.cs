@@ -5,6 +5,7 @@ using Jalrivia.Shared.Extensions;
 using Jalrivia.Shared.Managers;
 using ZalviDor.Common;
 using NodeCanvas.Framework;
+using Jalrivia.GameSystem.Services;
 using UnityEngine;
 
 namespace Jalrivia.GameSystem.UI

@@ -15,7 +15,7 @@ using Jalrivia.Shared.Views.Components;
 using Jalrivia.Shared.Extensions;
 using ZalviDor.BattleCore.CharacterInput;
 
-using AudioService = Jalrivia.GameSystem.Services.AudioService.AudioService;
+using AudioService = ZalviDor.Common.AudioService;
 
 namespace Jalrivia.GameSystem.UI
 {

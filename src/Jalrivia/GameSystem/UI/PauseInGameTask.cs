@@ -13,7 +13,7 @@ using Jalrivia.Shared.Utilities;
 using Jalrivia.Shared.Extensions;
 using Jalrivia.Shared.Views.Components;
 
-using AudioService = Jalrivia.GameSystem.Services.AudioService.AudioService;
+using AudioService = ZalviDor.Common.AudioService;
 
 namespace Jalrivia.GameSystem.UI
 {

@@ -83,7 +83,7 @@ namespace Jalrivia.GameSystem.UI
 			// enable.
 			if (this.selectFightersAnimatablePanel != null)
 			{
-				this.selectFightersAnimatablePanel.Animate(animateReverse: true);
+				this.selectFightersAnimatablePanel.Animate(true);
 				this.SelectFightersGameObject.SetActiveSafe(false);
 			}
 		}
@@ -169,13 +169,13 @@ namespace Jalrivia.GameSystem.UI
 
             if (this.selectFightersAnimatablePanel != null)
             {
-                this.selectFightersAnimatablePanel.Animate(animateReverse: true);
+                this.selectFightersAnimatablePanel.Animate(true);
                 this.SelectFightersGameObject.SetActiveSafe(false);
             }
 
             if (this.selectFightersDetailsViewAnimatablePanel != null)
             {
-                this.selectFightersDetailsViewAnimatablePanel.Animate();
+                this.selectFightersDetailsViewAnimatablePanel.Animate(false);
             }
 
             this.PopulateBorrowFighterGrid();
@@ -235,12 +235,12 @@ namespace Jalrivia.GameSystem.UI
                 if (this.selectFightersAnimatablePanel != null)
                 {
                     this.SelectFightersGameObject.SetActiveSafe(true);
-                    this.selectFightersAnimatablePanel.Animate();
+                    this.selectFightersAnimatablePanel.Animate(false);
                 }
 
                 if (this.selectFightersDetailsViewAnimatablePanel != null)
                 {
-                    this.selectFightersDetailsViewAnimatablePanel.Animate(animateReverse: true);
+                    this.selectFightersDetailsViewAnimatablePanel.Animate(true);
                 }
 			}
 			else

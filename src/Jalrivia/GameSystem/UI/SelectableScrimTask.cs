@@ -1,5 +1,6 @@
 using UnityEngine;
 using NodeCanvas.Framework;
+using Jalrivia.GameSystem.Services;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.Extensions;
 using Jalrivia.Shared.Managers;
@@ -157,7 +158,7 @@ namespace Jalrivia.GameSystem.UI
 
             // The dialog's children move under the target before the call-out is placed relative
             // to it. UnHighlight moves them back.
-            scrimDialog.ReparentChildren(selectableRectTransform);
+            scrimDialog.ReparentChildren(selectableRectTransform, false);
             scrimDialog.PlaceCallOut(selectableRectTransform, ClockwiseOffPositiveY, CallOutPadding, MessagePadding);
 
             ScrimCreated();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jalrivia.GameSystem.Services;
-using Jalrivia.GameSystem.Shared.GaiaTasks;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.StoreAPI;
 using Jalrivia.Shared.MVC.Controllers;

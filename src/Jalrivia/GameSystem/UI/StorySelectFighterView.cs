@@ -80,7 +80,7 @@ namespace Jalrivia.GameSystem.UI
 				{
 					// Story fields are set only after the base context succeeds.
 					context.ChapterNode = SelectedNode.NodeInfo;
-					context.Origin = BattleContext.FightOrigin.Story;
+					context.Origin = (int)BattleContext.FightOrigin.Story;
 					context.Fighters[1].DisplayName = context.Fighters[1].Fighter.FighterDefinition.Name;
 					OnSuccess();
 				}, OnFail);

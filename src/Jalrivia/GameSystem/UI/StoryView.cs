@@ -383,7 +383,7 @@ namespace Jalrivia.GameSystem.UI
             // battleResults must already be set. The reward moves to ChapterCompleteView only for
             // a boss fight that was won; in every other case RewardInfo is kept.
             ChapterNodeInfo node = battleResults.Context.ChapterNode;
-            if (node != null && node.IsBossFight && battleResults.TypeOfResult == BattleResults.eResultType.Win)
+            if (node != null && node.IsBossFight && battleResults.TypeOfResult == BattleResults.ResultType.Win)
             {
                 ChapterCompleteView.RewardInfo = rewardInfo;
                 // Setting null does not re-enter OnRewardSet, because the setter skips null.

@@ -6,6 +6,7 @@ using Jalrivia.Shared.Views.Components;
 using Jalrivia.GameSystem.CustomGestures;
 using Jalrivia.Shared.Extensions;
 using Jalrivia.Shared.Base;
+using Jalrivia.GameSystem.Definitions;
 
 namespace Jalrivia.GameSystem.UI
 {

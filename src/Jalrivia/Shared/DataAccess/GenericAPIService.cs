@@ -11,7 +11,6 @@ using UnityEngine;
 using Jalrivia.Benchmark;
 #endif
 
-using Jalrivia.Debug;
 using Jalrivia.Shared.DataAccess.Services;
 using Jalrivia.Shared.Enumerations;
 using Jalrivia.Utils;
@@ -173,7 +172,8 @@ namespace Jalrivia.Shared.DataAccess
                         {
                             webResponse = state.webResponse as HttpWebResponse;
                             dataStream = webResponse.GetResponseStream();
-                            dataStream.ReadTimeout = timeoutSeconds * 1000;
+                            // Not every response stream takes a read timeout (setting one throws).
+                            if (dataStream.CanTimeout) dataStream.ReadTimeout = timeoutSeconds * 1000;
                             if (responseSavePath == null)
                             {
                                 using (StreamReader sr = new StreamReader(dataStream))

@@ -1,7 +1,7 @@
 #region
 
 using Jalrivia.Shared.EventSystem;
-using Jalrivia.Shared.Thread;
+using Jalrivia.Shared.Threading;
 using UnityEngine;
 
 #endregion

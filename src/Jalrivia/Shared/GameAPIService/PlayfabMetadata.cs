@@ -1,6 +1,6 @@
 using JsonFx.Json;
 using System;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI.PlayfabCloudScript;
+using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -98,11 +98,14 @@ namespace Jalrivia.Shared.Managers
 		}
 
 		/// <summary>
-		/// The back key: screens listening for BackPressedMsg get it; with none, the quit request
-		/// handler runs.
+		/// Each frame the shown panels update through their controllers. The back key: screens
+		/// listening for BackPressedMsg get it; with none, the quit request handler runs.
 		/// </summary>
 		private void Update()
 		{
+			foreach (var info in model.activePanels.ToArray())
+				if (info != null) info.UpdatePanel();
+
 			if (!Input.GetKeyDown(KeyCode.Escape) || !SendMessageOnBackPressed) return;
 
 			if (Messenger.ListenerCount(MessengerType.BackPressedMsg.ToString()) > 0)

@@ -42,7 +42,7 @@ namespace Jalrivia.Shared.Utilities
         public bool Check()
         {
             PurgeOldEntries();
-            return internalStorage.Count <= this.Requests;
+            return internalStorage.Count < this.Requests;
         }
 
         /// <summary>

@@ -204,7 +204,7 @@ namespace ZalviDor.GameSystem.FighterCloning
         {
             string fullCloneJson = Serialize();
             var compressedClone = new CompressedClone();
-            compressedClone.CheckSum = LZFCompression.GetString(MD5.Create().ComputeHash(LZFCompression.GetBytes(fullCloneJson)));
+            compressedClone.CheckSum = LZFCompression.GetString(System.Security.Cryptography.MD5.Create().ComputeHash(LZFCompression.GetBytes(fullCloneJson)));
             byte[] jsonBytes = LZFCompression.GetBytes(fullCloneJson);
             byte[] compressedBytes = LZFCompression.Compress(jsonBytes);
             compressedClone.CompressedJson = LZFCompression.GetBase64String(compressedBytes);
@@ -220,7 +220,7 @@ namespace ZalviDor.GameSystem.FighterCloning
             string fullCloneJson = LZFCompression.GetString(jsonBytes);
 
             // check the MD5
-            string checkSum = LZFCompression.GetString(MD5.Create().ComputeHash(LZFCompression.GetBytes(fullCloneJson)));
+            string checkSum = LZFCompression.GetString(System.Security.Cryptography.MD5.Create().ComputeHash(LZFCompression.GetBytes(fullCloneJson)));
             if (checkSum != compressedClone.CheckSum)
                 D.Error("Check Sum on deserialized clone does not compute");
 

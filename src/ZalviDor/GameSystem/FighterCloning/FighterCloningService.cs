@@ -271,15 +271,15 @@ public class FighterCloningService : Jalrivia.Shared.Base.BaseMonoBehaviour
         };
         var beService = Jalrivia.Shared.Base.ServiceLocator.Get<BeService>();
 
-        beService.TypedRequest<BePlayerAiUploadResponse>(BeMethod.POST, $"/client/player_ai/upload", beParams: null, dataParams: dict, success: (TypedBeResponse<BePlayerAiUploadResponse> resp) =>
+        beService.TypedRequest<BePlayerAiUploadResponse>(BeMethod.POST, $"/client/player_ai/upload", queryParam: null, postData: dict, onSuccess: (TypedBeResponse<BePlayerAiUploadResponse> resp) =>
         {
             D.Log("Upload Success!");
             onSuccess();
-        }, failure: (BeResponse errResp) =>
+        }, onError: (BeResponse errResp) =>
         {
             D.Log("Upload failed!");
             onFail();
-        }, retryCallback: (Action retry) =>
+        }, onRetry: (Action retry) =>
         {
             DialogModel.ShowTryAgainDialog("Connection to Custom Backend Failed!", retry);
             return true;
@@ -316,7 +316,7 @@ public class FighterCloningService : Jalrivia.Shared.Base.BaseMonoBehaviour
         };
         var beService = Jalrivia.Shared.Base.ServiceLocator.Get<BeService>();
 
-        beService.TypedRequest<BePlayerAiResponse>(BeMethod.POST, $"/client/player_ai/download", beParams: null, dataParams: dict, success: (TypedBeResponse<BePlayerAiResponse> resp) =>
+        beService.TypedRequest<BePlayerAiResponse>(BeMethod.POST, $"/client/player_ai/download", queryParam: null, postData: dict, onSuccess: (TypedBeResponse<BePlayerAiResponse> resp) =>
         {
             if (resp.Content.Response.FighterAI == null || resp.Content.Response.FighterAI.Length == 0)
             {
@@ -337,11 +337,11 @@ public class FighterCloningService : Jalrivia.Shared.Base.BaseMonoBehaviour
                 D.Log($"Failed to deserialize ghost for challenge index {challengeInfo.DefenderIndex}: {ex.Message}");
             }
         }, 
-        failure: (BeResponse errResp) =>
+        onError: (BeResponse errResp) =>
         {
             D.Log($"Error fetching AI from backend {errResp.ResponseCode}");
         }, 
-        retryCallback: (Action retry) =>
+        onRetry: (Action retry) =>
         {
             DialogModel.ShowTryAgainDialog("Connection to Custom Backend Failed!", retry);
             return true;

@@ -19,25 +19,4 @@ namespace Jalrivia.Shared.GameAPIService.InventoryAPI
 		void OpenContainer(string instanceId, Action<List<GrantResponse>> OnSuccess , Action<GameApiError> OnFail, Func<GameApiError, Action, bool> OnRetry);
 		void DiscardContainer(string instanceId, Action<string> OnSuccess , Action<GameApiError> OnFail, Func<GameApiError, Action, bool> OnRetry);
 	}
-
-    public class StackableInventoryItem : InventoryItem
-    {
-        /// <summary>
-        /// Settable so ConsumeInventoryItem can write the server's remaining uses after a consume.
-        /// </summary>
-        public uint Count { get; set; }
-
-        public StackableInventoryItem()
-        {
-        }
-
-        /// <summary>
-        /// count is the item's remaining uses as reported by the backend.
-        /// </summary>
-        public virtual void Initialize(string instanceId, uint count, Data data, Product product)
-        {
-            base.Initialize(instanceId, data, product);
-            Count = count;
-        }
-    }
 }

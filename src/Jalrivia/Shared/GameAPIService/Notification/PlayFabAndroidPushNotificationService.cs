@@ -53,7 +53,7 @@ namespace Jalrivia.Shared.GameAPIService.Notification
                                                                                           {
                                                                                               D.Log(
                                                                                                   "Error registering push notification");
-                                                                                          });
+                                                                                          }, null);
         }
 
         /// <summary>

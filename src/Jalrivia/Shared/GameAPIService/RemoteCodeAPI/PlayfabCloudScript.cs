@@ -11,7 +11,7 @@ namespace Jalrivia.Shared.GameAPIService.RemoteCodeAPI
 		/// </summary>
 		public class ExecuteParams
 		{
-			public ExecuteParams( string name, object p ){ Name = name; Params = p; }
+			public ExecuteParams( string name, object p = null ){ Name = name; Params = p; }
 			public string Name { get; set; }
 			public object Params { get; set; }
 		}

@@ -10,7 +10,7 @@ namespace Jalrivia.Shared.Views.Components
     {
         List<IAnimatablePanelFilterItem> Filters = new List<IAnimatablePanelFilterItem>();
 
-        public T CreatePanel<T>(T panelPrefab, RectTransform parentTransform, int filterType) where T : Component
+        public T CreatePanel<T>(T panelPrefab, RectTransform parentTransform, int filterType = 0) where T : Component
         {
             T instObject = Instantiate(panelPrefab);
             instObject.transform.SetParent(parentTransform, false);

@@ -277,7 +277,7 @@ namespace Jalrivia.Shared.Views.Components
 			onComplete();
 		}
 
-		public virtual T AddItem(T gridItemPrefab, object gridObject, int insertionIndex = -1)
+		public virtual T AddItem(T gridItemPrefab, object gridObject = null, int insertionIndex = -1)
 		{
 			T gridItemInstance;
 
@@ -540,6 +540,38 @@ namespace Jalrivia.Shared.Views.Components
 
 				this.draggingPlaceholder.ItemIndex = idx;
 				this.draggingPlaceholder.transform.SetSiblingIndex(idx);
+			}
+		}
+
+		/// <summary>
+		/// The dragged item takes the placeholder's slot in the list and the layout; the
+		/// placeholder leaves the layout.
+		/// </summary>
+		protected void OnGridItemDropped(DraggableObject draggable)
+		{
+			var dropped = draggable.GetComponent<T>();
+
+			dropped.DragActive = false;
+			this.GridItems.Remove(dropped);
+
+			int idx = this.draggingPlaceholder != null ? Mathf.Clamp(this.draggingPlaceholder.ItemIndex, 0, this.GridItems.Count) : this.GridItems.Count;
+
+			this.GridItems.Insert(idx, dropped);
+
+			if (this.draggingPlaceholder != null)
+			{
+				this.draggingPlaceholder.transform.SetParent(this.DisabledPoolParent, false);
+			}
+
+			dropped.transform.SetParent(this.GridTransform, false);
+			dropped.transform.SetSiblingIndex(idx);
+
+			this.RecalculateIndices();
+			this.RecalculateOrderedItems();
+
+			if (this.ItemDropped != null)
+			{
+				this.ItemDropped(dropped);
 			}
 		}
 

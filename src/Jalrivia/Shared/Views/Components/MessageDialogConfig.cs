@@ -9,6 +9,15 @@ namespace Jalrivia.Shared.Views.Components
     public class MessageDialogConfig
     {
         /// <summary>
+        /// Values of buttonType (the MessageDialog button layouts).
+        /// </summary>
+        public static class ButtonType
+        {
+            public const int YESNO = MessageDialog.BUTTON_YESNO;
+            public const int OK = MessageDialog.BUTTON_OK;
+        }
+
+        /// <summary>
         /// Plain data holder; every field has a default, so a caller sets only what differs.
         /// </summary>
         public int dialogID;

@@ -1,0 +1,4 @@
+// The namespace BattleParameters, imported by Jalrivia/Shared/GameAPIService/GameAPIService.cs.
+namespace BattleParameters
+{
+}

@@ -1,0 +1,4 @@
+// Declared once: files import this namespace.
+namespace Economy.Server.Shared.Definitions.MasterDefinitions
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Dlc, imported by BreadcrumbsService.
+namespace Jalrivia.Dlc
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.GameSystem.AssetCache, imported by RewardSummaryItem.
+namespace Jalrivia.GameSystem.AssetCache
+{
+}

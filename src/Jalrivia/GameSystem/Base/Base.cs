@@ -1,0 +1,4 @@
+// Declared once: files import this namespace.
+namespace Jalrivia.GameSystem.Base
+{
+}

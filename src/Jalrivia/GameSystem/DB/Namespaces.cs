@@ -1,0 +1,2 @@
+// A namespace that files import and that holds no type of this code base.
+namespace Jalrivia.GameSystem.DB { }

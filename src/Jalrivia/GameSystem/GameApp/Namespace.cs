@@ -1,0 +1,4 @@
+// The namespace Jalrivia.GameSystem.GameApp, imported by GameAPIService.cs.
+namespace Jalrivia.GameSystem.GameApp
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.GameSystem.Managers, imported by BootView.
+namespace Jalrivia.GameSystem.Managers
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.GameSystem.Networking, imported by MainMenuController.
+namespace Jalrivia.GameSystem.Networking
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.GameSystem.Profiling, imported by SettingsDebugView.
+namespace Jalrivia.GameSystem.Profiling
+{
+}

@@ -1,0 +1,14 @@
+namespace Jalrivia.GameSystem.Services
+{
+    public interface ISocialService
+    {
+    }
+
+    public interface IBreadcrumbsService
+    {
+    }
+
+    public interface IAttackService
+    {
+    }
+}

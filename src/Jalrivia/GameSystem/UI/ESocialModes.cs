@@ -1,0 +1,7 @@
+namespace Jalrivia.GameSystem.UI
+{
+	public enum ESocialModes
+	{
+		DEFAULT
+	}
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.GameSystem.Web, imported by InboxMessageController.
+namespace Jalrivia.GameSystem.Web
+{
+}

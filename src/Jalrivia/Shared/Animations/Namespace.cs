@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.Animations, imported by LeaderboardItem.
+namespace Jalrivia.Shared.Animations
+{
+}

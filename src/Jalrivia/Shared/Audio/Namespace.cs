@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.Audio, imported by AccountInfoView.
+namespace Jalrivia.Shared.Audio
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.Chrono, imported by TreasureInfo.
+namespace Jalrivia.Shared.Chrono
+{
+}

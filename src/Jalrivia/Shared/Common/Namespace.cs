@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.Common, imported by SocialService.
+namespace Jalrivia.Shared.Common
+{
+}

@@ -1,0 +1,8 @@
+namespace Jalrivia.Shared.DataAccess
+{
+    public interface IGenericAPIService
+    {
+        string GetIndexAPIEndpoint();
+        string GetBaseAPIEndpoint();
+    }
+}

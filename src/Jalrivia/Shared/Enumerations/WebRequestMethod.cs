@@ -1,0 +1,8 @@
+namespace Jalrivia.Shared.Enumerations
+{
+    public enum WebRequestMethod
+    {
+        Get,
+        Post
+    }
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.GameAPIService.BattleAPI, imported by BluetoothPrefighterView.
+namespace Jalrivia.Shared.GameAPIService.BattleAPI
+{
+}

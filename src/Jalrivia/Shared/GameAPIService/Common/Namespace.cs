@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.GameAPIService.Common, imported by SocialService.
+namespace Jalrivia.Shared.GameAPIService.Common
+{
+}

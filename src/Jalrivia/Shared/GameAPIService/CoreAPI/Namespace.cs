@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.GameAPIService.CoreAPI, imported by AuxiliarResponseData.
+namespace Jalrivia.Shared.GameAPIService.CoreAPI
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.GameAPIService.Dlc, imported by BreadcrumbsService.
+namespace Jalrivia.Shared.GameAPIService.Dlc
+{
+}

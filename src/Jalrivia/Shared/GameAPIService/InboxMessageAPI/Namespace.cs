@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.GameAPIService.InboxMessageAPI, imported by InboxMessageModel.
+namespace Jalrivia.Shared.GameAPIService.InboxMessageAPI
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.GameAPIService.LeaderboardAPI, imported by ArbitrateResponse.
+namespace Jalrivia.Shared.GameAPIService.LeaderboardAPI
+{
+}

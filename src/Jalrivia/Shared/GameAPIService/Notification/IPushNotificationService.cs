@@ -1,0 +1,7 @@
+namespace Jalrivia.Shared.GameAPIService.Notification
+{
+	public interface IPushNotificationService
+	{
+		void InitializePushNotification(string senderId);
+	}
+}

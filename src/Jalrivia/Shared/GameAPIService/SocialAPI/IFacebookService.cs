@@ -1,0 +1,6 @@
+namespace Jalrivia.Shared.GameAPIService.SocialAPI
+{
+	public interface IFacebookService
+	{
+	}
+}

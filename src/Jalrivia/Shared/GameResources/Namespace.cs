@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.GameResources, imported by AttackService.
+namespace Jalrivia.Shared.GameResources
+{
+}

@@ -1,0 +1,6 @@
+namespace Jalrivia.Shared.GoogleCalendarAPI
+{
+    public interface ICalendarAPI
+    {
+    }
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.InputManager, imported by LeaderboardItem.
+namespace Jalrivia.Shared.InputManager
+{
+}

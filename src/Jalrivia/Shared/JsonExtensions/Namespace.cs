@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.JsonExtensions, imported by AugmentedResponseService.
+namespace Jalrivia.Shared.JsonExtensions
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.LogAPI, imported by AttackService.
+namespace Jalrivia.Shared.LogAPI
+{
+}

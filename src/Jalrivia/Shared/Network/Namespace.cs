@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.Network, imported by BreadcrumbsService.
+namespace Jalrivia.Shared.Network
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.RequestHandlers, imported by MainMenuController.
+namespace Jalrivia.Shared.RequestHandlers
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.Tools, imported by AchievementService.
+namespace Jalrivia.Shared.Tools
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.Tweeners, imported by AccountInfoView.
+namespace Jalrivia.Shared.Tweeners
+{
+}

@@ -1,0 +1,4 @@
+// The namespace Jalrivia.Shared.Utils, imported by NewCharacterDisplayController.
+namespace Jalrivia.Shared.Utils
+{
+}

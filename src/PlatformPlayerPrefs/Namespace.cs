@@ -1,0 +1,4 @@
+// The namespace PlatformPlayerPrefs, imported by the Bluetooth character select view.
+namespace PlatformPlayerPrefs
+{
+}

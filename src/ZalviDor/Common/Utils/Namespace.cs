@@ -1,0 +1,4 @@
+// The namespace ZalviDor.Common.Utils, imported by FirstPartyService.
+namespace ZalviDor.Common.Utils
+{
+}
