@@ -6,6 +6,7 @@
 //   call PATH Type.Method [arg]  what an event wired in the engine's inspector does
 //   tree                         prints the active hierarchy with its texts (the screen)
 //   quit
+// Arguments: [SETTINGS.json] [--no-backend]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,12 +20,24 @@ static class Program
 {
     static int Main(string[] args)
     {
-        var settingsPath = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "settings.json");
+        // "--no-backend" leaves the game's backend stand-in unstarted (nothing answers there).
+        bool backend = !args.Contains("--no-backend");
+        var settingsPath = args.FirstOrDefault(a => !a.StartsWith("--")) ?? Path.Combine(AppContext.BaseDirectory, "settings.json");
         var settings = JObject.Parse(File.ReadAllText(settingsPath));
         EngineHost.FrameStep = 1f / 60f;
+        EngineHost.RealTime = true;
         if (settings["persistentDataPath"] != null)
             EngineHost.PersistentDataPath = Path.GetFullPath((string)settings["persistentDataPath"]);
 
+        // The engine loads the game's scripts before the first scene.
+        Assembly.Load("Game");
+        // What the user answers "Allow" to when the system asks for a permission.
+        foreach (var permission in settings["allowPermissions"] ?? new JArray())
+            AndroidPermissionsManager.GrantedByHost.Add((string)permission);
+        if (backend) GameBackend.GameBackendServer.Start((int)settings["backendPort"]);
+        // A Bluetooth device near the phone: the game on it answers an invitation with its player's fighter.
+        var peer = settings["bluetoothPeer"];
+        if (peer != null) Bluetooth.BluetoothRadio.AddDevice((string)peer["name"]).Play((int)peer["charaId"], (int)peer["life"], (int)peer["rarity"]);
         Boot(settings);
 
         // A terminal gets a running loop; piped input advances only on "frames N".
@@ -34,7 +47,6 @@ static class Program
             if (live && !Console.KeyAvailable)
             {
                 EngineHost.Frame();
-                System.Threading.Thread.Sleep((int)(EngineHost.FrameStep * 1000));
                 continue;
             }
             var line = Console.ReadLine();
@@ -42,25 +54,15 @@ static class Program
             try { if (!Command(line.Trim())) break; }
             catch (Exception e) { Console.WriteLine("! " + e.Message); }
         }
+        if (backend) GameBackend.GameBackendServer.Stop();
         return 0;
     }
 
     static void Boot(JObject settings)
     {
-        // The boot class is looked up by name: the example runs the loop even while it is out of the build.
-        var type = Type.GetType("Jalrivia.GameSystem.Startup.SystemStartupController, Game");
-        if (type == null) { Console.WriteLine("! the boot class is not in the build"); return; }
-        var boot = new GameObject("SystemStartup");
-        boot.SetActive(false);
-        var startup = boot.AddComponent(type);
-        if (settings["startupType"] != null)
-            type.GetField("StartupType").SetValue(startup, Enum.Parse(type.GetField("StartupType").FieldType, (string)settings["startupType"]));
-        foreach (var field in (JObject)settings["bootPrefabs"])
-        {
-            var info = type.GetField(field.Key, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            info.SetValue(startup, Resources.Load<GameObject>((string)field.Value));
-        }
-        boot.SetActive(true);
+        var prefab = Resources.Load<GameObject>((string)settings["boot"]);
+        if (prefab == null) { Console.WriteLine("! no boot object at " + settings["boot"]); return; }
+        UnityEngine.Object.Instantiate(prefab).name = prefab.name;
     }
 
     static bool Command(string line)
@@ -110,7 +112,7 @@ static class Program
 
     static void Print(Transform t, int depth)
     {
-        if (!t.gameObject.activeSelf) return;
+        if (!t.gameObject.activeSelf || (t.gameObject.hideFlags & HideFlags.HideInHierarchy) != 0) return;
         var text = t.GetComponent<Text>();
         Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : ""));
         for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), depth + 1);

@@ -2,31 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.DataAccess;
 using Jalrivia.GameSystem.DataAccess.APIService;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
-using Jalrivia.Shared.AssetBundleAPI;
-using Jalrivia.GameSystem.Startup;
-using Jalrivia.GameSystem.Store;
-using Jalrivia.Shared.GameAPIService;
-using Jalrivia.Shared.GameAPIService.InventoryAPI;
-using Jalrivia.Shared.GameAPIService.StoreAPI;
-using Jalrivia.Shared.Base;
 using Jalrivia.Shared.DataAccess;
+using Jalrivia.Shared.Base;
 using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.Managers;
-using Jalrivia.Shared.Storage;
-using Jalrivia.Shared.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using ZalviDor.BattleCore;
 using ZalviDor.Common;
 using ZalviDor.ElbeTo;
-using ZalviDor.GameSystem.FighterCloning;
 
 public class FightTests
 {
@@ -64,143 +53,78 @@ public class FightTests
 		return context;
 	}
 
-	// The backend as the boot joins it: the title's configuration, then the account check.
-	static void StartBackend()
-	{
-		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		queue.GetType().GetMethod("Clear").Invoke(queue, null);
-		var playfab = new GameObject("Backend").AddComponent<PlayfabService>();
-		var config = new PlayfabService.PlayfabAPIConfiguration
-		{
-			TitleId = "T", MetadataEnvironment = "local", AppVersion = "1.0",
-			AugmentedDispatcher = new AugmentedResponseService(),
-			InventoryUpdater = (IInventoryUpdater)Activator.CreateInstance(typeof(InventoryExchange).Assembly.GetType("Jalrivia.GameSystem.Store.InventoryUpdateResponseListener"), true),
-		};
-		bool online = false, accountChecked = false;
-		playfab.Initialize(config, null, ok => online = ok);
-		Assert.True(EngineHost.RunUntil(() => online, 10));
-		new AccountController().AccountCheck(false, () => accountChecked = true, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => accountChecked, 20));
-	}
-
-	// Frames until the backend has answered; its rate limits count wall-clock seconds.
-	static bool Answered(Func<bool> done)
-	{
-		return EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(20); return done(); }, 600);
-	}
+	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
+	const string Story = "pMap/StoryParent/StoryView(Clone)/";
 
 	[Fact]
-	public void AFightOfTwoDataFightersRunsToItsEndAndItsResultReachesTheBattleUIAndFightingService()
+	public void AStoryFightStartedFromTheMainMenuRunsToItsEndAndItsResultComesBackThroughFightingService()
 	{
-		Fresh();
-		KeyValueStorage.Init(Application.persistentDataPath);
-		new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
-		StartBackend();
-		LoadGameData();
-		// The sound device and the services the fight goes through, added as the boot adds them.
-		typeof(CriWareComponentControl).GetField("isInstantiated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		CriWareComponentControl.SetupComponents();
-		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CriWare/BGMController"));
-		EngineHost.Frame();
-		AudioService.Instance.Initialize();
-		new GameObject("UICamera").AddComponent<Camera>();
-		var canvas = new GameObject("UICanvas");
-		canvas.SetActive(false);
-		var ui = canvas.AddComponent<UICanvas>();
-		ui.Canvas = canvas.AddComponent<Canvas>();
-		ui.PanelParent = canvas.transform;
-		canvas.SetActive(true);
-		var game = new GameObject("GameController");
-		ServiceLocator.Add(game.AddComponent<ModelService>());
-		GameDataStore.Instance.InitializeModels();
-		foreach (var type in new[] { typeof(SceneLoaderService), typeof(UIResourceService), typeof(StoryService), typeof(LiveEventsService),
-			typeof(DojoService), typeof(DeckService), typeof(AIDatabaseService), typeof(UserAccountService),
-			typeof(FighterCloningService), typeof(FighterPreviewService), typeof(ThirdDimensionUIService), typeof(BindingService), typeof(FightingService) })
-		{
-			ServiceLocator.Add((object)game.AddComponent(type));
-		}
-		ThirdDimensionUIService.Instance.ThirdDimensionCamera = new GameObject("3D Camera").AddComponent<Camera>();
-		var fighting = FightingService.Instance;
-		var binding = BindingService.Instance;
-		fighting.Initialize(true);
-		bool accountRead = false, inventoryRead = false;
-		UserAccountService.Instance.Initialize(fighting.PlayerInfo, () => accountRead = true, e => Assert.Fail(e));
-		Assert.True(Answered(() => accountRead));
-		ServiceLocator.Get<IStoreAPI>().GetCatalog(catalog => fighting.PlayerInfo.Catalog = catalog, e => Assert.Fail(e.ErrorMessage), (e, again) => false);
-		Assert.True(Answered(() => fighting.PlayerInfo.Catalog != null));
-		fighting.UpdateInventory(() => inventoryRead = true, e => Assert.Fail(e));
-		Assert.True(Answered(() => inventoryRead));
-		var bundles = game.AddComponent<AssetBundleService>();
-		ServiceLocator.Add(bundles);
-		bundles.InitializeLocal(() => { }, () => { }, error => { }, (name, loaded, requested) => { }, (name, loaded, requested) => { });
-		ViewManager.Instance.PreloadPanels(new List<string> { "pBattleUI" }, false, success => Assert.True(success));
-		ViewManager.Instance.InitializePanels();
-		// The battle scene's objects, as the engine builds them when the scene loads (the engine
-		// stand-in's scenes have none).
-		Action<Scene, LoadSceneMode> onSceneLoaded = (scene, mode) =>
-		{
-			if (scene.name == "GameModeBattle" && BattleCoreMain.instance == null)
-				UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/GameModeBattle"));
-		};
-		SceneManager.sceneLoaded += onSceneLoaded;
-
-		// The player's starter fighter against the other fighter of the game data with its starter
-		// deck, set up as LoadInGameTask does.
-		var player = Assert.Single(fighting.PlayerInfo.Fighters);
-		bool playerRead = false;
-		fighting.UpdateFighterFromBackend(player, f => playerRead = true, e => Assert.Fail(e));
-		Assert.True(Answered(() => playerRead));
-		Assert.NotEmpty(player.ActiveDeck.Cards);
-		var opponent = GameDataStore.Instance.FighterMap.Values.First(d => d.Id != player.FighterId);
-		var context = new BattleContext { BattleType = BattleContext.FightType.Regular, Origin = (int)BattleContext.FightOrigin.None, StageName = "s001", BattleDuration = 99 };
-		context.Fighters.Add(new FighterContext { Fighter = player });
-		context.Fighters.Add(new FighterContext { Fighter = FighterInfo.CreateFighterAI(opponent, GameDataStore.Instance.DeckTemplateMap.Values.First(t => t.FighterId == opponent.Id).Id) });
-		context.Fighters[0].Opponent = context.Fighters[1];
-		context.Fighters[1].Opponent = context.Fighters[0];
-		binding.Context = context;
-		for (int i = 0; i < 2; i++)
-		{
-			context.Fighters[i].FighterIndex = i;
-			context.Fighters[i].Deck = context.Fighters[i].Fighter.ActiveDeck;
-			context.Fighters[i].Initialize();
-		}
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
 		BattleResults published = null;
 		bool rewarded = false;
 		Action<BattleContext, BattleResults> onPublished = (c, r) => published = r;
 		Action<RewardInfo, int, Dictionary<string, int>, int> onRewards = (reward, origin, currency, xp) => rewarded = true;
-		Messenger.AddListener("MatchResultsPublishedMsg", onPublished);
-		Messenger.AddListener("MatchRewardsPublishedMsg", onRewards);
 		try
 		{
-			binding.LoadFightScene();
-			Assert.True(EngineHost.RunUntil(() => BattleCoreMain.instance != null && context.FightActive, 600));
+			GameStart.Boot(GameStart.NewDevice());
+			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
+			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+			// Map, story mode, the act, its first chapter, a team of the player's fighter, begin.
+			foreach (var path in new[] { "pNavigation/MapButton", "pMap/StoryButton",
+				Story + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
+				Story + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
+				Story + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+				Story + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+				Story + "SelectTeamView/BeginChapterButton" })
+			{
+				GameStart.Click(GameStart.WaitFor(Panels + path, 15));
+			}
+			// The tap on the chapter map's first node, then the fight button of its fighter selection.
+			GameStart.WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
+			GameStart.Click(GameStart.WaitFor(Panels + Story + "SelectFighterView/FightButton", 5));
+
+			var binding = BindingService.Instance;
+			Assert.True(EngineHost.RunUntil(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10 * 60));
+			var context = binding.Context;
+			Assert.Equal((int)BattleContext.FightOrigin.Story, context.Origin);
+			var player = context.Fighters[0].Fighter;
+			Assert.True(player.IsAttacker);
 			var damages = new List<int>();
 			BattleCoreMain.instance.DamageRegistered += (no, damage) => damages.Add(damage);
-			var view = ViewManager.Instance.GetPanel("pBattleUI").GetComponent<BattleUIView>();
+			Messenger.AddListener("MatchResultsPublishedMsg", onPublished);
+			Messenger.AddListener("MatchRewardsPublishedMsg", onRewards);
 
 			// The player stands still while the engine's CPU fights: its hits show in the damage
 			// pool and its cards leave the rival deck.
-			Func<bool> cardUsed = () => view.RivalWazaCardDeck.GetComponentsInChildren<Animator>(true).Any(card => card.GetBool("Vanish"));
-			Assert.True(EngineHost.RunUntil(cardUsed, 60 * 30));
+			var view = ViewManager.Instance.GetPanel("pBattleUI").GetComponent<BattleUIView>();
+			Assert.True(EngineHost.RunUntil(() => view.RivalWazaCardDeck.GetComponentsInChildren<Animator>(true).Any(card => card.GetBool("Vanish")), 30 * 60));
 			Assert.Contains(view.Battle.DamagePool.GetComponentsInChildren<UI_ImageDigit>(true), digit => digit.value > 0);
 			Assert.NotEmpty(damages);
 
-			// KO: the result is the player's loss, and after its countdown it goes to FightingService,
-			// which announces it and has the backend arbitrate it.
-			Assert.True(EngineHost.RunUntil(() => binding.Results != null, 60 * 100));
+			// KO: the player's loss goes after its countdown to FightingService, which announces it
+			// and has the backend arbitrate it; the results panel shows it.
+			Assert.True(EngineHost.RunUntil(() => binding.Results != null, 100 * 60));
 			Assert.Equal(BattleResults.ResultType.Loss, binding.Results.TypeOfResult);
-			Assert.True(context.Fighters[1].Fighter.FighterHPCurrent > 0);
-			Assert.True(Answered(() => rewarded));
+			Assert.True(EngineHost.RunUntil(() => rewarded, 20 * 60));
 			Assert.Same(binding.Results, published);
 			Assert.Equal(0, player.FighterHPCurrent);
 			Assert.True(player.FighterKnockedOut);
-			Assert.Equal(BindingService.States.MainMenu, binding.State);
+			Assert.True(context.Fighters[1].Fighter.FighterHPCurrent > 0);
+			var results = GameStart.WaitFor(Panels + "pMatchResults", 5);
+			Assert.Contains("YOU LOSE!", GameStart.Texts(results));
+
+			// On to the map, and home.
+			GameStart.Click(GameStart.WaitFor(Panels + "pMatchResults/NextButton", 5));
+			Assert.NotNull(GameStart.WaitFor(Panels + "pMap", 5));
+			GameStart.Click(GameStart.WaitFor(Panels + "pAccountInfo/HomeButton", 5));
+			Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu", 5));
+			Assert.False(ViewManager.Instance.IsPanelVisible("pMatchResults"));
 		}
 		finally
 		{
-			SceneManager.sceneLoaded -= onSceneLoaded;
 			Messenger.RemoveListener("MatchResultsPublishedMsg", onPublished);
 			Messenger.RemoveListener("MatchRewardsPublishedMsg", onRewards);
+			GameBackend.GameBackendServer.Stop();
 		}
 	}
 

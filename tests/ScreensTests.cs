@@ -1,8 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using GameBackend;
 using Jalrivia.GameSystem;
+using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
+using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.Managers;
+using Jalrivia.Shared.MVC.Controllers;
 using Jalrivia.Shared.Views.Components;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -21,7 +26,50 @@ public class ScreensTests
 	static void Reset()
 	{
 		EngineHost.Reset();
+		EngineHost.RealTime = false;
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "screens-" + Path.GetRandomFileName());
+	}
+
+	[Fact]
+	public void EveryPanelOfPanelsConstantsOpensByNameWithItsControllerRunAndBackClosesIt()
+	{
+		GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			GameStart.Boot(GameStart.NewDevice());
+			GameStart.Click(GameStart.WaitFor("SystemStartup/UI/UICanvas/Panels/pTermsOfServicePanel/AcceptButton", 5));
+			GameStart.Click(GameStart.WaitFor("SystemStartup/UI/UICanvas/Panels/Intro", 60));
+			var views = ViewManager.Instance;
+			Assert.True(EngineHost.RunUntil(() => views.IsPanelVisible(PanelsConstants.MainMenuPanel), 5 * 60));
+
+			var shown = new List<string>();
+			var faults = new List<System.Exception>();
+			Messenger.AddListener<string>(PanelInfo.PanelShown, name => shown.Add(name));
+			EngineHost.OnException += faults.Add;
+			views.HideAllPanels();
+			var panels = typeof(PanelsConstants).GetFields().Select(f => f.GetValue(null) as string).Where(n => n != null && !n.Contains("/"));
+			foreach (var name in panels)
+			{
+				views.ShowPanel(name, true);
+				EngineHost.Frames(2);
+				var panel = views.GetPanel(name);
+				Assert.True(panel.activeInHierarchy, name);
+				// PanelInfo announces the panel once its controller's Initialize and Activate ran.
+				if (panel.GetComponent<BaseController>() != null) Assert.Contains(name, shown);
+			}
+			EngineHost.OnException -= faults.Add;
+			Assert.Empty(faults);
+
+			// The top bar shows the player's level; its back button takes the screen back to the menu.
+			views.HideAllPanels();
+			views.ShowPanel(PanelsConstants.AchievementPanel, true);
+			var bar = views.GetPanel(PanelsConstants.AccountInfoPanel).GetComponent<AccountInfoController>();
+			Assert.Equal(UserAccountService.Instance.Level.Value.ToString(), bar.View.UserLevelText.text);
+			bar.BackButtonPressed();
+			Assert.False(views.IsPanelVisible(PanelsConstants.AchievementPanel));
+			Assert.True(views.IsPanelVisible(PanelsConstants.MainMenuPanel));
+		}
+		finally { GameBackendServer.Stop(); }
 	}
 
 	[Fact]

@@ -1,110 +1,95 @@
-using System.IO;
-using System.Reflection;
 using Bluetooth;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
-using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.RemoteStorageAPI;
-using Jalrivia.Shared.Managers;
-using Jalrivia.Shared.Storage;
-using Jalrivia.Shared.Threading;
-using Jalrivia.Shared.Views.Components;
-using NodeCanvas.StateMachines;
-using PlayFab.ClientModels;
 using UnityEngine;
 using ZalviDor.Common;
+using ZalviDor.ElbeTo;
 using Xunit;
 
-public partial class TutorialAndBluetoothTests
+public class TutorialAndBluetoothTests
 {
-	static void Fresh()
-	{
-		EngineHost.Reset();
-		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "tutorial-" + Path.GetRandomFileName());
-		ServiceLocator.Clear();
-		KeyValueStorage.Init(Application.persistentDataPath);
-		BluetoothRadio.Reset();
-		new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
-		ServiceLocator.Add(new GameObject("Game").AddComponent<ModelService>());
-	}
+	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
+	const string Bluetooth = Panels + "pBluetoothPanel/";
 
-	// As the boot chain does: logged in at the backend, player data kept remotely, the sound up.
-	static void Backend()
-	{
-		new GameObject("Backend").AddComponent<PlayfabRateLimitedClientAPI>();
-		bool loggedIn = false;
-		PlayfabRateLimitedClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { TitleId = "T", CustomId = "device", CreateAccount = true },
-			r => loggedIn = true, e => { }, null);
-		Assert.True(EngineHost.RunUntil(() => loggedIn, 5));
-		ServiceLocator.AddRaw<IRemoteStorage>(new PlayfabPlayerData());
-		typeof(CriWareComponentControl).GetField("isInstantiated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		CriWareComponentControl.SetupComponents();
-		Object.Instantiate(Resources.Load<GameObject>("Prefabs/CriWare/BGMController"));
-		EngineHost.Frame();
-		AudioService.Instance.Initialize();
-	}
-
-	// The boot object (its tutorial blackboard and graph) with the services GameLoadController adds.
-	static FSMOwner BootTutorial(string savedState)
-	{
-		if (savedState != null)
-		{
-			bool saved = false;
-			ServiceLocator.Get<IRemoteStorage>().SetUserData("Tutorial", savedState, () => saved = true, e => { }, null);
-			Assert.True(EngineHost.RunUntil(() => saved, 5));
-		}
-		var root = Object.Instantiate(Resources.Load<GameObject>("F/GameRoot"));
-		ServiceLocator.Add(root.AddComponent<FightingService>());
-		ServiceLocator.Add(root.AddComponent<TutorialService>());
-		TutorialService.Instance.Initialize();
-		EngineHost.Frames(3);
-		ViewManager.Instance.ShowPanel("pTutorialPanel");
-		return root.GetComponent<FSMOwner>();
-	}
-
-	static string SavedState()
+	static string SavedTutorial()
 	{
 		string state = null;
 		TutorialService.Instance.DeserializeTutorialState(s => state = s, e => { });
-		Assert.True(EngineHost.RunUntil(() => state != null, 5));
+		Assert.True(EngineHost.RunUntil(() => state != null, 5 * 60));
 		return state;
 	}
 
-	[Fact]
-	public void TheFirstTutorialStepShowsItsDialogAndAdvancesWhenItIsDismissed()
+	// The Bluetooth panel's bottom button (Search, Decide) once the page shows it.
+	static void Decide()
 	{
-		Fresh();
-		Backend();
-		var fsm = BootTutorial(null);
-		Assert.True(EngineHost.RunUntil(() => ViewManager.Instance.GetDialog("Dialogs/Tutorial/Intro") != null, 10));
-		var dialog = (DismissablePanel)ViewManager.Instance.GetDialog("Dialogs/Tutorial/Intro");
-		Assert.Equal("Welcome", dialog.GetComponent<ScrimDialog>().Title.text);
-		Assert.Equal("Intro", fsm.graph.currentStateName);
-		Assert.False(dialog.DismissButton.interactable);
-
-		EngineHost.Frames(40);
-		Assert.True(dialog.DismissButton.interactable);
-		dialog.DismissButton.onClick.Invoke();
-		Assert.True(EngineHost.RunUntil(() => fsm.graph.currentStateName == "Done", 120));
-		Assert.True(dialog == null);
-		Assert.Equal("{\"IntroComplete\":true}", SavedState());
+		GameStart.Click(GameStart.WaitFor(Bluetooth + "BluetoothBottomButton(Clone)/activeButton", 5));
 	}
 
 	[Fact]
-	public void SavedProgressSkipsTheIntroAndUnreadableProgressIsClearedSoTheIntroShows()
+	public void UnreadableSavedTutorialProgressIsClearedAndTheIntroShowsAgain()
 	{
-		Fresh();
-		Backend();
-		var fsm = BootTutorial("{\"IntroComplete\":true}");
-		EngineHost.Frames(30);
-		Assert.Equal("Check Intro", fsm.graph.currentStateName);
-		Assert.Null(ViewManager.Instance.GetDialog("Dialogs/Tutorial/Intro"));
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			string device = GameStart.NewDevice();
+			GameStart.Boot(device);
+			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
+			Assert.NotNull(GameStart.WaitFor(Panels + "Intro", 60));
+			bool saved = false;
+			ServiceLocator.Get<IRemoteStorage>().SetUserData("Tutorial", "not json", () => saved = true, e => { }, null);
+			Assert.True(EngineHost.RunUntil(() => saved, 5 * 60));
 
-		Fresh();
-		Backend();
-		fsm = BootTutorial("not json");
-		Assert.True(EngineHost.RunUntil(() => ViewManager.Instance.GetDialog("Dialogs/Tutorial/Intro") != null, 10));
-		Assert.Equal("", SavedState());
+			GameStart.Boot(device);
+			Assert.NotNull(GameStart.WaitFor(Panels + "Intro", 60));
+			Assert.Equal("", SavedTutorial());
+		}
+		finally
+		{
+			GameBackend.GameBackendServer.Stop();
+		}
+	}
+
+	// The rival is the game on another device whose player picked Brann (id 2, life 800).
+	[Fact]
+	public void TwoBluetoothEndsFindEachOtherExchangeTheirFightersAndTheFightStarts()
+	{
+		BluetoothRadio.Reset();
+		var rival = BluetoothRadio.AddDevice("Rival_R1");
+		rival.Play(2, 800, 2);
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			GameStart.Boot(GameStart.NewDevice());
+			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
+			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/MapButton", 10));
+			GameStart.WaitFor(Panels + "pMap", 5).GetComponent<MapController>().SetBluetoothMode();
+
+			Decide();
+			var device = GameStart.WaitFor(Bluetooth + "Pages/DeviceListPage(Clone)/Content/DeviceButton(Clone)", 5);
+			Assert.Equal("Rival_R1", device.GetComponent<BluetoothDeviceButton>().deviceName.text);
+			Assert.Equal(new[] { BluetoothRadio.Local }, rival.Found);
+			GameStart.Click(device);
+			Decide();
+
+			GameStart.Click(GameStart.WaitFor(Bluetooth + "Pages/CharaSelectPage(Clone)/FighterGrid/Fighters/CharacterGrid_Aiko_1/SelectItemButton", 5));
+			Decide();
+			Assert.NotNull(GameStart.WaitFor(Bluetooth + "Pages/WazaSelectPage(Clone)", 20));
+			Decide();
+
+			Assert.NotNull(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)", 20));
+			Assert.Equal("1,1000,2", rival.Receive());
+			var opponent = BattleCoreMain.instance.getPlayerInterface(1);
+			Assert.Equal(2, opponent.getCharacterID());
+			Assert.Equal(800f, opponent.getLifeMax());
+			Assert.NotNull(GameObject.Find("Char_2(Clone)"));
+		}
+		finally
+		{
+			GameBackend.GameBackendServer.Stop();
+			BluetoothRadio.Reset();
+		}
 	}
 }

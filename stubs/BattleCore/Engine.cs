@@ -100,6 +100,7 @@ namespace ZalviDor.BattleCore
 			ReleaseModels();
 			Reset();
 			s_mode = mode;
+			LinkSetup(mode);
 		}
 
 		public static bool IsSequenceEnd() { return s_sequence_end; }
@@ -326,6 +327,11 @@ namespace ZalviDor.BattleCore
 
 		static void StepLoading()
 		{
+			if (s_frames == 1 && !LinkExchange())
+			{
+				s_frames = 0;
+				return;
+			}
 			if (s_frames == 1)
 			{
 				ReleaseModels();

@@ -17,6 +17,7 @@ namespace Bluetooth
 		public BluetoothEnd InvitedBy { get; private set; }
 		public bool IsConnected { get { return Peer != null; } }
 		internal bool invitationRaised, peerLost;
+		internal string choice;
 		readonly Queue<string> inbox = new Queue<string>();
 
 		public List<BluetoothEnd> Found
@@ -26,6 +27,14 @@ namespace Bluetooth
 
 		public void Advertise(string name) { Name = name; }
 		public void Search() { Searching = true; }
+
+		// The end acts as the game on another device whose player picked this fighter: it searches,
+		// accepts an invitation and, once linked, sends its choice as that device's engine does.
+		public void Play(int charaId, int life, int rarity)
+		{
+			choice = Engine.ChoicePacket(charaId, life, rarity);
+			Search();
+		}
 
 		// Only an advertising end hears an invitation.
 		public void Invite(BluetoothEnd other)
@@ -41,6 +50,7 @@ namespace Bluetooth
 			Peer = InvitedBy;
 			Peer.Peer = this;
 			InvitedBy = null;
+			if (choice != null) Send(choice);
 		}
 
 		public void Deny() { InvitedBy = null; }
@@ -115,6 +125,9 @@ namespace Bluetooth
 		// The game's callbacks come on its own Update, as the native side queues them.
 		static void Update()
 		{
+			// A playing peer answers an invitation on the frame after it came, as a device over the air.
+			foreach (BluetoothEnd end in Ends)
+				if (end.choice != null && end.InvitedBy != null) end.Accept();
 			if (Local.InvitedBy != null && !Local.invitationRaised && GameInfoInterface.OnInvitationReceived != null)
 			{
 				Local.invitationRaised = true;

@@ -123,6 +123,9 @@ public partial struct CriAtomExPlayback
 	static readonly Dictionary<uint, State> playing = new Dictionary<uint, State>();
 	public readonly uint id;
 
+	// Nothing sounds on once the host resets the engine (its objects are gone).
+	static CriAtomExPlayback() { EngineHost.Resetting += () => playing.Clear(); }
+
 	CriAtomExPlayback(uint id) { this.id = id; }
 
 	internal static CriAtomExPlayback Start(State state)

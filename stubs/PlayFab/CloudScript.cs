@@ -149,9 +149,19 @@ namespace PlayFab.Internal
             return Section(me, "story", "{\"activeChapter\":" + (first != null ? (int)first : 0) + ",\"currentPath\":[],\"chapters\":{}}");
         }
 
-        private static JObject Fighter(Character c)
+        /// <summary>
+        /// A player's fighter as another game reads it: its sheet, masteries and decks, a deck's
+        /// cards given by their catalog item (the reader doesn't hold the owner's instances).
+        /// </summary>
+        private static JObject Fighter(Account a, Character c)
         {
-            return new JObject { ["productid"] = c.CharacterType, ["instanceid"] = c.CharacterId };
+            var decks = new JArray(Decks(a).Where(d => (string)d["fighter"] == c.CharacterId).Select(d => d.DeepClone()));
+            foreach (var deck in decks)
+                deck["cards"] = new JArray(Ids(deck["cards"]).Select(id => c.Inventory.Where(i => i.ItemInstanceId == id).Select(i => i.ItemId).FirstOrDefault() ?? id));
+            return new JObject
+            {
+                ["productid"] = c.CharacterType, ["instanceid"] = c.CharacterId, ["characterInfo"] = c.Info.DeepClone(), ["masteryInfo"] = Masteries(c), ["decks"] = decks,
+            };
         }
 
         private static int CustomInt(CatalogItem item, string key, int fallback)
@@ -467,7 +477,7 @@ namespace PlayFab.Internal
                 me.Script["dojo"] = new JObject
                 {
                     ["guid"] = Guid.NewGuid().ToString(), ["name"] = me.DisplayName ?? "Dojo",
-                    ["fighters"] = new JArray(me.Characters.Take(size).Select(Fighter)), ["upgrades"] = new JArray(),
+                    ["fighters"] = new JArray(me.Characters.Take(size).Select(c => Fighter(me, c))), ["upgrades"] = new JArray(),
                 };
             }
             return me.Script["dojo"].DeepClone();
@@ -477,7 +487,7 @@ namespace PlayFab.Internal
         private static JToken UpdateDojo(Account me, JToken p)
         {
             var dojo = (JObject)CreateDojo(me, p);
-            dojo["fighters"] = new JArray(Ids(p["fighterInstanceIds"]).Select(id => Fighter(PlayFabServer.CharacterOf(me, id))));
+            dojo["fighters"] = new JArray(Ids(p["fighterInstanceIds"]).Select(id => Fighter(me, PlayFabServer.CharacterOf(me, id))));
             me.Script["dojo"] = dojo;
             return new JObject { ["dojoGuid"] = dojo["guid"], ["dojoRating"] = "0" };
         }
@@ -492,12 +502,12 @@ namespace PlayFab.Internal
             {
                 Account friend;
                 if (!PlayFabServer.State.Accounts.TryGetValue(friendId, out friend) || friend.Characters.Count == 0) throw new ServerException(PlayFabErrorCode.AccountNotFound, "Friend not found: " + friendId);
-                friendTeam = new JObject { ["playerId"] = friendId, ["attackers"] = new JArray(Fighter(friend.Characters[0])) };
+                friendTeam = new JObject { ["playerId"] = friendId, ["attackers"] = new JArray(Fighter(friend, friend.Characters[0])) };
             }
             var team = new JObject
             {
                 ["guid"] = Guid.NewGuid().ToString(),
-                ["playerTeam"] = new JObject { ["playerId"] = me.PlayFabId, ["attackers"] = new JArray(Ids(attackers["playerAttackers"]).Select(id => Fighter(PlayFabServer.CharacterOf(me, id)))) },
+                ["playerTeam"] = new JObject { ["playerId"] = me.PlayFabId, ["attackers"] = new JArray(Ids(attackers["playerAttackers"]).Select(id => Fighter(me, PlayFabServer.CharacterOf(me, id)))) },
                 ["friendTeam"] = friendTeam,
             };
             Modes(me)[(string)p["mode"]] = team;
@@ -515,7 +525,7 @@ namespace PlayFab.Internal
 
         private static JToken BackendFriend(Account a)
         {
-            return new JObject { ["playerId"] = a.PlayFabId, ["name"] = a.DisplayName ?? a.PlayFabId, ["level"] = 1, ["coolDownEnd"] = 0, ["fighter"] = Fighter(a.Characters[0]) };
+            return new JObject { ["playerId"] = a.PlayFabId, ["name"] = a.DisplayName ?? a.PlayFabId, ["level"] = 1, ["coolDownEnd"] = 0, ["fighter"] = Fighter(a, a.Characters[0]) };
         }
 
         /// <summary>{friendId}: another player of this service.</summary>

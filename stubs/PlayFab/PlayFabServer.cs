@@ -267,7 +267,7 @@ namespace PlayFab.Internal
         /// <summary>
         /// Grants one catalog item into an inventory and returns the instances it touched. A
         /// stackable item adds its uses to the instance already held; a bundle grants its contents
-        /// (items, drop-table rolls, currencies) instead of itself.
+        /// (items, drop-table rolls, currencies) and is listed first among them, but not kept.
         /// </summary>
         public static List<ItemInstance> Grant(Account a, List<ItemInstance> inventory, string itemId)
         {
@@ -275,6 +275,7 @@ namespace PlayFab.Internal
             var granted = new List<ItemInstance>();
             if (item.Bundle != null)
             {
+                granted.Add(new ItemInstance { ItemId = item.ItemId, ItemInstanceId = NewId(), ItemClass = item.ItemClass, DisplayName = item.DisplayName, PurchaseDate = DateTime.UtcNow });
                 GrantContents(a, inventory, item.Bundle.BundledItems, item.Bundle.BundledResultTables, item.Bundle.BundledVirtualCurrencies, granted);
                 return granted;
             }

@@ -76,11 +76,13 @@ namespace UnityEngine
             RunCoroutines(true);
             ProcessDestroyQueue();
             Time.Advance();
-            // While web requests are in flight a frame lasts its real time, so they finish within a frame count.
-            if (s_inFlight > 0 && clock.Elapsed.TotalSeconds < FrameStep)
+            // In real time, and while web requests are in flight, a frame lasts its real time (the game's
+            // clock-based parts then see time pass as on a device).
+            if ((RealTime || s_inFlight > 0) && clock.Elapsed.TotalSeconds < FrameStep)
                 System.Threading.Thread.Sleep(TimeSpan.FromSeconds(FrameStep) - clock.Elapsed);
         }
         internal static int s_inFlight;
+        public static bool RealTime;
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
         public static bool RunUntil(Func<bool> cond, int maxFrames)
         {

@@ -179,8 +179,11 @@ namespace ZalviDor.Common
             {
                 if (instance == null)
                 {
-                    instance = ServiceLocator.Get<AudioService>();
-                    if (instance == null)
+                    try
+                    {
+                        instance = ServiceLocator.Get<AudioService>();
+                    }
+                    catch
                     {
                         // If the locator cannot supply the service, one is created on a new
                         // GameObject and registered. It is given both the Unity and the CRI

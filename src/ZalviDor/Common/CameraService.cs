@@ -34,12 +34,15 @@ namespace ZalviDor.Common
         {
             get
             {
-                // Without a registered service, a new GameObject with this component is created
+                // If the locator lookup throws, a new GameObject with this component is created
                 // and registered in its place.
                 if (instance == null)
                 {
-                    instance = ServiceLocator.Get<CameraService>();
-                    if (instance == null)
+                    try
+                    {
+                        instance = ServiceLocator.Get<CameraService>();
+                    }
+                    catch
                     {
                         instance = new GameObject().AddComponent<CameraService>();
                         ServiceLocator.Add<CameraService>(instance);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Android bridge: no Java side, so calls do nothing and return defaults; no permission is granted.
+// Stand-in for Unity's Android bridge: no Java side, so calls do nothing and return defaults; a permission is held only once the user allowed a request.
 using System;
 using System.Collections.Generic;
 
@@ -31,10 +31,14 @@ namespace UnityEngine
 	{
 		// Host-side (tests and the example only): the permissions the user allows when the system asks; none by default.
 		public static readonly HashSet<string> GrantedByHost = new HashSet<string>();
-		static readonly HashSet<string> s_granted = new HashSet<string>();
 
-		// Held only once a request granted it.
-		public static bool IsPermissionGranted(string permission) { return s_granted.Contains(permission); }
+		// The device remembers what a request granted, across starts.
+		static string GrantsFile { get { return System.IO.Path.Combine(Application.persistentDataPath, "device-permissions.txt"); } }
+
+		public static bool IsPermissionGranted(string permission)
+		{
+			return System.IO.File.Exists(GrantsFile) && Array.IndexOf(System.IO.File.ReadAllLines(GrantsFile), permission) >= 0;
+		}
 
 		// Answers each permission at once: granted if the user allows it, else denied.
 		public static void RequestPermission(string[] permissions, AndroidPermissionCallback callback)
@@ -46,7 +50,7 @@ namespace UnityEngine
 					callback.OnPermissionDenied(p);
 					continue;
 				}
-				s_granted.Add(p);
+				if (!IsPermissionGranted(p)) System.IO.File.AppendAllLines(GrantsFile, new[] { p });
 				callback.OnPermissionGranted(p);
 			}
 		}

@@ -119,6 +119,14 @@ namespace UnityEngine.SceneManagement
                     Time.levelLoadTime = Time.time;
                     activeSceneChanged?.Invoke(new Scene(old), new Scene(scene));
                 }
+                // A scene's content is the Resources prefab "Scenes/<name>", where there is one.
+                var content = Resources.Load<GameObject>("Scenes/" + name);
+                if (content != null)
+                {
+                    var root = Object.Instantiate(content);
+                    root.name = content.name;
+                    root.m_scene = scene;
+                }
                 sceneLoaded?.Invoke(new Scene(scene), mode);
                 op.Complete();
             });

@@ -53,7 +53,7 @@ namespace Jalrivia.GameSystem.UI
             // Titles are inserted from the last index to the first, so earlier insertions do not
             // shift positions still to be used.
             for (int i = InsertionIndices.Count - 1; i >= 0; --i) {
-                AddItem(TitlePrefab, InsertionIndices[i] >= count ? null : GridItems[InsertionIndices[i] + 1].Achievement, InsertionIndices[i]);
+                AddItem(TitlePrefab, InsertionIndices[i] >= count ? null : GridItems[InsertionIndices[i]].Achievement, InsertionIndices[i]);
             }
         }
     }

@@ -34,21 +34,21 @@ namespace Jalrivia.Shared.Base
 		}
 
 		/// <summary>
-		/// Returns null (default) when nothing is registered for T, or when the registered engine
-		/// object has been destroyed.
+		/// Throws when nothing is registered for T, or when the registered engine object has been
+		/// destroyed.
 		/// </summary>
 		public static T Get<T>()
 		{
 			object service;
-			if (!services.TryGetValue(typeof(T), out service)) return default(T);
-			var unityObject = service as UnityEngine.Object;
-			if (service is UnityEngine.Object && unityObject == null) return default(T);
+			if (!services.TryGetValue(typeof(T), out service) || (service is UnityEngine.Object && (UnityEngine.Object)service == null))
+				throw new InvalidOperationException("No service registered for " + typeof(T).Name);
 			return (T)service;
 		}
 
 		public static bool Has<T>()
 		{
-			return Get<T>() != null;
+			object service;
+			return services.TryGetValue(typeof(T), out service) && service != null && !(service is UnityEngine.Object && (UnityEngine.Object)service == null);
 		}
 
 		public static void Clear()

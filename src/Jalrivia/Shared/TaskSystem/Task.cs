@@ -116,6 +116,7 @@ namespace Jalrivia.Shared.TaskSystem
 			if (!isStarted)
 			{
 				isStarted = true;
+				if (step != null) Debug.Log("[Task] " + name);
 				if (onStart != null) onStart(this);
 			}
 
