@@ -49,7 +49,11 @@ namespace GameBackend
                     if (cookie == null || !tokens.TryGetValue(cookie.Value, out token) || token != context.Request.Headers["X-CSRF-TOKEN"])
                         code = 422;
                     else
-                        foreach (JObject e in JArray.Parse(new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd())) events.Add(e);
+                        foreach (JObject e in JArray.Parse(new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd()))
+                        {
+                            events.Add(e);
+                            Console.WriteLine("[Analytics] " + e["event_name"] + " " + e["parameters"]);
+                        }
                 }
                 else code = 404;
             }

@@ -131,6 +131,8 @@ public partial struct CriAtomExPlayback
 	internal static CriAtomExPlayback Start(State state)
 	{
 		playing[++lastId] = state;
+		// What would sound, for whoever watches the log.
+		Debug.Log("[Sound] " + state.cueSheet + "/" + (string.IsNullOrEmpty(state.cueName) ? state.cueId.ToString() : state.cueName));
 		return new CriAtomExPlayback(lastId);
 	}
 
