@@ -20,7 +20,7 @@ public class DataTests
 {
 	static readonly string ShippedResources = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-	static void Fresh(string resourcesRoot = null)
+	internal static void Fresh(string resourcesRoot = null)
 	{
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "data-" + Path.GetRandomFileName());
@@ -31,7 +31,7 @@ public class DataTests
 	}
 
 	// The metadata step of the boot as GameLoadController does it, in the local mode.
-	static bool LoadLocal()
+	internal static bool LoadLocal()
 	{
 		var system = new GameObject("System");
 		var localization = system.AddComponent<LocalizationService>();

@@ -19,30 +19,6 @@ using ZalviDor.ElbeTo;
 
 public class FightTests
 {
-	static void Fresh()
-	{
-		EngineHost.Reset();
-		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "fight-" + Path.GetRandomFileName());
-		ServiceLocator.Clear();
-		GameDataStore.Instance.FormulaMap.Clear();
-	}
-
-	// The metadata step of the boot, in the local mode.
-	static void LoadGameData()
-	{
-		var system = new GameObject("System");
-		var localization = system.AddComponent<LocalizationService>();
-		localization.Init(Languages.GetLanguageEntries());
-		ServiceLocator.Add(localization);
-		ServiceLocator.Add(system.AddComponent<GameAPIService>());
-		bool loaded = false;
-		Action onLoaded = () => loaded = true;
-		Messenger.AddListener("LoadComplete:Metadata", onLoaded);
-		GameAPIService.Instance.Initialize(JsonAPIService.DataMode.LocalOnly);
-		Assert.True(EngineHost.RunUntil(() => loaded, 30));
-		Messenger.RemoveListener("LoadComplete:Metadata", onLoaded);
-	}
-
 	static BattleContext TwoFighters(int player, int opponent)
 	{
 		var context = new BattleContext();
@@ -131,8 +107,8 @@ public class FightTests
 	[Fact]
 	public void TheResultGoesToTheHealthierFighterUnlessTheContextForcesOne()
 	{
-		Fresh();
-		LoadGameData();
+		DataTests.Fresh();
+		Assert.True(DataTests.LoadLocal());
 		var context = TwoFighters(1, 2);
 		var results = new BattleResults(context, new GamePlayLog());
 
@@ -154,8 +130,8 @@ public class FightTests
 	[Fact]
 	public void PersistentHealthIsKeptUnlessADojoFightHasNoChallengeAndResetKeepsTheFightsSettings()
 	{
-		Fresh();
-		LoadGameData();
+		DataTests.Fresh();
+		Assert.True(DataTests.LoadLocal());
 		var context = TwoFighters(1, 2);
 		var fighter = context.Fighters[0].Fighter;
 
@@ -183,8 +159,8 @@ public class FightTests
 	[Fact]
 	public void FightingServiceOnlyAnnouncesATutorialResultAndAsksTheBackendNothing()
 	{
-		Fresh();
-		LoadGameData();
+		DataTests.Fresh();
+		Assert.True(DataTests.LoadLocal());
 		var fighting = new GameObject("Fighting").AddComponent<FightingService>();
 		var context = TwoFighters(1, 2);
 		context.BattleType = BattleContext.FightType.Tutorial;

@@ -107,19 +107,9 @@ public class Screens2Tests
 	[Fact]
 	public void LoadingScreenFadesInOverTwoFightersAndHidesItselfWhenTheLoadIsComplete()
 	{
-		Fresh();
-		ServiceLocator.Clear();
-		var system = new GameObject("System");
-		var localization = system.AddComponent<LocalizationService>();
-		localization.Init(Languages.GetLanguageEntries());
-		ServiceLocator.Add(localization);
-		ServiceLocator.Add(system.AddComponent<GameAPIService>());
-		bool loaded = false;
-		System.Action onLoaded = () => loaded = true;
-		Messenger.AddListener("LoadComplete:Metadata", onLoaded);
-		GameAPIService.Instance.Initialize(JsonAPIService.DataMode.LocalOnly);
-		Assert.True(EngineHost.RunUntil(() => loaded, 30));
-		Messenger.RemoveListener("LoadComplete:Metadata", onLoaded);
+		DataTests.Fresh();
+		Assert.True(DataTests.LoadLocal());
+		var system = GameAPIService.Instance.gameObject;
 		ServiceLocator.Add(system.AddComponent<ModelService>());
 		ServiceLocator.Add(system.AddComponent<ZalviDor.Common.UIResourceService>());
 		var bundles = system.AddComponent<Jalrivia.Shared.AssetBundleAPI.AssetBundleService>();
