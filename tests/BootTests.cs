@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.Managers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,9 +23,10 @@ public static class GameStart
 
 	public static void Boot(string device)
 	{
-		// A device starts the game in a new process; these statics of the game's would outlive
-		// an earlier start in this test process.
+		// A device starts the game in a new process; these statics of the game's (the sound flag,
+		// the listeners of an earlier start's controllers) would outlive it in this test process.
 		typeof(ZalviDor.Common.CriWareComponentControl).GetField("isInstantiated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		EngineHost.Reset();
 		EngineHost.RealTime = true;
 		EngineHost.PersistentDataPath = device;
