@@ -28,6 +28,8 @@ static class Program
         EngineHost.RealTime = true;
         if (settings["persistentDataPath"] != null)
             EngineHost.PersistentDataPath = Path.GetFullPath((string)settings["persistentDataPath"]);
+        // The servers' own folder: every device (persistent data folder) reaches the same servers.
+        PlayFab.Internal.PlayFabServer.DataPath = Path.GetFullPath((string)settings["serverDataPath"] ?? "ServerData");
 
         // The engine loads the game's scripts before the first scene.
         Assembly.Load("Game");

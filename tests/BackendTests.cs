@@ -27,6 +27,7 @@ public class BackendTests
 	{
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "backend-" + Path.GetRandomFileName());
+		PlayFab.Internal.PlayFabServer.DataPath = EngineHost.PersistentDataPath + "-server";
 		ServiceLocator.Clear();
 		// The rate limiter's queue is static: requests left by another test would replay first.
 		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);

@@ -21,7 +21,8 @@ public static class GameStart
 		return Path.Combine(Path.GetTempPath(), "boot-" + Path.GetRandomFileName());
 	}
 
-	public static void Boot(string device)
+	/// <summary>A device's start; devices given the same server folder (by default the device's own) meet on one server.</summary>
+	public static void Boot(string device, string server = null)
 	{
 		// A device starts the game in a new process; these statics of the game's (the sound flag,
 		// the listeners of an earlier start's controllers) would outlive it in this test process.
@@ -30,6 +31,7 @@ public static class GameStart
 		EngineHost.Reset();
 		EngineHost.RealTime = true;
 		EngineHost.PersistentDataPath = device;
+		PlayFab.Internal.PlayFabServer.DataPath = server ?? device + "-server";
 		AndroidPermissionsManager.GrantedByHost.Add("android.permission.WRITE_EXTERNAL_STORAGE");
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/SystemStartup")).name = "SystemStartup";
 	}

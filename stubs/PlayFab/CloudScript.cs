@@ -10,7 +10,8 @@ namespace PlayFab.Internal
     /// <summary>
     /// ExecuteCloudScript dispatches by FunctionName to the handlers below. A handler gets the
     /// player and the FunctionParameter as JSON and gives back the "response"; the answer is the
-    /// envelope {"response": ..., "auxiliar": null} the game unwraps. A function without a handler,
+    /// envelope {"response": ..., "auxiliar": ...} the game unwraps, the side data telling the
+    /// wallet's and the inventories' changes. A function without a handler,
     /// or a handler that refuses, answers a ScriptExecutionError.
     /// </summary>
     public static partial class CloudScript
@@ -23,7 +24,7 @@ namespace PlayFab.Internal
             { "openStarterPack", OpenStarterPack },
             { "segmentsReceived", (me, p) => new JObject() },
             // ---- inventory, characters, purchases
-            { "getCharacterInventory", (me, p) => JArray.FromObject(PlayFabServer.CharacterOf(me, (string)p["CharacterId"]).Inventory) },
+            { "getCharacterInventory", (me, p) => { PlayFabServer.InventoriesRead.Add((string)p["CharacterId"]); return JArray.FromObject(PlayFabServer.CharacterOf(me, (string)p["CharacterId"]).Inventory); } },
             { "getCharactersInfo", (me, p) => new JObject(me.Characters.Select(c => new JProperty(c.CharacterId, c.Info.DeepClone()))) },
             { "consumeItem", ConsumeItem },
             { "postPurchase", (me, p) => Process(me, p["purchasedItems"]) },
@@ -92,9 +93,10 @@ namespace PlayFab.Internal
             try
             {
                 var args = request.FunctionParameter == null ? new JObject() : JToken.FromObject(request.FunctionParameter);
+                var before = Holdings(me);
                 var response = handler(me, args) ?? JValue.CreateNull();
                 PlayFabServer.Save();
-                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = JValue.CreateNull() };
+                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = Auxiliar(before, Holdings(me)) };
             }
             catch (Exception e)
             {
@@ -105,6 +107,50 @@ namespace PlayFab.Internal
         }
 
         // ---- helpers ------------------------------------------------------------------------------
+
+        /// <summary>
+        /// What the side data compares: the wallet, and each inventory as the game caches it by
+        /// owner (the player's: its items but fighter tokens, and its characters as "Fighter"
+        /// items other than base fighters; a character's: its items).
+        /// </summary>
+        private static KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> Holdings(Account me)
+        {
+            var inventories = new Dictionary<string, JArray>();
+            var mine = me.Inventory.Where(i => i.ItemClass != "Fighter").Concat(me.Characters.Where(c => !c.CharacterType.StartsWith("FIGH-0"))
+                .Select(c => new ItemInstance { ItemInstanceId = c.CharacterId, ItemId = c.CharacterType, DisplayName = c.CharacterName, ItemClass = "Fighter" }));
+            inventories[me.PlayFabId] = JArray.FromObject(mine.ToList());
+            foreach (var c in me.Characters) inventories[c.CharacterId] = JArray.FromObject(c.Inventory);
+            return new KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>>(new Dictionary<string, int>(me.Currency), inventories);
+        }
+
+        /// <summary>
+        /// The side data of an answer: walletUpdate, each currency's change; inventoryUpdate, the
+        /// whole new item list (JSON text) of each inventory that changed and that the device has
+        /// read (it only keeps those). Null when nothing changed.
+        /// </summary>
+        private static JToken Auxiliar(KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> before, KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> after)
+        {
+            var wallet = new JObject();
+            foreach (var code in before.Key.Keys.Union(after.Key.Keys))
+            {
+                int old, now;
+                before.Key.TryGetValue(code, out old);
+                after.Key.TryGetValue(code, out now);
+                if (now != old) wallet[code] = now - old;
+            }
+            var inventory = new JObject();
+            foreach (var pair in after.Value)
+            {
+                JArray old;
+                if (PlayFabServer.InventoriesRead.Contains(pair.Key) && before.Value.TryGetValue(pair.Key, out old) && !JToken.DeepEquals(old, pair.Value))
+                    inventory[pair.Key] = pair.Value.ToString(Newtonsoft.Json.Formatting.None);
+            }
+            if (wallet.Count == 0 && inventory.Count == 0) return JValue.CreateNull();
+            var auxiliar = new JObject();
+            if (wallet.Count > 0) auxiliar["walletUpdate"] = wallet;
+            if (inventory.Count > 0) auxiliar["inventoryUpdate"] = inventory;
+            return auxiliar;
+        }
 
         private static JObject Grant(string instanceId, string itemId, string itemClass)
         {

@@ -67,12 +67,12 @@ namespace PlayFab
 
         public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            Call(() => new GetUserInventoryResult { Inventory = PlayFabServer.Me.Inventory }, resultCallback, errorCallback, customData);
+            Call(() => { PlayFabServer.InventoriesRead.Add(PlayFabServer.Me.PlayFabId); return new GetUserInventoryResult { Inventory = PlayFabServer.Me.Inventory }; }, resultCallback, errorCallback, customData);
         }
 
         public static void GetCharacterInventory(GetCharacterInventoryRequest request, Action<GetCharacterInventoryResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            Call(() => new GetCharacterInventoryResult { Inventory = PlayFabServer.CharacterOf(PlayFabServer.Me, request.CharacterId).Inventory }, resultCallback, errorCallback, customData);
+            Call(() => { PlayFabServer.InventoriesRead.Add(request.CharacterId); return new GetCharacterInventoryResult { Inventory = PlayFabServer.CharacterOf(PlayFabServer.Me, request.CharacterId).Inventory }; }, resultCallback, errorCallback, customData);
         }
 
         public static void GetAllUsersCharacters(ListUsersCharactersRequest request, Action<ListUsersCharactersResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)

@@ -46,9 +46,10 @@ namespace PlayFab.Internal
 
     /// <summary>
     /// The service's state. The title's catalog, drop tables, stores and title data are read once
-    /// from the PlayFabData folder beside the program; the players' state lives in
-    /// &lt;persistentDataPath&gt;/playfab-state.json and is read again (logged out) whenever that
-    /// path changes.
+    /// from the PlayFabData folder beside the program; the players' state lives in the server's
+    /// own folder (DataPath, which the host sets; every device's game reaches the same one) as
+    /// playfab-state.json. It is read again whenever another program has written it, and a
+    /// device logs out when the host moves to another device or server folder.
     /// </summary>
     public static partial class PlayFabServer
     {
@@ -61,9 +62,13 @@ namespace PlayFab.Internal
         private static JObject titleData;
         private static readonly Random random = new Random();
 
-        private static string statePath;
+        /// <summary>The server's folder; ServerData under the working folder unless the host names one.</summary>
+        public static string DataPath;
+        private static string statePath, device, currentId;
+        private static DateTime stateStamp;
         private static ServerState state;
-        private static Account current;
+        /// <summary>The owners whose inventory the logged-in device has read since its login (the ones it keeps).</summary>
+        public static readonly HashSet<string> InventoriesRead = new HashSet<string>();
 
         public static List<CatalogItem> Catalog { get { LoadTitle(); return catalog; } }
         public static JObject TitleData { get { LoadTitle(); return titleData; } }
@@ -87,13 +92,16 @@ namespace PlayFab.Internal
         {
             get
             {
-                string path = Path.Combine(UnityEngine.Application.persistentDataPath, "playfab-state.json");
-                if (path != statePath)
+                string path = Path.Combine(DataPath ?? Path.Combine(Directory.GetCurrentDirectory(), "ServerData"), "playfab-state.json");
+                var stamp = File.Exists(path) ? File.GetLastWriteTimeUtc(path) : DateTime.MinValue;
+                if (path != statePath || UnityEngine.Application.persistentDataPath != device) currentId = null;
+                if (path != statePath || stamp != stateStamp || state == null)
                 {
                     statePath = path;
-                    current = null;
+                    stateStamp = stamp;
                     state = File.Exists(path) ? JsonConvert.DeserializeObject<ServerState>(File.ReadAllText(path)) : new ServerState();
                 }
+                device = UnityEngine.Application.persistentDataPath;
                 return state;
             }
         }
@@ -103,14 +111,17 @@ namespace PlayFab.Internal
         {
             get
             {
-                if (State == null || current == null) throw new ServerException(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
+                Account current;
+                if (!State.Accounts.TryGetValue(currentId ?? "", out current)) throw new ServerException(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
                 return current;
             }
         }
 
         public static void Save()
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(statePath));
             File.WriteAllText(statePath, JsonConvert.SerializeObject(state, Formatting.Indented));
+            stateStamp = File.GetLastWriteTimeUtc(statePath);
         }
 
         public static string NewId()
@@ -140,7 +151,8 @@ namespace PlayFab.Internal
                 state.Accounts[account.PlayFabId] = account;
             }
             account.Sessions++;
-            current = account;
+            currentId = account.PlayFabId;
+            InventoriesRead.Clear();
             Save();
             return new LoginResult
             {
