@@ -63,7 +63,7 @@ namespace PlayFab.Internal
             { "claimDefenseBarKey", (me, p) => { throw new ServerException(PlayFabErrorCode.InvalidParams, "The defense bar is not full"); } },
             { "getAttackerStats", (me, p) => JObject.FromObject(new { Stats = new { attacking_victories = 0, attacking_fights = 0, attacking_damages = 0 } }) },
             { "lockAttackers", LockAttackers },
-            { "clearAttackers", (me, p) => { Modes(me).Remove((string)p["mode"]); return new JObject(); } },
+            { "clearAttackers", ClearAttackers },
             { "clearAttackInfo", (me, p) => { me.Script.Remove("attackers"); return new JObject(); } },
             { "getAttackers", (me, p) => new JObject { ["modes"] = Modes(me).DeepClone() } },
             // ---- story, events, inbox, friends
@@ -413,8 +413,8 @@ namespace PlayFab.Internal
         }
 
         /// <summary>
-        /// {arbitrateInfo}: keeps the player fighter's health; a won story fight (matchResult 0)
-        /// records its node in the chapter and the current path. No rewards are granted.
+        /// {arbitrateInfo}: keeps the player fighter's health; a story fight's outcome comes from
+        /// ArbitrateStory (CloudScript.Story.cs).
         /// </summary>
         private static JToken ArbitrateRound(Account me, JToken p)
         {
@@ -422,31 +422,13 @@ namespace PlayFab.Internal
             var c = me.Characters.FirstOrDefault(ch => ch.CharacterId == (string)info["fighterInstanceId"]);
             var health = info["health"] as JObject;
             if (c != null && health != null) SetHealth(c, (int)health["playerCurrentHp"]);
-            JObject storyResult = null;
-            var story = info["story"] as JObject;
-            if (story != null)
-            {
-                var record = Story(me);
-                string chapterId = (string)story["chapterId"];
-                var chapters = (JObject)record["chapters"];
-                if (!(chapters[chapterId] is JObject)) chapters[chapterId] = JObject.Parse("{\"numberPlays\":0,\"nodes\":[]}");
-                var chapter = (JObject)chapters[chapterId];
-                chapter["numberPlays"] = (int)chapter["numberPlays"] + 1;
-                if ((int)info["matchResult"] == 0)
-                {
-                    var node = story["nodeId"];
-                    if (!chapter["nodes"].Any(n => (int)n == (int)node)) ((JArray)chapter["nodes"]).Add(node);
-                    if ((int)record["activeChapter"] != (int)story["chapterId"]) record["currentPath"] = new JArray();
-                    record["activeChapter"] = story["chapterId"];
-                    ((JArray)record["currentPath"]).Add(node);
-                }
-                storyResult = new JObject { ["nextChapters"] = new JArray(), ["currentPath"] = record["currentPath"].DeepClone() };
-            }
-            return new JObject
+            var answer = new JObject
             {
                 ["fightGranted"] = new JArray(), ["fightCurrencyGranted"] = new JObject(), ["granted"] = new JArray(), ["currencyGranted"] = new JObject(),
-                ["completed"] = false, ["story"] = storyResult,
+                ["completed"] = false, ["story"] = null,
             };
+            if (info["story"] is JObject) ArbitrateStory(me, info, answer);
+            return answer;
         }
 
         /// <summary>{fighterInstanceId}: one level and one skill point more; answers the character sheet.</summary>

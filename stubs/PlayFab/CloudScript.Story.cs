@@ -1,0 +1,76 @@
+// Stand-in for the game's backend service: the story's cloud-script logic (a story fight's outcome, a chapter's end), answered from the player's state and the title data.
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace PlayFab.Internal
+{
+    public static partial class CloudScript
+    {
+        /// <summary>
+        /// A story round of arbitrateRoundNoPost ({arbitrateInfo: {matchResult, story: {chapterId,
+        /// nodeId}}}) on the answer ArbitrateRound built. The chapter becomes the active one and
+        /// counts a play. A win (matchResult 0, or a draw, 2, which the game counts as one) grants
+        /// the node's title data (StoryNodes: its "fightCurrency", XP and coins, as the fight's
+        /// grant; its "rewards" items, but "no_rewards", as the granted list) and adds the node to
+        /// the chapter's nodes and the current path; the chapter's last node (one with no
+        /// "nextNodes") completes the chapter: its run ends and the first of its "nextChapters"
+        /// (StoryChapters) becomes the active one. A loss leaves the node open. The locked teams'
+        /// copies of the fighter take its health.
+        /// </summary>
+        private static void ArbitrateStory(Account me, JToken info, JObject answer)
+        {
+            var c = me.Characters.FirstOrDefault(ch => ch.CharacterId == (string)info["fighterInstanceId"]);
+            if (c != null) LockedCopiesInStep(me, c);
+            var story = info["story"];
+            int chapterId = (int)story["chapterId"], nodeId = (int)story["nodeId"];
+            var record = Story(me);
+            var chapters = (JObject)record["chapters"];
+            if (!(chapters[chapterId.ToString()] is JObject)) chapters[chapterId.ToString()] = JObject.Parse("{\"numberPlays\":0,\"nodes\":[]}");
+            var chapter = (JObject)chapters[chapterId.ToString()];
+            chapter["numberPlays"] = (int)chapter["numberPlays"] + 1;
+            if ((int)record["activeChapter"] != chapterId) record["currentPath"] = new JArray();
+            record["activeChapter"] = chapterId;
+            var nextChapters = new JArray();
+            int result = (int)info["matchResult"];
+            if (result == 0 || result == 2)
+            {
+                var node = PlayFabServer.TitleData["StoryNodes"]?[nodeId.ToString()] ?? new JObject();
+                var currency = node["fightCurrency"] != null ? node["fightCurrency"].ToObject<Dictionary<string, uint>>() : new Dictionary<string, uint>();
+                PlayFabServer.AddCurrency(me, currency);
+                answer["fightCurrencyGranted"] = JObject.FromObject(currency);
+                var granted = Ids(node["rewards"]).Where(id => id != "no_rewards").SelectMany(id => PlayFabServer.Grant(me, me.Inventory, id)).ToList();
+                answer["granted"] = Grants(granted);
+                if (!chapter["nodes"].Any(n => (int)n == nodeId)) ((JArray)chapter["nodes"]).Add(nodeId);
+                ((JArray)record["currentPath"]).Add(nodeId);
+                if (!Ids(node["nextNodes"]).Any())
+                {
+                    answer["completed"] = true;
+                    nextChapters = (JArray)(PlayFabServer.TitleData["StoryChapters"]?[chapterId.ToString()]?["nextChapters"] ?? new JArray()).DeepClone();
+                    record["currentPath"] = new JArray();
+                    if (nextChapters.Count > 0) record["activeChapter"] = nextChapters[0];
+                }
+            }
+            answer["story"] = new JObject { ["nextChapters"] = nextChapters, ["currentPath"] = record["currentPath"].DeepClone() };
+        }
+
+        /// <summary>
+        /// Every locked team's copy of the player's character (what getAttackers answers) takes
+        /// the character's sheet, so its health survives a restart.
+        /// </summary>
+        private static void LockedCopiesInStep(Account me, Character c)
+        {
+            foreach (var team in Modes(me).Properties().Select(m => m.Value["playerTeam"]).Where(t => t != null))
+                foreach (var attacker in team["attackers"].Where(a => (string)a["instanceid"] == c.CharacterId))
+                    attacker["characterInfo"] = c.Info.DeepClone();
+        }
+
+        /// <summary>{mode}: the mode's locked team is let go; for the story (mode 0) the chapter's run ends, its current path with it.</summary>
+        private static JToken ClearAttackers(Account me, JToken p)
+        {
+            Modes(me).Remove((string)p["mode"]);
+            if ((string)p["mode"] == "0") Story(me)["currentPath"] = new JArray();
+            return new JObject();
+        }
+    }
+}

@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Jalrivia.GameSystem;
+using Jalrivia.GameSystem.Services;
+using Jalrivia.GameSystem.Startup;
+using Jalrivia.GameSystem.Store;
+using Jalrivia.Shared.Base;
+using Jalrivia.Shared.EventSystem;
+using Jalrivia.Shared.GameAPIService;
+using Jalrivia.Shared.GameAPIService.InventoryAPI;
+using Jalrivia.Shared.GameAPIService.PlayerAPI;
+using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
+using Jalrivia.Shared.Storage;
+using Jalrivia.Shared.Threading;
+using Jalrivia.Shared.Utilities;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+using ZalviDor.BattleCore;
+using ZalviDor.GameSystem.FighterCloning;
+using ZalviDor.Common;
+
+/// <summary>
+/// The story's fights settled through the game's own FightingService and StoryService against the
+/// backend stand-in, without a boot: the game data, the backend and the services as the boot
+/// chain joins them, frames without real time.
+/// </summary>
+public class StoryTests : IDisposable
+{
+	// The game's own backend answers the achievements that FightingService reads at its start.
+	public StoryTests() { GameBackend.GameBackendServer.Start(GameStart.BackendPort); }
+	public void Dispose() { GameBackend.GameBackendServer.Stop(); }
+
+	// The metadata, the backend's account check, then the services of "Init Services" and the
+	// player's data that FightingService loads.
+	static FightingService Start()
+	{
+		DataTests.Fresh();
+		PlayFab.Internal.PlayFabServer.DataPath = EngineHost.PersistentDataPath + "-server";
+		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		queue.GetType().GetMethod("Clear").Invoke(queue, null);
+		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		Assert.True(DataTests.LoadLocal());
+		KeyValueStorage.Init(Application.persistentDataPath);
+		new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
+		var playfab = new GameObject("Backend").AddComponent<PlayfabService>();
+		var config = new PlayfabService.PlayfabAPIConfiguration
+		{
+			TitleId = "T", MetadataEnvironment = "local", AppVersion = "1.0",
+			AugmentedDispatcher = new AugmentedResponseService(),
+			InventoryUpdater = (IInventoryUpdater)Activator.CreateInstance(typeof(InventoryExchange).Assembly.GetType("Jalrivia.GameSystem.Store.InventoryUpdateResponseListener"), true),
+		};
+		bool online = false, accountChecked = false;
+		playfab.Initialize(config, null, ok => online = ok);
+		Assert.True(EngineHost.RunUntil(() => online, 10 * 60));
+		// The backend's call budgets (five cloud-script calls in ten seconds...) count real time,
+		// which these frames don't take: they are lifted here, the calls still pass through them.
+		foreach (var limiter in typeof(PlayfabRateLimitedClientAPI).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.FieldType == typeof(RateLimiter)))
+			((RateLimiter)limiter.GetValue(null)).Requests = int.MaxValue;
+		ServiceLocator.AddRaw<IAugmentedResponseDispatcher>(config.AugmentedDispatcher);
+		new AccountController().AccountCheck(false, () => accountChecked = true, e => Assert.Fail(e));
+		Assert.True(EngineHost.RunUntil(() => accountChecked, 20 * 60));
+		var be = new GameObject("Be").AddComponent<BeService>();
+		ServiceLocator.Add(be);
+		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, config.AugmentedDispatcher);
+		bool beReady = false;
+		be.Login(ServiceLocator.Get<IPlayer>().SessionTicket, () => beReady = true, again => false);
+		Assert.True(EngineHost.RunUntil(() => beReady, 10 * 60));
+
+		var game = new GameObject("Game");
+		ServiceLocator.Add(game.AddComponent<TaskService>());
+		ServiceLocator.Add(game.AddComponent<FighterCloningService>());
+		ServiceLocator.Add(game.AddComponent<StoryService>());
+		ServiceLocator.Add(game.AddComponent<LiveEventsService>());
+		ServiceLocator.Add(game.AddComponent<DojoService>());
+		ServiceLocator.Add(game.AddComponent<DeckService>());
+		ServiceLocator.Add(game.AddComponent<SocialService>());
+		ServiceLocator.Add(game.AddComponent<AttackService>());
+		ServiceLocator.Add(game.AddComponent<AchievementService>());
+		ServiceLocator.Add(game.AddComponent<UserAccountService>());
+		var fighting = game.AddComponent<FightingService>();
+		ServiceLocator.Add(fighting);
+		fighting.Initialize(false);
+		Assert.True(EngineHost.RunUntil(() => fighting.PlayerInfo.PlayerDataInitializationComplete.Value, 60 * 60));
+		return fighting;
+	}
+
+	static T Call<T>(Action<Action<T>> call) where T : class
+	{
+		T result = null;
+		call(r => result = r);
+		Assert.True(EngineHost.RunUntil(() => result != null, 20 * 60));
+		return result;
+	}
+
+	static JToken Server(string function)
+	{
+		return JToken.Parse(Call<object>(done => ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams(function, null), r => done(r), e => Assert.Fail(e.ErrorMessage))).ToString());
+	}
+
+	// The player's fighter locked as the chapter's team, as the team view's begin button does it.
+	static FighterInfo Begin(ChapterInfo chapter)
+	{
+		bool begun = false;
+		chapter.CreateAIFighters();
+		StoryService.Instance.BeginChapter(new List<FighterInfo> { FightingService.Instance.PlayerInfo.Fighters[0] }, chapter, () => begun = true, e => Assert.Fail(e));
+		Assert.True(EngineHost.RunUntil(() => begun, 20 * 60));
+		return StoryService.Instance.GetAttackers()[0];
+	}
+
+	// A fight on a node ended with the given result and the player's HP left, published as the
+	// battle scene does when it ends.
+	static BattleResults Fight(FighterInfo attacker, ChapterNodeInfo node, BattleResults.ResultType result, int hpLeft)
+	{
+		var context = new BattleContext { Origin = BattleContext.ContextOrigin.Story, ChapterNode = node };
+		context.Fighters.Add(new FighterContext { Fighter = attacker, FighterInitialHP = attacker.FighterHPCurrent });
+		context.Fighters.Add(new FighterContext { Fighter = node.FighterInfo, FighterInitialHP = node.FighterInfo.FighterHPCurrent });
+		attacker.FighterHPCurrent = hpLeft;
+		var results = new BattleResults(context, new GamePlayLog()) { TypeOfResult = result };
+		bool settled = false;
+		FightingService.Instance.PublishMatchResults(results, () => settled = true, e => Assert.Fail(e));
+		Assert.True(EngineHost.RunUntil(() => settled, 30 * 60));
+		return results;
+	}
+
+	[Fact]
+	public void AWonNodePaysItsFightAndTheBossWinCompletesTheChapterWithItsChestAndOpensTheNext()
+	{
+		var fighting = Start();
+		var story = StoryService.Instance;
+		var chapter = story.Story.Acts[0].Chapters.First(c => c.Id == 1);
+		var next = story.Story.Acts[0].Chapters.First(c => c.Id == 2);
+		Assert.True(next.Locked);
+		var wallet = UserAccountService.Instance.Wallet;
+		uint xp = wallet.XP, coins = wallet.SoftCurrency;
+		Dictionary<string, int> fightCurrency = null;
+		RewardInfo reward = null;
+		Action<RewardInfo, int, Dictionary<string, int>, int> onFight = (r, origin, currency, oldXp) => fightCurrency = currency;
+		Action<RewardInfo> onReward = r => reward = r;
+		Messenger.AddListener("MatchRewardsPublishedMsg", onFight);
+		Messenger.AddListener("ModeRewardsPublishedMsg", onReward);
+
+		var attacker = Begin(chapter);
+		Fight(attacker, chapter.Nodes[0], BattleResults.ResultType.Win, 600);
+		// The node's title data: 20 XP and 50 coins, no item; the node is done, the boss opens.
+		Assert.Equal(new Dictionary<string, int> { { "XC", 20 }, { "SC", 50 } }, fightCurrency);
+		Assert.Equal(xp + 20, wallet.XP);
+		Assert.Equal(coins + 50, wallet.SoftCurrency);
+		Assert.Empty(reward.Containers);
+		Assert.True(chapter.Nodes[0].Completed);
+		Assert.False(chapter.BossNode.Locked);
+		Assert.NotNull(story.GetAttackers());
+
+		Fight(attacker, chapter.BossNode, BattleResults.ResultType.Win, 300);
+		Assert.Equal(new Dictionary<string, int> { { "XC", 40 }, { "SC", 100 } }, fightCurrency);
+		Assert.Equal(xp + 60, wallet.XP);
+		Assert.Equal("CHEST-1", reward.Containers.Single().ProductID);
+		Assert.Single(fighting.PlayerInfo.Inventory.Value.FindByProductId<TimeLockedContainerInventoryItem>("CHEST-1"));
+		Assert.True(chapter.Completed);
+		Assert.False(next.Locked);
+		// The chapter's run is over: the team is let go, and the server's story moves on.
+		Assert.True(EngineHost.RunUntil(() => story.GetAttackers() == null, 10 * 60));
+		var record = Server("getStoryInfo");
+		Assert.Equal(2, (int)record["activeChapter"]);
+		Assert.Empty(record["currentPath"]);
+		Assert.Equal(new[] { 101, 102 }, record["chapters"]["1"]["nodes"].Select(n => (int)n));
+		Messenger.RemoveListener("MatchRewardsPublishedMsg", onFight);
+		Messenger.RemoveListener("ModeRewardsPublishedMsg", onReward);
+
+		// A next start builds the same story from the server's record.
+		story.SyncStory(fighting.PlayerInfo, record.ToString());
+		Assert.True(story.Story.Acts[0].Chapters.First(c => c.Id == 1).Completed);
+		Assert.False(story.Story.Acts[0].Chapters.First(c => c.Id == 2).Locked);
+	}
+
+	[Fact]
+	public void ALostNodeStaysOpenPaysNothingAndTheLockedTeamKeepsItsFighterKnockedOut()
+	{
+		Start();
+		var story = StoryService.Instance;
+		var chapter = story.Story.Acts[0].Chapters.First(c => c.Id == 1);
+		var wallet = UserAccountService.Instance.Wallet;
+		uint xp = wallet.XP;
+		var attacker = Begin(chapter);
+		Fight(attacker, chapter.Nodes[0], BattleResults.ResultType.Loss, 0);
+		Assert.Equal(xp, wallet.XP);
+		Assert.False(chapter.Nodes[0].Completed);
+		Assert.True(chapter.BossNode.Locked);
+		Assert.NotNull(story.GetAttackers());
+		// What a next start reads: the story's record and the locked team's fighter, knocked out.
+		var record = Server("getStoryInfo");
+		Assert.Empty(record["chapters"]["1"]["nodes"]);
+		var locked = Server("getAttackers")["modes"]["0"]["playerTeam"]["attackers"][0]["characterInfo"]["health"];
+		Assert.Equal(0, (int)locked["hp"]);
+		Assert.True((bool)locked["isKnockedOut"]);
+	}
+}
