@@ -29,24 +29,39 @@ public static class GameStart
 		typeof(ZalviDor.Common.CriWareComponentControl).GetField("isInstantiated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		EngineHost.Reset();
-		EngineHost.RealTime = true;
+		EngineHost.RealTime = false;
 		EngineHost.PersistentDataPath = device;
 		PlayFab.Internal.PlayFabServer.DataPath = server ?? device + "-server";
 		AndroidPermissionsManager.GrantedByHost.Add("android.permission.WRITE_EXTERNAL_STORAGE");
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/SystemStartup")).name = "SystemStartup";
 	}
 
+	/// <summary>
+	/// Runs frames, without real time, until the condition holds or that many seconds have passed
+	/// on the clock (the game's own rate limiter paces its backend calls by the clock).
+	/// </summary>
+	public static bool Until(Func<bool> condition, int seconds)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds) return false;
+			EngineHost.Frame();
+		}
+		return true;
+	}
+
 	public static GameObject WaitFor(string path, int seconds)
 	{
 		GameObject found = null;
-		EngineHost.RunUntil(() => (found = GameObject.Find(path)) != null, seconds * 60);
+		Until(() => (found = GameObject.Find(path)) != null, seconds);
 		return found;
 	}
 
 	public static void Click(GameObject target)
 	{
 		var button = target.GetComponent<Button>();
-		Assert.True(EngineHost.RunUntil(() => button.interactable && button.isActiveAndEnabled, 5 * 60));
+		Assert.True(Until(() => button.interactable && button.isActiveAndEnabled, 5));
 		button.onClick.Invoke();
 	}
 
@@ -55,6 +70,40 @@ public static class GameStart
 		return string.Join("|", root.GetComponentsInChildren<Text>().Select(t => t.text));
 	}
 }
+
+/// <summary>
+/// One device's first start, brought once to the main menu (terms accepted, intro seen), for the
+/// jobs a player starts from there; each test comes back to the main menu through Home.
+/// </summary>
+public sealed class MainMenuGame : IDisposable
+{
+	public const string Panels = "SystemStartup/UI/UICanvas/Panels/";
+	public readonly string Device = GameStart.NewDevice();
+
+	public MainMenuGame()
+	{
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
+		GameStart.Boot(Device);
+		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
+		GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+		Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 15));
+	}
+
+	/// <summary>Back to the main menu as the player goes there: the top bar's Home button.</summary>
+	public void Home()
+	{
+		if (!ViewManager.Instance.IsPanelVisible("pMainMenu")) GameStart.Click(GameStart.WaitFor(Panels + "pAccountInfo/HomeButton", 5));
+		Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 5));
+	}
+
+	public void Dispose()
+	{
+		GameBackend.GameBackendServer.Stop();
+	}
+}
+
+[CollectionDefinition("Main menu")]
+public class MainMenuCollection : ICollectionFixture<MainMenuGame> { }
 
 public class BootTests
 {
@@ -94,7 +143,7 @@ public class BootTests
 	{
 		GameStart.Boot(GameStart.NewDevice());
 		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-		Assert.True(EngineHost.RunUntil(() => ViewManager.Instance.GetActiveDialogs().Any(d => GameStart.Texts(d.gameObject).Contains("Check network and try again")), 20 * 60));
+		Assert.True(GameStart.Until(() => ViewManager.Instance.GetActiveDialogs().Any(d => GameStart.Texts(d.gameObject).Contains("Check network and try again")), 20));
 		Assert.Null(GameObject.Find(Panels + "pMainMenu"));
 	}
 }

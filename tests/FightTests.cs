@@ -29,81 +29,6 @@ public class FightTests
 		return context;
 	}
 
-	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
-	const string Story = "pMap/StoryParent/StoryView(Clone)/";
-
-	[Fact]
-	public void AStoryFightStartedFromTheMainMenuRunsToItsEndAndItsResultComesBackThroughFightingService()
-	{
-		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
-		BattleResults published = null;
-		bool rewarded = false;
-		Action<BattleContext, BattleResults> onPublished = (c, r) => published = r;
-		Action<RewardInfo, int, Dictionary<string, int>, int> onRewards = (reward, origin, currency, xp) => rewarded = true;
-		try
-		{
-			GameStart.Boot(GameStart.NewDevice());
-			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
-			// Map, story mode, the act, its first chapter, a team of the player's fighter, begin.
-			foreach (var path in new[] { "pNavigation/MapButton", "pMap/StoryButton",
-				Story + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
-				Story + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
-				Story + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-				Story + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-				Story + "SelectTeamView/BeginChapterButton" })
-			{
-				GameStart.Click(GameStart.WaitFor(Panels + path, 15));
-			}
-			// The tap on the chapter map's first node, then the fight button of its fighter selection.
-			GameStart.WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
-			GameStart.Click(GameStart.WaitFor(Panels + Story + "SelectFighterView/FightButton", 5));
-
-			var binding = BindingService.Instance;
-			Assert.True(EngineHost.RunUntil(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10 * 60));
-			var context = binding.Context;
-			Assert.Equal((int)BattleContext.FightOrigin.Story, context.Origin);
-			var player = context.Fighters[0].Fighter;
-			Assert.True(player.IsAttacker);
-			var damages = new List<int>();
-			BattleCoreMain.instance.DamageRegistered += (no, damage) => damages.Add(damage);
-			Messenger.AddListener("MatchResultsPublishedMsg", onPublished);
-			Messenger.AddListener("MatchRewardsPublishedMsg", onRewards);
-
-			// The player stands still while the engine's CPU fights: its hits show in the damage
-			// pool and its cards leave the rival deck.
-			var view = ViewManager.Instance.GetPanel("pBattleUI").GetComponent<BattleUIView>();
-			Assert.True(EngineHost.RunUntil(() => view.RivalWazaCardDeck.GetComponentsInChildren<Animator>(true).Any(card => card.GetBool("Vanish")), 30 * 60));
-			Assert.Contains(view.Battle.DamagePool.GetComponentsInChildren<UI_ImageDigit>(true), digit => digit.value > 0);
-			Assert.NotEmpty(damages);
-
-			// KO: the player's loss goes after its countdown to FightingService, which announces it
-			// and has the backend arbitrate it; the results panel shows it.
-			Assert.True(EngineHost.RunUntil(() => binding.Results != null, 100 * 60));
-			Assert.Equal(BattleResults.ResultType.Loss, binding.Results.TypeOfResult);
-			Assert.True(EngineHost.RunUntil(() => rewarded, 20 * 60));
-			Assert.Same(binding.Results, published);
-			Assert.Equal(0, player.FighterHPCurrent);
-			Assert.True(player.FighterKnockedOut);
-			Assert.True(context.Fighters[1].Fighter.FighterHPCurrent > 0);
-			var results = GameStart.WaitFor(Panels + "pMatchResults", 5);
-			Assert.Contains("YOU LOSE!", GameStart.Texts(results));
-
-			// On to the map, and home.
-			GameStart.Click(GameStart.WaitFor(Panels + "pMatchResults/NextButton", 5));
-			Assert.NotNull(GameStart.WaitFor(Panels + "pMap", 5));
-			GameStart.Click(GameStart.WaitFor(Panels + "pAccountInfo/HomeButton", 5));
-			Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu", 5));
-			Assert.False(ViewManager.Instance.IsPanelVisible("pMatchResults"));
-		}
-		finally
-		{
-			Messenger.RemoveListener("MatchResultsPublishedMsg", onPublished);
-			Messenger.RemoveListener("MatchRewardsPublishedMsg", onRewards);
-			GameBackend.GameBackendServer.Stop();
-		}
-	}
-
 	[Fact]
 	public void TheResultGoesToTheHealthierFighterUnlessTheContextForcesOne()
 	{
@@ -172,5 +97,84 @@ public class FightTests
 		fighting.PublishMatchResults(results, () => Assert.Fail("arbitrated"), e => Assert.Fail(e));
 		Messenger.RemoveListener("MatchResultsPublishedMsg", onPublished);
 		Assert.Same(results, announced);
+	}
+}
+
+[Collection("Main menu")]
+public class StoryFightTests
+{
+	public StoryFightTests(MainMenuGame game)
+	{
+		game.Home();
+	}
+
+	const string Panels = MainMenuGame.Panels;
+	const string Story = "pMap/StoryParent/StoryView(Clone)/";
+
+	[Fact]
+	public void AStoryFightStartedFromTheMainMenuRunsToItsEndAndItsResultComesBackThroughFightingService()
+	{
+		BattleResults published = null;
+		bool rewarded = false;
+		Action<BattleContext, BattleResults> onPublished = (c, r) => published = r;
+		Action<RewardInfo, int, Dictionary<string, int>, int> onRewards = (reward, origin, currency, xp) => rewarded = true;
+		try
+		{
+			// Map, story mode, the act, its first chapter, a team of the player's fighter, begin.
+			foreach (var path in new[] { "pNavigation/MapButton", "pMap/StoryButton",
+				Story + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
+				Story + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
+				Story + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+				Story + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+				Story + "SelectTeamView/BeginChapterButton" })
+			{
+				GameStart.Click(GameStart.WaitFor(Panels + path, 15));
+			}
+			// The tap on the chapter map's first node, then the fight button of its fighter selection.
+			GameStart.WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
+			GameStart.Click(GameStart.WaitFor(Panels + Story + "SelectFighterView/FightButton", 5));
+
+			var binding = BindingService.Instance;
+			Assert.True(GameStart.Until(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10));
+			var context = binding.Context;
+			Assert.Equal((int)BattleContext.FightOrigin.Story, context.Origin);
+			var player = context.Fighters[0].Fighter;
+			Assert.True(player.IsAttacker);
+			var damages = new List<int>();
+			BattleCoreMain.instance.DamageRegistered += (no, damage) => damages.Add(damage);
+			Messenger.AddListener("MatchResultsPublishedMsg", onPublished);
+			Messenger.AddListener("MatchRewardsPublishedMsg", onRewards);
+
+			// The player stands still while the engine's CPU fights: its hits show in the damage
+			// pool and its cards leave the rival deck.
+			var view = ViewManager.Instance.GetPanel("pBattleUI").GetComponent<BattleUIView>();
+			Assert.True(GameStart.Until(() => view.RivalWazaCardDeck.GetComponentsInChildren<Animator>(true).Any(card => card.GetBool("Vanish")), 30));
+			Assert.Contains(view.Battle.DamagePool.GetComponentsInChildren<UI_ImageDigit>(true), digit => digit.value > 0);
+			Assert.NotEmpty(damages);
+
+			// KO: the player's loss goes after its countdown to FightingService, which announces it
+			// and has the backend arbitrate it; the results panel shows it.
+			Assert.True(GameStart.Until(() => binding.Results != null, 100));
+			Assert.Equal(BattleResults.ResultType.Loss, binding.Results.TypeOfResult);
+			Assert.True(GameStart.Until(() => rewarded, 20));
+			Assert.Same(binding.Results, published);
+			Assert.Equal(0, player.FighterHPCurrent);
+			Assert.True(player.FighterKnockedOut);
+			Assert.True(context.Fighters[1].Fighter.FighterHPCurrent > 0);
+			var results = GameStart.WaitFor(Panels + "pMatchResults", 5);
+			Assert.Contains("YOU LOSE!", GameStart.Texts(results));
+
+			// On to the map, and home.
+			GameStart.Click(GameStart.WaitFor(Panels + "pMatchResults/NextButton", 5));
+			Assert.NotNull(GameStart.WaitFor(Panels + "pMap", 5));
+			GameStart.Click(GameStart.WaitFor(Panels + "pAccountInfo/HomeButton", 5));
+			Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu", 5));
+			Assert.False(ViewManager.Instance.IsPanelVisible("pMatchResults"));
+		}
+		finally
+		{
+			Messenger.RemoveListener("MatchResultsPublishedMsg", onPublished);
+			Messenger.RemoveListener("MatchRewardsPublishedMsg", onRewards);
+		}
 	}
 }

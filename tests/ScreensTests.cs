@@ -40,7 +40,7 @@ public class ScreensTests
 			GameStart.Click(GameStart.WaitFor("SystemStartup/UI/UICanvas/Panels/pTermsOfServicePanel/AcceptButton", 5));
 			GameStart.Click(GameStart.WaitFor("SystemStartup/UI/UICanvas/Panels/Intro", 60));
 			var views = ViewManager.Instance;
-			Assert.True(EngineHost.RunUntil(() => views.IsPanelVisible(PanelsConstants.MainMenuPanel), 5 * 60));
+			Assert.True(GameStart.Until(() => views.IsPanelVisible(PanelsConstants.MainMenuPanel), 5));
 
 			var shown = new List<string>();
 			var faults = new List<System.Exception>();

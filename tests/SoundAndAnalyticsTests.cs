@@ -9,18 +9,16 @@ using UnityEngine.Purchasing;
 using Xunit;
 using ZalviDor.Common;
 
+[Collection("Main menu")]
 public class SoundAndAnalyticsTests
 {
-	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
+	const string Panels = MainMenuGame.Panels;
+	readonly MainMenuGame game;
 
-	// A first start as the example makes it, up to the main menu, with the backend stand-in answering.
-	static void BootToMainMenu()
+	public SoundAndAnalyticsTests(MainMenuGame game)
 	{
-		GameBackendServer.Start(GameStart.BackendPort);
-		GameStart.Boot(GameStart.NewDevice());
-		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-		GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
-		Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 15));
+		this.game = game;
+		game.Home();
 	}
 
 	// The main menu's Store button, the tab as its toggle calls it, then a price button of the tab's
@@ -44,7 +42,6 @@ public class SoundAndAnalyticsTests
 	{
 		try
 		{
-			BootToMainMenu();
 			var menu = Assert.Single(Playing("rm_Bgm_menu"));
 			var buy = PurchaseDialog("DisplayContainerBundles", "PackBundleItemPrefab", item => item.OnSoftCurrencyButtonPressed(), "SoftCurrencyButton");
 			Assert.Equal(menu.id, Assert.Single(Playing("rm_Bgm_menu")).id);
@@ -58,14 +55,14 @@ public class SoundAndAnalyticsTests
 			Assert.Null(CriAtom.GetCueSheet("rm_Bgm_menu"));
 			Assert.Single(Playing("rm_Bgm_shop"));
 		}
-		finally { GameBackendServer.Stop(); }
+		finally { AudioService.Instance.PlayMusic("menu"); }
 	}
 
 	static JObject Sent(string eventName, int after)
 	{
 		JObject sent = null;
 		// The events go over HTTP on other threads, batched once a second.
-		EngineHost.RunUntil(() => (sent = AnalyticsKeeper.Events.Skip(after).LastOrDefault(e => (string)e["event_name"] == eventName)) != null, 300);
+		GameStart.Until(() => (sent = AnalyticsKeeper.Events.Skip(after).LastOrDefault(e => (string)e["event_name"] == eventName)) != null, 5);
 		Assert.NotNull(sent);
 		return JObject.Parse((string)sent["parameters"]);
 	}
@@ -75,7 +72,6 @@ public class SoundAndAnalyticsTests
 	{
 		try
 		{
-			BootToMainMenu();
 			int before = AnalyticsKeeper.Events.Count;
 			var pay = PurchaseDialog("DisplayPremium", "PremiumItemPrefab", item => item.OnIAPButtonPressed(), "RealCurrencyButton");
 			// The app store answers unpaid unless a test says otherwise.
@@ -86,31 +82,26 @@ public class SoundAndAnalyticsTests
 			Assert.Equal(100, (int)purchase["amount"]);
 			Assert.False(string.IsNullOrEmpty((string)purchase["transaction_id"]));
 		}
-		finally { UnityPurchasing.PurchasesSucceed = false; GameBackendServer.Stop(); }
+		finally { UnityPurchasing.PurchasesSucceed = false; }
 	}
 
 	[Fact]
 	public void CurrencyInEventsGoByCurrencyCodeAndAnEmptySourceSendsNone()
 	{
-		try
-		{
-			BootToMainMenu();
-			int before = AnalyticsKeeper.Events.Count;
-			var wallet = UserAccountService.Instance.Wallet;
-			ClydeEventBuilder.CurrencyInSendEventCLYDE("COINS-NO-SOURCE", "Coins", "SC", 7, "");
-			ClydeEventBuilder.CurrencyInSendEventCLYDE("SHARDS", "Shards", "FC", 5, "fight");
-			ClydeEventBuilder.CurrencyInSendEventCLYDE("GEMS", "Gems", "HC", 100, "store");
+		int before = AnalyticsKeeper.Events.Count;
+		var wallet = UserAccountService.Instance.Wallet;
+		ClydeEventBuilder.CurrencyInSendEventCLYDE("COINS-NO-SOURCE", "Coins", "SC", 7, "");
+		ClydeEventBuilder.CurrencyInSendEventCLYDE("SHARDS", "Shards", "FC", 5, "fight");
+		ClydeEventBuilder.CurrencyInSendEventCLYDE("GEMS", "Gems", "HC", 100, "store");
 
-			var gems = Sent("gems_in", before);
-			Assert.Equal("GEMS", (string)gems["item_id"]);
-			Assert.Equal(100, (int)gems["amount"]);
-			Assert.Equal("store", (string)gems["source"]);
-			Assert.Equal((int)wallet.HardCurrency, (int)gems["gems_wallet"]);
-			// The shards wallet is the four shard currencies together, with the amount added.
-			var shards = Sent("shards_in", before);
-			Assert.Equal((int)(wallet.EarthCurrency + wallet.FireCurrency + wallet.WaterCurrency + wallet.LightningCurrency) + 5, (int)shards["shards_wallet"]);
-			Assert.DoesNotContain(AnalyticsKeeper.Events, e => ((string)e["parameters"]).Contains("COINS-NO-SOURCE"));
-		}
-		finally { GameBackendServer.Stop(); }
+		var gems = Sent("gems_in", before);
+		Assert.Equal("GEMS", (string)gems["item_id"]);
+		Assert.Equal(100, (int)gems["amount"]);
+		Assert.Equal("store", (string)gems["source"]);
+		Assert.Equal((int)wallet.HardCurrency, (int)gems["gems_wallet"]);
+		// The shards wallet is the four shard currencies together, with the amount added.
+		var shards = Sent("shards_in", before);
+		Assert.Equal((int)(wallet.EarthCurrency + wallet.FireCurrency + wallet.WaterCurrency + wallet.LightningCurrency) + 5, (int)shards["shards_wallet"]);
+		Assert.DoesNotContain(AnalyticsKeeper.Events, e => ((string)e["parameters"]).Contains("COINS-NO-SOURCE"));
 	}
 }

@@ -17,7 +17,7 @@ public class TutorialAndBluetoothTests
 	{
 		string state = null;
 		TutorialService.Instance.DeserializeTutorialState(s => state = s, e => { });
-		Assert.True(EngineHost.RunUntil(() => state != null, 5 * 60));
+		Assert.True(GameStart.Until(() => state != null, 5));
 		return state;
 	}
 
@@ -39,7 +39,7 @@ public class TutorialAndBluetoothTests
 			Assert.NotNull(GameStart.WaitFor(Panels + "Intro", 60));
 			bool saved = false;
 			ServiceLocator.Get<IRemoteStorage>().SetUserData("Tutorial", "not json", () => saved = true, e => { }, null);
-			Assert.True(EngineHost.RunUntil(() => saved, 5 * 60));
+			Assert.True(GameStart.Until(() => saved, 5));
 
 			GameStart.Boot(device);
 			Assert.NotNull(GameStart.WaitFor(Panels + "Intro", 60));
