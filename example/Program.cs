@@ -28,6 +28,8 @@ static class Program
         EngineHost.RealTime = true;
         if (settings["persistentDataPath"] != null)
             EngineHost.PersistentDataPath = Path.GetFullPath((string)settings["persistentDataPath"]);
+        // "developmentBuild": the engine's Development Build option (Debug.isDebugBuild).
+        Debug.isDebugBuild = (bool?)settings["developmentBuild"] ?? false;
 
         // The engine loads the game's scripts before the first scene.
         Assembly.Load("Game");
@@ -62,6 +64,8 @@ static class Program
     {
         var prefab = Resources.Load<GameObject>((string)settings["boot"]);
         if (prefab == null) { Console.WriteLine("! no boot object at " + settings["boot"]); return; }
+        // "debugStartup": the boot object's DebugStartup, ticked in the engine's inspector.
+        prefab.GetComponent<Jalrivia.GameSystem.Startup.SystemStartupController>().DebugStartup = (bool?)settings["debugStartup"] ?? false;
         UnityEngine.Object.Instantiate(prefab).name = prefab.name;
     }
 

@@ -7,7 +7,8 @@ namespace UnityEngine
 
     public static partial class Debug
     {
-        public static bool isDebugBuild => false;
+        // True in a development build: the host sets it (the engine's build option).
+        public static bool isDebugBuild { get; set; }
         public static ILogger unityLogger { get; } = new Logger();
 
         static void Write(LogType type, object message)
