@@ -67,6 +67,7 @@ namespace PlayFab.Internal
             { "getAttackers", (me, p) => new JObject { ["modes"] = Modes(me).DeepClone() } },
             // ---- story, events, inbox, friends
             { "getStoryInfo", (me, p) => Story(me).DeepClone() },
+            { "unlockStory", UnlockStory },
             { "getLiveEvents", (me, p) => PlayFabServer.TitleData["LiveEvents"] ?? JObject.Parse("{\"activeLiveEvent\":null,\"liveEvents\":[]}") },
             { "getFeaturedStores", (me, p) => PlayFabServer.TitleData["FeaturedStores"] ?? JObject.Parse("{\"activeFeaturedStores\":[]}") },
             { "getInboxMsgs", (me, p) => Inbox(me).DeepClone() },
