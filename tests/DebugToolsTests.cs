@@ -34,6 +34,7 @@ public class DebugToolsTests
 	{
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "debug-" + Path.GetRandomFileName());
+		PlayFab.Internal.PlayFabServer.DataPath = EngineHost.PersistentDataPath + "-server";
 		ServiceLocator.Clear();
 		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 		queue.GetType().GetMethod("Clear").Invoke(queue, null);
