@@ -136,16 +136,19 @@ public class StoryTests : IDisposable
 		var wallet = UserAccountService.Instance.Wallet;
 		uint xp = wallet.XP, coins = wallet.SoftCurrency;
 		Dictionary<string, int> fightCurrency = null;
+		int xpBefore = -1;
 		RewardInfo reward = null;
-		Action<RewardInfo, int, Dictionary<string, int>, int> onFight = (r, origin, currency, oldXp) => fightCurrency = currency;
+		Action<RewardInfo, int, Dictionary<string, int>, int> onFight = (r, origin, currency, oldXp) => { fightCurrency = currency; xpBefore = oldXp; };
 		Action<RewardInfo> onReward = r => reward = r;
 		Messenger.AddListener("MatchRewardsPublishedMsg", onFight);
 		Messenger.AddListener("ModeRewardsPublishedMsg", onReward);
 
 		var attacker = Begin(chapter);
 		Fight(attacker, chapter.Nodes[0], BattleResults.ResultType.Win, 600);
-		// The node's title data: 20 XP and 50 coins, no item; the node is done, the boss opens.
+		// The node's title data: 20 XP and 50 coins, no item; the node is done, the boss opens. The
+		// results' XP bar starts from the XP before the fight.
 		Assert.Equal(new Dictionary<string, int> { { "XC", 20 }, { "SC", 50 } }, fightCurrency);
+		Assert.Equal((int)xp, xpBefore);
 		Assert.Equal(xp + 20, wallet.XP);
 		Assert.Equal(coins + 50, wallet.SoftCurrency);
 		Assert.Empty(reward.Containers);
@@ -155,6 +158,7 @@ public class StoryTests : IDisposable
 
 		Fight(attacker, chapter.BossNode, BattleResults.ResultType.Win, 300);
 		Assert.Equal(new Dictionary<string, int> { { "XC", 40 }, { "SC", 100 } }, fightCurrency);
+		Assert.Equal((int)xp + 20, xpBefore);
 		Assert.Equal(xp + 60, wallet.XP);
 		Assert.Equal("CHEST-1", reward.Containers.Single().ProductID);
 		Assert.Single(fighting.PlayerInfo.Inventory.Value.FindByProductId<TimeLockedContainerInventoryItem>("CHEST-1"));

@@ -11,12 +11,13 @@ namespace PlayFab.Internal
         /// A story round of arbitrateRoundNoPost ({arbitrateInfo: {matchResult, story: {chapterId,
         /// nodeId}}}) on the answer ArbitrateRound built. The chapter becomes the active one and
         /// counts a play. A win (matchResult 0, or a draw, 2, which the game counts as one) grants
-        /// the node's title data (StoryNodes: its "fightCurrency", XP and coins, as the fight's
-        /// grant; its "rewards" items, but "no_rewards", as the granted list) and adds the node to
-        /// the chapter's nodes and the current path; the chapter's last node (one with no
-        /// "nextNodes") completes the chapter: its run ends and the first of its "nextChapters"
-        /// (StoryChapters) becomes the active one. A loss leaves the node open. The locked teams'
-        /// copies of the fighter take its health.
+        /// the node's fight currency (the title data's StoryFightCurrency: XP and coins) as the
+        /// fight's grant and its rewards (the story metadata's map node "rewards", but
+        /// "no_rewards") as the granted list, and adds the node to the chapter's nodes and the
+        /// current path. The chapter's last node (none of its "nextNodes" in the chapter: the
+        /// boss) completes the chapter: its run ends and the first of its "nextChapters" becomes
+        /// the active one. A loss leaves the node open. The locked teams' copies of the fighter
+        /// take its health.
         /// </summary>
         private static void ArbitrateStory(Account me, JToken info, JObject answer)
         {
@@ -35,23 +36,50 @@ namespace PlayFab.Internal
             int result = (int)info["matchResult"];
             if (result == 0 || result == 2)
             {
-                var node = PlayFabServer.TitleData["StoryNodes"]?[nodeId.ToString()] ?? new JObject();
-                var currency = node["fightCurrency"] != null ? node["fightCurrency"].ToObject<Dictionary<string, uint>>() : new Dictionary<string, uint>();
+                var nodes = StoryMetadata("MapNodes").Where(n => (int)n["chapterId"] == chapterId).ToList();
+                var node = nodes.First(n => (int)n["_id"] == nodeId);
+                var fight = PlayFabServer.TitleData["StoryFightCurrency"]?[nodeId.ToString()];
+                var currency = fight != null ? fight.ToObject<Dictionary<string, uint>>() : new Dictionary<string, uint>();
                 PlayFabServer.AddCurrency(me, currency);
                 answer["fightCurrencyGranted"] = JObject.FromObject(currency);
                 var granted = Ids(node["rewards"]).Where(id => id != "no_rewards").SelectMany(id => PlayFabServer.Grant(me, me.Inventory, id)).ToList();
                 answer["granted"] = Grants(granted);
                 if (!chapter["nodes"].Any(n => (int)n == nodeId)) ((JArray)chapter["nodes"]).Add(nodeId);
                 ((JArray)record["currentPath"]).Add(nodeId);
-                if (!Ids(node["nextNodes"]).Any())
+                if (!node["nextNodes"].Any(next => nodes.Any(n => (int)n["_id"] == (int)next)))
                 {
                     answer["completed"] = true;
-                    nextChapters = (JArray)(PlayFabServer.TitleData["StoryChapters"]?[chapterId.ToString()]?["nextChapters"] ?? new JArray()).DeepClone();
+                    nextChapters = (JArray)StoryMetadata("Chapters").First(ch => (int)ch["_id"] == chapterId)["nextChapters"].DeepClone();
                     record["currentPath"] = new JArray();
                     if (nextChapters.Count > 0) record["activeChapter"] = nextChapters[0];
                 }
             }
             answer["story"] = new JObject { ["nextChapters"] = nextChapters, ["currentPath"] = record["currentPath"].DeepClone() };
+        }
+
+        /// <summary>
+        /// The holdings before a call, counting as held already the currencies its answer reports
+        /// itself as granted (an arbitration's fightCurrencyGranted and currencyGranted): the side
+        /// data leaves them out, since the game reads them from the answer (the fight's XP before
+        /// the grant, for the results' bar) and reads the wallet again afterwards.
+        /// </summary>
+        private static KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> Reported(KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> before, JToken response)
+        {
+            var wallet = new Dictionary<string, int>(before.Key);
+            foreach (var key in new[] { "fightCurrencyGranted", "currencyGranted" })
+                foreach (var grant in (response as JObject)?[key] as JObject ?? new JObject())
+                {
+                    int held;
+                    wallet.TryGetValue(grant.Key, out held);
+                    wallet[grant.Key] = held + (int)grant.Value;
+                }
+            return new KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>>(wallet, before.Value);
+        }
+
+        /// <summary>A table of the title's metadata, the one the game loads (its map nodes, chapters...).</summary>
+        private static JArray StoryMetadata(string table)
+        {
+            return JArray.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Data/" + table).text);
         }
 
         /// <summary>

@@ -97,7 +97,7 @@ namespace PlayFab.Internal
                 var before = Holdings(me);
                 var response = handler(me, args) ?? JValue.CreateNull();
                 PlayFabServer.Save();
-                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = Auxiliar(before, Holdings(me)) };
+                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = Auxiliar(Reported(before, response), Holdings(me)) };
             }
             catch (Exception e)
             {
