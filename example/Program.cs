@@ -4,6 +4,7 @@
 //   frames N                     runs N frames
 //   click PATH                   a Button's onClick (PATH as GameObject.Find takes it)
 //   call PATH Type.Method [arg]  what an event wired in the engine's inspector does
+//   set PATH VALUE               a Slider dragged to VALUE, or VALUE typed into an InputField
 //   tree                         prints the active hierarchy with its texts (the screen)
 //   quit
 // Arguments: [SETTINGS.json] [--no-backend]
@@ -84,6 +85,9 @@ static class Program
             case "call":
                 Call(Find(words[1]), words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
                 break;
+            case "set":
+                Set(Find(words[1]), string.Join(" ", words.Skip(2)));
+                break;
             case "tree":
                 foreach (var root in EngineHost.RootObjects.ToList()) Print(root.transform, 0);
                 break;
@@ -112,11 +116,24 @@ static class Program
         method.Invoke(component, parameters);
     }
 
+    // The user drags a slider, or taps a text field, types and leaves it.
+    static void Set(GameObject target, string value)
+    {
+        var slider = target.GetComponent<Slider>();
+        if (slider != null) { slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); return; }
+        var field = target.GetComponent<InputField>();
+        field.ActivateInputField();
+        field.text = value;
+        field.DeactivateInputField();
+    }
+
     static void Print(Transform t, int depth)
     {
         if (!t.gameObject.activeSelf || (t.gameObject.hideFlags & HideFlags.HideInHierarchy) != 0) return;
         var text = t.GetComponent<Text>();
-        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : ""));
+        var slider = t.GetComponent<Slider>();
+        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : "")
+            + (slider != null ? " [" + slider.value.ToString(System.Globalization.CultureInfo.InvariantCulture) + "]" : ""));
         for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), depth + 1);
     }
 }

@@ -406,7 +406,7 @@ namespace PlayFab.Internal
         /// <summary>{origin, instanceId, savedHP} -> {SavedHP, TimeStamp, IsKnockedOut}</summary>
         private static JToken ArbitrateAttacker(Account me, JToken p)
         {
-            var c = PlayFabServer.CharacterOf(me, (string)p["instanceId"]);
+            var c = AttackerCharacter(me, (string)p["instanceId"]);
             SetHealth(c, (int)p["savedHP"]);
             var health = c.Info["health"];
             return new JObject { ["SavedHP"] = health["hp"], ["TimeStamp"] = health["timeStamp"], ["IsKnockedOut"] = health["isKnockedOut"] };

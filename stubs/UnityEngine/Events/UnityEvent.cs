@@ -34,14 +34,26 @@ namespace UnityEngine.Events
 		}
 	}
 
+	public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
+
+	// The constant argument an inspector-wired call passes in the Int mode.
+	[Serializable]
+	public class ArgumentCache
+	{
+		public int m_IntArgument;
+	}
+
 	// One inspector-wired call: a method of m_Target (or, when m_Target is a GameObject, of its
-	// component named m_TargetAssemblyTypeName), with no parameter or the event's argument.
+	// component named m_TargetAssemblyTypeName), with no parameter, the event's argument, or the
+	// constant argument of the Int mode.
 	[Serializable]
 	public partial class PersistentCall
 	{
 		public Object m_Target;
 		public string m_TargetAssemblyTypeName;
 		public string m_MethodName;
+		public PersistentListenerMode m_Mode;
+		public ArgumentCache m_Arguments = new ArgumentCache();
 
 		internal void Invoke(object[] args)
 		{
@@ -49,6 +61,7 @@ namespace UnityEngine.Events
 			if (m_Target is GameObject go)
 				target = Array.Find(go.GetComponents<Component>(), c => c.GetType().Name == m_TargetAssemblyTypeName || c.GetType().FullName == m_TargetAssemblyTypeName);
 			if (target == null || (target is Object o && o == null)) return;
+			if (m_Mode == PersistentListenerMode.Int) args = new object[] { m_Arguments.m_IntArgument };
 			foreach (var m in target.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
 			{
 				if (m.Name != m_MethodName) continue;

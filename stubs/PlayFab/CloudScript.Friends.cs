@@ -1,0 +1,23 @@
+// Stand-in for the game's backend service: the cloud-script functions' part that concerns a player's friends.
+using System.Linq;
+
+namespace PlayFab.Internal
+{
+    public static partial class CloudScript
+    {
+        /// <summary>
+        /// The fighter a fight was fought with: one of the player's characters, or the fighter the
+        /// player borrowed from one of its friends. A borrowed fighter is answered from a copy of
+        /// its sheet: its owner keeps its own fighter's health.
+        /// </summary>
+        private static Character AttackerCharacter(Account me, string characterId)
+        {
+            var own = me.Characters.FirstOrDefault(c => c.CharacterId == characterId);
+            if (own != null) return own;
+            var borrowed = Friends(me).Select(f => (string)f).Where(PlayFabServer.State.Accounts.ContainsKey)
+                .SelectMany(id => PlayFabServer.State.Accounts[id].Characters).FirstOrDefault(c => c.CharacterId == characterId);
+            if (borrowed == null) throw new ServerException(PlayFabErrorCode.InvalidParams, "Character not found: " + characterId);
+            return new Character { CharacterId = borrowed.CharacterId, CharacterName = borrowed.CharacterName, CharacterType = borrowed.CharacterType, Info = (Newtonsoft.Json.Linq.JObject)borrowed.Info.DeepClone() };
+        }
+    }
+}
