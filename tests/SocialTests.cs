@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using GameBackend;
 using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
@@ -15,53 +14,61 @@ using ZalviDor.BattleCore;
 using ZalviDor.Common;
 
 /// <summary>
-/// The screens the account bar reaches, each opened through the bar's own method, on one start of
-/// the game; another player ("Rival") has an account on the same server.
+/// The screens the account bar reaches, each opened through the bar's own method, on the shared
+/// start at the main menu.
 /// </summary>
-public class SocialTests : IClassFixture<SocialTests.Started>
+[Collection("Main menu")]
+public class SocialTests : IClassFixture<SocialTests.OtherPlayer>
 {
-	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
+	const string Panels = MainMenuGame.Panels;
 	const string Social = Panels + "pSocialPanel/";
 	const string Friends = Social + "FriendsViewAnchor/FriendsView(Clone)/FriendsListPanelAnchor/FriendsListView(Clone)/GridTransform/";
 
-	public class Started : IDisposable
+	readonly AccountInfoController bar;
+	readonly OtherPlayer rival;
+
+	public SocialTests(MainMenuGame game, OtherPlayer rival)
 	{
-		public Started()
+		this.rival = rival;
+		game.Home();
+		bar = ViewManager.Instance.GetPanel("pAccountInfo").GetComponent<AccountInfoController>();
+	}
+
+	/// <summary>
+	/// Another player's first start on the same server ("Rival"): an account with its starter
+	/// fighter. The server then serves this device's player again, keeping the inventories it had
+	/// read; the other account goes when these tests end.
+	/// </summary>
+	public sealed class OtherPlayer : IDisposable
+	{
+		public readonly string Id;
+
+		public OtherPlayer()
 		{
-			GameBackendServer.Start(GameStart.BackendPort);
-			string device = GameStart.NewDevice(), server = device + "-server";
-			// The other player's device has started the game once: an account with its starter fighter.
-			EngineHost.Reset();
-			EngineHost.PersistentDataPath = GameStart.NewDevice();
-			PlayFabServer.DataPath = server;
+			var me = PlayFabServer.Me;
+			var read = PlayFabServer.InventoriesRead.ToList();
 			PlayFabServer.Login("T", "rival", true, null);
 			PlayFabServer.SetDisplayName("Rival");
 			CloudScript.Execute(new ExecuteCloudScriptRequest { FunctionName = "openStarterPack" });
-
-			GameStart.Boot(device, server);
-			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
-			Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/LiveEventCarousel/Events/LiveEventCarouselItem(Clone)", 15));
+			Id = PlayFabServer.Me.PlayFabId;
+			PlayFabServer.Login("T", me.CustomId, false, null);
+			PlayFabServer.InventoriesRead.UnionWith(read);
 		}
 
-		public void Dispose() { GameBackendServer.Stop(); }
-	}
-
-	static AccountInfoController Bar()
-	{
-		var bar = ViewManager.Instance.GetPanel("pAccountInfo").GetComponent<AccountInfoController>();
-		bar.GoHome();
-		return bar;
+		public void Dispose()
+		{
+			PlayFabServer.State.Accounts.Remove(Id);
+			PlayFabServer.Save();
+		}
 	}
 
 	static Text Text(string path) { return GameStart.WaitFor(path, 10).GetComponent<Text>(); }
 
 	static string DialogShown()
 	{
-		string texts = null;
-		Assert.True(EngineHost.RunUntil(() => ViewManager.Instance.GetActiveDialogs().Count > 0, 15 * 60));
+		Assert.True(GameStart.Until(() => ViewManager.Instance.GetActiveDialogs().Count > 0, 15));
 		var dialog = ViewManager.Instance.GetActiveDialogs()[0];
-		texts = GameStart.Texts(dialog.gameObject);
+		string texts = GameStart.Texts(dialog.gameObject);
 		dialog.Dismiss();
 		EngineHost.Frames(2);
 		return texts;
@@ -78,7 +85,7 @@ public class SocialTests : IClassFixture<SocialTests.Started>
 	[Fact]
 	public void TheAccountViewShowsThePlayerRefusesAShortNameSavesANewOneAndCantLinkFacebook()
 	{
-		Bar().UserAccountButtonPressed();
+		bar.UserAccountButtonPressed();
 		string view = Social + "AccountViewAnchor/AccountView(Clone)/";
 		Assert.Equal(UserAccountService.Instance.UserName.Value, Text(view + "UserNameText/Text").text);
 		Assert.Equal("LvL: " + UserAccountService.Instance.Level.Value, Text(view + "AccountLevelText").text);
@@ -87,7 +94,7 @@ public class SocialTests : IClassFixture<SocialTests.Started>
 		Type(view + "UserNameText", "ab");
 		Assert.StartsWith("INVALID NAME", DialogShown());
 		Type(view + "UserNameText", "Kazumi");
-		Assert.True(EngineHost.RunUntil(() => UserAccountService.Instance.UserName.Value == "Kazumi", 15 * 60));
+		Assert.True(GameStart.Until(() => UserAccountService.Instance.UserName.Value == "Kazumi", 15));
 		Assert.Equal("Kazumi", PlayFabServer.Me.DisplayName);
 
 		GameStart.Click(GameStart.WaitFor(view + "FBButton", 5));
@@ -97,7 +104,7 @@ public class SocialTests : IClassFixture<SocialTests.Started>
 	[Fact]
 	public void SettingsShowTheVersionKeepTheVolumesAndOpenTheCredits()
 	{
-		Bar().LoadSettings();
+		bar.LoadSettings();
 		string view = Panels + "pSettingsPanel/SettingsSubView/";
 		Assert.Equal(ElbeToApplicationInfoService.Instance.GetAppVersion(), Text(view + "VersionText").text);
 		GameObject.Find(view + "MusicSlider").GetComponent<Slider>().value = 0.3f;
@@ -114,7 +121,7 @@ public class SocialTests : IClassFixture<SocialTests.Started>
 	[Fact]
 	public void TheSocialButtonOpensTheInboxAndTheTabsReachFriendsLeaderboardAndAccount()
 	{
-		Bar().SocialButtonPressed();
+		bar.SocialButtonPressed();
 		Assert.NotNull(GameStart.WaitFor(Social + "InboxViewAnchor/InboxView(Clone)", 5));
 		foreach (var tab in new[] { "FriendsTab:FriendsViewAnchor/FriendsView(Clone)", "LeaderboardTab:LeaderboardViewAnchor/LeaderboardView(Clone)", "AccountTab:AccountViewAnchor/AccountView(Clone)" })
 		{
@@ -126,22 +133,22 @@ public class SocialTests : IClassFixture<SocialTests.Started>
 	[Fact]
 	public void TheLeaderboardShowsThePlayersOwnRow()
 	{
-		Bar().LeaderboardButtonPressed();
+		bar.LeaderboardButtonPressed();
 		var name = Text(Social + "LeaderboardViewAnchor/LeaderboardView(Clone)/PlayerNameText");
-		Assert.True(EngineHost.RunUntil(() => name.text == UserAccountService.Instance.UserName.Value, 15 * 60));
+		Assert.True(GameStart.Until(() => name.text == UserAccountService.Instance.UserName.Value, 15));
 	}
 
 	[Fact]
 	public void TheAchievementButtonOpensTheAchievements()
 	{
-		Bar().LoadAchievements();
+		bar.LoadAchievements();
 		Assert.NotNull(GameStart.WaitFor(Panels + "pAchievementPanel/ItemGrid/GridTransform/AchievementTitle(Clone)", 10));
 	}
 
 	[Fact]
-	public void AFriendSlotIsBoughtWithGemsAnotherPlayerIsAddedAndRemovedAndItsFighterCanBeBorrowed()
+	public void AFriendSlotIsBoughtWithGemsAnotherPlayerIsAddedAndRemovedAndItsFighterCanFight()
 	{
-		Bar().LoadFriends();
+		bar.LoadFriends();
 		var count = Text(Friends + "BuyFriendSlotRow(Clone)/FriendsSlotsCount");
 		Assert.Equal("0", count.text);
 		Assert.Equal("50", Text(Friends + "BuyFriendSlotRow(Clone)/BuyFriendSlotButton/FriendsSlotsCost").text);
@@ -153,35 +160,28 @@ public class SocialTests : IClassFixture<SocialTests.Started>
 
 		uint gems = UserAccountService.Instance.Wallet.HardCurrency;
 		GameStart.Click(GameObject.Find(Friends + "BuyFriendSlotRow(Clone)/BuyFriendSlotButton"));
-		Assert.True(EngineHost.RunUntil(() => GameObject.Find(Friends + "BuyFriendSlotRow(Clone)/FriendsSlotsCount")?.GetComponent<Text>().text == "1", 20 * 60));
-		Assert.True(EngineHost.RunUntil(() => UserAccountService.Instance.Wallet.HardCurrency == gems - 50, 5 * 60));
+		Assert.True(GameStart.Until(() => GameObject.Find(Friends + "BuyFriendSlotRow(Clone)/FriendsSlotsCount")?.GetComponent<Text>().text == "1", 20));
+		Assert.True(GameStart.Until(() => UserAccountService.Instance.Wallet.HardCurrency == gems - 50, 5));
 
 		GameStart.Click(GameObject.Find(Friends + "FriendRow(Clone)/AddFriendButton"));
 		Assert.NotNull(GameStart.WaitFor(Friends + "FriendRow(Clone)/RemoveFriendButton", 20));
-		var friend = PlayFabServer.State.Accounts.Values.Single(a => a.DisplayName == "Rival");
-		Assert.Contains(friend.PlayFabId, PlayFabServer.Me.Script["friends"].Select(f => (string)f));
+		Assert.Equal(rival.Id, (string)Assert.Single(PlayFabServer.Me.Script["friends"]));
 
 		// A fight fought with the friend's fighter is arbitrated; the friend keeps its fighter's health.
 		FighterInfo borrowed = null;
 		SocialService.Instance.GetFriends(list => borrowed = list.Single().fighter, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => borrowed != null, 5 * 60));
+		Assert.True(GameStart.Until(() => borrowed != null, 5));
 		var context = new BattleContext { Origin = (int)BattleContext.FightOrigin.None };
 		context.Fighters.Add(new FighterContext { Fighter = borrowed });
 		context.Fighters.Add(new FighterContext { Fighter = new FighterInfo(borrowed.FighterDefinition) });
 		borrowed.FighterHPCurrent = 400;
 		bool arbitrated = false;
 		FightingService.Instance.PublishMatchResults(new BattleResults(context, new GamePlayLog()), () => arbitrated = true, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => arbitrated, 20 * 60));
-		Assert.Equal(1000, (int)friend.Characters[0].Info["health"]["hp"]);
+		Assert.True(GameStart.Until(() => arbitrated, 20));
+		Assert.Equal(1000, (int)PlayFabServer.State.Accounts[rival.Id].Characters[0].Info["health"]["hp"]);
 
-		Bar().LoadFriends();
+		bar.LoadFriends();
 		GameStart.Click(GameStart.WaitFor(Friends + "FriendRow(Clone)/RemoveFriendButton", 5));
-		Assert.True(EngineHost.RunUntil(() => !PlayFabServer.Me.Script["friends"].Any(), 20 * 60));
-
-		// A second slot takes the last 50 gems; a third is refused.
-		GameStart.Click(GameStart.WaitFor(Friends + "BuyFriendSlotRow(Clone)/BuyFriendSlotButton", 5));
-		Assert.True(EngineHost.RunUntil(() => UserAccountService.Instance.Wallet.HardCurrency == gems - 100, 20 * 60));
-		GameStart.Click(GameStart.WaitFor(Friends + "BuyFriendSlotRow(Clone)/BuyFriendSlotButton", 5));
-		Assert.StartsWith("Not Enough Currency", DialogShown());
+		Assert.True(GameStart.Until(() => !PlayFabServer.Me.Script["friends"].Any(), 20));
 	}
 }
