@@ -130,7 +130,9 @@ public class BackendTests
 		Start();
 		var inventory = PlayerInventory();
 		Assert.Equal("FIGH-1", Assert.Single(inventory.FindByType<FighterInventoryItem>()).ProductId);
-		Assert.Equal(3u, Assert.Single(inventory.FindByType<SlotInventoryItem>()).Count);
+		Assert.Equal(3u, Assert.Single(inventory.FindByProductId<SlotInventoryItem>("SLOT-1000")).Count);
+		// The friend slots are counted as the uses less one: none free at first.
+		Assert.Equal(1u, Assert.Single(inventory.FindByProductId<SlotInventoryItem>("FRIEND-1000")).Count);
 	}
 
 	[Fact]

@@ -75,9 +75,9 @@ namespace PlayFab.Internal
             { "updateInboxMsgs", UpdateInbox },
             { "getFriendsList", (me, p) => new JArray(Friends(me).Select(id => PlayFabServer.State.Accounts[(string)id]).Where(a => a.Characters.Count > 0).Select(BackendFriend)) },
             { "getSuggestedFriendsList", (me, p) => new JArray(PlayFabServer.State.Accounts.Values.Where(a => a != me && a.Characters.Count > 0 && !Friends(me).Any(f => (string)f == a.PlayFabId)).Select(BackendFriend)) },
-            { "addFriend", AddFriend },
-            { "addSuggestedFriend", AddFriend },
-            { "removeFriend", (me, p) => { var f = Friends(me).FirstOrDefault(t => (string)t == (string)p["friendId"]); if (f != null) f.Remove(); return new JObject(); } },
+            { "addFriend", (me, p) => AddFriend(me, p, true) },
+            { "addSuggestedFriend", (me, p) => AddFriend(me, p, false) },
+            { "removeFriend", RemoveFriend },
         };
 
         public static ExecuteCloudScriptResult Execute(ExecuteCloudScriptRequest request)
@@ -575,12 +575,33 @@ namespace PlayFab.Internal
             return new JObject { ["playerId"] = a.PlayFabId, ["name"] = a.DisplayName ?? a.PlayFabId, ["level"] = 1, ["coolDownEnd"] = 0, ["fighter"] = Fighter(a, a.Characters[0]) };
         }
 
-        /// <summary>{friendId}: another player of this service.</summary>
-        private static JToken AddFriend(Account me, JToken p)
+        /// <summary>
+        /// {friendId}: another player of this service. The friend slot item's uses are one more
+        /// than the free slots (the game counts them so); a friend added from the friends list
+        /// takes one of them.
+        /// </summary>
+        private static JToken AddFriend(Account me, JToken p, bool takesSlot)
         {
             string id = (string)p["friendId"];
             if (id == me.PlayFabId || !PlayFabServer.State.Accounts.ContainsKey(id)) throw new ServerException(PlayFabErrorCode.AccountNotFound, "Player not found: " + id);
-            if (!Friends(me).Any(f => (string)f == id)) Friends(me).Add(id);
+            if (Friends(me).Any(f => (string)f == id)) return new JObject();
+            if (takesSlot)
+            {
+                var slots = me.Inventory.FirstOrDefault(i => i.ItemId == "FRIEND-1000");
+                if (slots == null || (slots.RemainingUses ?? 1) < 2) throw new ServerException(PlayFabErrorCode.NoRemainingUses, "No free friend slot");
+                PlayFabServer.Consume(me.Inventory, slots, 1);
+            }
+            Friends(me).Add(id);
+            return new JObject();
+        }
+
+        /// <summary>{friendId}: the friend goes, and its slot is free again.</summary>
+        private static JToken RemoveFriend(Account me, JToken p)
+        {
+            var friend = Friends(me).FirstOrDefault(t => (string)t == (string)p["friendId"]);
+            if (friend == null) return new JObject();
+            friend.Remove();
+            PlayFabServer.Grant(me, me.Inventory, "FRIEND-1000");
             return new JObject();
         }
     }
