@@ -600,13 +600,13 @@ namespace ZalviDor.BattleCore
 				Raise("evt_ragearts_end", p.no, EV_BATTLE);
 		}
 
-		/// <summary>Next card of the deck in turn (cards with id 0 are skipped); null if none.</summary>
+		/// <summary>Next card of the deck in turn, each dealt once (cards with id 0 are skipped); null once it is spent.</summary>
 		static Slot NextCard(Player p)
 		{
 			EngineEvent.DeckCardInfo[] deck = p.arg.card_info ?? new EngineEvent.DeckCardInfo[0];
-			for (int n = 0; n < deck.Length; n++)
+			while (p.next_deck < deck.Length)
 			{
-				EngineEvent.DeckCardInfo c = deck[p.next_deck++ % deck.Length];
+				EngineEvent.DeckCardInfo c = deck[p.next_deck++];
 				if (c.card_id != 0)
 					return NewSlot(c);
 			}
