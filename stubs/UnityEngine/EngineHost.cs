@@ -59,6 +59,7 @@ namespace UnityEngine
             var next = s_nextFrame.ToArray();
             s_nextFrame.Clear();
             foreach (var a in next) Guard(a);
+            Input.NextFrame();
 
             var behaviours = s_behaviours.ToArray();
             foreach (var b in behaviours)
@@ -84,6 +85,8 @@ namespace UnityEngine
         internal static int s_inFlight;
         public static bool RealTime;
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
+        // A finger down at a pixel (y from the bottom) from the next frame, held that many frames, then lifted.
+        public static void Touch(float x, float y, int frames) => Input.AddFinger(new Vector2(x, y), frames);
         public static bool RunUntil(Func<bool> cond, int maxFrames)
         {
             for (int i = 0; i < maxFrames; i++)

@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine: Input (no input device: no keys down, no touches).
+// Stand-in for the Unity engine: Input (no keys down; the touches are the host's fingers, EngineHost.Touch).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -26,8 +28,36 @@ namespace UnityEngine
 
     public static partial class Input
     {
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new System.ArgumentException("Index out of bounds.");
+        sealed class Finger { public int id, frames, shown; public Vector2 position; }
+
+        static readonly List<Finger> s_fingers = new List<Finger>();
+        static readonly List<Touch> s_touches = new List<Touch>();
+
+        static Input() { EngineHost.Resetting += () => { s_fingers.Clear(); s_touches.Clear(); }; }
+
+        public static int touchCount => s_touches.Count;
+        public static Touch GetTouch(int index) => index >= 0 && index < s_touches.Count ? s_touches[index] : throw new System.ArgumentException("Index out of bounds.");
+
+        // A finger put down from the next frame on, with the lowest free finger id.
+        internal static void AddFinger(Vector2 position, int frames)
+        {
+            int id = 0;
+            while (s_fingers.Exists(f => f.id == id)) id++;
+            s_fingers.Add(new Finger { id = id, frames = System.Math.Max(1, frames), position = position });
+        }
+
+        // At each frame's start: a finger is Began on its first frame, Stationary while held, Ended on the frame after.
+        internal static void NextFrame()
+        {
+            s_touches.Clear();
+            foreach (var f in s_fingers)
+            {
+                var phase = f.shown == 0 ? TouchPhase.Began : f.shown < f.frames ? TouchPhase.Stationary : TouchPhase.Ended;
+                s_touches.Add(new Touch { fingerId = f.id, position = f.position, phase = phase, tapCount = 1, deltaTime = Time.deltaTime });
+                f.shown++;
+            }
+            s_fingers.RemoveAll(f => f.shown > f.frames);
+        }
         public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 mousePosition => Vector3.zero;
         public static bool GetKey(KeyCode key) => false;
