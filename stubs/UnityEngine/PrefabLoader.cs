@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
@@ -11,6 +12,8 @@ namespace UnityEngine
     {
         const int MaxPlaceholderDepth = 3;
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        // The fields a prefab sets to null itself: they keep their null.
+        static readonly ConditionalWeakTable<object, HashSet<string>> s_setNull = new ConditionalWeakTable<object, HashSet<string>>();
 
         internal static GameObject Build(string json, string path, Action<GameObject> register)
         {
@@ -93,7 +96,12 @@ namespace UnityEngine
                 var f = FindField(target.GetType(), prop.Name);
                 try
                 {
-                    if (f != null) { f.SetValue(target, Convert(prop.Value, f.FieldType, root, path)); continue; }
+                    if (f != null)
+                    {
+                        f.SetValue(target, Convert(prop.Value, f.FieldType, root, path));
+                        if (prop.Value.Type == JTokenType.Null) s_setNull.GetOrCreateValue(target).Add(f.Name);
+                        continue;
+                    }
                     var p = FindProperty(target.GetType(), prop.Name);
                     if (p != null) { p.SetValue(target, Convert(prop.Value, p.PropertyType, root, path)); continue; }
                     Debug.LogWarning("Prefab " + path + ": " + target.GetType().Name + " has no field " + prop.Name);
@@ -174,6 +182,7 @@ namespace UnityEngine
             {
                 var value = f.GetValue(target);
                 Type ft = f.FieldType;
+                if (value == null && s_setNull.TryGetValue(target, out var setNull) && setNull.Contains(f.Name)) continue;
                 if (value != null)
                 {
                     if (SerializedData.IsPlainSerializable(ft) && !ft.IsValueType && depth < MaxPlaceholderDepth)
