@@ -4,16 +4,22 @@
 //   frames N                     runs N frames
 //   click PATH                   a Button's onClick (PATH as GameObject.Find takes it)
 //   call PATH Type.Method [arg]  what an event wired in the engine's inspector does
-//   tree                         prints the active hierarchy with its texts (the screen)
+//   touch X Y N                  a finger down at pixel X,Y (y from the bottom) from the next frame, held N frames, then lifted
+//   drag PATH TARGET             the object at PATH picked up, moved over TARGET and dropped there
+//   tree                         prints the active hierarchy with its texts and values (the screen)
 //   quit
+// A PATH with spaces is written in double quotes.
 // Arguments: [SETTINGS.json] [--no-backend]
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 static class Program
@@ -52,7 +58,7 @@ static class Program
             var line = Console.ReadLine();
             if (line == null) break;
             try { if (!Command(line.Trim())) break; }
-            catch (Exception e) { Console.WriteLine("! " + e.Message); }
+            catch (Exception e) { Console.WriteLine("! " + Describe(e)); }
         }
         if (backend) GameBackend.GameBackendServer.Stop();
         return 0;
@@ -67,7 +73,8 @@ static class Program
 
     static bool Command(string line)
     {
-        var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        // Words split at spaces; a part in double quotes keeps its spaces.
+        var words = Regex.Matches(line, "(?:\"[^\"]*\"|[^\\s\"])+").Select(m => m.Value.Replace("\"", "")).ToArray();
         if (words.Length == 0) return true;
         switch (words[0])
         {
@@ -81,6 +88,12 @@ static class Program
                 break;
             case "call":
                 Call(Find(words[1]), words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+                break;
+            case "touch":
+                EngineHost.Touch(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), int.Parse(words[3]));
+                break;
+            case "drag":
+                EngineHost.Drag(Find(words[1]), Find(words[2]));
                 break;
             case "tree":
                 foreach (var root in EngineHost.RootObjects.ToList()) Print(root.transform, 0);
@@ -110,11 +123,28 @@ static class Program
         method.Invoke(component, parameters);
     }
 
+    // The exception a call threw inside the game: its type, message and the game's frame where it was thrown.
+    static string Describe(Exception e)
+    {
+        while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+        var frame = new System.Diagnostics.StackTrace(e, true).GetFrames().FirstOrDefault(f => f.GetMethod()?.DeclaringType?.Assembly.GetName().Name == "Game");
+        var method = frame?.GetMethod();
+        return e.GetType().Name + ": " + e.Message + (method == null ? "" : " at " + method.DeclaringType.FullName + "." + method.Name
+            + (frame.GetFileName() == null ? "" : " (" + Path.GetFileName(frame.GetFileName()) + ":" + frame.GetFileLineNumber() + ")"));
+    }
+
     static void Print(Transform t, int depth)
     {
         if (!t.gameObject.activeSelf || (t.gameObject.hideFlags & HideFlags.HideInHierarchy) != 0) return;
         var text = t.GetComponent<Text>();
-        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : ""));
+        var input = t.GetComponent<InputField>();
+        var slider = t.GetComponent<Slider>();
+        var image = t.GetComponent<Image>();
+        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : "")
+            + (input != null ? " [input \"" + input.text + "\"]" : "")
+            + (slider != null ? " [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]" : "")
+            + (image != null && image.type == Image.Type.Filled ? " [fill " + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture) + "]" : "")
+            + (image != null && image.sprite != null ? " [sprite " + image.sprite.name + "]" : ""));
         for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), depth + 1);
     }
 }
