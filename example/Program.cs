@@ -6,6 +6,7 @@
 //   call PATH Type.Method [arg]  what an event wired in the engine's inspector does
 //   touch X Y N                  a finger down at pixel X,Y (y from the bottom) from the next frame, held N frames, then lifted
 //   drag PATH TARGET             the object at PATH picked up, moved over TARGET and dropped there
+//   set PATH VALUE               a Slider dragged to VALUE, or VALUE typed into an InputField
 //   tree                         prints the active hierarchy with its texts and values (the screen)
 //   quit
 // A PATH with spaces is written in double quotes.
@@ -34,6 +35,10 @@ static class Program
         EngineHost.RealTime = true;
         if (settings["persistentDataPath"] != null)
             EngineHost.PersistentDataPath = Path.GetFullPath((string)settings["persistentDataPath"]);
+        // The servers' own folder: every device (persistent data folder) reaches the same servers.
+        PlayFab.Internal.PlayFabServer.DataPath = Path.GetFullPath((string)settings["serverDataPath"] ?? "ServerData");
+        // "developmentBuild": the engine's Development Build option (Debug.isDebugBuild).
+        Debug.isDebugBuild = (bool?)settings["developmentBuild"] ?? false;
 
         // The engine loads the game's scripts before the first scene.
         Assembly.Load("Game");
@@ -68,6 +73,8 @@ static class Program
     {
         var prefab = Resources.Load<GameObject>((string)settings["boot"]);
         if (prefab == null) { Console.WriteLine("! no boot object at " + settings["boot"]); return; }
+        // "debugStartup": the boot object's DebugStartup, ticked in the engine's inspector.
+        prefab.GetComponent<Jalrivia.GameSystem.Startup.SystemStartupController>().DebugStartup = (bool?)settings["debugStartup"] ?? false;
         UnityEngine.Object.Instantiate(prefab).name = prefab.name;
     }
 
@@ -94,6 +101,9 @@ static class Program
                 break;
             case "drag":
                 EngineHost.Drag(Find(words[1]), Find(words[2]));
+                break;
+            case "set":
+                Set(Find(words[1]), string.Join(" ", words.Skip(2)));
                 break;
             case "tree":
                 foreach (var root in EngineHost.RootObjects.ToList()) Print(root.transform, 0);
@@ -133,6 +143,17 @@ static class Program
             + (frame.GetFileName() == null ? "" : " (" + Path.GetFileName(frame.GetFileName()) + ":" + frame.GetFileLineNumber() + ")"));
     }
 
+    // The user drags a slider, or taps a text field, types and leaves it.
+    static void Set(GameObject target, string value)
+    {
+        var slider = target.GetComponent<Slider>();
+        if (slider != null) { slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); return; }
+        var field = target.GetComponent<InputField>();
+        field.ActivateInputField();
+        field.text = value;
+        field.DeactivateInputField();
+    }
+
     static void Print(Transform t, int depth)
     {
         if (!t.gameObject.activeSelf || (t.gameObject.hideFlags & HideFlags.HideInHierarchy) != 0) return;
@@ -142,7 +163,7 @@ static class Program
         var image = t.GetComponent<Image>();
         Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : "")
             + (input != null ? " [input \"" + input.text + "\"]" : "")
-            + (slider != null ? " [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]" : "")
+            + (slider != null ? " [" + slider.value.ToString(CultureInfo.InvariantCulture) + "]" : "")
             + (image != null && image.type == Image.Type.Filled ? " [fill " + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture) + "]" : "")
             + (image != null && image.sprite != null ? " [sprite " + image.sprite.name + "]" : ""));
         for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), depth + 1);

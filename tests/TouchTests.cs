@@ -37,11 +37,9 @@ public class TouchTests
 			GameStart.WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
 			GameStart.Click(GameStart.WaitFor(Panels + Story + "SelectFighterView/FightButton", 5));
 			var binding = BindingService.Instance;
-			Assert.True(EngineHost.RunUntil(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10 * 60));
+			Assert.True(GameStart.Until(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10));
 
-			// No server answers during the fight: its frames run without real time. One finger
-			// holds the guard; the other taps the special and the hand's cards in turn.
-			EngineHost.RealTime = false;
+			// One finger holds the guard; the other taps the special and the hand's cards in turn.
 			var view = ViewManager.Instance.GetPanel("pBattleUI").GetComponent<BattleUIView>();
 			var rivalLife = view.Battle.Player_2p.transform.Find("LifeGauge/BaseImage").GetComponent<Image>();
 			EngineHost.Touch(320, 400, 100 * 60);
@@ -55,13 +53,11 @@ public class TouchTests
 			Assert.Equal(BattleResults.ResultType.Win, binding.Results.TypeOfResult);
 			Assert.Equal(0f, rivalLife.fillAmount);
 
-			EngineHost.RealTime = true;
 			var results = GameStart.WaitFor(Panels + "pMatchResults", 10);
-			Assert.True(EngineHost.RunUntil(() => GameStart.Texts(results).Contains("YOU WIN!"), 20 * 60));
+			Assert.True(GameStart.Until(() => GameStart.Texts(results).Contains("YOU WIN!"), 20));
 		}
 		finally
 		{
-			EngineHost.RealTime = true;
 			GameBackend.GameBackendServer.Stop();
 		}
 	}
