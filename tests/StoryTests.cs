@@ -17,10 +17,12 @@ using Jalrivia.Shared.Threading;
 using Jalrivia.Shared.Utilities;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using ZalviDor.BattleCore;
 using ZalviDor.GameSystem.FighterCloning;
 using ZalviDor.Common;
+using ZalviDor.ElbeTo;
 
 /// <summary>
 /// The story's fights settled through the game's own FightingService and StoryService against the
@@ -199,5 +201,72 @@ public class StoryTests : IDisposable
 		var locked = Server("getAttackers")["modes"]["0"]["playerTeam"]["attackers"][0]["characterInfo"]["health"];
 		Assert.Equal(0, (int)locked["hp"]);
 		Assert.True((bool)locked["isKnockedOut"]);
+	}
+
+	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
+	const string StoryView = Panels + "pMap/StoryParent/StoryView(Clone)/";
+
+	// The screen's pixels (1280x720, y from the bottom) of the fight's touch areas: the special,
+	// then the hand's three cards, each after a special.
+	static readonly float[][] SpecialAndCards = { new[] { 640f, 80f }, new[] { 983f, 70f }, new[] { 640f, 80f },
+		new[] { 1102f, 70f }, new[] { 640f, 80f }, new[] { 1221f, 70f } };
+
+	static bool Shown(string path) { var o = GameObject.Find(path); return o != null && o.activeInHierarchy; }
+
+	[Fact]
+	public void AStoryNodeWonByTouchesPastTheHandsNineCardsThroughAPauseShowsDoneOnTheMapAndPaysItsCoins()
+	{
+		GameStart.Boot(GameStart.NewDevice());
+		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
+		GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+		foreach (var path in new[] { Panels + "pNavigation/MapButton", Panels + "pMap/StoryButton",
+			StoryView + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
+			StoryView + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
+			StoryView + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+			StoryView + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+			StoryView + "SelectTeamView/BeginChapterButton" })
+		{
+			GameStart.Click(GameStart.WaitFor(path, 15));
+		}
+		GameStart.WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
+		GameStart.Click(GameStart.WaitFor(StoryView + "SelectFighterView/FightButton", 5));
+		var binding = BindingService.Instance;
+		Assert.True(GameStart.Until(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10));
+		EngineHost.RealTime = false;
+
+		// Paused, the fight stands still; resumed, it goes on.
+		string battle = Panels + "pBattleUI/Battle(Clone)/";
+		GameStart.Click(GameStart.WaitFor(battle + "PauseButton", 5));
+		Assert.True(binding.Context.PauseInGame);
+		float time = GameInfoInterface.GetBattleTime();
+		EngineHost.Frames(300);
+		Assert.Equal(time, GameInfoInterface.GetBattleTime());
+		GameStart.Click(GameStart.WaitFor(battle + "PauseMenu/ResumeButton", 5));
+		Assert.False(Shown(battle + "PauseMenu"));
+		EngineHost.Frames(120);
+		Assert.True(GameInfoInterface.GetBattleTime() < time);
+
+		// One finger holds the guard, the other taps the special and the hand's cards in turn,
+		// far more than the nine cards a hand can be dealt: the fight still reaches its result.
+		EngineHost.Touch(320, 400, 100 * 60);
+		int cardTaps = 0;
+		for (int i = 0; i < 550 && binding.Results == null; i++)
+		{
+			var at = SpecialAndCards[i % SpecialAndCards.Length];
+			EngineHost.Touch(at[0], at[1], 1);
+			if (at[0] > 900) cardTaps++;
+			EngineHost.Frames(11);
+		}
+		Assert.True(cardTaps > 9);
+		Assert.Equal(BattleResults.ResultType.Win, binding.Results.TypeOfResult);
+		var results = GameStart.WaitFor(Panels + "pMatchResults", 10);
+		Assert.True(GameStart.Until(() => GameStart.Texts(results).Contains("YOU WIN!") && GameStart.Texts(results).Contains("X50"), 20));
+
+		// Back on the map the node is done and the boss's node is open; the coins show on the bar.
+		GameStart.Click(GameStart.WaitFor(Panels + "pMatchResults/NextButton", 5));
+		string nodes = "ThirdDPrefab(Clone)/NodeParent/";
+		Assert.True(GameStart.Until(() => Shown(nodes + "ChapterNode(Clone)_0/CompleteBase") && Shown(nodes + "ChapterNode(Clone)_1/ActiveBase"), 10));
+		var coins = GameObject.Find(Panels + "pAccountInfo/SoftCurrencyText").GetComponent<Text>();
+		Assert.True(GameStart.Until(() => coins.text == "1050", 10));
 	}
 }
