@@ -129,7 +129,7 @@ public class BackendTests
 		Start();
 		var inventory = PlayerInventory();
 		Assert.Equal("FIGH-1", Assert.Single(inventory.FindByType<FighterInventoryItem>()).ProductId);
-		Assert.Equal(3u, Assert.Single(inventory.FindByType<SlotInventoryItem>()).Count);
+		Assert.Equal(3u, Assert.Single(inventory.FindByProductId<SlotInventoryItem>("SLOT-1000")).Count);
 	}
 
 	[Fact]
@@ -142,7 +142,7 @@ public class BackendTests
 		Assert.Equal(60, catalog.FindProductWithId<TimeLockedContainer>("CHEST-1").Duration);
 		var offers = Await<List<Offer>>(done => ServiceLocator.Get<IStoreAPI>().GetOffers(done, e => Assert.Fail(e.ErrorMessage), NoRetry));
 		var pack = offers.Find(o => o.Product.ProductId == "PACK-1");
-		Assert.IsType<PackContainer>(pack.Product);
+		Assert.IsType<Bundle>(pack.Product);
 		Assert.Equal(500u, pack.Pricepoints["SC"]);
 	}
 

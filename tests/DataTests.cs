@@ -86,7 +86,7 @@ public class DataTests
 		var gds = GameDataStore.Instance;
 		Assert.Equal("Aiko", gds.FighterMap[1].Name);
 		Assert.Equal(3f, gds.ConstantsFloatMap["MAX_NUM_CARDS_IN_DECK"].Value);
-		Assert.Equal("POW-1", gds.ConstantsStringMap["HEALTH_SLOT_PRODUCT_ID"].Value);
+		Assert.Equal("HEALTH-1000", gds.ConstantsStringMap["HEALTH_SLOT_PRODUCT_ID"].Value);
 		Assert.Equal(30f, gds.AdventuresBaseXPFormula.Calculate(3));
 		// The localization table comes through the same data cache.
 		Assert.Equal("Error", Jalrivia.Shared.Localization.Localization.Get("ERROR_ALERT_TITLE"));

@@ -8,9 +8,10 @@ using UnityEngine;
 
 namespace NodeCanvas.Framework
 {
-	// What runs tasks (a graph such as an FSM).
+	// What runs tasks (a graph such as an FSM) for its agent, the component that owns it.
 	public interface ITaskSystem
 	{
+		Component agent { get; }
 		IBlackboard blackboard { get; }
 	}
 
@@ -24,13 +25,29 @@ namespace NodeCanvas.Framework
 		public string name;
 		public abstract Type varType { get; }
 		public abstract object objectValue { get; set; }
+		internal abstract void BindProperty(PropertyInfo property, Component target);
 	}
 
+	// A variable bound to a component's property reads and writes that property.
 	public partial class Variable<T> : Variable
 	{
-		public T value;
+		private T localValue;
+		private Func<T> getter;
+		private Action<T> setter;
+
+		public T value
+		{
+			get { return getter != null ? getter() : localValue; }
+			set { if (setter != null) setter(value); else localValue = value; }
+		}
 		public override Type varType { get { return typeof(T); } }
 		public override object objectValue { get { return value; } set { this.value = (T)value; } }
+
+		internal override void BindProperty(PropertyInfo property, Component target)
+		{
+			getter = () => (T)property.GetValue(target);
+			setter = v => property.SetValue(target, v);
+		}
 	}
 
 	// A task field that reads and writes a blackboard variable when it names one, else its own value.
@@ -67,6 +84,7 @@ namespace NodeCanvas.Framework
 	public abstract partial class Task
 	{
 		public ITaskSystem ownerSystem { get; private set; }
+		public Component agent { get { return ownerSystem != null ? ownerSystem.agent : null; } }
 		public IBlackboard blackboard { get; private set; }
 		public IBlackboard ownerBlackboard { get { return blackboard; } }
 
@@ -158,6 +176,7 @@ namespace NodeCanvas.Framework
 	}
 
 	// Variables by name, in the order they were added; serializedVariables is the JSON object ({"name": value}) it starts with.
+	// A value {"_propertyPath": "Namespace.Type.Property"} binds the variable to that property of the component beside the blackboard.
 	public partial class Blackboard : MonoBehaviour, IBlackboard
 	{
 		[SerializeField]
@@ -222,6 +241,14 @@ namespace NodeCanvas.Framework
 		{
 			foreach (var p in JObject.Parse(json).Properties())
 			{
+				var path = p.Value is JObject bound ? (string)bound["_propertyPath"] : null;
+				if (path != null)
+				{
+					var component = GetComponent(EngineHost.FindType(path.Substring(0, path.LastIndexOf('.'))));
+					var property = component.GetType().GetProperty(path.Substring(path.LastIndexOf('.') + 1));
+					(Find(p.Name) ?? Add(p.Name, property.PropertyType)).BindProperty(property, component);
+					continue;
+				}
 				var v = Find(p.Name) ?? Add(p.Name, TypeOf(p.Value));
 				v.objectValue = p.Value.Type == JTokenType.Null ? null : p.Value.ToObject(v.varType);
 			}

@@ -29,6 +29,7 @@ namespace NodeCanvas.StateMachines
 	public partial class FSM : ITaskSystem
 	{
 		public List<FSMState> states = new List<FSMState>();
+		public Component agent { get; set; }
 		public IBlackboard blackboard { get; set; }
 		public FSMState currentState { get; private set; }
 		public string currentStateName { get { return currentState != null ? currentState.name : null; } }
@@ -114,6 +115,7 @@ namespace NodeCanvas.StateMachines
 		public void StartBehaviour()
 		{
 			if (graph.states.Count == 0 && serializedGraph != null) graph.Deserialize(serializedGraph.text);
+			graph.agent = this;
 			graph.blackboard = GetComponent<Blackboard>();
 			graph.StartGraph();
 		}

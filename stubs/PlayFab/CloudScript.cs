@@ -266,7 +266,7 @@ namespace PlayFab.Internal
             return Process(me, Grants(granted));
         }
 
-        /// <summary>{ItemInstanceId, CharacterId (owner), TargetCharacterId, Mode, Count}: a timed power-up starts its boost on the target.</summary>
+        /// <summary>{ItemInstanceId, CharacterId (owner), TargetCharacterId, Mode, Count}: a timed power-up starts its boost on the target, a healing one heals it.</summary>
         private static JToken ConsumeItem(Account me, JToken p)
         {
             var inventory = PlayFabServer.InventoryOf(me, (string)p["CharacterId"]);
@@ -275,6 +275,7 @@ namespace PlayFab.Internal
             if (target != null && item.ItemClass == "TimedPowerup")
                 target.Info["boosts"][item.ItemId] = new JObject { ["timeStamp"] = (long)PlayFabServer.NowMs() };
             int left = PlayFabServer.Consume(inventory, item, (int?)p["Count"] ?? 1);
+            if (target != null) Heal(target, item.ItemId, (int?)p["Count"] ?? 1);
             return new JObject { ["success"] = true, ["remainingUses"] = left, ["timeStamp"] = (long)PlayFabServer.NowMs() };
         }
 
@@ -312,13 +313,13 @@ namespace PlayFab.Internal
             return Grants(PlayFabServer.Grant(me, me.Inventory, (string)p["productId"]));
         }
 
-        /// <summary>{chestId} -> {UnlockProductId}: the catalog's key item for the chest, or an Error.</summary>
+        /// <summary>{chestId} -> {UnlockProductId}: the product that opens the chest for the time left on it, or an Error.</summary>
         private static JToken GetUnlockKey(Account me, JToken p)
         {
             var chest = PlayFabServer.Find(me.Inventory, (string)p["chestId"]);
             var container = PlayFabServer.Item(chest.ItemId).Container;
             if (container == null || string.IsNullOrEmpty(container.KeyItemId)) return new JObject { ["Error"] = chest.ItemId + " needs no key" };
-            return new JObject { ["UnlockProductId"] = container.KeyItemId };
+            return new JObject { ["UnlockProductId"] = UnlockProduct(chest) ?? container.KeyItemId };
         }
 
         /// <summary>{fighterInstanceId, wazaProductId}: pays the card's "CC" catalog price and puts the card in the fighter's inventory.</summary>

@@ -362,7 +362,7 @@ namespace PlayFab.Internal
             ItemInstance key = null;
             if (!string.IsNullOrEmpty(info.KeyItemId))
             {
-                key = me.Inventory.FirstOrDefault(i => i.ItemId == info.KeyItemId && (keyInstanceId == null || i.ItemInstanceId == keyInstanceId));
+                key = me.Inventory.FirstOrDefault(i => (i.ItemId == info.KeyItemId || i.ItemId == CloudScript.UnlockProduct(container)) && (keyInstanceId == null || i.ItemInstanceId == keyInstanceId));
                 if (key == null) throw new ServerException(PlayFabErrorCode.KeyNotOwned, "Opening " + container.ItemId + " needs the key " + info.KeyItemId);
                 Consume(me.Inventory, key, 1);
             }

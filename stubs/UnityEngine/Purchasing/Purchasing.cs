@@ -49,7 +49,7 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
 	}
 
-	// The store knows no prices or texts: empty strings and zero.
+	// The store knows no texts: empty strings; its price is the title's (see UnityPurchasing.Priced).
 	public partial class ProductMetadata
 	{
 		public string localizedPriceString { get; internal set; } = "";
@@ -117,8 +117,22 @@ namespace UnityEngine.Purchasing
 				listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
 				return;
 			}
-			var store = new Store(listener, builder.products.ConvertAll(d => new Product(d)));
+			var store = new Store(listener, builder.products.ConvertAll(d => Priced(new Product(d))));
 			listener.OnInitialized(store, store);
+		}
+
+		// The price the app store sells a product at: its real-money ("RM") price in the backend's catalog, in US cents.
+		private static Product Priced(Product product)
+		{
+			var item = PlayFab.Internal.PlayFabServer.Catalog.Find(i => i.ItemId == product.definition.id);
+			uint cents;
+			if (item != null && item.VirtualCurrencyPrices != null && item.VirtualCurrencyPrices.TryGetValue("RM", out cents))
+			{
+				product.metadata.localizedPrice = cents / 100m;
+				product.metadata.isoCurrencyCode = "USD";
+				product.metadata.localizedPriceString = "$" + product.metadata.localizedPrice.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+			}
+			return product;
 		}
 
 		private class Store : IStoreController, IExtensionProvider

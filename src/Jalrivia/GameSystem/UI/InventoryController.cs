@@ -106,6 +106,7 @@ namespace Jalrivia.GameSystem.UI
 
             Singleton<ViewManager>.Instance.ShowPanel("pNavigation");
             Singleton<ViewManager>.Instance.ShowPanel("pAccountInfo");
+            Model.PlayerInfoLoaded = Model.PlayerInfo.PlayerDataInitializationComplete.Value;
             // Grids are repopulated first. The container tab is activated from the completion
             // callback.
             View.RefreshGrids(Model.PlayerInfo, () => {
@@ -135,10 +136,9 @@ namespace Jalrivia.GameSystem.UI
         {
             ContainerView container = obj as ContainerView;
 
-            // A successful unlock needs no handling here. A failure shows a try-again-later
-            // dialog.
+            // A successful unlock lists what is left. A failure shows a try-again-later dialog.
             FightingService.Instance.UnlockTimedChest(container.Container.ContainerInventoryItem,
-                () => { /* Success */ },
+                RepopulateActiveGrid,
                 (error) => { DialogModel.ShowTryAgainLaterDialog(error); });
             
         }
