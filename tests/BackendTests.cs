@@ -23,7 +23,7 @@ using Xunit;
 
 public class BackendTests
 {
-	internal static void Fresh()
+	static void Fresh()
 	{
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "backend-" + Path.GetRandomFileName());
@@ -37,7 +37,7 @@ public class BackendTests
 	// The backend as the boot chain joins it ("Init Backend"): PlayfabService initialised with
 	// the title's configuration, then the account check. The same persistent folder is a second
 	// start of the same device.
-	internal static void Start()
+	static void Start()
 	{
 		EngineHost.Reset();
 		ServiceLocator.Clear();
