@@ -45,15 +45,15 @@ public class HealAndPackOpeningTests
 		ConsumableView potion = null;
 		Assert.True(GameStart.Until(() => (potion = heal.HealthItemGrid.GridItems.FirstOrDefault()) != null, 5));
 		Assert.Equal("Potion", potion.ItemName.text);
-		Assert.Equal("30", potion.PurchasePrice.text);
+		Assert.Equal("15", potion.PurchasePrice.text);
 		try
 		{
-			// Buy: the refill fills the three health slots, for 30 gems each.
+			// Buy: the refill fills the three health slots, for 15 gems each.
 			uint gems = UserAccountService.Instance.Wallet.HardCurrency;
 			GameStart.Click(potion.transform.Find("BuyButton").gameObject);
 			GameStart.Click(GameStart.WaitFor(Panels + "pPurchaseItemDialog/HardCurrencyButton", 5));
 			Assert.True(GameStart.Until(() => potion.ItemCount.text == "3/3", 20));
-			Assert.Equal(gems - 90, UserAccountService.Instance.Wallet.HardCurrency);
+			Assert.Equal(gems - 45, UserAccountService.Instance.Wallet.HardCurrency);
 
 			// Two potions, +600 HP, capped at the max of 1000, as the server keeps it.
 			GameStart.Click(potion.transform.Find("AddButton").gameObject);
