@@ -13,26 +13,61 @@ namespace GameBackend
 {
     /// <summary>
     /// Answers the client paths with the envelope {"response": ..., "auxiliar": null}, from its
-    /// own state kept while it runs: the sessions made at login, the players seen, their
-    /// achievements and uploaded fighter AIs. Login takes the backend service's session ticket
+    /// state: the players seen, their achievement records, statistics and uploaded fighter AIs,
+    /// kept in the server's folder (the backend service's, PlayFabServer.DataPath) as
+    /// gamebackend-state.json and read again whenever another program has written it; the
+    /// sessions made at login live while it runs. Login takes the backend service's session ticket
     /// ("&lt;player id&gt;-..."); every other path needs the session key in x-tfsesskey (401 without).
     /// A bad request answers 400.
     /// </summary>
-    public static class GameBackendServer
+    public static partial class GameBackendServer
     {
         private class Player
         {
             public string Id;
             public Dictionary<string, JObject> Achievements = new Dictionary<string, JObject>();
             public Dictionary<string, string> FighterAI = new Dictionary<string, string>();
+            /// <summary>Statistic name -> value, and a fighter item's wins, kept from fight results.</summary>
+            public Dictionary<string, int> Statistics = new Dictionary<string, int>();
+            public Dictionary<string, int> FighterWins = new Dictionary<string, int>();
         }
 
         private static HttpListener listener;
-        private static readonly object gate = new object();
+        // One lock with the backend service's stand-in, whose state this server's answers change too.
+        private static readonly object gate = PlayFab.Internal.PlayFabServer.Gate;
         private static readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
-        private static readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
+        private static Dictionary<string, Player> state;
+        private static string statePath;
+        private static DateTime stateStamp;
 
-        /// <summary>Starts listening on http://127.0.0.1:port/ (no-op while running).</summary>
+        /// <summary>The players, as the server's folder holds them now.</summary>
+        private static Dictionary<string, Player> players
+        {
+            get
+            {
+                string path = Path.Combine(PlayFab.Internal.PlayFabServer.DataPath ?? Path.Combine(Directory.GetCurrentDirectory(), "ServerData"), "gamebackend-state.json");
+                var stamp = File.Exists(path) ? File.GetLastWriteTimeUtc(path) : DateTime.MinValue;
+                if (path != statePath || stamp != stateStamp || state == null)
+                {
+                    statePath = path;
+                    stateStamp = stamp;
+                    state = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, Player>>(File.ReadAllText(path)) : new Dictionary<string, Player>();
+                }
+                return state;
+            }
+        }
+
+        private static void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(statePath));
+            File.WriteAllText(statePath, JsonConvert.SerializeObject(state, Formatting.Indented));
+            stateStamp = File.GetLastWriteTimeUtc(statePath);
+        }
+
+        /// <summary>
+        /// Starts listening on http://127.0.0.1:port/ (no-op while running). Where another program
+        /// serves the port already, that server answers: this one stays stopped.
+        /// </summary>
         public static void Start(int port)
         {
             lock (gate)
@@ -40,13 +75,19 @@ namespace GameBackend
                 if (listener != null) return;
                 listener = new HttpListener();
                 listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
+                try { listener.Start(); }
+                catch (HttpListenerException)
+                {
+                    Console.WriteLine("[GameBackend] port " + port + " is taken: the server running there answers");
+                    listener = null;
+                    return;
+                }
                 var running = listener;
                 new Thread(() => Serve(running)) { IsBackground = true, Name = "GameBackendServer" }.Start();
             }
         }
 
-        /// <summary>Stops listening and forgets its state.</summary>
+        /// <summary>Stops listening and forgets its sessions; the state stays in the server's folder.</summary>
         public static void Stop()
         {
             lock (gate)
@@ -55,7 +96,7 @@ namespace GameBackend
                 listener.Close();
                 listener = null;
                 sessions.Clear();
-                players.Clear();
+                state = null;
             }
         }
 
@@ -101,10 +142,11 @@ namespace GameBackend
                 return new JObject { ["achievements"] = new JArray(me.Achievements.Values) };
             if (method == "POST" && path == "/client/achievements/claim") return Claim(me, (string)data["metadata_id"]);
             if (method == "POST" && path.StartsWith("/client/leaderboards/"))
-                return Leaderboard(me, path.Substring("/client/leaderboards/".Length), (int?)data["start_position"] ?? 0, (int?)data["max_results_count"] ?? 10);
+                return Leaderboard(me, path.Substring("/client/leaderboards/".Length), (string)data["statistic_name"], (int?)data["start_position"] ?? 0, (int?)data["max_results_count"] ?? 10);
             if (method == "POST" && path == "/client/player_ai/upload")
             {
                 me.FighterAI[Key((string)data["fighter_id"], (string)data["ai_version"])] = (string)data["fighter_ai"];
+                Save();
                 return new JObject();
             }
             if (method == "POST" && path == "/client/player_ai/download")
@@ -125,34 +167,14 @@ namespace GameBackend
             int dash = ticket == null ? -1 : ticket.IndexOf('-');
             if (dash <= 0) throw new HttpError(400, "Invalid session ticket");
             string id = ticket.Substring(0, dash);
-            if (!players.ContainsKey(id)) players[id] = new Player { Id = id };
+            if (!players.ContainsKey(id))
+            {
+                players[id] = new Player { Id = id };
+                Save();
+            }
             string key = Guid.NewGuid().ToString("N");
             sessions[key] = id;
             return new JObject { ["session_key"] = key };
-        }
-
-        /// <summary>Only a completed, unclaimed achievement (status 1) can be claimed; it grants nothing here.</summary>
-        private static JToken Claim(Player me, string metadataId)
-        {
-            JObject achievement;
-            if (metadataId == null || !me.Achievements.TryGetValue(metadataId, out achievement) || (int)achievement["status"] != 1)
-                throw new HttpError(400, "Achievement not claimable: " + metadataId);
-            achievement["status"] = 2;
-            return new JObject { ["post_purchase_result"] = new JArray() };
-        }
-
-        /// <summary>
-        /// The players seen, ranked (no statistics are posted here, so all stand at 0): "global"
-        /// from start_position, "around" centred on the caller, "friend" only the caller.
-        /// </summary>
-        private static JToken Leaderboard(Player me, string scope, int start, int count)
-        {
-            var ranked = players.Values.ToList();
-            if (scope == "friend") ranked = new List<Player> { me };
-            else if (scope == "around") start = Math.Max(0, ranked.IndexOf(me) - count / 2);
-            else if (scope != "global") throw new HttpError(404, "No leaderboard scope " + scope);
-            var entries = ranked.Select((p, i) => new JObject { ["PlayFabId"] = p.Id, ["StatValue"] = 0, ["Position"] = i, ["DisplayName"] = p.Id, ["BestFighter"] = null });
-            return new JObject { ["Leaderboard"] = new JArray(entries.Skip(start).Take(count)), ["NextReset"] = DateTime.UtcNow.Date.AddDays(1) };
         }
     }
 }

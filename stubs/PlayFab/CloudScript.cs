@@ -43,7 +43,7 @@ namespace PlayFab.Internal
             { "clearCurrency", (me, p) => { foreach (var code in me.Currency.Keys.ToList()) me.Currency[code] = 0; return new JObject(); } },
             // ---- fighters: health, levels, masteries
             { "arbitrateAttacker", ArbitrateAttacker },
-            { "arbitrateRoundNoPost", ArbitrateRound },
+            { "arbitrateRoundNoPost", (me, p) => RecordFight(me, p, ArbitrateRound) },
             { "unlockFighterLevel", UnlockFighterLevel },
             { "getMasteries", (me, p) => Masteries(PlayFabServer.CharacterOf(me, (string)p["characterId"])) },
             { "grantMastery", GrantMastery },
@@ -72,6 +72,7 @@ namespace PlayFab.Internal
             { "getFeaturedStores", (me, p) => PlayFabServer.TitleData["FeaturedStores"] ?? JObject.Parse("{\"activeFeaturedStores\":[]}") },
             { "getInboxMsgs", (me, p) => Inbox(me).DeepClone() },
             { "updateInboxMsgs", UpdateInbox },
+            { "claimInboxReward", ClaimInboxReward },
             { "getFriendsList", (me, p) => new JArray(Friends(me).Select(id => PlayFabServer.State.Accounts[(string)id]).Where(a => a.Characters.Count > 0).Select(BackendFriend)) },
             { "getSuggestedFriendsList", (me, p) => new JArray(PlayFabServer.State.Accounts.Values.Where(a => a != me && a.Characters.Count > 0 && !Friends(me).Any(f => (string)f == a.PlayFabId)).Select(BackendFriend)) },
             { "addFriend", AddFriend },
@@ -94,9 +95,10 @@ namespace PlayFab.Internal
             {
                 var args = request.FunctionParameter == null ? new JObject() : JToken.FromObject(request.FunctionParameter);
                 var before = Holdings(me);
+                var progress = Progress(me);
                 var response = handler(me, args) ?? JValue.CreateNull();
                 PlayFabServer.Save();
-                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = Auxiliar(before, Holdings(me)) };
+                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = Auxiliar(before, Holdings(me), progress, Progress(me)) };
             }
             catch (Exception e)
             {
@@ -126,9 +128,11 @@ namespace PlayFab.Internal
         /// <summary>
         /// The side data of an answer: walletUpdate, each currency's change; inventoryUpdate, the
         /// whole new item list (JSON text) of each inventory that changed and that the device has
-        /// read (it only keeps those). Null when nothing changed.
+        /// read (it only keeps those); inboxMsgUpdate and achievementsUpdate (see Progress). Null
+        /// when nothing changed.
         /// </summary>
-        private static JToken Auxiliar(KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> before, KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> after)
+        private static JToken Auxiliar(KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> before, KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> after,
+            KeyValuePair<JObject, JObject> progressBefore, KeyValuePair<JObject, JObject> progressAfter)
         {
             var wallet = new JObject();
             foreach (var code in before.Key.Keys.Union(after.Key.Keys))
@@ -145,11 +149,11 @@ namespace PlayFab.Internal
                 if (PlayFabServer.InventoriesRead.Contains(pair.Key) && before.Value.TryGetValue(pair.Key, out old) && !JToken.DeepEquals(old, pair.Value))
                     inventory[pair.Key] = pair.Value.ToString(Newtonsoft.Json.Formatting.None);
             }
-            if (wallet.Count == 0 && inventory.Count == 0) return JValue.CreateNull();
             var auxiliar = new JObject();
             if (wallet.Count > 0) auxiliar["walletUpdate"] = wallet;
             if (inventory.Count > 0) auxiliar["inventoryUpdate"] = inventory;
-            return auxiliar;
+            AddProgress(auxiliar, progressBefore, progressAfter);
+            return auxiliar.Count > 0 ? auxiliar : JValue.CreateNull();
         }
 
         private static JObject Grant(string instanceId, string itemId, string itemClass)
@@ -187,7 +191,7 @@ namespace PlayFab.Internal
         }
 
         private static JObject Modes(Account me) { return Section(me, "attackers", "{}"); }
-        private static JObject Inbox(Account me) { return Section(me, "inbox", "{}"); }
+        private static JObject Inbox(Account me) { return me.Script["inbox"] as JObject ?? Section(me, "inbox", NewInbox()); }
 
         private static JObject Story(Account me)
         {

@@ -22,7 +22,7 @@ namespace PlayFab
             try
             {
                 // A copy, so the game never holds the service's own objects.
-                result = JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(work()));
+                lock (PlayFabServer.Gate) result = JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(work()));
             }
             catch (ServerException e)
             {

@@ -61,6 +61,8 @@ namespace PlayFab.Internal
         private static Dictionary<string, List<StoreItem>> stores;
         private static JObject titleData;
         private static readonly Random random = new Random();
+        /// <summary>Held while the state is worked on (the game's own backend stand-in answers from another thread).</summary>
+        public static readonly object Gate = new object();
 
         /// <summary>The server's folder; ServerData under the working folder unless the host names one.</summary>
         public static string DataPath;

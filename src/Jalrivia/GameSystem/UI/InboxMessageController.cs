@@ -41,6 +41,8 @@ namespace Jalrivia.GameSystem.UI
 			view.PreviousBtn.onClick.AddListener(OnPrevious);
 			view.DeleteBtn.onClick.AddListener(OnDelete);
 			view.ClaimBtn.onClick.AddListener(OnClaim);
+			// Shown again after the reward panel, which hides this one while a claim's grants show.
+			if (messageModel != null) RefreshView();
 
 			base.OnEnable();
 		}
@@ -156,8 +158,8 @@ namespace Jalrivia.GameSystem.UI
 
 		/// <summary>
 		/// Clicks are blocked while the claim is pending. On success the message is marked read,
-		/// which hides the reward area on refresh, and the change is uploaded. On error the message
-		/// stays unread.
+		/// which hides the reward area on refresh (at once, or when the reward panel gives this one
+		/// back), and the change is uploaded. On error the message stays unread.
 		/// </summary>
 		private void OnClaim()
 		{
@@ -169,7 +171,7 @@ namespace Jalrivia.GameSystem.UI
 					InboxService.Instance.ClaimMessageReward(messageModel.InstanceId, rewards =>
 					{
 						messageModel.MarkAsRead();
-						RefreshView();
+						if (isActiveAndEnabled) RefreshView();
 						refreshCompleted = true;
 						InboxService.Instance.UploadInboxUpdate();
 					}, error =>

@@ -173,7 +173,7 @@ namespace Jalrivia.GameSystem.UI
                     // A response that cannot be read still hides the load icon.
                     try
                     {
-                        GetLeaderboardOnSuccess(result.Content.Response.LeaderboardValue, scope, result.Content.Response.NextReset);
+                        GetLeaderboardOnSuccess(result.Content.Response.LeaderboardValue, maxResultCount == 1, result.Content.Response.NextReset);
                     }
                     catch(Exception e)
                     {
@@ -194,10 +194,10 @@ namespace Jalrivia.GameSystem.UI
         }
 
         /// <summary>
-        /// Around results fill the player's own row from the first entry. Every other scope
-        /// replaces the grid contents and resets the grid position to zero.
+        /// The one-result around request fills the player's own row from its entry. A table of any
+        /// scope replaces the grid contents and resets the grid position to zero.
         /// </summary>
-        private void GetLeaderboardOnSuccess(List<LeaderboardPlayer> playerList, LeaderboardScope scope, DateTime nextReset)
+        private void GetLeaderboardOnSuccess(List<LeaderboardPlayer> playerList, bool playerRow, DateTime nextReset)
         {
             var leaderboardList = new List<LeaderboardPlayerInfo>();
 
@@ -210,7 +210,7 @@ namespace Jalrivia.GameSystem.UI
                 
 
 
-            if (scope == LeaderboardScope.Around)
+            if (playerRow)
             {
                 // The around request asks for one result, so the first entry is the player's row.
                 View.UpdatePlayerRank(leaderboardList[0]);
