@@ -23,7 +23,7 @@ using Xunit;
 
 public class BackendTests
 {
-	static void Fresh()
+	internal static void Fresh()
 	{
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "backend-" + Path.GetRandomFileName());
@@ -37,7 +37,7 @@ public class BackendTests
 	// The backend as the boot chain joins it ("Init Backend"): PlayfabService initialised with
 	// the title's configuration, then the account check. The same persistent folder is a second
 	// start of the same device.
-	static void Start()
+	internal static void Start()
 	{
 		EngineHost.Reset();
 		ServiceLocator.Clear();
@@ -59,9 +59,9 @@ public class BackendTests
 		Await<ICatalog>(done => ServiceLocator.Get<IStoreAPI>().GetCatalog(done, e => Assert.Fail(e.ErrorMessage), NoRetry));
 	}
 
-	static Func<GameApiError, Action, bool> NoRetry = (e, again) => { Assert.Fail(e.ErrorMessage); return false; };
+	internal static Func<GameApiError, Action, bool> NoRetry = (e, again) => { Assert.Fail(e.ErrorMessage); return false; };
 
-	static T Await<T>(Action<Action<T>> call) where T : class
+	internal static T Await<T>(Action<Action<T>> call) where T : class
 	{
 		T result = null;
 		call(r => result = r);
@@ -69,7 +69,7 @@ public class BackendTests
 		return result;
 	}
 
-	static Inventory PlayerInventory()
+	internal static Inventory PlayerInventory()
 	{
 		return Await<Inventory>(done => ServiceLocator.Get<IInventoryAPI>().GetPlayerInventory(done, e => Assert.Fail(e.ErrorMessage), NoRetry));
 	}

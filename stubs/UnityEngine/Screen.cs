@@ -17,8 +17,9 @@ namespace UnityEngine
 
     public static partial class SystemInfo
     {
-        static string s_deviceId;
-        public static string deviceUniqueIdentifier => s_deviceId ??= Guid.NewGuid().ToString("N");
+        // A device is its persistent data folder: each has an identifier of its own.
+        static readonly System.Collections.Generic.Dictionary<string, string> s_deviceIds = new System.Collections.Generic.Dictionary<string, string>();
+        public static string deviceUniqueIdentifier => s_deviceIds.TryGetValue(Application.persistentDataPath ?? "", out var id) ? id : s_deviceIds[Application.persistentDataPath ?? ""] = Guid.NewGuid().ToString("N");
         public static string deviceName => Environment.MachineName;
         public static string deviceModel => "Linux PC";
         public static DeviceType deviceType => DeviceType.Desktop;

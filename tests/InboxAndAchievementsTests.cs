@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameBackend;
+using Jalrivia.GameSystem;
+using Jalrivia.GameSystem.Achievement;
+using Jalrivia.GameSystem.Arbitration;
+using Jalrivia.GameSystem.Services;
+using Jalrivia.GameSystem.UI;
+using Jalrivia.Shared.Base;
+using Jalrivia.Shared.EventSystem;
+using Jalrivia.Shared.GameAPIService;
+using Jalrivia.Shared.GameAPIService.InventoryAPI;
+using Jalrivia.Shared.GameAPIService.PlayerAPI;
+using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
+using Jalrivia.Shared.Managers;
+using UnityEngine;
+using Xunit;
+using ZalviDor.Common;
+
+public class InboxAndAchievementsTests
+{
+	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
+
+	// A device of the server folder: the game's backend services as BackendTests starts them, its
+	// custom backend logged in with the session ticket as the boot does.
+	static BeService Device(string device, string server)
+	{
+		BackendTests.Fresh();
+		EngineHost.PersistentDataPath = device;
+		PlayFab.Internal.PlayFabServer.DataPath = server;
+		BackendTests.Start();
+		var be = new GameObject("Be").AddComponent<BeService>();
+		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, new AugmentedResponseService());
+		bool done = false;
+		be.Login(ServiceLocator.Get<IPlayer>().SessionTicket, () => done = true, again => false);
+		Assert.True(EngineHost.RunUntil(() => done, 120));
+		return be;
+	}
+
+	static string Fighter()
+	{
+		return BackendTests.PlayerInventory().FindByType<FighterInventoryItem>()[0].InstanceId;
+	}
+
+	// The time a fight or a reward's show lasts on a phone, in which the rate limiter's budgets
+	// (5 script calls in 10 s of the clock) start afresh.
+	static void AWhileLater()
+	{
+		var limiter = UnityEngine.Object.FindObjectOfType<PlayfabRateLimitedClientAPI>();
+		limiter.enabled = false;
+		limiter.enabled = true;
+	}
+
+	// A fight's result as FightingService hands it to the backend: with Aiko (fighter 1), a story
+	// node's, or a dojo challenge's of the defender's dojo.
+	static void Fight(BattleResults.ResultType result, string fighterInstanceId, string defender = null)
+	{
+		AWhileLater();
+		var info = new FightingService.ArbitrateInfo
+		{
+			matchResult = (int)result, origin = defender == null ? BattleContext.ContextOrigin.Story : BattleContext.ContextOrigin.Dojo, fighterInstanceId = fighterInstanceId,
+			health = new FightingService.ArbitrateInfo.HealthArbitrateInfo { playerFighterId = 1, playerInitialHP = 1000, playerCurrentHp = 600, opponentFighterId = 2, opponentInitialHp = 1000 },
+			achievements = new FightingService.ArbitrateInfo.AchievementsArbitrateInfo { maxCombo = 3 },
+		};
+		if (defender == null) info.story = new FightingService.ArbitrateInfo.StoryArbitrateInfo { chapterId = 1, nodeId = 1 };
+		else info.challenge = new FightingService.ArbitrateInfo.ChallengeArbitrateInfo { challengeId = defender };
+		bool done = false;
+		ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("arbitrateRoundNoPost", new { arbitrateInfo = info }), r => done = true, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
+		Assert.True(EngineHost.RunUntil(() => done, 120));
+	}
+
+	static T Request<T>(BeService be, BeMethod method, string path, object data = null) where T : class
+	{
+		T result = null;
+		be.TypedRequest<T>(method, path, null, data, r => result = r.Content.Response, r => Assert.Fail(path + ": " + r.ResponseCode));
+		Assert.True(EngineHost.RunUntil(() => result != null, 120));
+		return result;
+	}
+
+	static BeResponse Refused(BeService be, string path, object data)
+	{
+		BeResponse refused = null;
+		be.TypedRequest<object>(BeMethod.POST, path, null, data, r => Assert.Fail(path + " answered"), r => refused = r);
+		Assert.True(EngineHost.RunUntil(() => refused != null, 120));
+		return refused;
+	}
+
+	[Fact]
+	public void WinsWithAikoAdvanceHerAchievementAsSideDataAndItsClaimGrantsTheKeyOnceAcrossAServerRestart()
+	{
+		string device = GameStart.NewDevice();
+		GameBackendServer.Start(GameStart.BackendPort);
+		var progress = new List<string>();
+		Action<AuxiliarResponseData> onSideData = data => progress.AddRange((data.AchievementsUpdate ?? new List<BeAchievementsResponse.BeAchievementResponse>()).Select(a => a.MetadataId + " " + a.Progress + " " + a.Status));
+		try
+		{
+			var be = Device(device, device + "-server");
+			string aiko = Fighter();
+			Messenger.AddListener(AugmentedResponseService.AugmentedResponseMessage, onSideData);
+			// A loss counts for nothing; the chapter's achievement waits for the chapter's end.
+			Fight(BattleResults.ResultType.Loss, aiko);
+			Fight(BattleResults.ResultType.Win, aiko);
+			Fight(BattleResults.ResultType.Win, aiko);
+			Assert.Equal(400, Refused(be, "/client/achievements/claim", new Dictionary<string, string> { { "metadata_id", "ACH_WIN_AIKO" } }).ResponseCode);
+			Fight(BattleResults.ResultType.Win, aiko);
+			Messenger.RemoveListener(AugmentedResponseService.AugmentedResponseMessage, onSideData);
+			Assert.Equal(new[] { "ACH_WIN_AIKO 1 InProgress", "ACH_WIN_AIKO 2 InProgress", "ACH_WIN_AIKO 3 Unclaimed" }, progress);
+
+			var listed = Assert.Single(Request<BeAchievementsResponse>(be, BeMethod.GET, "/client/achievements/list").Achievements);
+			Assert.Equal(AchievementStatus.Unclaimed, listed.Status);
+			var claim = Request<BeAchievementClaimResponse>(be, BeMethod.POST, "/client/achievements/claim", new Dictionary<string, string> { { "metadata_id", "ACH_WIN_AIKO" } });
+			var key = Assert.Single(BeAchievementClaimResponse.ExtractGrantResponse(claim.PostPurchaseResult));
+			Assert.Equal("KEY-1", key.ItemId);
+			Assert.True(BackendTests.PlayerInventory().HasInstance(key.ItemInstanceId));
+
+			// The records outlive the server: restarted, it answers them and refuses a second claim.
+			GameBackendServer.Stop();
+			GameBackendServer.Start(GameStart.BackendPort);
+			be = Device(device, device + "-server");
+			Assert.Equal(AchievementStatus.Claimed, Assert.Single(Request<BeAchievementsResponse>(be, BeMethod.GET, "/client/achievements/list").Achievements).Status);
+			Assert.Equal(400, Refused(be, "/client/achievements/claim", new Dictionary<string, string> { { "metadata_id", "ACH_WIN_AIKO" } }).ResponseCode);
+		}
+		finally
+		{
+			Messenger.RemoveListener(AugmentedResponseService.AugmentedResponseMessage, onSideData);
+			GameBackendServer.Stop();
+		}
+	}
+
+	static List<LeaderboardPlayer> Leaderboard(BeService be, string scope, string statistic, int count = 100)
+	{
+		var data = new Dictionary<string, object> { { "statistic_name", statistic }, { "max_results_count", count }, { "start_position", 0 } };
+		return Request<LeaderboardResponse>(be, BeMethod.POST, "/client/leaderboards/" + scope, data).LeaderboardValue;
+	}
+
+	static string Rows(List<LeaderboardPlayer> board)
+	{
+		return string.Join(", ", board.Select(p => p.PositionValue + " " + p.DisplayNameValue + " " + p.StatValue + " " + p.BestFighterValue));
+	}
+
+	static void Name(string name)
+	{
+		string set = null;
+		ServiceLocator.Get<IPlayer>().SetUserName(name, n => set = n, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
+		Assert.True(EngineHost.RunUntil(() => set != null, 120));
+	}
+
+	[Fact]
+	public void TheLeaderboardRanksTheAccountsOfEveryDeviceByTheDojoStatisticAskedForWithNamesAndBestFighters()
+	{
+		string server = GameStart.NewDevice() + "-server";
+		GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			Device(GameStart.NewDevice(), server);
+			Name("Bravo");
+			string bravo = ServiceLocator.Get<IPlayer>().UserId;
+			var be = Device(GameStart.NewDevice(), server);
+			Name("Alpha");
+			string aiko = Fighter();
+			// Alpha attacks Bravo's dojo: two wins for Alpha's attack, one loss for Bravo's defence.
+			Fight(BattleResults.ResultType.Win, aiko, bravo);
+			Fight(BattleResults.ResultType.Win, aiko, bravo);
+			Fight(BattleResults.ResultType.Loss, aiko, bravo);
+
+			Assert.Equal("0 Alpha 2 FIGH-1, 1 Bravo 0 FIGH-1", Rows(Leaderboard(be, "global", "DojoAttackingVictories")));
+			Assert.Equal("0 Bravo 1 FIGH-1, 1 Alpha 0 FIGH-1", Rows(Leaderboard(be, "global", "DojoDefendingVictories")));
+			// The player's own row, as the leaderboard and the match results ask for it.
+			Assert.Equal("1 Alpha 0 FIGH-1", Rows(Leaderboard(be, "around", "DojoDefendingVictories", 1)));
+			// Friends: the player and the friends the backend service keeps.
+			Assert.Equal("0 Alpha 2 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
+			bool added = false;
+			ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("addFriend", new { friendId = bravo }), r => added = true, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
+			Assert.True(EngineHost.RunUntil(() => added, 120));
+			Assert.Equal("0 Alpha 2 FIGH-1, 1 Bravo 0 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
+		}
+		finally { GameBackendServer.Stop(); }
+	}
+
+	[Fact]
+	public void ANewPlayerClaimsTheInboxWelcomeGiftOnceAndEachLeaderboardTabRefetches()
+	{
+		const string Inbox = Panels + "pSocialPanel/InboxViewAnchor/InboxView(Clone)/";
+		GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			GameStart.Boot(GameStart.NewDevice());
+			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
+			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+			Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu", 15));
+			EngineHost.RealTime = false;
+			var accountBar = GameObject.Find(Panels + "pAccountInfo").GetComponent<AccountInfoController>();
+
+			accountBar.SocialButtonPressed();
+			GameStart.Click(GameStart.WaitFor(Inbox + "InboxListPanelAnchor/InboxList(Clone)/GridTransform/InboxListElement(Clone)/OpenMailButton", 5));
+			Assert.Equal("Welcome|Welcome, fighter! Here is a gift to start.|1 / 1|x100", GameStart.Texts(GameStart.WaitFor(Inbox + "InboxMessage(Clone)", 5)));
+			GameStart.Click(GameObject.Find(Inbox + "InboxMessage(Clone)/RewardAreaContainer/ClaimBtn"));
+			// The grants show on the reward panel, which hides the others until its flow ends.
+			Assert.True(EngineHost.RunUntil(() => ViewManager.Instance.IsPanelVisible("pRewardInfoPanel") && InboxService.Instance.InboxList[0].IsRead, 10 * 60));
+			AWhileLater();
+			ViewManager.Instance.GetPanel("pRewardInfoPanel").GetComponent<PackOpeningController>().CompleteOpening();
+			var gems = GameObject.Find(Panels + "pAccountInfo/HardCurrencyText").GetComponent<UnityEngine.UI.Text>();
+			Assert.True(EngineHost.RunUntil(() => gems.text == "200", 5 * 60));
+			// The message shows again without its reward and claim button; the server refuses a second claim too.
+			Assert.NotNull(GameObject.Find(Inbox + "InboxMessage(Clone)/CloseBtn"));
+			Assert.Null(GameObject.Find(Inbox + "InboxMessage(Clone)/RewardAreaContainer"));
+			string refused = null;
+			InboxService.Instance.ClaimMessageReward(InboxService.Instance.InboxList[0].InstanceId, r => Assert.Fail("claimed twice"), e => refused = e);
+			Assert.True(EngineHost.RunUntil(() => refused != null, 120));
+			Assert.Contains("No reward left", refused);
+
+			// Leaderboard: after AROUND, the next tab still refetches (the new name shows).
+			accountBar.LeaderboardButtonPressed();
+			const string Board = Panels + "pSocialPanel/LeaderboardViewAnchor/LeaderboardView(Clone)/";
+			var board = GameStart.WaitFor(Board + "LeaderboardGrid/GridTransform/LeaderboardItem(Clone)", 5).transform.parent;
+			var controller = GameObject.Find(Board).GetComponent<LeaderboardController>();
+			controller.OnLeaderboardScopeSelected((int)LeaderboardController.LeaderboardScope.Around);
+			EngineHost.Frames(60);
+			AWhileLater();
+			Name("Renamed");
+			controller.OnLeaderboardScopeSelected((int)LeaderboardController.LeaderboardScope.Global);
+			Assert.True(EngineHost.RunUntil(() => GameStart.Texts(board.gameObject).Contains("Renamed"), 120));
+			Assert.Equal("GLOBAL", GameObject.Find(Board + "ScopeText").GetComponent<UnityEngine.UI.Text>().text);
+		}
+		finally { GameBackendServer.Stop(); }
+	}
+}
