@@ -45,15 +45,30 @@ namespace PlayFab.Internal
             return Grants(granted);
         }
 
+        private static JArray levels;
+
+        /// <summary>The player's level: the thresholds (xpMin) of the game's Levels table its XP (XC) has reached.</summary>
+        private static int Level(Account me)
+        {
+            string path = System.IO.Path.Combine(UnityEngine.EngineHost.ResourcesRoot, "Data", "Levels.json");
+            if (levels == null) levels = System.IO.File.Exists(path) ? JArray.Parse(System.IO.File.ReadAllText(path)) : new JArray();
+            int xp;
+            me.Currency.TryGetValue("XC", out xp);
+            return levels.Count(l => (int)l["xpMin"] <= xp);
+        }
+
         /// <summary>
-        /// A fight's arbitration, then what its result counts for at the game's own backend: a win
-        /// for the fighter (its wins, WinWithChar achievements), a completed chapter for
-        /// CompleteChapter achievements, a dojo challenge for the attacker's DojoAttackingVictories
-        /// when won and the defender's DojoDefendingVictories when lost.
+        /// A fight's arbitration, then what its result counts for: each level its XP reaches brings
+        /// the title data's LevelUpInbox message; at the game's own backend a win counts for the
+        /// fighter (its wins, WinWithChar achievements), a completed chapter for CompleteChapter
+        /// achievements, a dojo challenge for the attacker's DojoAttackingVictories when won and the
+        /// defender's DojoDefendingVictories when lost.
         /// </summary>
         private static JToken RecordFight(Account me, JToken p, Func<Account, JToken, JToken> arbitrate)
         {
+            int level = Level(me);
             var result = arbitrate(me, p);
+            for (int reached = Level(me); reached > level && PlayFabServer.TitleData["LevelUpInbox"] != null; reached--) AddMessage(Inbox(me), PlayFabServer.TitleData["LevelUpInbox"]);
             var info = p["arbitrateInfo"];
             int matchResult = (int)info["matchResult"];
             var fighter = me.Characters.FirstOrDefault(c => c.CharacterId == (string)info["fighterInstanceId"]);
