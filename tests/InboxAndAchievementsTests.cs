@@ -20,8 +20,6 @@ using ZalviDor.Common;
 
 public class InboxAndAchievementsTests
 {
-	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
-
 	// A device of the server folder: the game's backend services as BackendTests starts them, its
 	// custom backend logged in with the session ticket as the boot does.
 	static BeService Device(string device, string server)
@@ -177,52 +175,59 @@ public class InboxAndAchievementsTests
 		}
 		finally { GameBackendServer.Stop(); }
 	}
+}
+
+[Collection("Main menu")]
+public class InboxAndLeaderboardScreenTests
+{
+	const string Panels = MainMenuGame.Panels;
+	const string Inbox = Panels + "pSocialPanel/InboxViewAnchor/InboxView(Clone)/";
+	const string Board = Panels + "pSocialPanel/LeaderboardViewAnchor/LeaderboardView(Clone)/";
+
+	public InboxAndLeaderboardScreenTests(MainMenuGame game)
+	{
+		game.Home();
+	}
+
+	// The account bar's inbox and leaderboard buttons call these.
+	static AccountInfoController AccountBar
+	{
+		get { return GameObject.Find(Panels + "pAccountInfo").GetComponent<AccountInfoController>(); }
+	}
 
 	[Fact]
 	public void ANewPlayerClaimsTheInboxWelcomeGiftOnceAndEachLeaderboardTabRefetches()
 	{
-		const string Inbox = Panels + "pSocialPanel/InboxViewAnchor/InboxView(Clone)/";
-		GameBackendServer.Start(GameStart.BackendPort);
-		try
-		{
-			GameStart.Boot(GameStart.NewDevice());
-			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
-			Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu", 15));
-			EngineHost.RealTime = false;
-			var accountBar = GameObject.Find(Panels + "pAccountInfo").GetComponent<AccountInfoController>();
+		var gems = GameObject.Find(Panels + "pAccountInfo/HardCurrencyText").GetComponent<UnityEngine.UI.Text>();
+		string before = gems.text;
+		AccountBar.SocialButtonPressed();
+		GameStart.Click(GameStart.WaitFor(Inbox + "InboxListPanelAnchor/InboxList(Clone)/GridTransform/InboxListElement(Clone)/OpenMailButton", 5));
+		Assert.Equal("Welcome|Welcome, fighter! Here is a gift to start.|1 / 1|x100", GameStart.Texts(GameStart.WaitFor(Inbox + "InboxMessage(Clone)", 5)));
+		GameStart.Click(GameObject.Find(Inbox + "InboxMessage(Clone)/RewardAreaContainer/ClaimBtn"));
+		// The grants show on the reward panel, which hides the others until its flow ends.
+		Assert.True(GameStart.Until(() => ViewManager.Instance.IsPanelVisible("pRewardInfoPanel") && InboxService.Instance.InboxList[0].IsRead, 15));
+		ViewManager.Instance.GetPanel("pRewardInfoPanel").GetComponent<PackOpeningController>().CompleteOpening();
+		Assert.True(GameStart.Until(() => gems.text == (uint.Parse(before) + 100).ToString(), 5));
+		// The message shows again without its reward and claim button; the server refuses a second claim too.
+		Assert.NotNull(GameObject.Find(Inbox + "InboxMessage(Clone)/CloseBtn"));
+		Assert.Null(GameObject.Find(Inbox + "InboxMessage(Clone)/RewardAreaContainer"));
+		string refused = null;
+		InboxService.Instance.ClaimMessageReward(InboxService.Instance.InboxList[0].InstanceId, r => Assert.Fail("claimed twice"), e => refused = e);
+		Assert.True(GameStart.Until(() => refused != null, 15));
+		Assert.Contains("No reward left", refused);
+		GameStart.Click(GameObject.Find(Inbox + "InboxMessage(Clone)/CloseBtn"));
 
-			accountBar.SocialButtonPressed();
-			GameStart.Click(GameStart.WaitFor(Inbox + "InboxListPanelAnchor/InboxList(Clone)/GridTransform/InboxListElement(Clone)/OpenMailButton", 5));
-			Assert.Equal("Welcome|Welcome, fighter! Here is a gift to start.|1 / 1|x100", GameStart.Texts(GameStart.WaitFor(Inbox + "InboxMessage(Clone)", 5)));
-			GameStart.Click(GameObject.Find(Inbox + "InboxMessage(Clone)/RewardAreaContainer/ClaimBtn"));
-			// The grants show on the reward panel, which hides the others until its flow ends.
-			Assert.True(EngineHost.RunUntil(() => ViewManager.Instance.IsPanelVisible("pRewardInfoPanel") && InboxService.Instance.InboxList[0].IsRead, 10 * 60));
-			AWhileLater();
-			ViewManager.Instance.GetPanel("pRewardInfoPanel").GetComponent<PackOpeningController>().CompleteOpening();
-			var gems = GameObject.Find(Panels + "pAccountInfo/HardCurrencyText").GetComponent<UnityEngine.UI.Text>();
-			Assert.True(EngineHost.RunUntil(() => gems.text == "200", 5 * 60));
-			// The message shows again without its reward and claim button; the server refuses a second claim too.
-			Assert.NotNull(GameObject.Find(Inbox + "InboxMessage(Clone)/CloseBtn"));
-			Assert.Null(GameObject.Find(Inbox + "InboxMessage(Clone)/RewardAreaContainer"));
-			string refused = null;
-			InboxService.Instance.ClaimMessageReward(InboxService.Instance.InboxList[0].InstanceId, r => Assert.Fail("claimed twice"), e => refused = e);
-			Assert.True(EngineHost.RunUntil(() => refused != null, 120));
-			Assert.Contains("No reward left", refused);
-
-			// Leaderboard: after AROUND, the next tab still refetches (the new name shows).
-			accountBar.LeaderboardButtonPressed();
-			const string Board = Panels + "pSocialPanel/LeaderboardViewAnchor/LeaderboardView(Clone)/";
-			var board = GameStart.WaitFor(Board + "LeaderboardGrid/GridTransform/LeaderboardItem(Clone)", 5).transform.parent;
-			var controller = GameObject.Find(Board).GetComponent<LeaderboardController>();
-			controller.OnLeaderboardScopeSelected((int)LeaderboardController.LeaderboardScope.Around);
-			EngineHost.Frames(60);
-			AWhileLater();
-			Name("Renamed");
-			controller.OnLeaderboardScopeSelected((int)LeaderboardController.LeaderboardScope.Global);
-			Assert.True(EngineHost.RunUntil(() => GameStart.Texts(board.gameObject).Contains("Renamed"), 120));
-			Assert.Equal("GLOBAL", GameObject.Find(Board + "ScopeText").GetComponent<UnityEngine.UI.Text>().text);
-		}
-		finally { GameBackendServer.Stop(); }
+		// Leaderboard: after AROUND, the next tab still refetches (the new name shows).
+		AccountBar.LeaderboardButtonPressed();
+		var board = GameStart.WaitFor(Board + "LeaderboardGrid/GridTransform/LeaderboardItem(Clone)", 5).transform.parent;
+		var controller = GameObject.Find(Board).GetComponent<LeaderboardController>();
+		controller.OnLeaderboardScopeSelected((int)LeaderboardController.LeaderboardScope.Around);
+		Assert.True(GameStart.Until(() => GameObject.Find(Board + "ScopeText").GetComponent<UnityEngine.UI.Text>().text == "AROUND", 5));
+		EngineHost.Frames(60);
+		string renamed = null;
+		ServiceLocator.Get<IPlayer>().SetUserName("Renamed", n => renamed = n, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
+		Assert.True(GameStart.Until(() => renamed != null, 15));
+		controller.OnLeaderboardScopeSelected((int)LeaderboardController.LeaderboardScope.Global);
+		Assert.True(GameStart.Until(() => GameStart.Texts(board.gameObject).Contains("Renamed"), 15));
 	}
 }
