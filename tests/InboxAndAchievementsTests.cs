@@ -169,7 +169,7 @@ public class InboxAndAchievementsTests
 			// Friends: the player and the friends the backend service keeps.
 			Assert.Equal("0 Alpha 2 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
 			bool added = false;
-			ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("addFriend", new { friendId = bravo }), r => added = true, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
+			ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("addSuggestedFriend", new { friendId = bravo }), r => added = true, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
 			Assert.True(EngineHost.RunUntil(() => added, 120));
 			Assert.Equal("0 Alpha 2 FIGH-1, 1 Bravo 0 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
 		}
@@ -189,25 +189,19 @@ public class InboxAndLeaderboardScreenTests
 		game.Home();
 	}
 
-	// The account bar's inbox and leaderboard buttons call these.
-	static AccountInfoController AccountBar
-	{
-		get { return GameObject.Find(Panels + "pAccountInfo").GetComponent<AccountInfoController>(); }
-	}
-
 	[Fact]
 	public void ANewPlayerClaimsTheInboxWelcomeGiftOnceAndEachLeaderboardTabRefetches()
 	{
 		var gems = GameObject.Find(Panels + "pAccountInfo/HardCurrencyText").GetComponent<UnityEngine.UI.Text>();
-		string before = gems.text;
-		AccountBar.SocialButtonPressed();
+		uint before = UserAccountService.Instance.Wallet.HardCurrency;
+		GameStart.Click(GameObject.Find(Panels + "pAccountInfo/SocialButton"));
 		GameStart.Click(GameStart.WaitFor(Inbox + "InboxListPanelAnchor/InboxList(Clone)/GridTransform/InboxListElement(Clone)/OpenMailButton", 5));
 		Assert.Equal("Welcome|Welcome, fighter! Here is a gift to start.|1 / 1|x100", GameStart.Texts(GameStart.WaitFor(Inbox + "InboxMessage(Clone)", 5)));
 		GameStart.Click(GameObject.Find(Inbox + "InboxMessage(Clone)/RewardAreaContainer/ClaimBtn"));
 		// The grants show on the reward panel, which hides the others until its flow ends.
 		Assert.True(GameStart.Until(() => ViewManager.Instance.IsPanelVisible("pRewardInfoPanel") && InboxService.Instance.InboxList[0].IsRead, 15));
 		ViewManager.Instance.GetPanel("pRewardInfoPanel").GetComponent<PackOpeningController>().CompleteOpening();
-		Assert.True(GameStart.Until(() => gems.text == (uint.Parse(before) + 100).ToString(), 5));
+		Assert.True(GameStart.Until(() => gems.text == (before + 100).ToString(), 5));
 		// The message shows again without its reward and claim button; the server refuses a second claim too.
 		Assert.NotNull(GameObject.Find(Inbox + "InboxMessage(Clone)/CloseBtn"));
 		Assert.Null(GameObject.Find(Inbox + "InboxMessage(Clone)/RewardAreaContainer"));
@@ -217,17 +211,18 @@ public class InboxAndLeaderboardScreenTests
 		Assert.Contains("No reward left", refused);
 		GameStart.Click(GameObject.Find(Inbox + "InboxMessage(Clone)/CloseBtn"));
 
-		// Leaderboard: after AROUND, the next tab still refetches (the new name shows).
-		AccountBar.LeaderboardButtonPressed();
+		// Leaderboard: after AROUND, the next tab still fetches again (the new name shows).
+		GameStart.Click(GameObject.Find(Panels + "pSocialPanel/Tabs/LeaderboardTab"));
 		var board = GameStart.WaitFor(Board + "LeaderboardGrid/GridTransform/LeaderboardItem(Clone)", 5).transform.parent;
-		var controller = GameObject.Find(Board).GetComponent<LeaderboardController>();
-		controller.OnLeaderboardScopeSelected((int)LeaderboardController.LeaderboardScope.Around);
-		Assert.True(GameStart.Until(() => GameObject.Find(Board + "ScopeText").GetComponent<UnityEngine.UI.Text>().text == "AROUND", 5));
+		GameStart.Click(GameObject.Find(Board + "ScopeButton"));
+		GameStart.Click(GameStart.WaitFor(Board + "ScopePanel/AroundButton", 5));
+		Assert.Equal("AROUND", GameObject.Find(Board + "ScopeText").GetComponent<UnityEngine.UI.Text>().text);
 		EngineHost.Frames(60);
 		string renamed = null;
 		ServiceLocator.Get<IPlayer>().SetUserName("Renamed", n => renamed = n, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
 		Assert.True(GameStart.Until(() => renamed != null, 15));
-		controller.OnLeaderboardScopeSelected((int)LeaderboardController.LeaderboardScope.Global);
+		GameStart.Click(GameObject.Find(Board + "ScopeButton"));
+		GameStart.Click(GameStart.WaitFor(Board + "ScopePanel/GlobalButton", 5));
 		Assert.True(GameStart.Until(() => GameStart.Texts(board.gameObject).Contains("Renamed"), 15));
 	}
 }

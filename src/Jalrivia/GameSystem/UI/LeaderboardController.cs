@@ -322,6 +322,8 @@ namespace Jalrivia.GameSystem.UI
 
         public void Activated()
         {
+            // A refresh cut short by the panel's hiding (the grid stops filling) never reopens the gate.
+            isLoadingFinished = true;
             RefreshRanks();
         }
 
