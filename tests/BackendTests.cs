@@ -145,7 +145,7 @@ public class BackendTests
 		Assert.Equal(60, catalog.FindProductWithId<TimeLockedContainer>("CHEST-1").Duration);
 		var offers = Await<List<Offer>>(done => ServiceLocator.Get<IStoreAPI>().GetOffers(done, e => Assert.Fail(e.ErrorMessage), NoRetry));
 		var pack = offers.Find(o => o.Product.ProductId == "PACK-1");
-		Assert.IsType<PackContainer>(pack.Product);
+		Assert.IsType<Bundle>(pack.Product);
 		Assert.Equal(500u, pack.Pricepoints["SC"]);
 	}
 

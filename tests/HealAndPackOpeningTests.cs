@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Jalrivia.GameSystem;
+using Jalrivia.GameSystem.Services;
+using Jalrivia.GameSystem.UI;
+using Jalrivia.Shared.Base;
+using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
+using Jalrivia.Shared.Managers;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("Main menu")]
+public class HealAndPackOpeningTests
+{
+	const string Panels = MainMenuGame.Panels;
+
+	public HealAndPackOpeningTests(MainMenuGame game)
+	{
+		game.Home();
+	}
+
+	[Fact]
+	public void APotionBoughtForGemsInTheHealDialogHealsAFighterUpToItsMaxHp()
+	{
+		// The fighter comes out of a fight with 500 HP, as the server arbitrates it.
+		var fighter = FightingService.Instance.PlayerInfo.Fighters[0];
+		bool arbitrated = false;
+		ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("arbitrateAttacker", new { origin = 0, instanceId = fighter.InstanceId, savedHP = 500 }), result =>
+		{
+			var health = JObject.Parse(result.ToString());
+			fighter.FighterHPCurrent = (int)health["SavedHP"];
+			fighter.FighterKnockedOut = (bool)health["IsKnockedOut"];
+			fighter.FighterTimeStamp = (double)health["TimeStamp"];
+			arbitrated = true;
+		}, e => Assert.Fail(e.ErrorMessage));
+		Assert.True(GameStart.Until(() => arbitrated, 20));
+
+		// The heal dialog on that fighter, as a fighter grid's heal button opens it.
+		HealFighterView heal = null;
+		ViewManager.Instance.ShowDialog("Dialogs/HealFighterDialog", dialog => heal = dialog.GetComponent<HealFighterView>());
+		Assert.True(GameStart.Until(() => heal != null, 5));
+		heal.Initialize(fighter, null, new List<FighterInfo> { fighter });
+		ConsumableView potion = null;
+		Assert.True(GameStart.Until(() => (potion = heal.HealthItemGrid.GridItems.FirstOrDefault()) != null, 5));
+		Assert.Equal("Potion", potion.ItemName.text);
+		Assert.Equal("15", potion.PurchasePrice.text);
+		try
+		{
+			// Buy: the refill fills the three health slots, for 15 gems each.
+			uint gems = UserAccountService.Instance.Wallet.HardCurrency;
+			GameStart.Click(potion.transform.Find("BuyButton").gameObject);
+			GameStart.Click(GameStart.WaitFor(Panels + "pPurchaseItemDialog/HardCurrencyButton", 5));
+			Assert.True(GameStart.Until(() => potion.ItemCount.text == "3/3", 20));
+			Assert.Equal(gems - 45, UserAccountService.Instance.Wallet.HardCurrency);
+
+			// Two potions, +600 HP, capped at the max of 1000, as the server keeps it.
+			GameStart.Click(potion.transform.Find("AddButton").gameObject);
+			GameStart.Click(potion.transform.Find("AddButton").gameObject);
+			GameStart.Click(potion.transform.Find("UseButton").gameObject);
+			Assert.True(GameStart.Until(() => potion.ItemCount.text == "1/3", 20));
+			Assert.Equal(1000, fighter.FighterHPCurrent);
+			var sheet = PlayFab.Internal.PlayFabServer.Me.Characters.Single(c => c.CharacterId == fighter.InstanceId).Info;
+			Assert.Equal(1000, (int)sheet["health"]["hp"]);
+		}
+		finally { heal.Dismiss(); }
+	}
+
+	[Fact]
+	public void APackBoughtInThePacksTabOpensOnTheUsersTapsToItsSummary()
+	{
+		// The store's Packs tab (as its toggle calls it) and its card pack, bought for coins.
+		GameStart.Click(GameObject.Find(Panels + "pMainMenu/StoreButton"));
+		var store = GameStart.WaitFor(Panels + "pStorePanel", 5).GetComponent<StoreController>();
+		store.DisplayPacks();
+		var cell = GameStart.WaitFor(Panels + "pStorePanel/ItemGrid/GridTransform/BundleItemPrefab(Clone)", 5).GetComponent<StoreItem>();
+		Assert.Equal("Card Pack", cell.ItemName.text);
+		cell.OnSoftCurrencyButtonPressed();
+		GameStart.Click(GameStart.WaitFor(Panels + "pPurchaseItemDialog/SoftCurrencyButton", 5));
+
+		// The pack opening: only its state graph moves the director on, and the chest waits for its tap.
+		PackOpeningDirector director = null;
+		Assert.True(GameStart.Until(() => (director = UnityEngine.Object.FindObjectOfType<PackOpeningDirector>()) != null && director.PackRoot.childCount == 1, 20));
+		var view = ViewManager.Instance.GetPanel("pRewardInfoPanel").GetComponent<PackOpeningView>();
+		Assert.Equal("TAP TO OPEN", view.ItemInfoSubPanel.CallToActionText.text);
+		EngineHost.Frames(5 * 60);
+		Assert.Equal(1, director.PackRoot.childCount);
+		director.PackRoot.GetChild(0).gameObject.SendMessage("OnMouseUpAsButton");
+
+		// Each of the three cards lands and waits for its tap; the last one leads to the summary.
+		var shown = new List<string>();
+		PackRewardItemView card = null;
+		for (int i = 1; i <= 3; i++)
+		{
+			var tapped = card;
+			Assert.True(GameStart.Until(() => director.RewardDisplayController.CurrentItemInstances != null
+				&& (card = director.RewardDisplayController.CurrentItemInstances.FirstOrDefault()) != tapped && card != null && card.boxCollider.enabled, 10));
+			Assert.Equal("ITEMS\n " + i + "/3", view.ItemInfoSubPanel.RewardCount.text);
+			shown.Add(((CardInfo)card.ItemInfo).CardDefinition.Name);
+			card.gameObject.SendMessage("OnMouseUpAsButton");
+		}
+		Assert.True(GameStart.Until(() => view.RewardSummarySubpanel.gameObject.activeSelf, 5));
+		Assert.Equal(shown, view.RewardSummarySubpanel.Content.GetComponentsInChildren<RewardSummaryItem>().Select(item => item.ItemName.text));
+
+		// Closing the summary goes back to the store.
+		GameStart.Click(GameStart.WaitFor(Panels + "pRewardInfoPanel/RewardSummarySubpanel/CloseButton", 5));
+		Assert.True(GameStart.Until(() => ViewManager.Instance.IsPanelVisible("pStorePanel") && !ViewManager.Instance.IsPanelVisible("pRewardInfoPanel"), 5));
+	}
+}
