@@ -127,8 +127,12 @@ static class Program
         int dot = typeAndMethod.LastIndexOf('.');
         string typeName = typeAndMethod.Substring(0, dot), methodName = typeAndMethod.Substring(dot + 1);
         var component = target.GetComponents<Component>().First(c => c.GetType().Name == typeName || c.GetType().FullName == typeName);
-        var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .First(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1));
+        // The method may be declared on a base class, privately (an engine message such as OnMouseUpAsButton).
+        MethodInfo method = null;
+        for (var type = component.GetType(); method == null && type != null; type = type.BaseType)
+            method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1));
+        if (method == null) throw new Exception("no method " + typeAndMethod + (arg == null ? "()" : "(arg)"));
         var parameters = arg == null ? null : new[] { JToken.FromObject(arg).ToObject(method.GetParameters()[0].ParameterType) };
         method.Invoke(component, parameters);
     }
