@@ -4,16 +4,12 @@ using System.Linq;
 using System.Reflection;
 using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.Services;
-using Jalrivia.GameSystem.Startup;
-using Jalrivia.GameSystem.Store;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.PlayerAPI;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
-using Jalrivia.Shared.Storage;
-using Jalrivia.Shared.Threading;
 using Jalrivia.Shared.Utilities;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -40,33 +36,17 @@ public class StoryTests : IDisposable
 	static FightingService Start()
 	{
 		DataTests.Fresh();
-		PlayFab.Internal.PlayFabServer.DataPath = EngineHost.PersistentDataPath + "-server";
-		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		queue.GetType().GetMethod("Clear").Invoke(queue, null);
+		BackendTests.Fresh();
 		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		BackendTests.Start();
 		Assert.True(DataTests.LoadLocal());
-		KeyValueStorage.Init(Application.persistentDataPath);
-		new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
-		var playfab = new GameObject("Backend").AddComponent<PlayfabService>();
-		var config = new PlayfabService.PlayfabAPIConfiguration
-		{
-			TitleId = "T", MetadataEnvironment = "local", AppVersion = "1.0",
-			AugmentedDispatcher = new AugmentedResponseService(),
-			InventoryUpdater = (IInventoryUpdater)Activator.CreateInstance(typeof(InventoryExchange).Assembly.GetType("Jalrivia.GameSystem.Store.InventoryUpdateResponseListener"), true),
-		};
-		bool online = false, accountChecked = false;
-		playfab.Initialize(config, null, ok => online = ok);
-		Assert.True(EngineHost.RunUntil(() => online, 10 * 60));
 		// The backend's call budgets (five cloud-script calls in ten seconds...) count real time,
 		// which these frames don't take: they are lifted here, the calls still pass through them.
 		foreach (var limiter in typeof(PlayfabRateLimitedClientAPI).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.FieldType == typeof(RateLimiter)))
 			((RateLimiter)limiter.GetValue(null)).Requests = int.MaxValue;
-		ServiceLocator.AddRaw<IAugmentedResponseDispatcher>(config.AugmentedDispatcher);
-		new AccountController().AccountCheck(false, () => accountChecked = true, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => accountChecked, 20 * 60));
 		var be = new GameObject("Be").AddComponent<BeService>();
 		ServiceLocator.Add(be);
-		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, config.AugmentedDispatcher);
+		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, new AugmentedResponseService());
 		bool beReady = false;
 		be.Login(ServiceLocator.Get<IPlayer>().SessionTicket, () => beReady = true, again => false);
 		Assert.True(EngineHost.RunUntil(() => beReady, 10 * 60));
