@@ -16,13 +16,10 @@ namespace PlayFab.Internal
         /// "no_rewards") as the granted list, and adds the node to the chapter's nodes and the
         /// current path. The chapter's last node (none of its "nextNodes" in the chapter: the
         /// boss) completes the chapter: its run ends and the first of its "nextChapters" becomes
-        /// the active one. A loss leaves the node open. The locked teams' copies of the fighter
-        /// take its health.
+        /// the active one. A loss leaves the node open.
         /// </summary>
         private static void ArbitrateStory(Account me, JToken info, JObject answer)
         {
-            var c = me.Characters.FirstOrDefault(ch => ch.CharacterId == (string)info["fighterInstanceId"]);
-            if (c != null) LockedCopiesInStep(me, c);
             var story = info["story"];
             int chapterId = (int)story["chapterId"], nodeId = (int)story["nodeId"];
             var record = Story(me);
@@ -84,7 +81,8 @@ namespace PlayFab.Internal
 
         /// <summary>
         /// Every locked team's copy of the player's character (what getAttackers answers) takes
-        /// the character's sheet, so its health survives a restart.
+        /// the character's sheet whenever its health changes (a fight, a heal), so that health
+        /// survives a restart.
         /// </summary>
         private static void LockedCopiesInStep(Account me, Character c)
         {

@@ -407,6 +407,7 @@ namespace PlayFab.Internal
             health["hp"] = Math.Max(hp, 0);
             health["isKnockedOut"] = hp <= 0;
             health["timeStamp"] = PlayFabServer.NowMs();
+            LockedCopiesInStep(PlayFabServer.Me, c);
         }
 
         /// <summary>{origin, instanceId, savedHP} -> {SavedHP, TimeStamp, IsKnockedOut}</summary>
