@@ -16,7 +16,8 @@ namespace PlayFab.Internal
         /// "no_rewards") as the granted list, and adds the node to the chapter's nodes and the
         /// current path. The chapter's last node (none of its "nextNodes" in the chapter: the
         /// boss) completes the chapter: its run ends and the first of its "nextChapters" becomes
-        /// the active one. A loss leaves the node open.
+        /// the active one; a node the metadata doesn't hold is only recorded. A loss leaves the
+        /// node open.
         /// </summary>
         private static void ArbitrateStory(Account me, JToken info, JObject answer)
         {
@@ -34,16 +35,16 @@ namespace PlayFab.Internal
             if (result == 0 || result == 2)
             {
                 var nodes = StoryMetadata("MapNodes").Where(n => (int)n["chapterId"] == chapterId).ToList();
-                var node = nodes.First(n => (int)n["_id"] == nodeId);
+                var node = nodes.FirstOrDefault(n => (int)n["_id"] == nodeId);
                 var fight = PlayFabServer.TitleData["StoryFightCurrency"]?[nodeId.ToString()];
                 var currency = fight != null ? fight.ToObject<Dictionary<string, uint>>() : new Dictionary<string, uint>();
                 PlayFabServer.AddCurrency(me, currency);
                 answer["fightCurrencyGranted"] = JObject.FromObject(currency);
-                var granted = Ids(node["rewards"]).Where(id => id != "no_rewards").SelectMany(id => PlayFabServer.Grant(me, me.Inventory, id)).ToList();
+                var granted = Ids(node?["rewards"]).Where(id => id != "no_rewards").SelectMany(id => PlayFabServer.Grant(me, me.Inventory, id)).ToList();
                 answer["granted"] = Grants(granted);
                 if (!chapter["nodes"].Any(n => (int)n == nodeId)) ((JArray)chapter["nodes"]).Add(nodeId);
                 ((JArray)record["currentPath"]).Add(nodeId);
-                if (!node["nextNodes"].Any(next => nodes.Any(n => (int)n["_id"] == (int)next)))
+                if (node != null && !node["nextNodes"].Any(next => nodes.Any(n => (int)n["_id"] == (int)next)))
                 {
                     answer["completed"] = true;
                     nextChapters = (JArray)StoryMetadata("Chapters").First(ch => (int)ch["_id"] == chapterId)["nextChapters"].DeepClone();
