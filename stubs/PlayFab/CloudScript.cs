@@ -56,19 +56,18 @@ namespace PlayFab.Internal
             { "createDojo", CreateDojo },
             { "getDojo", (me, p) => me.Script["dojo"] ?? "" },
             { "updateDojo", UpdateDojo },
-            { "getOpponentDojos", (me, p) => new JArray() },
-            { "getOpponents", (me, p) => new JObject() },
-            // Nothing accumulates on the defense bar or the attack stats here: all zero.
-            { "getDefenseBarState", (me, p) => new JObject() },
-            { "claimDefenseBarKey", (me, p) => { throw new ServerException(PlayFabErrorCode.InvalidParams, "The defense bar is not full"); } },
-            { "getAttackerStats", (me, p) => JObject.FromObject(new { Stats = new { attacking_victories = 0, attacking_fights = 0, attacking_damages = 0 } }) },
+            { "getOpponentDojos", GetOpponentDojos },
+            { "getOpponents", GetOpponents },
+            { "getDefenseBarState", (me, p) => DefenseBar(me) },
+            { "claimDefenseBarKey", ClaimDefenseBarKey },
+            { "getAttackerStats", (me, p) => new JObject { ["Stats"] = AttackStats(me).DeepClone() } },
             { "lockAttackers", LockAttackers },
-            { "clearAttackers", (me, p) => { Modes(me).Remove((string)p["mode"]); return new JObject(); } },
+            { "clearAttackers", ClearAttackers },
             { "clearAttackInfo", (me, p) => { me.Script.Remove("attackers"); return new JObject(); } },
             { "getAttackers", (me, p) => new JObject { ["modes"] = Modes(me).DeepClone() } },
             // ---- story, events, inbox, friends
             { "getStoryInfo", (me, p) => Story(me).DeepClone() },
-            { "getLiveEvents", (me, p) => PlayFabServer.TitleData["LiveEvents"] ?? JObject.Parse("{\"activeLiveEvent\":null,\"liveEvents\":[]}") },
+            { "getLiveEvents", GetLiveEvents },
             { "getFeaturedStores", (me, p) => PlayFabServer.TitleData["FeaturedStores"] ?? JObject.Parse("{\"activeFeaturedStores\":[]}") },
             { "getInboxMsgs", (me, p) => Inbox(me).DeepClone() },
             { "updateInboxMsgs", UpdateInbox },
@@ -219,7 +218,8 @@ namespace PlayFab.Internal
         /// <summary>
         /// Makes a character of a fighter item: its sheet starts at full health (the catalog
         /// item's "_maxHp" and "_regenRate"), level 1 with 1 skill point, and it gets the title
-        /// data's FighterStarterItems for that fighter in its own inventory.
+        /// data's FighterStarterItems for that fighter in its own inventory, and its starter deck once
+        /// the player has decks.
         /// </summary>
         private static Character NewCharacter(Account me, string fighterItemId)
         {
@@ -237,6 +237,7 @@ namespace PlayFab.Internal
             me.Characters.Add(c);
             var starter = PlayFabServer.TitleData["FighterStarterItems"] != null ? PlayFabServer.TitleData["FighterStarterItems"][fighterItemId] : null;
             foreach (var id in Ids(starter)) PlayFabServer.Grant(me, c.Inventory, id);
+            if (me.Script["decks"] != null) CreateStarterDecks(me, null);
             return c;
         }
 
@@ -414,7 +415,8 @@ namespace PlayFab.Internal
 
         /// <summary>
         /// {arbitrateInfo}: keeps the player fighter's health; a won story fight (matchResult 0)
-        /// records its node in the chapter and the current path. No rewards are granted.
+        /// records its node in the chapter and the current path; a dojo challenge or live event
+        /// fight goes to its own record (DojoRound, LiveEventRound), which grants their rewards.
         /// </summary>
         private static JToken ArbitrateRound(Account me, JToken p)
         {
@@ -442,11 +444,14 @@ namespace PlayFab.Internal
                 }
                 storyResult = new JObject { ["nextChapters"] = new JArray(), ["currentPath"] = record["currentPath"].DeepClone() };
             }
-            return new JObject
+            var response = new JObject
             {
                 ["fightGranted"] = new JArray(), ["fightCurrencyGranted"] = new JObject(), ["granted"] = new JArray(), ["currencyGranted"] = new JObject(),
                 ["completed"] = false, ["story"] = storyResult,
             };
+            DojoRound(me, info, response);
+            LiveEventRound(me, info, response);
+            return response;
         }
 
         /// <summary>{fighterInstanceId}: one level and one skill point more; answers the character sheet.</summary>
@@ -535,7 +540,8 @@ namespace PlayFab.Internal
             var dojo = (JObject)CreateDojo(me, p);
             dojo["fighters"] = new JArray(Ids(p["fighterInstanceIds"]).Select(id => Fighter(me, PlayFabServer.CharacterOf(me, id))));
             me.Script["dojo"] = dojo;
-            return new JObject { ["dojoGuid"] = dojo["guid"], ["dojoRating"] = "0" };
+            me.Script.Remove("defense");
+            return new JObject { ["dojoGuid"] = dojo["guid"], ["dojoRating"] = Rating((JArray)dojo["fighters"]).ToString() };
         }
 
         /// <summary>{attackers: {playerAttackers, friendId}, mode} -> the locked team (guid, playerTeam, friendTeam).</summary>

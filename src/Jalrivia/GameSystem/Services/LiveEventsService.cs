@@ -140,6 +140,11 @@ namespace Jalrivia.GameSystem.Services
 						}
                     }
                     LiveEvents.StartUpdate();
+                    // The player's run in progress, if any, picks up where the backend has it.
+                    if (backendActiveLiveEvent != null)
+                    {
+                        SyncActiveEvent(backendActiveLiveEvent);
+                    }
 
 					FetchingLiveEvents.Value = false;
 				},
