@@ -95,6 +95,7 @@ namespace Jalrivia.GameSystem.Services
                 {
                     ClydeEventBuilder.DefenderTeamUpdateSendEventCLYDE(fighter);
                 }
+                OnSuccess();
             }, OnFail);
         }
 
