@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Jalrivia.GameSystem.Arbitration;
+using Jalrivia.GameSystem.Services;
+using Jalrivia.GameSystem.Startup;
+using Jalrivia.GameSystem.Store;
+using Jalrivia.GameSystem.UI;
+using Jalrivia.Shared.Base;
+using Jalrivia.Shared.GameAPIService;
+using Jalrivia.Shared.GameAPIService.InventoryAPI;
+using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
+using Jalrivia.Shared.Storage;
+using Jalrivia.Shared.Threading;
+using Newtonsoft.Json;
+using UnityEngine;
+using Xunit;
+using static Jalrivia.GameSystem.Services.FightingService;
+
+/// <summary>
+/// Dojo challenges and live events through the game's backend service against the stand-in,
+/// with the game data loaded as the boot loads it, and no boot.
+/// </summary>
+public class DojoAndLiveEventTests
+{
+	readonly string server = Path.Combine(Path.GetTempPath(), "dojo-" + Path.GetRandomFileName());
+
+	// A device's start on the shared server: the backend as the boot chain joins it, then the
+	// account check (starter pack, decks, dojo for a new player).
+	void Start(string device)
+	{
+		EngineHost.Reset();
+		ServiceLocator.Clear();
+		// Each device is a process of its own, with its own id.
+		typeof(SystemInfo).GetField("s_deviceId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		queue.GetType().GetMethod("Clear").Invoke(queue, null);
+		EngineHost.PersistentDataPath = Path.Combine(server, device);
+		PlayFab.Internal.PlayFabServer.DataPath = server;
+		KeyValueStorage.Init(Application.persistentDataPath);
+		new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
+		var config = new PlayfabService.PlayfabAPIConfiguration
+		{
+			TitleId = "T", MetadataEnvironment = "local", AppVersion = "1.0",
+			AugmentedDispatcher = new AugmentedResponseService(),
+			InventoryUpdater = (IInventoryUpdater)Activator.CreateInstance(typeof(InventoryExchange).Assembly.GetType("Jalrivia.GameSystem.Store.InventoryUpdateResponseListener"), true),
+		};
+		bool online = false, accountChecked = false;
+		new GameObject("Backend").AddComponent<PlayfabService>().Initialize(config, null, ok => online = ok);
+		Assert.True(GameStart.Until(() => online, 10));
+		new AccountController().AccountCheck(false, () => accountChecked = true, e => Assert.Fail(e));
+		Assert.True(GameStart.Until(() => accountChecked, 20));
+	}
+
+	// A cloud-script call as the game's services make it, its answer read into the game's class.
+	static T Call<T>(string function, object args = null)
+	{
+		object answer = null;
+		ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams(function, args), r => answer = r, e => Assert.Fail(e.ErrorMessage));
+		Assert.True(GameStart.Until(() => answer != null, 10));
+		return JsonConvert.DeserializeObject<T>(answer.ToString());
+	}
+
+	// The arbitration of a fight as FightingService sends it: the player's fighter took (or not) all its HP, or dealt all the opponent's.
+	static ArbitrateResponse Fight(string fighter, bool won, ArbitrateInfo info)
+	{
+		info.matchResult = won ? 0 : 1;
+		info.fighterInstanceId = fighter;
+		info.health = new ArbitrateInfo.HealthArbitrateInfo { playerInitialHP = 1000, playerCurrentHp = won ? 1000 : 0, opponentInitialHp = 1000, opponentCurrentHp = won ? 0 : 1000 };
+		return Call<ArbitrateResponse>("arbitrateRoundNoPost", new { arbitrateInfo = info });
+	}
+
+	[Fact]
+	public void ADojoChallengeRecordsEachFightAgainstTheOpponentsDefendersAndEndsWithItsChestARankAndTheDefendersKey()
+	{
+		DataTests.Fresh();
+		Assert.True(DataTests.LoadLocal());
+		// Another account sets its second fighter beside its first as its dojo's defenders.
+		Start("defender");
+		Call<object>("grantFighter", new { fighterId = "FIGH-2" });
+		Call<object>("updateDojo", new { fighterInstanceIds = Call<List<string>>("getCharacterIds") });
+
+		Start("attacker");
+		Call<object>("grantFighter", new { fighterId = "FIGH-2" });
+		var attackers = Call<List<string>>("getCharacterIds");
+		Call<object>("lockAttackers", new { attackers = new AttackService.AttackersClient(attackers, null), mode = 1 });
+		Call<object>("getOpponents", new { refresh = false });
+		var candidate = Assert.Single(Call<List<DojoService.Candidate>>("getOpponentDojos"));
+		Assert.Equal(new[] { "FIGH-1", "FIGH-2" }, candidate.Dojo.Fighters.Select(f => f.FighterProductId));
+		Assert.All(candidate.Dojo.Fighters, f => Assert.NotEmpty(f.Decks));
+		Assert.All(candidate.Results, r => Assert.Equal(-1, r.Result));
+		// Two rarity-1 fighters at level 1: 2 x (2 x 100 + 1)^2.
+		Assert.Equal(80802, candidate.DojoRating);
+		Assert.Equal("CHEST-1", candidate.RewardWin);
+		ServiceLocator.Add(new GameObject("Art").AddComponent<ZalviDor.Common.UIResourceService>());
+		var rank = Resources.Load<GameObject>("Prefabs/UIPanels/pMap/DojoChallengeView").transform.Find("SelectAttackersView/RankWidget").GetComponent<DojoChallengeRankWidget>();
+		rank.Refresh(0, 0, 0, candidate.DojoRating);
+		Assert.Equal("Bronze", rank.RankName.text);
+
+		var challenge = new ArbitrateInfo { origin = 1, challenge = new ArbitrateInfo.ChallengeArbitrateInfo { challengeId = candidate.PlayerId } };
+		var first = Fight(attackers[0], true, challenge);
+		Assert.False(first.Completed);
+		Assert.Equal(new[] { 0, -1 }, first.ChallengeArbitrateResponse.MatchResults.Select(r => r.Result));
+		Assert.Equal(attackers[0], first.ChallengeArbitrateResponse.MatchResults[0].AttackerId);
+		Assert.Empty(first.Granted);
+		var last = Fight(attackers[1], false, challenge);
+		Assert.True(last.Completed);
+		Assert.Equal(new[] { 0, 1 }, last.ChallengeArbitrateResponse.MatchResults.Select(r => r.Result));
+		Assert.Equal("CHEST-1", Assert.Single(last.Granted).ItemId);
+
+		var stats = Call<DojoService.DojoAttackingStatsResponse>("getAttackerStats");
+		Assert.Equal(new[] { 1, 2, 1000 }, new[] { stats.GetAttackingVictories(), stats.GetAttackingFights(), stats.GetAttackingDamage() });
+		rank.Refresh(stats.GetAttackingFights(), stats.GetAttackingVictories(), stats.GetAttackingDamage(), candidate.DojoRating);
+		Assert.Equal("Silver", rank.RankName.text);
+
+		// The defenders dealt 1000 damage: the bar of a level-2 team is full, and its key is claimed once.
+		Start("defender");
+		var bar = Call<DojoService.DojoDefenseBarState>("getDefenseBarState");
+		Assert.Equal(new[] { 1000, 1000, 1 }, new[] { bar.DamagePoints, bar.MaxPoints, bar.DefendingWins });
+		Assert.True(bar.IsMax);
+		Assert.Equal("KEY-1", Assert.Single(Call<DojoService.KeyResponse>("claimDefenseBarKey").Keys).ItemId);
+		Assert.False(Call<DojoService.DojoDefenseBarState>("getDefenseBarState").IsMax);
+	}
+
+	[Fact]
+	public void LiveEventWinsMoveThePlayersRunOnAndTheLastOneGrantsTheEventsFighterBundle()
+	{
+		DataTests.Fresh();
+		Assert.True(DataTests.LoadLocal());
+		Start("player");
+		ServiceLocator.Add(new GameObject("Decks").AddComponent<DeckService>());
+		var events = new GameObject("LiveEvents").AddComponent<LiveEventsService>();
+		events.Initialize();
+		Action sync = () =>
+		{
+			events.SyncLiveEvents();
+			Assert.True(GameStart.Until(() => !events.FetchingLiveEvents.Value, 10));
+		};
+		sync();
+		var harbor = Assert.Single(events.LiveEvents);
+		Assert.False(harbor.Expired);
+		Assert.True(harbor.GetSecondsRemaining(DateTime.UtcNow) > 0);
+		Assert.Equal("BNDL-2", harbor.GetRewardDefinition().ProductId);
+		Assert.Null(events.ActiveEvent);
+
+		string fighter = Assert.Single(Call<List<string>>("getCharacterIds"));
+		var fight = new ArbitrateInfo { origin = 2, liveEvent = new ArbitrateInfo.LiveEventArbitrateInfo { liveEventId = harbor.Id, liveEventMetaId = harbor.Definition.Id } };
+		Assert.Empty(Fight(fighter, false, fight).LiveEventArbitrateResponse.Results);
+		var first = Fight(fighter, true, fight);
+		Assert.Equal(new[] { 0 }, first.LiveEventArbitrateResponse.Results);
+		Assert.False(first.Completed);
+		// The service picks the player's run up from the backend: on to the event's second fight.
+		sync();
+		Assert.Equal(1, events.ActiveEvent.ActiveFightIndex);
+		Assert.Same(events.LiveEvents[0], events.ActiveEvent);
+
+		var last = Fight(fighter, true, fight);
+		Assert.True(last.Completed);
+		Assert.Equal(new[] { "BNDL-2", "FIGH-2", "CARD-3", "CARD-4" }, last.Granted.Select(g => g.ItemId));
+		// The game's post-purchase makes the fighter a character of the player, with a deck of its own.
+		string brann = Call<List<GrantResponse>>("postPurchase", new { purchasedItems = last.Granted }).Single(g => g.ItemId == "FIGH-2").ItemInstanceId;
+		Assert.Contains(Call<DeckService.DeckData>("getDeckData").Decks, d => d.FighterInstanceId == brann);
+		// A new run starts; a second completion is the next tier's reward.
+		Assert.Empty(Fight(fighter, true, fight).LiveEventArbitrateResponse.Results.Skip(1));
+		Assert.Equal("CBNDL-1", Fight(fighter, true, fight).Granted[0].ItemId);
+	}
+}
+
+/// <summary>The dojo and live event screens as a new player reaches them from the main menu.</summary>
+[Collection("Main menu")]
+public class DojoAndLiveEventScreensTests
+{
+	const string Panels = MainMenuGame.Panels;
+	const string LiveEvent = Panels + "pMap/LiveEventParent/LiveEventView(Clone)/";
+
+	public DojoAndLiveEventScreensTests(MainMenuGame game)
+	{
+		game.Home();
+	}
+
+	static void Dialog(string title)
+	{
+		Assert.True(GameStart.Until(() => Jalrivia.Shared.Managers.ViewManager.Instance.GetActiveDialogs().Any(d => GameStart.Texts(d.gameObject).Contains(title)), 5));
+		GameStart.Click(GameStart.WaitFor(Panels + "pGenericDialog/Ok", 5));
+	}
+
+	[Fact]
+	public void ADojoNeedsTwoFightersWhereANewPlayerHasOne()
+	{
+		GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/MapButton", 5));
+		GameStart.Click(GameStart.WaitFor(Panels + "pMap/DojoChallengeButton", 5));
+		Dialog("Not Enough Fighters");
+	}
+
+	[Fact]
+	public void TheCarouselsLiveEventShowsItsDetailsAndItsFightNeedsAFighter()
+	{
+		GameStart.Click(GameStart.WaitFor(Panels + "pMainMenu/LiveEventCarousel/Events/LiveEventCarouselItem(Clone)/SelectItemButton", 15));
+		string details = GameStart.Texts(GameStart.WaitFor(LiveEvent + "LiveEventHub/SelectedEvent", 5));
+		foreach (var text in new[] { "Harbor Rumble", "Win two fights at the harbor.", "BRANN" }) Assert.Contains(text, details);
+		GameStart.Click(GameStart.WaitFor(LiveEvent + "LiveEventHub/StartFightButton", 5));
+		GameStart.Click(GameStart.WaitFor(LiveEvent + "SelectFighterView/FightButton", 5));
+		Dialog("No fighter selected");
+	}
+}
