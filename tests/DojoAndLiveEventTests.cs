@@ -198,8 +198,10 @@ public class DojoAndLiveEventScreensTests
 	public void TheCarouselsLiveEventShowsItsDetailsAndItsFightNeedsAFighter()
 	{
 		GameStart.Click(GameStart.WaitFor(Panels + "pMainMenu/LiveEventCarousel/Events/LiveEventCarouselItem(Clone)/SelectItemButton", 15));
-		string details = GameStart.Texts(GameStart.WaitFor(LiveEvent + "LiveEventHub/SelectedEvent", 5));
-		foreach (var text in new[] { "Harbor Rumble", "Win two fights at the harbor.", "BRANN" }) Assert.Contains(text, details);
+		var node = GameStart.WaitFor(LiveEvent + "LiveEventHub/SelectedEvent", 5);
+		Assert.True(GameStart.Until(() => GameStart.Texts(node).Contains("Harbor Rumble"), 5));
+		string details = GameStart.Texts(node);
+		foreach (var text in new[] { "Win two fights at the harbor.", "BRANN" }) Assert.Contains(text, details);
 		GameStart.Click(GameStart.WaitFor(LiveEvent + "LiveEventHub/StartFightButton", 5));
 		GameStart.Click(GameStart.WaitFor(LiveEvent + "SelectFighterView/FightButton", 5));
 		Dialog("No fighter selected");
