@@ -125,7 +125,7 @@ public class DojoAndLiveEventTests
 	}
 
 	[Fact]
-	public void LiveEventWinsMoveThePlayersRunOnAndTheLastOneGrantsTheEventsFighterBundle()
+	public void ALiveEventRunGoesOnAfterALossAndItsWinGrantsTheEventsFighterBundle()
 	{
 		DataTests.Fresh();
 		Assert.True(DataTests.LoadLocal());
@@ -147,23 +147,22 @@ public class DojoAndLiveEventTests
 
 		string fighter = Assert.Single(Call<List<string>>("getCharacterIds"));
 		var fight = new ArbitrateInfo { origin = 2, liveEvent = new ArbitrateInfo.LiveEventArbitrateInfo { liveEventId = harbor.Id, liveEventMetaId = harbor.Definition.Id } };
-		Assert.Empty(Fight(fighter, false, fight).LiveEventArbitrateResponse.Results);
-		var first = Fight(fighter, true, fight);
-		Assert.Equal(new[] { 0 }, first.LiveEventArbitrateResponse.Results);
-		Assert.False(first.Completed);
-		// The service picks the player's run up from the backend: on to the event's second fight.
+		var lost = Fight(fighter, false, fight);
+		Assert.Empty(lost.LiveEventArbitrateResponse.Results);
+		Assert.False(lost.Completed);
+		// The service picks the player's run in progress up from the backend.
 		sync();
-		Assert.Equal(1, events.ActiveEvent.ActiveFightIndex);
 		Assert.Same(events.LiveEvents[0], events.ActiveEvent);
+		Assert.Equal(0, events.ActiveEvent.ActiveFightIndex);
 
-		var last = Fight(fighter, true, fight);
-		Assert.True(last.Completed);
-		Assert.Equal(new[] { "BNDL-2", "FIGH-2", "CARD-3", "CARD-4" }, last.Granted.Select(g => g.ItemId));
+		var won = Fight(fighter, true, fight);
+		Assert.True(won.Completed);
+		Assert.Equal(new[] { 0 }, won.LiveEventArbitrateResponse.Results);
+		Assert.Equal(new[] { "BNDL-2", "FIGH-2", "CARD-3", "CARD-4" }, won.Granted.Select(g => g.ItemId));
 		// The game's post-purchase makes the fighter a character of the player, with a deck of its own.
-		string brann = Call<List<GrantResponse>>("postPurchase", new { purchasedItems = last.Granted }).Single(g => g.ItemId == "FIGH-2").ItemInstanceId;
+		string brann = Call<List<GrantResponse>>("postPurchase", new { purchasedItems = won.Granted }).Single(g => g.ItemId == "FIGH-2").ItemInstanceId;
 		Assert.Contains(Call<DeckService.DeckData>("getDeckData").Decks, d => d.FighterInstanceId == brann);
-		// A new run starts; a second completion is the next tier's reward.
-		Assert.Empty(Fight(fighter, true, fight).LiveEventArbitrateResponse.Results.Skip(1));
+		// The next run's win is the next tier's reward.
 		Assert.Equal("CBNDL-1", Fight(fighter, true, fight).Granted[0].ItemId);
 	}
 }
@@ -201,7 +200,7 @@ public class DojoAndLiveEventScreensTests
 		var node = GameStart.WaitFor(LiveEvent + "LiveEventHub/SelectedEvent", 5);
 		Assert.True(GameStart.Until(() => GameStart.Texts(node).Contains("Harbor Rumble"), 5));
 		string details = GameStart.Texts(node);
-		foreach (var text in new[] { "Win two fights at the harbor.", "BRANN" }) Assert.Contains(text, details);
+		foreach (var text in new[] { "Win a fight at the harbor.", "BRANN" }) Assert.Contains(text, details);
 		GameStart.Click(GameStart.WaitFor(LiveEvent + "LiveEventHub/StartFightButton", 5));
 		GameStart.Click(GameStart.WaitFor(LiveEvent + "SelectFighterView/FightButton", 5));
 		Dialog("No fighter selected");
