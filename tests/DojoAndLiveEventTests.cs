@@ -1,19 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Jalrivia.GameSystem.Arbitration;
 using Jalrivia.GameSystem.Services;
-using Jalrivia.GameSystem.Startup;
-using Jalrivia.GameSystem.Store;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
-using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
-using Jalrivia.Shared.Storage;
-using Jalrivia.Shared.Threading;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
@@ -25,33 +18,22 @@ using static Jalrivia.GameSystem.Services.FightingService;
 /// </summary>
 public class DojoAndLiveEventTests
 {
-	readonly string server = Path.Combine(Path.GetTempPath(), "dojo-" + Path.GetRandomFileName());
-
-	// A device's start on the shared server: the backend as the boot chain joins it, then the
+	// A device's start on the test's server: the backend as the boot chain joins it, and the
 	// account check (starter pack, decks, dojo for a new player).
-	void Start(string device)
+	static void Start(string device)
 	{
-		EngineHost.Reset();
-		ServiceLocator.Clear();
-		// Each device is a process of its own, with its own id.
-		typeof(SystemInfo).GetField("s_deviceId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		queue.GetType().GetMethod("Clear").Invoke(queue, null);
-		EngineHost.PersistentDataPath = Path.Combine(server, device);
-		PlayFab.Internal.PlayFabServer.DataPath = server;
-		KeyValueStorage.Init(Application.persistentDataPath);
-		new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
-		var config = new PlayfabService.PlayfabAPIConfiguration
-		{
-			TitleId = "T", MetadataEnvironment = "local", AppVersion = "1.0",
-			AugmentedDispatcher = new AugmentedResponseService(),
-			InventoryUpdater = (IInventoryUpdater)Activator.CreateInstance(typeof(InventoryExchange).Assembly.GetType("Jalrivia.GameSystem.Store.InventoryUpdateResponseListener"), true),
-		};
-		bool online = false, accountChecked = false;
-		new GameObject("Backend").AddComponent<PlayfabService>().Initialize(config, null, ok => online = ok);
-		Assert.True(GameStart.Until(() => online, 10));
-		new AccountController().AccountCheck(false, () => accountChecked = true, e => Assert.Fail(e));
-		Assert.True(GameStart.Until(() => accountChecked, 20));
+		EngineHost.PersistentDataPath = PlayFab.Internal.PlayFabServer.DataPath + "-" + device;
+		BackendTests.Start();
+		AWhileLater();
+	}
+
+	// The time the player's way through the screens, or a fight, lasts on a phone, in which the
+	// rate limiter's budgets (5 script calls in 10 s of the clock) start afresh.
+	static void AWhileLater()
+	{
+		var limiter = UnityEngine.Object.FindObjectOfType<Jalrivia.Shared.GameAPIService.PlayfabRateLimitedClientAPI>();
+		limiter.enabled = false;
+		limiter.enabled = true;
 	}
 
 	// A cloud-script call as the game's services make it, its answer read into the game's class.
@@ -66,6 +48,7 @@ public class DojoAndLiveEventTests
 	// The arbitration of a fight as FightingService sends it: the player's fighter took (or not) all its HP, or dealt all the opponent's.
 	static ArbitrateResponse Fight(string fighter, bool won, ArbitrateInfo info)
 	{
+		AWhileLater();
 		info.matchResult = won ? 0 : 1;
 		info.fighterInstanceId = fighter;
 		info.health = new ArbitrateInfo.HealthArbitrateInfo { playerInitialHP = 1000, playerCurrentHp = won ? 1000 : 0, opponentInitialHp = 1000, opponentCurrentHp = won ? 0 : 1000 };
@@ -77,6 +60,7 @@ public class DojoAndLiveEventTests
 	{
 		DataTests.Fresh();
 		Assert.True(DataTests.LoadLocal());
+		BackendTests.Fresh();
 		// Another account sets its second fighter beside its first as its dojo's defenders.
 		Start("defender");
 		Call<object>("grantFighter", new { fighterId = "FIGH-2" });
@@ -129,6 +113,7 @@ public class DojoAndLiveEventTests
 	{
 		DataTests.Fresh();
 		Assert.True(DataTests.LoadLocal());
+		BackendTests.Fresh();
 		Start("player");
 		ServiceLocator.Add(new GameObject("Decks").AddComponent<DeckService>());
 		var events = new GameObject("LiveEvents").AddComponent<LiveEventsService>();

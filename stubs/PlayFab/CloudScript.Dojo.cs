@@ -84,7 +84,8 @@ namespace PlayFab.Internal
         /// A fight against an opponent's dojo ({challenge: {challengeId}}): its result goes to the
         /// first defender not yet fought, the attack stats and the defender's defense record take
         /// it, and once every defender is fought the challenge ends with the dojo's reward (win
-        /// when the attackers won more fights) and a new pick of opponents next time.
+        /// when the attackers won more fights) and a new pick of opponents next time. A dojo the
+        /// player holds no challenge against records nothing here.
         /// </summary>
         private static void DojoRound(Account me, JToken info, JObject response)
         {
@@ -93,7 +94,7 @@ namespace PlayFab.Internal
             string id = (string)challenge["challengeId"];
             var results = Opponents(me)[id] as JArray;
             var next = results == null ? null : results.FirstOrDefault(r => (int)r["result"] < 0);
-            if (next == null) throw new ServerException(PlayFabErrorCode.InvalidParams, "No challenge to fight against " + id);
+            if (next == null) return;
             int result = (int)info["matchResult"];
             var health = info["health"];
             int dealt = (int)health["opponentInitialHp"] - (int)health["opponentCurrentHp"], taken = (int)health["playerInitialHP"] - (int)health["playerCurrentHp"];

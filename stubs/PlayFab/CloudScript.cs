@@ -43,7 +43,7 @@ namespace PlayFab.Internal
             { "clearCurrency", (me, p) => { foreach (var code in me.Currency.Keys.ToList()) me.Currency[code] = 0; return new JObject(); } },
             // ---- fighters: health, levels, masteries
             { "arbitrateAttacker", ArbitrateAttacker },
-            { "arbitrateRoundNoPost", ArbitrateRound },
+            { "arbitrateRoundNoPost", (me, p) => RecordFight(me, p, ArbitrateRound) },
             { "unlockFighterLevel", UnlockFighterLevel },
             { "getMasteries", (me, p) => Masteries(PlayFabServer.CharacterOf(me, (string)p["characterId"])) },
             { "grantMastery", GrantMastery },
@@ -72,6 +72,7 @@ namespace PlayFab.Internal
             { "getFeaturedStores", (me, p) => PlayFabServer.TitleData["FeaturedStores"] ?? JObject.Parse("{\"activeFeaturedStores\":[]}") },
             { "getInboxMsgs", (me, p) => Inbox(me).DeepClone() },
             { "updateInboxMsgs", UpdateInbox },
+            { "claimInboxReward", ClaimInboxReward },
             { "getFriendsList", (me, p) => new JArray(Friends(me).Select(id => PlayFabServer.State.Accounts[(string)id]).Where(a => a.Characters.Count > 0).Select(BackendFriend)) },
             { "getSuggestedFriendsList", (me, p) => new JArray(PlayFabServer.State.Accounts.Values.Where(a => a != me && a.Characters.Count > 0 && !Friends(me).Any(f => (string)f == a.PlayFabId)).Select(BackendFriend)) },
             { "addFriend", (me, p) => AddFriend(me, p, true) },
@@ -94,9 +95,10 @@ namespace PlayFab.Internal
             {
                 var args = request.FunctionParameter == null ? new JObject() : JToken.FromObject(request.FunctionParameter);
                 var before = Holdings(me);
+                var progress = Progress(me);
                 var response = handler(me, args) ?? JValue.CreateNull();
                 PlayFabServer.Save();
-                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = Auxiliar(before, Holdings(me)) };
+                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = Auxiliar(before, Holdings(me), progress, Progress(me)) };
             }
             catch (Exception e)
             {
@@ -126,9 +128,11 @@ namespace PlayFab.Internal
         /// <summary>
         /// The side data of an answer: walletUpdate, each currency's change; inventoryUpdate, the
         /// whole new item list (JSON text) of each inventory that changed and that the device has
-        /// read (it only keeps those). Null when nothing changed.
+        /// read (it only keeps those); inboxMsgUpdate and achievementsUpdate (see Progress). Null
+        /// when nothing changed.
         /// </summary>
-        private static JToken Auxiliar(KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> before, KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> after)
+        private static JToken Auxiliar(KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> before, KeyValuePair<Dictionary<string, int>, Dictionary<string, JArray>> after,
+            KeyValuePair<JObject, JObject> progressBefore, KeyValuePair<JObject, JObject> progressAfter)
         {
             var wallet = new JObject();
             foreach (var code in before.Key.Keys.Union(after.Key.Keys))
@@ -145,11 +149,11 @@ namespace PlayFab.Internal
                 if (PlayFabServer.InventoriesRead.Contains(pair.Key) && before.Value.TryGetValue(pair.Key, out old) && !JToken.DeepEquals(old, pair.Value))
                     inventory[pair.Key] = pair.Value.ToString(Newtonsoft.Json.Formatting.None);
             }
-            if (wallet.Count == 0 && inventory.Count == 0) return JValue.CreateNull();
             var auxiliar = new JObject();
             if (wallet.Count > 0) auxiliar["walletUpdate"] = wallet;
             if (inventory.Count > 0) auxiliar["inventoryUpdate"] = inventory;
-            return auxiliar;
+            AddProgress(auxiliar, progressBefore, progressAfter);
+            return auxiliar.Count > 0 ? auxiliar : JValue.CreateNull();
         }
 
         private static JObject Grant(string instanceId, string itemId, string itemClass)
@@ -187,7 +191,7 @@ namespace PlayFab.Internal
         }
 
         private static JObject Modes(Account me) { return Section(me, "attackers", "{}"); }
-        private static JObject Inbox(Account me) { return Section(me, "inbox", "{}"); }
+        private static JObject Inbox(Account me) { return me.Script["inbox"] as JObject ?? Section(me, "inbox", NewInbox()); }
 
         private static JObject Story(Account me)
         {
@@ -314,7 +318,7 @@ namespace PlayFab.Internal
             return Process(me, Grants(granted));
         }
 
-        /// <summary>{ItemInstanceId, CharacterId (owner), TargetCharacterId, Mode, Count}: a timed power-up starts its boost on the target.</summary>
+        /// <summary>{ItemInstanceId, CharacterId (owner), TargetCharacterId, Mode, Count}: a timed power-up starts its boost on the target, a healing one heals it.</summary>
         private static JToken ConsumeItem(Account me, JToken p)
         {
             var inventory = PlayFabServer.InventoryOf(me, (string)p["CharacterId"]);
@@ -323,6 +327,7 @@ namespace PlayFab.Internal
             if (target != null && item.ItemClass == "TimedPowerup")
                 target.Info["boosts"][item.ItemId] = new JObject { ["timeStamp"] = (long)PlayFabServer.NowMs() };
             int left = PlayFabServer.Consume(inventory, item, (int?)p["Count"] ?? 1);
+            if (target != null) Heal(target, item.ItemId, (int?)p["Count"] ?? 1);
             return new JObject { ["success"] = true, ["remainingUses"] = left, ["timeStamp"] = (long)PlayFabServer.NowMs() };
         }
 
@@ -360,13 +365,13 @@ namespace PlayFab.Internal
             return Grants(PlayFabServer.Grant(me, me.Inventory, (string)p["productId"]));
         }
 
-        /// <summary>{chestId} -> {UnlockProductId}: the catalog's key item for the chest, or an Error.</summary>
+        /// <summary>{chestId} -> {UnlockProductId}: the product that opens the chest for the time left on it, or an Error.</summary>
         private static JToken GetUnlockKey(Account me, JToken p)
         {
             var chest = PlayFabServer.Find(me.Inventory, (string)p["chestId"]);
             var container = PlayFabServer.Item(chest.ItemId).Container;
             if (container == null || string.IsNullOrEmpty(container.KeyItemId)) return new JObject { ["Error"] = chest.ItemId + " needs no key" };
-            return new JObject { ["UnlockProductId"] = container.KeyItemId };
+            return new JObject { ["UnlockProductId"] = UnlockProduct(chest) ?? container.KeyItemId };
         }
 
         /// <summary>{fighterInstanceId, wazaProductId}: pays the card's "CC" catalog price and puts the card in the fighter's inventory.</summary>
