@@ -91,13 +91,5 @@ namespace PlayFab.Internal
                 foreach (var attacker in team["attackers"].Where(a => (string)a["instanceid"] == c.CharacterId))
                     attacker["characterInfo"] = c.Info.DeepClone();
         }
-
-        /// <summary>{mode}: the mode's locked team is let go; for the story (mode 0) the chapter's run ends, its current path with it.</summary>
-        private static JToken ClearAttackers(Account me, JToken p)
-        {
-            Modes(me).Remove((string)p["mode"]);
-            if ((string)p["mode"] == "0") Story(me)["currentPath"] = new JArray();
-            return new JObject();
-        }
     }
 }

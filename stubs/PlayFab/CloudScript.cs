@@ -56,12 +56,11 @@ namespace PlayFab.Internal
             { "createDojo", CreateDojo },
             { "getDojo", (me, p) => me.Script["dojo"] ?? "" },
             { "updateDojo", UpdateDojo },
-            { "getOpponentDojos", (me, p) => new JArray() },
-            { "getOpponents", (me, p) => new JObject() },
-            // Nothing accumulates on the defense bar or the attack stats here: all zero.
-            { "getDefenseBarState", (me, p) => new JObject() },
-            { "claimDefenseBarKey", (me, p) => { throw new ServerException(PlayFabErrorCode.InvalidParams, "The defense bar is not full"); } },
-            { "getAttackerStats", (me, p) => JObject.FromObject(new { Stats = new { attacking_victories = 0, attacking_fights = 0, attacking_damages = 0 } }) },
+            { "getOpponentDojos", GetOpponentDojos },
+            { "getOpponents", GetOpponents },
+            { "getDefenseBarState", (me, p) => DefenseBar(me) },
+            { "claimDefenseBarKey", ClaimDefenseBarKey },
+            { "getAttackerStats", (me, p) => new JObject { ["Stats"] = AttackStats(me).DeepClone() } },
             { "lockAttackers", LockAttackers },
             { "clearAttackers", ClearAttackers },
             { "clearAttackInfo", (me, p) => { me.Script.Remove("attackers"); return new JObject(); } },
@@ -69,7 +68,7 @@ namespace PlayFab.Internal
             // ---- story, events, inbox, friends
             { "getStoryInfo", (me, p) => Story(me).DeepClone() },
             { "unlockStory", UnlockStory },
-            { "getLiveEvents", (me, p) => PlayFabServer.TitleData["LiveEvents"] ?? JObject.Parse("{\"activeLiveEvent\":null,\"liveEvents\":[]}") },
+            { "getLiveEvents", GetLiveEvents },
             { "getFeaturedStores", (me, p) => PlayFabServer.TitleData["FeaturedStores"] ?? JObject.Parse("{\"activeFeaturedStores\":[]}") },
             { "getInboxMsgs", (me, p) => Inbox(me).DeepClone() },
             { "updateInboxMsgs", UpdateInbox },
@@ -224,7 +223,8 @@ namespace PlayFab.Internal
         /// <summary>
         /// Makes a character of a fighter item: its sheet starts at full health (the catalog
         /// item's "_maxHp" and "_regenRate"), level 1 with 1 skill point, and it gets the title
-        /// data's FighterStarterItems for that fighter in its own inventory.
+        /// data's FighterStarterItems for that fighter in its own inventory, and its starter deck once
+        /// the player has decks.
         /// </summary>
         private static Character NewCharacter(Account me, string fighterItemId)
         {
@@ -242,6 +242,7 @@ namespace PlayFab.Internal
             me.Characters.Add(c);
             var starter = PlayFabServer.TitleData["FighterStarterItems"] != null ? PlayFabServer.TitleData["FighterStarterItems"][fighterItemId] : null;
             foreach (var id in Ids(starter)) PlayFabServer.Grant(me, c.Inventory, id);
+            if (me.Script["decks"] != null) CreateStarterDecks(me, null);
             return c;
         }
 
@@ -421,7 +422,8 @@ namespace PlayFab.Internal
 
         /// <summary>
         /// {arbitrateInfo}: keeps the player fighter's health; a story fight's outcome comes from
-        /// ArbitrateStory (CloudScript.Story.cs).
+        /// ArbitrateStory (CloudScript.Story.cs); a dojo challenge or live event fight goes to its
+        /// own record (DojoRound, LiveEventRound), which grants their rewards.
         /// </summary>
         private static JToken ArbitrateRound(Account me, JToken p)
         {
@@ -429,13 +431,15 @@ namespace PlayFab.Internal
             var c = me.Characters.FirstOrDefault(ch => ch.CharacterId == (string)info["fighterInstanceId"]);
             var health = info["health"] as JObject;
             if (c != null && health != null) SetHealth(c, (int)health["playerCurrentHp"]);
-            var answer = new JObject
+            var response = new JObject
             {
                 ["fightGranted"] = new JArray(), ["fightCurrencyGranted"] = new JObject(), ["granted"] = new JArray(), ["currencyGranted"] = new JObject(),
                 ["completed"] = false, ["story"] = null,
             };
-            if (info["story"] is JObject) ArbitrateStory(me, info, answer);
-            return answer;
+            if (info["story"] is JObject) ArbitrateStory(me, info, response);
+            DojoRound(me, info, response);
+            LiveEventRound(me, info, response);
+            return response;
         }
 
         /// <summary>{fighterInstanceId}: one level and one skill point more; answers the character sheet.</summary>
@@ -524,7 +528,8 @@ namespace PlayFab.Internal
             var dojo = (JObject)CreateDojo(me, p);
             dojo["fighters"] = new JArray(Ids(p["fighterInstanceIds"]).Select(id => Fighter(me, PlayFabServer.CharacterOf(me, id))));
             me.Script["dojo"] = dojo;
-            return new JObject { ["dojoGuid"] = dojo["guid"], ["dojoRating"] = "0" };
+            me.Script.Remove("defense");
+            return new JObject { ["dojoGuid"] = dojo["guid"], ["dojoRating"] = Rating((JArray)dojo["fighters"]).ToString() };
         }
 
         /// <summary>{attackers: {playerAttackers, friendId}, mode} -> the locked team (guid, playerTeam, friendTeam).</summary>
