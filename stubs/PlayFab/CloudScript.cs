@@ -45,6 +45,7 @@ namespace PlayFab.Internal
             { "arbitrateAttacker", ArbitrateAttacker },
             { "arbitrateRoundNoPost", ArbitrateRound },
             { "unlockFighterLevel", UnlockFighterLevel },
+            { "fragmentsProcessing", FragmentsProcessing },
             { "getMasteries", (me, p) => Masteries(PlayFabServer.CharacterOf(me, (string)p["characterId"])) },
             { "grantMastery", GrantMastery },
             // ---- decks
@@ -449,10 +450,11 @@ namespace PlayFab.Internal
             };
         }
 
-        /// <summary>{fighterInstanceId}: one level and one skill point more; answers the character sheet.</summary>
+        /// <summary>{fighterInstanceId}: paid (PayLevel), one level and one skill point more; answers the character sheet.</summary>
         private static JToken UnlockFighterLevel(Account me, JToken p)
         {
             var c = PlayFabServer.CharacterOf(me, (string)p["fighterInstanceId"]);
+            PayLevel(me, c);
             var progression = c.Info["progression"];
             progression["level"] = (int)progression["level"] + 1;
             progression["skillPoints"] = (int)progression["skillPoints"] + 1;
@@ -490,22 +492,25 @@ namespace PlayFab.Internal
             return new JObject { ["decks"] = decks.DeepClone() };
         }
 
-        /// <summary>{deck: JSON text}: stored with a new guid and the fighter's next id.</summary>
+        /// <summary>{deck: JSON text}: stored with a new guid and the fighter's next id; an active one leaves the fighter's other decks inactive.</summary>
         private static JToken AddDeck(Account me, JToken p)
         {
             var deck = JObject.Parse((string)p["deck"]);
             var decks = Decks(me);
+            if ((bool?)deck["active"] == true) foreach (var d in decks.Where(d => (string)d["fighter"] == (string)deck["fighter"])) d["active"] = false;
             deck["guid"] = Guid.NewGuid().ToString();
             deck["id"] = decks.Where(d => (string)d["fighter"] == (string)deck["fighter"]).Select(d => (int)d["id"]).DefaultIfEmpty(0).Max() + 1;
             decks.Add(deck);
             return deck.DeepClone();
         }
 
-        /// <summary>{decks: JSON text of a list}: each replaces the stored deck with its guid.</summary>
+        /// <summary>{decks: JSON text of a list}: each replaces the stored deck with its guid; its fighters' decks not listed are deleted.</summary>
         private static JToken UpdateDecks(Account me, JToken p)
         {
             var decks = Decks(me);
-            foreach (JObject deck in JArray.Parse((string)p["decks"]))
+            var list = JArray.Parse((string)p["decks"]);
+            foreach (var gone in decks.Where(d => list.Any(n => (string)n["fighter"] == (string)d["fighter"]) && !list.Any(n => (string)n["guid"] == (string)d["guid"])).ToList()) gone.Remove();
+            foreach (JObject deck in list)
             {
                 var old = decks.FirstOrDefault(d => (string)d["guid"] == (string)deck["guid"]);
                 if (old != null) old.Replace(deck);

@@ -144,7 +144,7 @@ namespace Jalrivia.GameSystem.UI {
 			}
 			if (currencyAmount < currentDef.UnlockCost) {
 				DialogModel.ShowGenericOkDialog (string.Format("Not enough {0} Shards", fighterInfo.FighterDefinition.Element.ToString()),
-					string.Format("You need {0} {1} Shards to level up", nextDef.UnlockCost, fighterInfo.FighterDefinition.Element.ToString()), "Ok", null);
+					string.Format("You need {0} {1} Shards to level up", currentDef.UnlockCost, fighterInfo.FighterDefinition.Element.ToString()), "Ok", null);
 				return;
 			}
 
