@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Jalrivia.GameSystem;
+using Jalrivia.GameSystem.DataAccess;
+using Jalrivia.GameSystem.Services;
+using Jalrivia.GameSystem.Startup;
+using Jalrivia.GameSystem.Store;
+using Jalrivia.GameSystem.UI;
+using Jalrivia.Shared.Base;
+using Jalrivia.Shared.EventSystem;
+using Jalrivia.Shared.GameAPIService;
+using Jalrivia.Shared.GameAPIService.InventoryAPI;
+using Jalrivia.Shared.GameAPIService.StoreAPI;
+using Jalrivia.Shared.Storage;
+using Jalrivia.Shared.Threading;
+using PlayFab;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// A fighter's work (cards, decks, levels, masteries, fragments) through the services its screens
+/// call, against the backend stand-in, with the player's data loaded as the boot chain loads it.
+/// </summary>
+public class FighterTests
+{
+	// A new device: the backend as "Init Backend" joins it and its account check, the game data
+	// in the local mode, then the services the boot registers and the player's data through
+	// FightingService.
+	static PlayerInfo Start()
+	{
+		DataTests.Fresh();
+		PlayFab.Internal.PlayFabServer.DataPath = EngineHost.PersistentDataPath + "-server";
+		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		queue.GetType().GetMethod("Clear").Invoke(queue, null);
+		KeyValueStorage.Init(Application.persistentDataPath);
+		new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
+		var playfab = new GameObject("Backend").AddComponent<PlayfabService>();
+		var config = new PlayfabService.PlayfabAPIConfiguration
+		{
+			TitleId = "T", MetadataEnvironment = "local", AppVersion = "1.0",
+			AugmentedDispatcher = new AugmentedResponseService(),
+			InventoryUpdater = (IInventoryUpdater)Activator.CreateInstance(typeof(InventoryExchange).Assembly.GetType("Jalrivia.GameSystem.Store.InventoryUpdateResponseListener"), true),
+		};
+		bool online = false, accountChecked = false;
+		playfab.Initialize(config, null, ok => online = ok);
+		Assert.True(EngineHost.RunUntil(() => online, 10));
+		new AccountController().AccountCheck(false, () => accountChecked = true, e => Assert.Fail(e));
+		Assert.True(EngineHost.RunUntil(() => accountChecked, 20));
+		Assert.True(DataTests.LoadLocal());
+
+		var game = new GameObject("Game");
+		foreach (var type in new[] { typeof(TaskService), typeof(StoryService), typeof(LiveEventsService), typeof(DojoService), typeof(DeckService), typeof(AttackService), typeof(AchievementService), typeof(UserAccountService), typeof(FightingService), typeof(MasteryTreeService), typeof(FighterProgressionService), typeof(ZalviDor.GameSystem.FighterCloning.FighterCloningService) })
+			typeof(ServiceLocator).GetMethod("Add").MakeGenericMethod(type).Invoke(null, new object[] { game.AddComponent(type) });
+		ServiceLocator.AddRaw<IInventoryExchange>(new InventoryExchange());
+		// The game's own backend (achievements, analytics) is not started: what is sent there fails.
+		var be = game.AddComponent<BeService>();
+		be.Setup("http://127.0.0.1:5080", null);
+		ServiceLocator.Add(be);
+		var appInfo = game.AddComponent<ElbeToApplicationInfoService>();
+		appInfo.LoadFromResource();
+		ServiceLocator.Add(appInfo);
+		var clyde = game.AddComponent<Jalrivia.GameSystem.Analytics.CLYDE>();
+		clyde.InitializeCLYDE(appInfo.AnalyticsUrl, true);
+		ServiceLocator.Add(clyde);
+		FightingService.Instance.Initialize(false);
+		MasteryTreeService.Instance.Initialize();
+		FighterProgressionService.Instance.Initialize();
+		var player = FightingService.Instance.PlayerInfo;
+		Assert.True(Run(() => player.PlayerDataInitializationComplete.Value));
+		return player;
+	}
+
+	// Runs frames until cond holds. The rate limiter counts its budgets in real time: rather than
+	// wait out its windows, a request it has queued finds fresh budgets, as a re-enabled limiter
+	// starts with.
+	static bool Run(Func<bool> cond, int frames = 10 * 60)
+	{
+		var queue = (System.Collections.ICollection)typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		int refreshed = -100;
+		return EngineHost.RunUntil(() =>
+		{
+			// The queue replays one request a second.
+			if (queue.Count > 0 && Time.frameCount - refreshed > 90)
+			{
+				refreshed = Time.frameCount;
+				foreach (var limiter in UnityEngine.Object.FindObjectsOfType<PlayfabRateLimitedClientAPI>()) { limiter.enabled = false; limiter.enabled = true; }
+			}
+			return cond();
+		}, frames);
+	}
+
+	// The fighter's screen opens once its decks, cards and masteries are loaded.
+	static FighterInfo Open(FighterInfo fighter)
+	{
+		FighterInfo loaded = null;
+		FightingService.Instance.UpdateFighterFromBackend(fighter, f => loaded = f, e => Assert.Fail(e), true);
+		Assert.True(Run(() => loaded != null));
+		return loaded;
+	}
+
+	static string Call(Action<Action, Action<string>> call)
+	{
+		string error = null;
+		bool done = false;
+		call(() => done = true, e => { error = e; done = true; });
+		Assert.True(Run(() => done));
+		return error;
+	}
+
+	static uint Wallet(string code)
+	{
+		return UserAccountService.Instance.Wallet.Currencies[code];
+	}
+
+	// The store's chest bundle, its chest opened with its key as the vault opens it: the title's
+	// source of shards, essence and fragments (also a story boss node's reward).
+	static void OpenChest()
+	{
+		var offer = new Offer(ServiceLocator.Get<ICatalog>().FindProductWithId<Product>("CBNDL-1"), new Pricepoints(new Dictionary<string, uint> { { "SC", 300 } }));
+		List<GrantResponse> granted = null;
+		FightingService.Instance.PurchaseOffer(offer, "SC", RewardInfo.RewardOrigin.Store, true, g => granted = g, e => Assert.Fail(e), "store");
+		Assert.True(Run(() => granted != null));
+		var inventory = FightingService.Instance.PlayerInfo.Inventory.Value;
+		string chest = inventory.FindByType<TimeLockedContainerInventoryItem>()[0].InstanceId, key = inventory.FindByType<KeyContainerInventoryItem>()[0].InstanceId;
+		Assert.Null(Call((ok, fail) => FightingService.Instance.OpenChest(chest, key, "CHEST-1", ok, fail)));
+	}
+
+	[Fact]
+	public void CraftingACardPaysItsCostAndPutsItInTheFightersCollection()
+	{
+		var aiko = Open(Start().Fighters.Single());
+		Assert.Equal(new[] { 1, 2, 5 }, aiko.Cards.Select(c => c.CardId).OrderBy(id => id));
+		Assert.Equal(aiko.Cards.Count, aiko.ActiveDeck.Cards.Count);
+
+		Assert.Null(Call((ok, fail) => FightingService.Instance.CraftWaza(aiko.InventoryItem.InstanceId, "CARD-7", ok, fail)));
+		// The wallet and the fighter's inventory as the answer's side data left them.
+		Assert.Equal(50u, Wallet("CC"));
+		Assert.Contains(aiko.Inventory.FindByType<CardInventoryItem>(), c => c.ProductId == "CARD-7");
+
+		Assert.Contains("Insufficient funds", Call((ok, fail) => FightingService.Instance.CraftWaza(aiko.InventoryItem.InstanceId, "CARD-8", ok, fail)));
+		Assert.Equal(50u, Wallet("CC"));
+	}
+
+	[Fact]
+	public void DecksAreSavedAddedAndDeletedWithOneActiveDeck()
+	{
+		var aiko = Open(Start().Fighters.Single());
+		var deck = aiko.ActiveDeck;
+		deck.DeckName = "Ember Deck";
+		Assert.Null(Call(aiko.PersistDecks));
+
+		int newId = 0;
+		DeckService.Instance.AddDeck(aiko.InstanceId, new DeckInfo { DeckName = "Aiko2", FighterName = "Aiko", FighterInstanceId = aiko.InstanceId, Cards = new List<CardInfo>() }, id => newId = id, e => Assert.Fail(e));
+		Assert.True(Run(() => newId != 0));
+		var stored = (Newtonsoft.Json.Linq.JArray)PlayFab.Internal.PlayFabServer.Me.Script["decks"];
+		Assert.Equal(new[] { "Ember Deck", "Aiko2" }, stored.Select(d => (string)d["name"]));
+		Assert.Equal("Aiko2", (string)Assert.Single(stored, d => (bool)d["active"])["name"]);
+
+		// The new deck, active, is deleted: the first one is left, active.
+		aiko.ActiveDeck.IsActive = false;
+		aiko.Decks.Add(DeckService.Instance.GetDeckInfoForFighter(aiko.InstanceId, "Aiko", newId, aiko.Cards));
+		Assert.Null(Call(aiko.DeleteActiveDeck));
+		stored = (Newtonsoft.Json.Linq.JArray)PlayFab.Internal.PlayFabServer.Me.Script["decks"];
+		var left = Assert.Single(stored);
+		Assert.Equal("Ember Deck", (string)left["name"]);
+		Assert.True((bool)left["active"]);
+	}
+
+	[Fact]
+	public void LevelsArePaidInTheFightersShardsAndRaiseItsMaxHealth()
+	{
+		var aiko = Open(Start().Fighters.Single());
+		Assert.Contains("Insufficient funds: FC 0 < 100", Call((ok, fail) => FighterProgressionService.Instance.UnlockFighterLevel(aiko, ok, fail)));
+
+		OpenChest();
+		Assert.Equal(250u, Wallet("FC"));
+		Assert.Null(Call((ok, fail) => FighterProgressionService.Instance.UnlockFighterLevel(aiko, ok, fail)));
+		Assert.Null(Call((ok, fail) => FighterProgressionService.Instance.UnlockFighterLevel(aiko, ok, fail)));
+		Assert.Equal(3, aiko.FighterLevel);
+		Assert.Equal(3, aiko.SkillPoints);
+		// Rarity 1 reads the second HP tier: level 3's 1.06.
+		Assert.Equal(1060, aiko.FighterHPMax);
+		Assert.Equal(0u, Wallet("FC"));
+		Assert.Contains("FC 0 < 200", Call((ok, fail) => FighterProgressionService.Instance.UnlockFighterLevel(aiko, ok, fail)));
+	}
+
+	[Fact]
+	public void AMasteryNodeCostsASkillPoint()
+	{
+		var aiko = Open(Start().Fighters.Single());
+		string[] ids = null;
+		MasteryTreeService.Instance.UnlockMasteryNodePair(1, 2, aiko, r => ids = r, e => Assert.Fail(e));
+		Assert.True(Run(() => ids != null));
+		Assert.Equal(new[] { "1", "2" }, ids);
+		Assert.Equal(0, aiko.SkillPoints);
+
+		string error = null;
+		MasteryTreeService.Instance.UnlockMasteryNodePair(3, 4, aiko, r => Assert.Fail("granted"), e => error = e);
+		Assert.True(Run(() => error != null));
+		Assert.Contains("Not enough skill points", error);
+	}
+
+	[Fact]
+	public void FragmentsUnlockTheirFighterWithItsDeck()
+	{
+		var player = Start();
+		Assert.Contains("Not enough fragments", Call((ok, fail) => FightingService.Instance.FragmentsExchange("FRAG-2", ok, fail)));
+		OpenChest();
+		var fragments = Assert.Single(player.FighterFragments);
+		Assert.Equal(10, (int)fragments.Count);
+		Assert.Null(Call((ok, fail) => FightingService.Instance.FragmentsExchange("FRAG-2", ok, fail)));
+		var brann = Open(Assert.Single(player.Fighters, f => f.FighterDefinition.Name == "Brann"));
+		Assert.Equal(3, brann.ActiveDeck.Cards.Count);
+		Assert.Empty(player.FighterFragments);
+	}
+}
+
+/// <summary>The fighter's screens from the main menu, through their buttons.</summary>
+[Collection("Main menu")]
+public class FighterScreenTests
+{
+	const string Builder = MainMenuGame.Panels + "pCharacterBuilder/";
+	const string Hub = Builder + "CharacterInfoHubContainer/CharacterInfoHubView(Clone)/";
+	const string Decks = Builder + "DeckBuilderContainer/DeckBuilderView(Clone)/";
+
+	public FighterScreenTests(MainMenuGame game)
+	{
+		game.Home();
+	}
+
+	static Text TextAt(string path)
+	{
+		return GameStart.WaitFor(path, 5).GetComponent<Text>();
+	}
+
+	[Fact]
+	public void AikosHubRefusesALevelUpForItsCostAndItsDeckBuilderCraftsACard()
+	{
+		GameStart.Click(GameStart.WaitFor(MainMenuGame.Panels + "pNavigation/FightersButton", 5));
+		GameStart.Click(GameStart.WaitFor(Builder + "SelectFighterGrid/GridTransform/CharacterGrid_Aiko_1/SelectItemButton", 5));
+		var aiko = FightingService.Instance.PlayerInfo.Fighters.Single(f => f.FighterDefinition.Name == "Aiko");
+		Assert.True(GameStart.Until(() => TextAt(Hub + "WazaLabel").text == "WAZA CARDS (" + aiko.Cards.Count + ")", 10));
+
+		// The level's own cost, in the fighter's element shards.
+		int cost = GameDataStore.Instance.FighterLevelsMap[aiko.FighterLevel].UnlockCost;
+		Assert.True(UserAccountService.Instance.Wallet.Currencies["FC"] < cost);
+		GameStart.Click(GameStart.WaitFor(Hub + "LevelUpView/LevelUpButton", 5));
+		var dialog = GameStart.WaitFor(MainMenuGame.Panels + "pGenericDialog", 5);
+		Assert.Contains("You need " + cost + " Fire Shards to level up", GameStart.Texts(dialog));
+		GameStart.Click(GameStart.WaitFor(MainMenuGame.Panels + "pGenericDialog/Ok", 5));
+
+		// The deck builder: the first craftable card, bought with essence.
+		GameStart.Click(GameStart.WaitFor(Hub + "WazaButton", 5));
+		var crafting = GameStart.WaitFor(Decks + "SingleDeckView/CraftingCollection", 5).GetComponent<DeckBuilderCardCollection>();
+		Assert.True(GameStart.Until(() => crafting.GridItems.Any(c => c.CardInfo != null), 5));
+		GameStart.Click(GameStart.WaitFor(Decks + "SingleDeckView/ToCraftingButton", 5));
+		var details = GameStart.WaitFor(Decks + "CardDetailsView", 5).GetComponent<DeckBuilderCardDetailsView>().CardView;
+		Assert.True(GameStart.Until(() => details.CardInfo != null, 5));
+		var card = details.CardInfo.CardDefinition;
+		var essence = TextAt(Decks + "CardDetailsView/TotalCraftingCurrency");
+		int before = int.Parse(essence.text);
+		GameStart.Click(GameStart.WaitFor(Decks + "CardDetailsView/BuyButton", 5));
+		Assert.True(GameStart.Until(() => essence.text == (before - card.craftCost).ToString(), 10));
+		Assert.NotNull(GameStart.WaitFor(Decks + "SingleDeckView/InventoryCollection/ScrollRect/Viewport/GridTransform/WazaCard_" + card.Name + "_" + card.Name, 5));
+	}
+}
