@@ -219,52 +219,75 @@ public class FighterTests
 	}
 }
 
-/// <summary>The fighter's screens from the main menu, through their buttons.</summary>
-[Collection("Main menu")]
+/// <summary>
+/// The fighter's screens from a first start's main menu, through their buttons (a fighter of the
+/// shared start may be locked in a story team, which hides its deck and masteries).
+/// </summary>
 public class FighterScreenTests
 {
-	const string Builder = MainMenuGame.Panels + "pCharacterBuilder/";
+	const string Panels = MainMenuGame.Panels;
+	const string Builder = Panels + "pCharacterBuilder/";
 	const string Hub = Builder + "CharacterInfoHubContainer/CharacterInfoHubView(Clone)/";
 	const string Decks = Builder + "DeckBuilderContainer/DeckBuilderView(Clone)/";
-
-	public FighterScreenTests(MainMenuGame game)
-	{
-		game.Home();
-	}
+	const string Tree = Builder + "MasteryTreeContainer/MasteryTreeView(Clone)/";
 
 	static Text TextAt(string path)
 	{
 		return GameStart.WaitFor(path, 5).GetComponent<Text>();
 	}
 
-	[Fact]
-	public void AikosHubRefusesALevelUpForItsCostAndItsDeckBuilderCraftsACard()
+	static void Click(string path)
 	{
-		GameStart.Click(GameStart.WaitFor(MainMenuGame.Panels + "pNavigation/FightersButton", 5));
-		GameStart.Click(GameStart.WaitFor(Builder + "SelectFighterGrid/GridTransform/CharacterGrid_Aiko_1/SelectItemButton", 5));
-		var aiko = FightingService.Instance.PlayerInfo.Fighters.Single(f => f.FighterDefinition.Name == "Aiko");
-		Assert.True(GameStart.Until(() => TextAt(Hub + "WazaLabel").text == "WAZA CARDS (" + aiko.Cards.Count + ")", 10));
+		GameStart.Click(GameStart.WaitFor(path, 5));
+	}
 
-		// The level's own cost, in the fighter's element shards.
-		int cost = GameDataStore.Instance.FighterLevelsMap[aiko.FighterLevel].UnlockCost;
-		Assert.True(UserAccountService.Instance.Wallet.Currencies["FC"] < cost);
-		GameStart.Click(GameStart.WaitFor(Hub + "LevelUpView/LevelUpButton", 5));
-		var dialog = GameStart.WaitFor(MainMenuGame.Panels + "pGenericDialog", 5);
-		Assert.Contains("You need " + cost + " Fire Shards to level up", GameStart.Texts(dialog));
-		GameStart.Click(GameStart.WaitFor(MainMenuGame.Panels + "pGenericDialog/Ok", 5));
+	[Fact]
+	public void AikosHubRefusesALevelUpForItsCostCraftsACardAndBuysAMasteryNode()
+	{
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			GameStart.Boot(GameStart.NewDevice());
+			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
+			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/FightersButton", 15));
+			Click(Builder + "SelectFighterGrid/GridTransform/CharacterGrid_Aiko_1/SelectItemButton");
+			var aiko = FightingService.Instance.PlayerInfo.Fighters.Single();
+			Assert.True(GameStart.Until(() => TextAt(Hub + "WazaLabel").text == "WAZA CARDS (3)", 10));
 
-		// The deck builder: the first craftable card, bought with essence.
-		GameStart.Click(GameStart.WaitFor(Hub + "WazaButton", 5));
-		var crafting = GameStart.WaitFor(Decks + "SingleDeckView/CraftingCollection", 5).GetComponent<DeckBuilderCardCollection>();
-		Assert.True(GameStart.Until(() => crafting.GridItems.Any(c => c.CardInfo != null), 5));
-		GameStart.Click(GameStart.WaitFor(Decks + "SingleDeckView/ToCraftingButton", 5));
-		var details = GameStart.WaitFor(Decks + "CardDetailsView", 5).GetComponent<DeckBuilderCardDetailsView>().CardView;
-		Assert.True(GameStart.Until(() => details.CardInfo != null, 5));
-		var card = details.CardInfo.CardDefinition;
-		var essence = TextAt(Decks + "CardDetailsView/TotalCraftingCurrency");
-		int before = int.Parse(essence.text);
-		GameStart.Click(GameStart.WaitFor(Decks + "CardDetailsView/BuyButton", 5));
-		Assert.True(GameStart.Until(() => essence.text == (before - card.craftCost).ToString(), 10));
-		Assert.NotNull(GameStart.WaitFor(Decks + "SingleDeckView/InventoryCollection/ScrollRect/Viewport/GridTransform/WazaCard_" + card.Name + "_" + card.Name, 5));
+			// The level's own cost, in the fighter's element shards, of which it holds none.
+			Click(Hub + "LevelUpView/LevelUpButton");
+			Assert.Contains("You need 100 Fire Shards to level up", GameStart.Texts(GameStart.WaitFor(Panels + "pGenericDialog", 5)));
+			Click(Panels + "pGenericDialog/Ok");
+
+			// The deck builder: the first craftable card, bought with essence.
+			Click(Hub + "WazaButton");
+			var crafting = GameStart.WaitFor(Decks + "SingleDeckView/CraftingCollection", 5).GetComponent<DeckBuilderCardCollection>();
+			Assert.True(GameStart.Until(() => crafting.GridItems.Any(c => c.CardInfo != null), 5));
+			Click(Decks + "SingleDeckView/ToCraftingButton");
+			var essence = TextAt(Decks + "CardDetailsView/TotalCraftingCurrency");
+			Assert.Equal("100", essence.text);
+			Click(Decks + "CardDetailsView/BuyButton");
+			Assert.True(GameStart.Until(() => essence.text == "50", 10));
+			Assert.NotNull(GameStart.WaitFor(Decks + "SingleDeckView/InventoryCollection/ScrollRect/Viewport/GridTransform/WazaCard_Flame Palm_Flame Palm", 5));
+
+			// Back to the hub, then the mastery tree's first tier: its node for the skill point.
+			Click(Panels + "pAccountInfo/BackButton");
+			Click(Hub + "MasteriesButton");
+			Click(Tree + "MainPanel/Graph/Depth0");
+			Click(Tree + "DecisionScreen/SubNodeView/GridTransform/MasteryTreeSubNodeItem(Clone)/PurchaseButton");
+			Click(Panels + "pGenericDialog/Yes");
+			Assert.True(GameStart.Until(() => TextAt(Tree + "DecisionScreen/SkillPoints").text == "0", 10));
+			Assert.Equal(new[] { 1, 2 }, aiko.MasteryNodes.Keys.OrderBy(id => id));
+			// Back closes the decision screen, then leaves the tree for the hub.
+			Click(Panels + "pAccountInfo/BackButton");
+			Assert.True(GameStart.Until(() => GameObject.Find(Tree + "DecisionScreen") == null, 5));
+			Click(Panels + "pAccountInfo/BackButton");
+			Assert.True(GameStart.Until(() => TextAt(Hub + "LevelUpView/AvailablePoints").text == "0", 5));
+		}
+		finally
+		{
+			GameBackend.GameBackendServer.Stop();
+		}
 	}
 }

@@ -12,9 +12,10 @@ public class TouchTests
 	const string Story = "pMap/StoryParent/StoryView(Clone)/";
 
 	// Pixels on the 1280x720 screen (y from the bottom), as the fight's input manager maps them:
-	// the left half guards, the bottom centre is the special, the bottom right the hand's cards.
+	// the left half guards, the bottom centre is the special, the bottom right the hand's cards
+	// (of which the first two are played: a card played leaves its player unguarded a while).
 	static readonly float[][] SpecialAndCards = { new[] { 640f, 80f }, new[] { 983f, 70f }, new[] { 640f, 80f },
-		new[] { 1102f, 70f }, new[] { 640f, 80f }, new[] { 1221f, 70f } };
+		new[] { 1102f, 70f }, new[] { 640f, 80f }, new[] { 640f, 80f } };
 
 	[Fact]
 	public void AStoryFightDrivenOnlyByTouchesIsWon()

@@ -92,7 +92,7 @@ namespace Jalrivia.GameSystem.UI
 
 	public void ShowCharacterBuilder()
 	{
-		ViewManager.ShowPanel("pCharacterBuilder");
+		ViewManager.ShowPanel("pCharacterBuilder", true);
 	}
 
 	public void LoadInventory()
