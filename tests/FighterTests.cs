@@ -24,7 +24,7 @@ using Xunit;
 /// A fighter's work (cards, decks, levels, masteries, fragments) through the services its screens
 /// call, against the backend stand-in, with the player's data loaded as the boot chain loads it.
 /// </summary>
-public class FighterTests
+public class FighterTests : IDisposable
 {
 	// A new device: the backend as "Init Backend" joins it and its account check, the game data
 	// in the local mode, then the services the boot registers and the player's data through
@@ -56,9 +56,11 @@ public class FighterTests
 		foreach (var type in new[] { typeof(TaskService), typeof(StoryService), typeof(LiveEventsService), typeof(DojoService), typeof(DeckService), typeof(AttackService), typeof(AchievementService), typeof(UserAccountService), typeof(FightingService), typeof(MasteryTreeService), typeof(FighterProgressionService), typeof(ZalviDor.GameSystem.FighterCloning.FighterCloningService) })
 			typeof(ServiceLocator).GetMethod("Add").MakeGenericMethod(type).Invoke(null, new object[] { game.AddComponent(type) });
 		ServiceLocator.AddRaw<IInventoryExchange>(new InventoryExchange());
-		// The game's own backend (achievements, analytics) is not started: what is sent there fails.
+		// The game's own backend (achievements, analytics) answers without a login: refused, as no
+		// start logged in there, but answered (an unanswered call would leave a retry dialog open).
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
 		var be = game.AddComponent<BeService>();
-		be.Setup("http://127.0.0.1:5080", null);
+		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, null);
 		ServiceLocator.Add(be);
 		var appInfo = game.AddComponent<ElbeToApplicationInfoService>();
 		appInfo.LoadFromResource();
@@ -72,6 +74,11 @@ public class FighterTests
 		var player = FightingService.Instance.PlayerInfo;
 		Assert.True(Run(() => player.PlayerDataInitializationComplete.Value));
 		return player;
+	}
+
+	public void Dispose()
+	{
+		GameBackend.GameBackendServer.Stop();
 	}
 
 	// Runs frames until cond holds. The rate limiter counts its budgets in real time: rather than

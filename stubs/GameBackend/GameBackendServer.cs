@@ -66,23 +66,30 @@ namespace GameBackend
                 HttpListenerContext context;
                 try { context = running.GetContext(); }
                 catch (Exception) { return; }
-                if (AnalyticsKeeper.Serve(context)) continue;
-                int code = 200;
-                JToken response;
-                try
-                {
-                    string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    JObject data = body.Length > 0 ? JObject.Parse(body) : new JObject();
-                    lock (gate) response = Handle(context.Request.HttpMethod, context.Request.Url.AbsolutePath, context.Request.Headers["x-tfsesskey"], data);
-                }
-                catch (HttpError e) { code = e.Code; response = e.Message; }
-                catch (Exception e) { code = 400; response = e.Message; }
-                byte[] bytes = Encoding.UTF8.GetBytes(code == 200 ? new JObject { ["response"] = response, ["auxiliar"] = null }.ToString(Formatting.None) : (string)response);
-                context.Response.StatusCode = code;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                // A request still in hand when the listener closes is answered to nobody.
+                try { Answer(context); }
+                catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { if (!running.IsListening) return; }
             }
+        }
+
+        private static void Answer(HttpListenerContext context)
+        {
+            if (AnalyticsKeeper.Serve(context)) return;
+            int code = 200;
+            JToken response;
+            try
+            {
+                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                JObject data = body.Length > 0 ? JObject.Parse(body) : new JObject();
+                lock (gate) response = Handle(context.Request.HttpMethod, context.Request.Url.AbsolutePath, context.Request.Headers["x-tfsesskey"], data);
+            }
+            catch (HttpError e) { code = e.Code; response = e.Message; }
+            catch (Exception e) { code = 400; response = e.Message; }
+            byte[] bytes = Encoding.UTF8.GetBytes(code == 200 ? new JObject { ["response"] = response, ["auxiliar"] = null }.ToString(Formatting.None) : (string)response);
+            context.Response.StatusCode = code;
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
         }
 
         private class HttpError : Exception
