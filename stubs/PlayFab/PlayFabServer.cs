@@ -61,6 +61,8 @@ namespace PlayFab.Internal
         private static Dictionary<string, List<StoreItem>> stores;
         private static JObject titleData;
         private static readonly Random random = new Random();
+        /// <summary>Held while the state is worked on (the game's own backend stand-in answers from another thread).</summary>
+        public static readonly object Gate = new object();
 
         /// <summary>The server's folder; ServerData under the working folder unless the host names one.</summary>
         public static string DataPath;
@@ -374,7 +376,7 @@ namespace PlayFab.Internal
             ItemInstance key = null;
             if (!string.IsNullOrEmpty(info.KeyItemId))
             {
-                key = me.Inventory.FirstOrDefault(i => i.ItemId == info.KeyItemId && (keyInstanceId == null || i.ItemInstanceId == keyInstanceId));
+                key = me.Inventory.FirstOrDefault(i => (i.ItemId == info.KeyItemId || i.ItemId == CloudScript.UnlockProduct(container)) && (keyInstanceId == null || i.ItemInstanceId == keyInstanceId));
                 if (key == null) throw new ServerException(PlayFabErrorCode.KeyNotOwned, "Opening " + container.ItemId + " needs the key " + info.KeyItemId);
                 Consume(me.Inventory, key, 1);
             }
