@@ -5,7 +5,6 @@ using System.Reflection;
 using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.DataAccess;
 using Jalrivia.GameSystem.Services;
-using Jalrivia.GameSystem.Startup;
 using Jalrivia.GameSystem.Store;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
@@ -13,9 +12,6 @@ using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.StoreAPI;
-using Jalrivia.Shared.Storage;
-using Jalrivia.Shared.Threading;
-using PlayFab;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -26,30 +22,15 @@ using Xunit;
 /// </summary>
 public class FighterTests : IDisposable
 {
-	// A new device: the backend as "Init Backend" joins it and its account check, the game data
+	// A new device: the backend as "Init Backend" joins it, with its account check, the game data
 	// in the local mode, then the services the boot registers and the player's data through
 	// FightingService.
 	static PlayerInfo Start()
 	{
 		DataTests.Fresh();
-		PlayFab.Internal.PlayFabServer.DataPath = EngineHost.PersistentDataPath + "-server";
 		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		queue.GetType().GetMethod("Clear").Invoke(queue, null);
-		KeyValueStorage.Init(Application.persistentDataPath);
-		new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
-		var playfab = new GameObject("Backend").AddComponent<PlayfabService>();
-		var config = new PlayfabService.PlayfabAPIConfiguration
-		{
-			TitleId = "T", MetadataEnvironment = "local", AppVersion = "1.0",
-			AugmentedDispatcher = new AugmentedResponseService(),
-			InventoryUpdater = (IInventoryUpdater)Activator.CreateInstance(typeof(InventoryExchange).Assembly.GetType("Jalrivia.GameSystem.Store.InventoryUpdateResponseListener"), true),
-		};
-		bool online = false, accountChecked = false;
-		playfab.Initialize(config, null, ok => online = ok);
-		Assert.True(EngineHost.RunUntil(() => online, 10));
-		new AccountController().AccountCheck(false, () => accountChecked = true, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => accountChecked, 20));
+		BackendTests.Fresh();
+		BackendTests.Start();
 		Assert.True(DataTests.LoadLocal());
 
 		var game = new GameObject("Game");
@@ -140,13 +121,13 @@ public class FighterTests : IDisposable
 	public void CraftingACardPaysItsCostAndPutsItInTheFightersCollection()
 	{
 		var aiko = Open(Start().Fighters.Single());
-		Assert.Equal(new[] { 1, 2, 5 }, aiko.Cards.Select(c => c.CardId).OrderBy(id => id));
+		Assert.Equal(new[] { 1, 2, 7 }, aiko.Cards.Select(c => c.CardId).OrderBy(id => id));
 		Assert.Equal(aiko.Cards.Count, aiko.ActiveDeck.Cards.Count);
 
-		Assert.Null(Call((ok, fail) => FightingService.Instance.CraftWaza(aiko.InventoryItem.InstanceId, "CARD-7", ok, fail)));
+		Assert.Null(Call((ok, fail) => FightingService.Instance.CraftWaza(aiko.InventoryItem.InstanceId, "CARD-5", ok, fail)));
 		// The wallet and the fighter's inventory as the answer's side data left them.
 		Assert.Equal(50u, Wallet("CC"));
-		Assert.Contains(aiko.Inventory.FindByType<CardInventoryItem>(), c => c.ProductId == "CARD-7");
+		Assert.Contains(aiko.Inventory.FindByType<CardInventoryItem>(), c => c.ProductId == "CARD-5");
 
 		Assert.Contains("Insufficient funds", Call((ok, fail) => FightingService.Instance.CraftWaza(aiko.InventoryItem.InstanceId, "CARD-8", ok, fail)));
 		Assert.Equal(50u, Wallet("CC"));
@@ -276,7 +257,7 @@ public class FighterScreenTests
 			Assert.Equal("100", essence.text);
 			Click(Decks + "CardDetailsView/BuyButton");
 			Assert.True(GameStart.Until(() => essence.text == "50", 10));
-			Assert.NotNull(GameStart.WaitFor(Decks + "SingleDeckView/InventoryCollection/ScrollRect/Viewport/GridTransform/WazaCard_Flame Palm_Flame Palm", 5));
+			Assert.NotNull(GameStart.WaitFor(Decks + "SingleDeckView/InventoryCollection/ScrollRect/Viewport/GridTransform/WazaCard_Ember Rush_Ember Rush", 5));
 
 			// Back to the hub, then the mastery tree's first tier: its node for the skill point.
 			Click(Panels + "pAccountInfo/BackButton");
