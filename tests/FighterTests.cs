@@ -40,12 +40,12 @@ public class FighterTests : IDisposable
 		// The game's own backend (achievements, analytics) answers without a login: refused, as no
 		// start logged in there, but answered (an unanswered call would leave a retry dialog open).
 		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
-		var be = game.AddComponent<BeService>();
-		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, null);
-		ServiceLocator.Add(be);
 		var appInfo = game.AddComponent<ElbeToApplicationInfoService>();
 		appInfo.LoadFromResource();
 		ServiceLocator.Add(appInfo);
+		var be = game.AddComponent<BeService>();
+		be.Setup(appInfo.CustomBackendUrlPrefix, null);
+		ServiceLocator.Add(be);
 		var clyde = game.AddComponent<Jalrivia.GameSystem.Analytics.CLYDE>();
 		clyde.InitializeCLYDE(appInfo.AnalyticsUrl, true);
 		ServiceLocator.Add(clyde);
