@@ -241,7 +241,8 @@ public class FighterScreenTests
 			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/FightersButton", 15));
 			Click(Builder + "SelectFighterGrid/GridTransform/CharacterGrid_Aiko_1/SelectItemButton");
 			var aiko = FightingService.Instance.PlayerInfo.Fighters.Single();
-			Assert.True(GameStart.Until(() => TextAt(Hub + "WazaLabel").text == "WAZA CARDS (3)", 10));
+			// The backend calls pace by the clock (the main menu's own calls go first).
+			Assert.True(GameStart.Until(() => TextAt(Hub + "WazaLabel").text == "WAZA CARDS (3)", 30));
 
 			// The level's own cost, in the fighter's element shards, of which it holds none.
 			Click(Hub + "LevelUpView/LevelUpButton");
@@ -256,7 +257,7 @@ public class FighterScreenTests
 			var essence = TextAt(Decks + "CardDetailsView/TotalCraftingCurrency");
 			Assert.Equal("100", essence.text);
 			Click(Decks + "CardDetailsView/BuyButton");
-			Assert.True(GameStart.Until(() => essence.text == "50", 10));
+			Assert.True(GameStart.Until(() => essence.text == "50", 30));
 			Assert.NotNull(GameStart.WaitFor(Decks + "SingleDeckView/InventoryCollection/ScrollRect/Viewport/GridTransform/WazaCard_Ember Rush_Ember Rush", 5));
 
 			// Back to the hub, then the mastery tree's first tier: its node for the skill point.
@@ -265,7 +266,7 @@ public class FighterScreenTests
 			Click(Tree + "MainPanel/Graph/Depth0");
 			Click(Tree + "DecisionScreen/SubNodeView/GridTransform/MasteryTreeSubNodeItem(Clone)/PurchaseButton");
 			Click(Panels + "pGenericDialog/Yes");
-			Assert.True(GameStart.Until(() => TextAt(Tree + "DecisionScreen/SkillPoints").text == "0", 10));
+			Assert.True(GameStart.Until(() => TextAt(Tree + "DecisionScreen/SkillPoints").text == "0", 30));
 			Assert.Equal(new[] { 1, 2 }, aiko.MasteryNodes.Keys.OrderBy(id => id));
 			// Back closes the decision screen, then leaves the tree for the hub.
 			Click(Panels + "pAccountInfo/BackButton");
