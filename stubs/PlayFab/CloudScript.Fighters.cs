@@ -27,7 +27,7 @@ namespace PlayFab.Internal
 
         /// <summary>
         /// {productId}: a fragment item's "_count" uses make its "_fighter" a character of the
-        /// player's (with its starter items and deck); answers the grant list.
+        /// player's (NewCharacter gives it its starter items and deck); answers the grant list.
         /// </summary>
         private static JToken FragmentsProcessing(Account me, JToken p)
         {
@@ -39,9 +39,7 @@ namespace PlayFab.Internal
             if (held == null || (held.RemainingUses ?? 1) < count) throw new ServerException(PlayFabErrorCode.InsufficientFunds, "Not enough fragments: " + count + " needed");
             if (me.Characters.Any(c => c.CharacterType == fighterId)) throw new ServerException(PlayFabErrorCode.InvalidParams, "The fighter is already unlocked");
             PlayFabServer.Consume(me.Inventory, held, count);
-            var granted = Process(me, Grants(PlayFabServer.Grant(me, me.Inventory, fighterId)));
-            CreateStarterDecks(me, p);
-            return granted;
+            return Process(me, Grants(PlayFabServer.Grant(me, me.Inventory, fighterId)));
         }
     }
 }
