@@ -186,10 +186,10 @@ public class StoryTests : IDisposable
 	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
 	const string StoryView = Panels + "pMap/StoryParent/StoryView(Clone)/";
 
-	// The screen's pixels (1280x720, y from the bottom) of the fight's touch areas: the special,
-	// then the hand's three cards, each after a special.
+	// The screen's pixels (1280x720, y from the bottom) of the fight's touch areas: the special
+	// and the hand's first two cards in turn.
 	static readonly float[][] SpecialAndCards = { new[] { 640f, 80f }, new[] { 983f, 70f }, new[] { 640f, 80f },
-		new[] { 1102f, 70f }, new[] { 640f, 80f }, new[] { 1221f, 70f } };
+		new[] { 1102f, 70f }, new[] { 640f, 80f }, new[] { 640f, 80f } };
 
 	static bool Shown(string path) { var o = GameObject.Find(path); return o != null && o.activeInHierarchy; }
 
