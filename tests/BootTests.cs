@@ -89,9 +89,10 @@ public sealed class MainMenuGame : IDisposable
 		Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 15));
 	}
 
-	/// <summary>Back to the main menu as the player goes there: the top bar's Home button.</summary>
+	/// <summary>Back to the main menu as the player goes there: dialogs an earlier job left open go, then the top bar's Home button.</summary>
 	public void Home()
 	{
+		foreach (var dialog in ViewManager.Instance.GetActiveDialogs()) dialog.Dismiss();
 		if (!ViewManager.Instance.IsPanelVisible("pMainMenu")) GameStart.Click(GameStart.WaitFor(Panels + "pAccountInfo/HomeButton", 5));
 		Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 5));
 	}

@@ -3,6 +3,7 @@ using GameBackend;
 using Jalrivia.GameSystem.Analytics;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
+using Jalrivia.Shared.Managers;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -49,6 +50,8 @@ public class SoundAndAnalyticsTests
 			int sounds = Playing("se_Aly_Basic").Length;
 			GameStart.Click(buy);
 			Assert.Equal("ps_tap_01", Assert.Single(Playing("se_Aly_Basic").Skip(sounds)).cueName);
+			// The bundle's chest goes to the vault, which a dialog tells.
+			Assert.True(GameStart.Until(() => ViewManager.Instance.GetDialog("Dialogs/VaultConfirmDialog") != null, 15));
 
 			AudioService.Instance.PlayMusic("shop");
 			Assert.Empty(Playing("rm_Bgm_menu"));
