@@ -117,9 +117,20 @@ static class Program
         return true;
     }
 
+    // A step of the path may name the n-th of same-named siblings: ".../Item(Clone)#2".
     static GameObject Find(string path)
     {
-        return GameObject.Find(path) ?? throw new Exception("no active object at " + path);
+        var steps = path.Split('/');
+        int first = Array.FindIndex(steps, step => step.Contains('#'));
+        var found = first < 0 ? GameObject.Find(path) : first == 0 ? null : GameObject.Find(string.Join("/", steps.Take(first)));
+        for (int i = first; found != null && i >= 0 && i < steps.Length; i++)
+        {
+            var step = steps[i].Split('#');
+            var parent = found.transform;
+            found = Enumerable.Range(0, parent.childCount).Select(c => parent.GetChild(c).gameObject)
+                .Where(g => g.activeInHierarchy && g.name == step[0]).Skip(step.Length > 1 ? int.Parse(step[1]) - 1 : 0).FirstOrDefault();
+        }
+        return found ?? throw new Exception("no active object at " + path);
     }
 
     static void Call(GameObject target, string typeAndMethod, string arg)

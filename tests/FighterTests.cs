@@ -177,7 +177,7 @@ public class FighterTests : IDisposable
 	}
 
 	[Fact]
-	public void AMasteryNodeCostsASkillPoint()
+	public void AMasteryNodeCostsASkillPointAndARespecCostsShards()
 	{
 		var aiko = Open(Start().Fighters.Single());
 		string[] ids = null;
@@ -190,6 +190,16 @@ public class FighterTests : IDisposable
 		MasteryTreeService.Instance.UnlockMasteryNodePair(3, 4, aiko, r => Assert.Fail("granted"), e => error = e);
 		Assert.True(Run(() => error != null));
 		Assert.Contains("Not enough skill points", error);
+
+		// Power's other sub node takes Quick Hands' place for its cost in fire shards, no skill point.
+		OpenChest();
+		uint shards = Wallet("FC");
+		ids = null;
+		MasteryTreeService.Instance.UnlockMasteryNodePair(1, 5, aiko, r => ids = r, e => Assert.Fail(e));
+		Assert.True(Run(() => ids != null));
+		Assert.Equal(new[] { "1", "5" }, ids);
+		Assert.Equal(shards - 50, Wallet("FC"));
+		Assert.Equal(0, aiko.SkillPoints);
 	}
 
 	[Fact]

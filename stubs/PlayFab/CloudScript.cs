@@ -477,15 +477,29 @@ namespace PlayFab.Internal
             return new JObject { ["guid"] = c.Info["masteryGuid"], ["masteryIds"] = c.Info["masteryIds"].DeepClone() };
         }
 
-        /// <summary>{Item1: fighter instance id, Item2: node id, Item3: sub node id}: costs one skill point.</summary>
+        /// <summary>
+        /// {Item1: fighter instance id, Item2: node id, Item3: sub node id}: costs one skill point;
+        /// a sub node of a node the fighter holds with another of its sub nodes is a re-spec: it
+        /// takes their place and costs its "nodeCost" in the fighter's shards (MasteryNodes).
+        /// </summary>
         private static JToken GrantMastery(Account me, JToken p)
         {
             var c = PlayFabServer.CharacterOf(me, (string)p["Item1"]);
             var progression = c.Info["progression"];
-            if ((int)progression["skillPoints"] < 1) throw new ServerException(PlayFabErrorCode.InsufficientFunds, "Not enough skill points");
-            progression["skillPoints"] = (int)progression["skillPoints"] - 1;
             var ids = (JArray)c.Info["masteryIds"];
-            foreach (var id in new[] { (string)p["Item2"], (string)p["Item3"] })
+            string node = (string)p["Item2"], sub = (string)p["Item3"];
+            var others = ids.Where(t => (string)t != sub && MasteryNodes().Any(n => (string)n["_id"] == (string)t && n["nodeUnlockDependency"].Any(d => (string)d == node) && (string)n["nodeHierarchyType"] == "SubNode")).ToList();
+            if (ids.Any(t => (string)t == node) && others.Count > 0)
+            {
+                PlayFabServer.Spend(me, PlayFabServer.CustomValue(PlayFabServer.Item(c.CharacterType), "_elementCurrency"), (int)MasteryNodes().First(n => (string)n["_id"] == sub)["nodeCost"]);
+                foreach (var other in others) other.Remove();
+            }
+            else
+            {
+                if ((int)progression["skillPoints"] < 1) throw new ServerException(PlayFabErrorCode.InsufficientFunds, "Not enough skill points");
+                progression["skillPoints"] = (int)progression["skillPoints"] - 1;
+            }
+            foreach (var id in new[] { node, sub })
                 if (!ids.Any(t => (string)t == id)) ids.Add(id);
             return new JObject { ["CharInfo"] = c.Info.DeepClone(), ["MasteryInfo"] = Masteries(c) };
         }
