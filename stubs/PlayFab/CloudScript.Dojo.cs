@@ -150,11 +150,15 @@ namespace PlayFab.Internal
             return new JObject { ["granted"] = Grants(PlayFabServer.Grant(me, me.Inventory, (string)bar["dojoKey"])) };
         }
 
-        /// <summary>{mode}: unlocks the mode's team; leaving the dojo challenge drops its opponents and results.</summary>
+        /// <summary>
+        /// {mode}: unlocks the mode's team; leaving the dojo challenge drops its opponents and
+        /// results; leaving the story (mode 0) ends the chapter's run, its current path with it.
+        /// </summary>
         private static JToken ClearAttackers(Account me, JToken p)
         {
             Modes(me).Remove((string)p["mode"]);
             if ((int)p["mode"] == 1) me.Script.Remove("opponents");
+            if ((int)p["mode"] == 0) Story(me)["currentPath"] = new JArray();
             return new JObject();
         }
     }

@@ -99,7 +99,7 @@ namespace PlayFab.Internal
                 var progress = Progress(me);
                 var response = handler(me, args) ?? JValue.CreateNull();
                 PlayFabServer.Save();
-                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = Auxiliar(before, Holdings(me), progress, Progress(me)) };
+                result.FunctionResult = new JObject { ["response"] = response, ["auxiliar"] = Auxiliar(Reported(before, response), Holdings(me), progress, Progress(me)) };
             }
             catch (Exception e)
             {
@@ -409,6 +409,7 @@ namespace PlayFab.Internal
             health["hp"] = Math.Max(hp, 0);
             health["isKnockedOut"] = hp <= 0;
             health["timeStamp"] = PlayFabServer.NowMs();
+            LockedCopiesInStep(PlayFabServer.Me, c);
         }
 
         /// <summary>{origin, instanceId, savedHP} -> {SavedHP, TimeStamp, IsKnockedOut}</summary>
@@ -421,9 +422,9 @@ namespace PlayFab.Internal
         }
 
         /// <summary>
-        /// {arbitrateInfo}: keeps the player fighter's health; a won story fight (matchResult 0)
-        /// records its node in the chapter and the current path; a dojo challenge or live event
-        /// fight goes to its own record (DojoRound, LiveEventRound), which grants their rewards.
+        /// {arbitrateInfo}: keeps the player fighter's health; a story fight's outcome comes from
+        /// ArbitrateStory (CloudScript.Story.cs); a dojo challenge or live event fight goes to its
+        /// own record (DojoRound, LiveEventRound), which grants their rewards.
         /// </summary>
         private static JToken ArbitrateRound(Account me, JToken p)
         {
@@ -431,31 +432,12 @@ namespace PlayFab.Internal
             var c = me.Characters.FirstOrDefault(ch => ch.CharacterId == (string)info["fighterInstanceId"]);
             var health = info["health"] as JObject;
             if (c != null && health != null) SetHealth(c, (int)health["playerCurrentHp"]);
-            JObject storyResult = null;
-            var story = info["story"] as JObject;
-            if (story != null)
-            {
-                var record = Story(me);
-                string chapterId = (string)story["chapterId"];
-                var chapters = (JObject)record["chapters"];
-                if (!(chapters[chapterId] is JObject)) chapters[chapterId] = JObject.Parse("{\"numberPlays\":0,\"nodes\":[]}");
-                var chapter = (JObject)chapters[chapterId];
-                chapter["numberPlays"] = (int)chapter["numberPlays"] + 1;
-                if ((int)info["matchResult"] == 0)
-                {
-                    var node = story["nodeId"];
-                    if (!chapter["nodes"].Any(n => (int)n == (int)node)) ((JArray)chapter["nodes"]).Add(node);
-                    if ((int)record["activeChapter"] != (int)story["chapterId"]) record["currentPath"] = new JArray();
-                    record["activeChapter"] = story["chapterId"];
-                    ((JArray)record["currentPath"]).Add(node);
-                }
-                storyResult = new JObject { ["nextChapters"] = new JArray(), ["currentPath"] = record["currentPath"].DeepClone() };
-            }
             var response = new JObject
             {
                 ["fightGranted"] = new JArray(), ["fightCurrencyGranted"] = new JObject(), ["granted"] = new JArray(), ["currencyGranted"] = new JObject(),
-                ["completed"] = false, ["story"] = storyResult,
+                ["completed"] = false, ["story"] = null,
             };
+            if (info["story"] is JObject) ArbitrateStory(me, info, response);
             DojoRound(me, info, response);
             LiveEventRound(me, info, response);
             return response;

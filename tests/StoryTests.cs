@@ -1,0 +1,252 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Jalrivia.GameSystem;
+using Jalrivia.GameSystem.Services;
+using Jalrivia.Shared.Base;
+using Jalrivia.Shared.EventSystem;
+using Jalrivia.Shared.GameAPIService;
+using Jalrivia.Shared.GameAPIService.InventoryAPI;
+using Jalrivia.Shared.GameAPIService.PlayerAPI;
+using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
+using Jalrivia.Shared.Utilities;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ZalviDor.BattleCore;
+using ZalviDor.GameSystem.FighterCloning;
+using ZalviDor.Common;
+using ZalviDor.ElbeTo;
+
+/// <summary>
+/// The story's fights settled through the game's own FightingService and StoryService against the
+/// backend stand-in, without a boot: the game data, the backend and the services as the boot
+/// chain joins them, frames without real time.
+/// </summary>
+public class StoryTests : IDisposable
+{
+	// The game's own backend answers the achievements that FightingService reads at its start.
+	public StoryTests() { GameBackend.GameBackendServer.Start(GameStart.BackendPort); }
+	public void Dispose() { GameBackend.GameBackendServer.Stop(); }
+
+	// The metadata, the backend's account check, then the services of "Init Services" and the
+	// player's data that FightingService loads.
+	static FightingService Start()
+	{
+		DataTests.Fresh();
+		BackendTests.Fresh();
+		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		BackendTests.Start();
+		Assert.True(DataTests.LoadLocal());
+		// The backend's call budgets (five cloud-script calls in ten seconds...) count real time,
+		// which these frames don't take: they are lifted here, the calls still pass through them.
+		foreach (var limiter in typeof(PlayfabRateLimitedClientAPI).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.FieldType == typeof(RateLimiter)))
+			((RateLimiter)limiter.GetValue(null)).Requests = int.MaxValue;
+		var be = new GameObject("Be").AddComponent<BeService>();
+		ServiceLocator.Add(be);
+		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, new AugmentedResponseService());
+		bool beReady = false;
+		be.Login(ServiceLocator.Get<IPlayer>().SessionTicket, () => beReady = true, again => false);
+		Assert.True(EngineHost.RunUntil(() => beReady, 10 * 60));
+
+		var game = new GameObject("Game");
+		ServiceLocator.Add(game.AddComponent<TaskService>());
+		ServiceLocator.Add(game.AddComponent<FighterCloningService>());
+		ServiceLocator.Add(game.AddComponent<StoryService>());
+		ServiceLocator.Add(game.AddComponent<LiveEventsService>());
+		ServiceLocator.Add(game.AddComponent<DojoService>());
+		ServiceLocator.Add(game.AddComponent<DeckService>());
+		ServiceLocator.Add(game.AddComponent<SocialService>());
+		ServiceLocator.Add(game.AddComponent<AttackService>());
+		ServiceLocator.Add(game.AddComponent<AchievementService>());
+		ServiceLocator.Add(game.AddComponent<UserAccountService>());
+		var fighting = game.AddComponent<FightingService>();
+		ServiceLocator.Add(fighting);
+		fighting.Initialize(false);
+		Assert.True(EngineHost.RunUntil(() => fighting.PlayerInfo.PlayerDataInitializationComplete.Value, 60 * 60));
+		return fighting;
+	}
+
+	static T Call<T>(Action<Action<T>> call) where T : class
+	{
+		T result = null;
+		call(r => result = r);
+		Assert.True(EngineHost.RunUntil(() => result != null, 20 * 60));
+		return result;
+	}
+
+	static JToken Server(string function)
+	{
+		return JToken.Parse(Call<object>(done => ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams(function, null), r => done(r), e => Assert.Fail(e.ErrorMessage))).ToString());
+	}
+
+	// The player's fighter locked as the chapter's team, as the team view's begin button does it.
+	static FighterInfo Begin(ChapterInfo chapter)
+	{
+		bool begun = false;
+		chapter.CreateAIFighters();
+		StoryService.Instance.BeginChapter(new List<FighterInfo> { FightingService.Instance.PlayerInfo.Fighters[0] }, chapter, () => begun = true, e => Assert.Fail(e));
+		Assert.True(EngineHost.RunUntil(() => begun, 20 * 60));
+		return StoryService.Instance.GetAttackers()[0];
+	}
+
+	// A fight on a node ended with the given result and the player's HP left, published as the
+	// battle scene does when it ends.
+	static BattleResults Fight(FighterInfo attacker, ChapterNodeInfo node, BattleResults.ResultType result, int hpLeft)
+	{
+		var context = new BattleContext { Origin = BattleContext.ContextOrigin.Story, ChapterNode = node };
+		context.Fighters.Add(new FighterContext { Fighter = attacker, FighterInitialHP = attacker.FighterHPCurrent });
+		context.Fighters.Add(new FighterContext { Fighter = node.FighterInfo, FighterInitialHP = node.FighterInfo.FighterHPCurrent });
+		attacker.FighterHPCurrent = hpLeft;
+		var results = new BattleResults(context, new GamePlayLog()) { TypeOfResult = result };
+		bool settled = false;
+		FightingService.Instance.PublishMatchResults(results, () => settled = true, e => Assert.Fail(e));
+		Assert.True(EngineHost.RunUntil(() => settled, 30 * 60));
+		return results;
+	}
+
+	[Fact]
+	public void AWonNodePaysItsFightAndTheBossWinCompletesTheChapterWithItsChestAndOpensTheNext()
+	{
+		var fighting = Start();
+		var story = StoryService.Instance;
+		var chapter = story.Story.Acts[0].Chapters.First(c => c.Id == 1);
+		var next = story.Story.Acts[0].Chapters.First(c => c.Id == 2);
+		Assert.True(next.Locked);
+		var wallet = UserAccountService.Instance.Wallet;
+		uint xp = wallet.XP, coins = wallet.SoftCurrency;
+		Dictionary<string, int> fightCurrency = null;
+		int xpBefore = -1;
+		RewardInfo reward = null;
+		Action<RewardInfo, int, Dictionary<string, int>, int> onFight = (r, origin, currency, oldXp) => { fightCurrency = currency; xpBefore = oldXp; };
+		Action<RewardInfo> onReward = r => reward = r;
+		Messenger.AddListener("MatchRewardsPublishedMsg", onFight);
+		Messenger.AddListener("ModeRewardsPublishedMsg", onReward);
+
+		var attacker = Begin(chapter);
+		Fight(attacker, chapter.Nodes[0], BattleResults.ResultType.Win, 600);
+		// The node's title data: 20 XP and 50 coins, no item; the node is done, the boss opens. The
+		// results' XP bar starts from the XP before the fight.
+		Assert.Equal(new Dictionary<string, int> { { "XC", 20 }, { "SC", 50 } }, fightCurrency);
+		Assert.Equal((int)xp, xpBefore);
+		Assert.Equal(xp + 20, wallet.XP);
+		Assert.Equal(coins + 50, wallet.SoftCurrency);
+		Assert.Empty(reward.Containers);
+		Assert.True(chapter.Nodes[0].Completed);
+		Assert.False(chapter.BossNode.Locked);
+		Assert.NotNull(story.GetAttackers());
+
+		Fight(attacker, chapter.BossNode, BattleResults.ResultType.Win, 300);
+		Assert.Equal(new Dictionary<string, int> { { "XC", 40 }, { "SC", 100 } }, fightCurrency);
+		Assert.Equal((int)xp + 20, xpBefore);
+		Assert.Equal(xp + 60, wallet.XP);
+		Assert.Equal("CHEST-1", reward.Containers.Single().ProductID);
+		Assert.Single(fighting.PlayerInfo.Inventory.Value.FindByProductId<TimeLockedContainerInventoryItem>("CHEST-1"));
+		Assert.True(chapter.Completed);
+		Assert.False(next.Locked);
+		// The chapter's run is over: the team is let go, and the server's story moves on.
+		Assert.True(EngineHost.RunUntil(() => story.GetAttackers() == null, 10 * 60));
+		var record = Server("getStoryInfo");
+		Assert.Equal(2, (int)record["activeChapter"]);
+		Assert.Empty(record["currentPath"]);
+		Assert.Equal(new[] { 101, 102 }, record["chapters"]["1"]["nodes"].Select(n => (int)n));
+		Messenger.RemoveListener("MatchRewardsPublishedMsg", onFight);
+		Messenger.RemoveListener("ModeRewardsPublishedMsg", onReward);
+
+		// A next start builds the same story from the server's record.
+		story.SyncStory(fighting.PlayerInfo, record.ToString());
+		Assert.True(story.Story.Acts[0].Chapters.First(c => c.Id == 1).Completed);
+		Assert.False(story.Story.Acts[0].Chapters.First(c => c.Id == 2).Locked);
+	}
+
+	[Fact]
+	public void ALostNodeStaysOpenPaysNothingAndTheLockedTeamKeepsItsFighterKnockedOut()
+	{
+		Start();
+		var story = StoryService.Instance;
+		var chapter = story.Story.Acts[0].Chapters.First(c => c.Id == 1);
+		var wallet = UserAccountService.Instance.Wallet;
+		uint xp = wallet.XP;
+		var attacker = Begin(chapter);
+		Fight(attacker, chapter.Nodes[0], BattleResults.ResultType.Loss, 0);
+		Assert.Equal(xp, wallet.XP);
+		Assert.False(chapter.Nodes[0].Completed);
+		Assert.True(chapter.BossNode.Locked);
+		Assert.NotNull(story.GetAttackers());
+		// What a next start reads: the story's record and the locked team's fighter, knocked out.
+		var record = Server("getStoryInfo");
+		Assert.Empty(record["chapters"]["1"]["nodes"]);
+		var locked = Server("getAttackers")["modes"]["0"]["playerTeam"]["attackers"][0]["characterInfo"]["health"];
+		Assert.Equal(0, (int)locked["hp"]);
+		Assert.True((bool)locked["isKnockedOut"]);
+	}
+
+	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
+	const string StoryView = Panels + "pMap/StoryParent/StoryView(Clone)/";
+
+	// The screen's pixels (1280x720, y from the bottom) of the fight's touch areas: the special
+	// and the hand's first two cards in turn.
+	static readonly float[][] SpecialAndCards = { new[] { 640f, 80f }, new[] { 983f, 70f }, new[] { 640f, 80f },
+		new[] { 1102f, 70f }, new[] { 640f, 80f }, new[] { 640f, 80f } };
+
+	static bool Shown(string path) { var o = GameObject.Find(path); return o != null && o.activeInHierarchy; }
+
+	[Fact]
+	public void AStoryNodeWonByTouchesPastTheHandsNineCardsThroughAPauseShowsDoneOnTheMapAndPaysItsCoins()
+	{
+		GameStart.Boot(GameStart.NewDevice());
+		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
+		GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+		foreach (var path in new[] { Panels + "pNavigation/MapButton", Panels + "pMap/StoryButton",
+			StoryView + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
+			StoryView + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
+			StoryView + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+			StoryView + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+			StoryView + "SelectTeamView/BeginChapterButton" })
+		{
+			GameStart.Click(GameStart.WaitFor(path, 15));
+		}
+		GameStart.WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
+		GameStart.Click(GameStart.WaitFor(StoryView + "SelectFighterView/FightButton", 5));
+		var binding = BindingService.Instance;
+		Assert.True(GameStart.Until(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10));
+		EngineHost.RealTime = false;
+
+		// Paused, the fight stands still; resumed, it goes on.
+		string battle = Panels + "pBattleUI/Battle(Clone)/";
+		GameStart.Click(GameStart.WaitFor(battle + "PauseButton", 5));
+		Assert.True(binding.Context.PauseInGame);
+		float time = GameInfoInterface.GetBattleTime();
+		EngineHost.Frames(300);
+		Assert.Equal(time, GameInfoInterface.GetBattleTime());
+		GameStart.Click(GameStart.WaitFor(battle + "PauseMenu/ResumeButton", 5));
+		Assert.False(Shown(battle + "PauseMenu"));
+		EngineHost.Frames(120);
+		Assert.True(GameInfoInterface.GetBattleTime() < time);
+
+		// One finger holds the guard, the other taps the special and the hand's cards in turn,
+		// far more than the nine cards a hand can be dealt: the fight still reaches its result.
+		EngineHost.Touch(320, 400, 100 * 60);
+		int cardTaps = 0;
+		for (int i = 0; i < 550 && binding.Results == null; i++)
+		{
+			var at = SpecialAndCards[i % SpecialAndCards.Length];
+			EngineHost.Touch(at[0], at[1], 1);
+			if (at[0] > 900) cardTaps++;
+			EngineHost.Frames(11);
+		}
+		Assert.True(cardTaps > 9);
+		Assert.Equal(BattleResults.ResultType.Win, binding.Results.TypeOfResult);
+		var results = GameStart.WaitFor(Panels + "pMatchResults", 10);
+		Assert.True(GameStart.Until(() => GameStart.Texts(results).Contains("YOU WIN!") && GameStart.Texts(results).Contains("X50"), 20));
+
+		// Back on the map the node is done and the boss's node is open; the coins show on the bar.
+		GameStart.Click(GameStart.WaitFor(Panels + "pMatchResults/NextButton", 5));
+		string nodes = "ThirdDPrefab(Clone)/NodeParent/";
+		Assert.True(GameStart.Until(() => Shown(nodes + "ChapterNode(Clone)_0/CompleteBase") && Shown(nodes + "ChapterNode(Clone)_1/ActiveBase"), 10));
+		var coins = GameObject.Find(Panels + "pAccountInfo/SoftCurrencyText").GetComponent<Text>();
+		Assert.True(GameStart.Until(() => coins.text == "1050", 10));
+	}
+}
