@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.Managers;
+using Jalrivia.Shared.GameAPIService;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -38,14 +39,23 @@ public static class GameStart
 
 	/// <summary>
 	/// Runs frames, without real time, until the condition holds or that many seconds have passed
-	/// on the clock (the game's own rate limiter paces its backend calls by the clock).
+	/// on the clock. The game's own rate limiter paces its backend calls by the clock: rather than
+	/// wait out its windows, a request it has queued finds fresh budgets once its replay is due, as
+	/// the time a phone spends on those frames would give it (a re-enabled limiter starts afresh).
 	/// </summary>
 	public static bool Until(Func<bool> condition, int seconds)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
+		var queue = (System.Collections.ICollection)typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		int refreshed = Time.frameCount;
 		while (!condition())
 		{
 			if (clock.Elapsed.TotalSeconds > seconds) return false;
+			if (queue.Count > 0 && Time.frameCount - refreshed > 90)
+			{
+				refreshed = Time.frameCount;
+				foreach (var limiter in UnityEngine.Object.FindObjectsOfType<PlayfabRateLimitedClientAPI>()) { limiter.enabled = false; limiter.enabled = true; }
+			}
 			EngineHost.Frame();
 		}
 		return true;
