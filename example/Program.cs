@@ -73,8 +73,8 @@ static class Program
     {
         var prefab = Resources.Load<GameObject>((string)settings["boot"]);
         if (prefab == null) { Console.WriteLine("! no boot object at " + settings["boot"]); return; }
-        // "debugStartup": the boot object's DebugStartup, ticked in the engine's inspector.
-        prefab.GetComponent<Jalrivia.GameSystem.Startup.SystemStartupController>().DebugStartup = (bool?)settings["debugStartup"] ?? false;
+        // "debugStartup": the boot object's DebugStartup, ticked in the engine's inspector for a development build.
+        prefab.GetComponent<Jalrivia.GameSystem.Startup.SystemStartupController>().DebugStartup = Debug.isDebugBuild && ((bool?)settings["debugStartup"] ?? false);
         UnityEngine.Object.Instantiate(prefab).name = prefab.name;
     }
 
@@ -176,9 +176,11 @@ static class Program
         var input = t.GetComponent<InputField>();
         var slider = t.GetComponent<Slider>();
         var image = t.GetComponent<Image>();
+        var toggle = t.GetComponent<Toggle>();
         Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : "")
             + (input != null ? " [input \"" + input.text + "\"]" : "")
             + (slider != null ? " [" + slider.value.ToString(CultureInfo.InvariantCulture) + "]" : "")
+            + (toggle != null ? (toggle.isOn ? " [on]" : " [off]") : "")
             + (image != null && image.type == Image.Type.Filled ? " [fill " + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture) + "]" : "")
             + (image != null && image.sprite != null ? " [sprite " + image.sprite.name + "]" : ""));
         for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), depth + 1);

@@ -65,7 +65,7 @@ public class TutorialAndBluetoothTests
 			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
 			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
 			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/MapButton", 10));
-			GameStart.WaitFor(Panels + "pMap", 5).GetComponent<MapController>().SetBluetoothMode();
+			GameStart.Click(GameStart.WaitFor(Panels + "pMap/BluetoothButton", 5));
 
 			Decide();
 			var device = GameStart.WaitFor(Bluetooth + "Pages/DeviceListPage(Clone)/Content/DeviceButton(Clone)", 5);
