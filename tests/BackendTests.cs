@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using GameBackend;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.Startup;
@@ -29,18 +28,18 @@ public class BackendTests
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "backend-" + Path.GetRandomFileName());
 		PlayFab.Internal.PlayFabServer.DataPath = EngineHost.PersistentDataPath + "-server";
 		ServiceLocator.Clear();
-		// The rate limiter's queue is static: requests left by another test would replay first.
-		var queue = typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		queue.GetType().GetMethod("Clear").Invoke(queue, null);
+		// What another test left in the game's statics: its queued requests would replay first.
+		GameStart.NewProcess();
 	}
 
 	// The backend as the boot chain joins it ("Init Backend"): PlayfabService initialised with
-	// the title's configuration, then the account check. The same persistent folder is a second
-	// start of the same device.
-	internal static void Start()
+	// the title's configuration, then the account check (which a debug start skips). The same
+	// persistent folder is a second start of the same device.
+	internal static void Start(bool debugStart = false)
 	{
 		EngineHost.Reset();
 		ServiceLocator.Clear();
+		GameStart.NewProcess();
 		KeyValueStorage.Init(Application.persistentDataPath);
 		new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
 		var playfab = new GameObject("Backend").AddComponent<PlayfabService>();
@@ -52,11 +51,53 @@ public class BackendTests
 		};
 		bool online = false, accountChecked = false;
 		playfab.Initialize(config, null, ok => online = ok);
-		Assert.True(EngineHost.RunUntil(() => online, 10));
-		new AccountController().AccountCheck(false, () => accountChecked = true, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => accountChecked, 20));
+		Assert.True(GameStart.Until(() => online, 10));
+		new AccountController().AccountCheck(debugStart, () => accountChecked = true, e => Assert.Fail(e));
+		Assert.True(GameStart.Until(() => accountChecked, 20));
 		// The game loads the catalog before the inventory, whose items refer to its products.
 		Await<ICatalog>(done => ServiceLocator.Get<IStoreAPI>().GetCatalog(done, e => Assert.Fail(e.ErrorMessage), NoRetry));
+	}
+
+	// The game's own backend as "Initialize custom backend" joins it: at the settings' address,
+	// logged in with the session ticket.
+	internal static BeService LogInToCustomBackend()
+	{
+		var system = new GameObject("System");
+		var appInfo = system.AddComponent<ElbeToApplicationInfoService>();
+		appInfo.LoadFromResource();
+		ServiceLocator.Add(appInfo);
+		var be = system.AddComponent<BeService>();
+		ServiceLocator.Add(be);
+		be.Setup(appInfo.CustomBackendUrlPrefix, new AugmentedResponseService());
+		bool loggedIn = false;
+		be.Login(ServiceLocator.Get<IPlayer>().SessionTicket, () => loggedIn = true, again => false);
+		Assert.True(GameStart.Until(() => loggedIn, 10));
+		return be;
+	}
+
+	// A new device as the boot chain joins it, without a boot: the backend (Start) and its custom
+	// backend, the game data in the local mode, then the services of "Init Services" and the
+	// player's data that FightingService loads. The game's backend stand-in must be running.
+	internal static FightingService StartServices()
+	{
+		DataTests.Fresh();
+		Fresh();
+		Start();
+		Assert.True(DataTests.LoadLocal());
+		LogInToCustomBackend();
+
+		var game = new GameObject("Game");
+		foreach (var type in new[] { typeof(TaskService), typeof(StoryService), typeof(LiveEventsService), typeof(DojoService), typeof(DeckService), typeof(SocialService), typeof(AttackService), typeof(AchievementService), typeof(UserAccountService), typeof(FightingService), typeof(MasteryTreeService), typeof(FighterProgressionService), typeof(ZalviDor.GameSystem.FighterCloning.FighterCloningService) })
+			typeof(ServiceLocator).GetMethod("Add").MakeGenericMethod(type).Invoke(null, new object[] { game.AddComponent(type) });
+		ServiceLocator.AddRaw<IInventoryExchange>(new InventoryExchange());
+		var clyde = game.AddComponent<Jalrivia.GameSystem.Analytics.CLYDE>();
+		clyde.InitializeCLYDE(ElbeToApplicationInfoService.Instance.AnalyticsUrl, true);
+		ServiceLocator.Add(clyde);
+		FightingService.Instance.Initialize(false);
+		MasteryTreeService.Instance.Initialize();
+		FighterProgressionService.Instance.Initialize();
+		Assert.True(GameStart.Until(() => FightingService.Instance.PlayerInfo.PlayerDataInitializationComplete.Value, 60));
+		return FightingService.Instance;
 	}
 
 	internal static Func<GameApiError, Action, bool> NoRetry = (e, again) => { Assert.Fail(e.ErrorMessage); return false; };
@@ -65,7 +106,7 @@ public class BackendTests
 	{
 		T result = null;
 		call(r => result = r);
-		Assert.True(EngineHost.RunUntil(() => result != null, 10));
+		Assert.True(GameStart.Until(() => result != null, 10));
 		return result;
 	}
 

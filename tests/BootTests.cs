@@ -22,13 +22,28 @@ public static class GameStart
 		return Path.Combine(Path.GetTempPath(), "boot-" + Path.GetRandomFileName());
 	}
 
+	/// <summary>
+	/// A device starts the game in a new process; these statics of the game's (the sound flag, the
+	/// listeners of an earlier start's controllers, the requests the rate limiter queued) would
+	/// outlive it in this test process.
+	/// </summary>
+	public static void NewProcess()
+	{
+		typeof(ZalviDor.Common.CriWareComponentControl).GetField("isInstantiated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		var queue = RateLimiterQueue();
+		queue.GetType().GetMethod("Clear").Invoke(queue, null);
+	}
+
+	static System.Collections.ICollection RateLimiterQueue()
+	{
+		return (System.Collections.ICollection)typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+	}
+
 	/// <summary>A device's start; devices given the same server folder (by default the device's own) meet on one server.</summary>
 	public static void Boot(string device, string server = null)
 	{
-		// A device starts the game in a new process; these statics of the game's (the sound flag,
-		// the listeners of an earlier start's controllers) would outlive it in this test process.
-		typeof(ZalviDor.Common.CriWareComponentControl).GetField("isInstantiated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		NewProcess();
 		EngineHost.Reset();
 		EngineHost.RealTime = false;
 		EngineHost.PersistentDataPath = device;
@@ -46,7 +61,7 @@ public static class GameStart
 	public static bool Until(Func<bool> condition, int seconds)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		var queue = (System.Collections.ICollection)typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		var queue = RateLimiterQueue();
 		int refreshed = Time.frameCount;
 		while (!condition())
 		{

@@ -24,16 +24,6 @@ public class DojoAndLiveEventTests
 	{
 		EngineHost.PersistentDataPath = PlayFab.Internal.PlayFabServer.DataPath + "-" + device;
 		BackendTests.Start();
-		AWhileLater();
-	}
-
-	// The time the player's way through the screens, or a fight, lasts on a phone, in which the
-	// rate limiter's budgets (5 script calls in 10 s of the clock) start afresh.
-	static void AWhileLater()
-	{
-		var limiter = UnityEngine.Object.FindObjectOfType<Jalrivia.Shared.GameAPIService.PlayfabRateLimitedClientAPI>();
-		limiter.enabled = false;
-		limiter.enabled = true;
 	}
 
 	// A cloud-script call as the game's services make it, its answer read into the game's class.
@@ -48,7 +38,6 @@ public class DojoAndLiveEventTests
 	// The arbitration of a fight as FightingService sends it: the player's fighter took (or not) all its HP, or dealt all the opponent's.
 	static ArbitrateResponse Fight(string fighter, bool won, ArbitrateInfo info)
 	{
-		AWhileLater();
 		info.matchResult = won ? 0 : 1;
 		info.fighterInstanceId = fighter;
 		info.health = new ArbitrateInfo.HealthArbitrateInfo { playerInitialHP = 1000, playerCurrentHp = won ? 1000 : 0, opponentInitialHp = 1000, opponentCurrentHp = won ? 0 : 1000 };

@@ -22,71 +22,16 @@ using Xunit;
 /// </summary>
 public class FighterTests : IDisposable
 {
-	// A new device: the backend as "Init Backend" joins it, with its account check, the game data
-	// in the local mode, then the services the boot registers and the player's data through
-	// FightingService.
-	static PlayerInfo Start()
-	{
-		DataTests.Fresh();
-		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-		BackendTests.Fresh();
-		BackendTests.Start();
-		Assert.True(DataTests.LoadLocal());
-
-		var game = new GameObject("Game");
-		foreach (var type in new[] { typeof(TaskService), typeof(StoryService), typeof(LiveEventsService), typeof(DojoService), typeof(DeckService), typeof(AttackService), typeof(AchievementService), typeof(UserAccountService), typeof(FightingService), typeof(MasteryTreeService), typeof(FighterProgressionService), typeof(ZalviDor.GameSystem.FighterCloning.FighterCloningService) })
-			typeof(ServiceLocator).GetMethod("Add").MakeGenericMethod(type).Invoke(null, new object[] { game.AddComponent(type) });
-		ServiceLocator.AddRaw<IInventoryExchange>(new InventoryExchange());
-		// The game's own backend (achievements, analytics) answers without a login: refused, as no
-		// start logged in there, but answered (an unanswered call would leave a retry dialog open).
-		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
-		var appInfo = game.AddComponent<ElbeToApplicationInfoService>();
-		appInfo.LoadFromResource();
-		ServiceLocator.Add(appInfo);
-		var be = game.AddComponent<BeService>();
-		be.Setup(appInfo.CustomBackendUrlPrefix, null);
-		ServiceLocator.Add(be);
-		var clyde = game.AddComponent<Jalrivia.GameSystem.Analytics.CLYDE>();
-		clyde.InitializeCLYDE(appInfo.AnalyticsUrl, true);
-		ServiceLocator.Add(clyde);
-		FightingService.Instance.Initialize(false);
-		MasteryTreeService.Instance.Initialize();
-		FighterProgressionService.Instance.Initialize();
-		var player = FightingService.Instance.PlayerInfo;
-		Assert.True(Run(() => player.PlayerDataInitializationComplete.Value));
-		return player;
-	}
-
-	public void Dispose()
-	{
-		GameBackend.GameBackendServer.Stop();
-	}
-
-	// Runs frames until cond holds. The rate limiter counts its budgets in real time: rather than
-	// wait out its windows, a request it has queued finds fresh budgets, as a re-enabled limiter
-	// starts with.
-	static bool Run(Func<bool> cond, int frames = 10 * 60)
-	{
-		var queue = (System.Collections.ICollection)typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		int refreshed = -100;
-		return EngineHost.RunUntil(() =>
-		{
-			// The queue replays one request a second.
-			if (queue.Count > 0 && Time.frameCount - refreshed > 90)
-			{
-				refreshed = Time.frameCount;
-				foreach (var limiter in UnityEngine.Object.FindObjectsOfType<PlayfabRateLimitedClientAPI>()) { limiter.enabled = false; limiter.enabled = true; }
-			}
-			return cond();
-		}, frames);
-	}
+	// The game's own backend (achievements, analytics), at the settings' address.
+	public FighterTests() { GameBackend.GameBackendServer.Start(GameStart.BackendPort); }
+	public void Dispose() { GameBackend.GameBackendServer.Stop(); }
 
 	// The fighter's screen opens once its decks, cards and masteries are loaded.
 	static FighterInfo Open(FighterInfo fighter)
 	{
 		FighterInfo loaded = null;
 		FightingService.Instance.UpdateFighterFromBackend(fighter, f => loaded = f, e => Assert.Fail(e), true);
-		Assert.True(Run(() => loaded != null));
+		Assert.True(GameStart.Until(() => loaded != null, 10));
 		return loaded;
 	}
 
@@ -95,7 +40,7 @@ public class FighterTests : IDisposable
 		string error = null;
 		bool done = false;
 		call(() => done = true, e => { error = e; done = true; });
-		Assert.True(Run(() => done));
+		Assert.True(GameStart.Until(() => done, 10));
 		return error;
 	}
 
@@ -111,7 +56,7 @@ public class FighterTests : IDisposable
 		var offer = new Offer(ServiceLocator.Get<ICatalog>().FindProductWithId<Product>("CBNDL-1"), new Pricepoints(new Dictionary<string, uint> { { "SC", 300 } }));
 		List<GrantResponse> granted = null;
 		FightingService.Instance.PurchaseOffer(offer, "SC", RewardInfo.RewardOrigin.Store, true, g => granted = g, e => Assert.Fail(e), "store");
-		Assert.True(Run(() => granted != null));
+		Assert.True(GameStart.Until(() => granted != null, 10));
 		var inventory = FightingService.Instance.PlayerInfo.Inventory.Value;
 		string chest = inventory.FindByType<TimeLockedContainerInventoryItem>()[0].InstanceId, key = inventory.FindByType<KeyContainerInventoryItem>()[0].InstanceId;
 		Assert.Null(Call((ok, fail) => FightingService.Instance.OpenChest(chest, key, "CHEST-1", ok, fail)));
@@ -120,7 +65,7 @@ public class FighterTests : IDisposable
 	[Fact]
 	public void CraftingACardPaysItsCostAndPutsItInTheFightersCollection()
 	{
-		var aiko = Open(Start().Fighters.Single());
+		var aiko = Open(BackendTests.StartServices().PlayerInfo.Fighters.Single());
 		Assert.Equal(new[] { 1, 2, 7 }, aiko.Cards.Select(c => c.CardId).OrderBy(id => id));
 		Assert.Equal(aiko.Cards.Count, aiko.ActiveDeck.Cards.Count);
 
@@ -136,14 +81,14 @@ public class FighterTests : IDisposable
 	[Fact]
 	public void DecksAreSavedAddedAndDeletedWithOneActiveDeck()
 	{
-		var aiko = Open(Start().Fighters.Single());
+		var aiko = Open(BackendTests.StartServices().PlayerInfo.Fighters.Single());
 		var deck = aiko.ActiveDeck;
 		deck.DeckName = "Ember Deck";
 		Assert.Null(Call(aiko.PersistDecks));
 
 		int newId = 0;
 		DeckService.Instance.AddDeck(aiko.InstanceId, new DeckInfo { DeckName = "Aiko2", FighterName = "Aiko", FighterInstanceId = aiko.InstanceId, Cards = new List<CardInfo>() }, id => newId = id, e => Assert.Fail(e));
-		Assert.True(Run(() => newId != 0));
+		Assert.True(GameStart.Until(() => newId != 0, 10));
 		var stored = (Newtonsoft.Json.Linq.JArray)PlayFab.Internal.PlayFabServer.Me.Script["decks"];
 		Assert.Equal(new[] { "Ember Deck", "Aiko2" }, stored.Select(d => (string)d["name"]));
 		Assert.Equal("Aiko2", (string)Assert.Single(stored, d => (bool)d["active"])["name"]);
@@ -161,7 +106,7 @@ public class FighterTests : IDisposable
 	[Fact]
 	public void LevelsArePaidInTheFightersShardsAndRaiseItsMaxHealth()
 	{
-		var aiko = Open(Start().Fighters.Single());
+		var aiko = Open(BackendTests.StartServices().PlayerInfo.Fighters.Single());
 		Assert.Contains("Insufficient funds: FC 0 < 100", Call((ok, fail) => FighterProgressionService.Instance.UnlockFighterLevel(aiko, ok, fail)));
 
 		OpenChest();
@@ -179,16 +124,16 @@ public class FighterTests : IDisposable
 	[Fact]
 	public void AMasteryNodeCostsASkillPointAndARespecCostsShards()
 	{
-		var aiko = Open(Start().Fighters.Single());
+		var aiko = Open(BackendTests.StartServices().PlayerInfo.Fighters.Single());
 		string[] ids = null;
 		MasteryTreeService.Instance.UnlockMasteryNodePair(1, 2, aiko, r => ids = r, e => Assert.Fail(e));
-		Assert.True(Run(() => ids != null));
+		Assert.True(GameStart.Until(() => ids != null, 10));
 		Assert.Equal(new[] { "1", "2" }, ids);
 		Assert.Equal(0, aiko.SkillPoints);
 
 		string error = null;
 		MasteryTreeService.Instance.UnlockMasteryNodePair(3, 4, aiko, r => Assert.Fail("granted"), e => error = e);
-		Assert.True(Run(() => error != null));
+		Assert.True(GameStart.Until(() => error != null, 10));
 		Assert.Contains("Not enough skill points", error);
 
 		// Power's other sub node takes Quick Hands' place for its cost in fire shards, no skill point.
@@ -196,7 +141,7 @@ public class FighterTests : IDisposable
 		uint shards = Wallet("FC");
 		ids = null;
 		MasteryTreeService.Instance.UnlockMasteryNodePair(1, 5, aiko, r => ids = r, e => Assert.Fail(e));
-		Assert.True(Run(() => ids != null));
+		Assert.True(GameStart.Until(() => ids != null, 10));
 		Assert.Equal(new[] { "1", "5" }, ids);
 		Assert.Equal(shards - 50, Wallet("FC"));
 		Assert.Equal(0, aiko.SkillPoints);
@@ -205,7 +150,7 @@ public class FighterTests : IDisposable
 	[Fact]
 	public void FragmentsUnlockTheirFighterWithItsDeck()
 	{
-		var player = Start();
+		var player = BackendTests.StartServices().PlayerInfo;
 		Assert.Contains("Not enough fragments", Call((ok, fail) => FightingService.Instance.FragmentsExchange("FRAG-2", ok, fail)));
 		OpenChest();
 		var fragments = Assert.Single(player.FighterFragments);

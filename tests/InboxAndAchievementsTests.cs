@@ -24,16 +24,10 @@ public class InboxAndAchievementsTests
 	// custom backend logged in with the session ticket as the boot does.
 	static BeService Device(string device, string server)
 	{
-		BackendTests.Fresh();
 		EngineHost.PersistentDataPath = device;
 		PlayFab.Internal.PlayFabServer.DataPath = server;
 		BackendTests.Start();
-		var be = new GameObject("Be").AddComponent<BeService>();
-		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, new AugmentedResponseService());
-		bool done = false;
-		be.Login(ServiceLocator.Get<IPlayer>().SessionTicket, () => done = true, again => false);
-		Assert.True(EngineHost.RunUntil(() => done, 120));
-		return be;
+		return BackendTests.LogInToCustomBackend();
 	}
 
 	static string Fighter()
@@ -41,20 +35,10 @@ public class InboxAndAchievementsTests
 		return BackendTests.PlayerInventory().FindByType<FighterInventoryItem>()[0].InstanceId;
 	}
 
-	// The time a fight or a reward's show lasts on a phone, in which the rate limiter's budgets
-	// (5 script calls in 10 s of the clock) start afresh.
-	static void AWhileLater()
-	{
-		var limiter = UnityEngine.Object.FindObjectOfType<PlayfabRateLimitedClientAPI>();
-		limiter.enabled = false;
-		limiter.enabled = true;
-	}
-
 	// A fight's result as FightingService hands it to the backend: with Aiko (fighter 1), a story
 	// node's, or a dojo challenge's of the defender's dojo.
 	static void Fight(BattleResults.ResultType result, string fighterInstanceId, string defender = null)
 	{
-		AWhileLater();
 		var info = new FightingService.ArbitrateInfo
 		{
 			matchResult = (int)result, origin = defender == null ? BattleContext.ContextOrigin.Story : BattleContext.ContextOrigin.Dojo, fighterInstanceId = fighterInstanceId,
@@ -65,14 +49,14 @@ public class InboxAndAchievementsTests
 		else info.challenge = new FightingService.ArbitrateInfo.ChallengeArbitrateInfo { challengeId = defender };
 		bool done = false;
 		ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("arbitrateRoundNoPost", new { arbitrateInfo = info }), r => done = true, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
-		Assert.True(EngineHost.RunUntil(() => done, 120));
+		Assert.True(GameStart.Until(() => done, 10));
 	}
 
 	static T Request<T>(BeService be, BeMethod method, string path, object data = null) where T : class
 	{
 		T result = null;
 		be.TypedRequest<T>(method, path, null, data, r => result = r.Content.Response, r => Assert.Fail(path + ": " + r.ResponseCode));
-		Assert.True(EngineHost.RunUntil(() => result != null, 120));
+		Assert.True(GameStart.Until(() => result != null, 10));
 		return result;
 	}
 
@@ -80,7 +64,7 @@ public class InboxAndAchievementsTests
 	{
 		BeResponse refused = null;
 		be.TypedRequest<object>(BeMethod.POST, path, null, data, r => Assert.Fail(path + " answered"), r => refused = r);
-		Assert.True(EngineHost.RunUntil(() => refused != null, 120));
+		Assert.True(GameStart.Until(() => refused != null, 10));
 		return refused;
 	}
 
@@ -141,7 +125,7 @@ public class InboxAndAchievementsTests
 	{
 		string set = null;
 		ServiceLocator.Get<IPlayer>().SetUserName(name, n => set = n, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
-		Assert.True(EngineHost.RunUntil(() => set != null, 120));
+		Assert.True(GameStart.Until(() => set != null, 10));
 	}
 
 	[Fact]
@@ -170,7 +154,7 @@ public class InboxAndAchievementsTests
 			Assert.Equal("0 Alpha 2 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
 			bool added = false;
 			ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("addSuggestedFriend", new { friendId = bravo }), r => added = true, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
-			Assert.True(EngineHost.RunUntil(() => added, 120));
+			Assert.True(GameStart.Until(() => added, 10));
 			Assert.Equal("0 Alpha 2 FIGH-1, 1 Bravo 0 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
 		}
 		finally { GameBackendServer.Stop(); }

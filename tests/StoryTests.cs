@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
-using Jalrivia.Shared.GameAPIService.PlayerAPI;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
 using Jalrivia.Shared.Utilities;
 using Newtonsoft.Json.Linq;
@@ -16,7 +14,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using ZalviDor.BattleCore;
-using ZalviDor.GameSystem.FighterCloning;
 using ZalviDor.Common;
 using ZalviDor.ElbeTo;
 
@@ -31,49 +28,11 @@ public class StoryTests : IDisposable
 	public StoryTests() { GameBackend.GameBackendServer.Start(GameStart.BackendPort); }
 	public void Dispose() { GameBackend.GameBackendServer.Stop(); }
 
-	// The metadata, the backend's account check, then the services of "Init Services" and the
-	// player's data that FightingService loads.
-	static FightingService Start()
-	{
-		DataTests.Fresh();
-		BackendTests.Fresh();
-		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-		BackendTests.Start();
-		Assert.True(DataTests.LoadLocal());
-		// The backend's call budgets (five cloud-script calls in ten seconds...) count real time,
-		// which these frames don't take: they are lifted here, the calls still pass through them.
-		foreach (var limiter in typeof(PlayfabRateLimitedClientAPI).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.FieldType == typeof(RateLimiter)))
-			((RateLimiter)limiter.GetValue(null)).Requests = int.MaxValue;
-		var be = new GameObject("Be").AddComponent<BeService>();
-		ServiceLocator.Add(be);
-		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, new AugmentedResponseService());
-		bool beReady = false;
-		be.Login(ServiceLocator.Get<IPlayer>().SessionTicket, () => beReady = true, again => false);
-		Assert.True(EngineHost.RunUntil(() => beReady, 10 * 60));
-
-		var game = new GameObject("Game");
-		ServiceLocator.Add(game.AddComponent<TaskService>());
-		ServiceLocator.Add(game.AddComponent<FighterCloningService>());
-		ServiceLocator.Add(game.AddComponent<StoryService>());
-		ServiceLocator.Add(game.AddComponent<LiveEventsService>());
-		ServiceLocator.Add(game.AddComponent<DojoService>());
-		ServiceLocator.Add(game.AddComponent<DeckService>());
-		ServiceLocator.Add(game.AddComponent<SocialService>());
-		ServiceLocator.Add(game.AddComponent<AttackService>());
-		ServiceLocator.Add(game.AddComponent<AchievementService>());
-		ServiceLocator.Add(game.AddComponent<UserAccountService>());
-		var fighting = game.AddComponent<FightingService>();
-		ServiceLocator.Add(fighting);
-		fighting.Initialize(false);
-		Assert.True(EngineHost.RunUntil(() => fighting.PlayerInfo.PlayerDataInitializationComplete.Value, 60 * 60));
-		return fighting;
-	}
-
 	static T Call<T>(Action<Action<T>> call) where T : class
 	{
 		T result = null;
 		call(r => result = r);
-		Assert.True(EngineHost.RunUntil(() => result != null, 20 * 60));
+		Assert.True(GameStart.Until(() => result != null, 20));
 		return result;
 	}
 
@@ -88,7 +47,7 @@ public class StoryTests : IDisposable
 		bool begun = false;
 		chapter.CreateAIFighters();
 		StoryService.Instance.BeginChapter(new List<FighterInfo> { FightingService.Instance.PlayerInfo.Fighters[0] }, chapter, () => begun = true, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => begun, 20 * 60));
+		Assert.True(GameStart.Until(() => begun, 20));
 		return StoryService.Instance.GetAttackers()[0];
 	}
 
@@ -103,14 +62,14 @@ public class StoryTests : IDisposable
 		var results = new BattleResults(context, new GamePlayLog()) { TypeOfResult = result };
 		bool settled = false;
 		FightingService.Instance.PublishMatchResults(results, () => settled = true, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => settled, 30 * 60));
+		Assert.True(GameStart.Until(() => settled, 30));
 		return results;
 	}
 
 	[Fact]
 	public void AWonNodePaysItsFightAndTheBossWinCompletesTheChapterWithItsChestAndOpensTheNext()
 	{
-		var fighting = Start();
+		var fighting = BackendTests.StartServices();
 		var story = StoryService.Instance;
 		var chapter = story.Story.Acts[0].Chapters.First(c => c.Id == 1);
 		var next = story.Story.Acts[0].Chapters.First(c => c.Id == 2);
@@ -147,7 +106,7 @@ public class StoryTests : IDisposable
 		Assert.True(chapter.Completed);
 		Assert.False(next.Locked);
 		// The chapter's run is over: the team is let go, and the server's story moves on.
-		Assert.True(EngineHost.RunUntil(() => story.GetAttackers() == null, 10 * 60));
+		Assert.True(GameStart.Until(() => story.GetAttackers() == null, 10));
 		var record = Server("getStoryInfo");
 		Assert.Equal(2, (int)record["activeChapter"]);
 		Assert.Empty(record["currentPath"]);
@@ -164,7 +123,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void ALostNodeStaysOpenPaysNothingAndTheLockedTeamKeepsItsFighterKnockedOut()
 	{
-		Start();
+		BackendTests.StartServices();
 		var story = StoryService.Instance;
 		var chapter = story.Story.Acts[0].Chapters.First(c => c.Id == 1);
 		var wallet = UserAccountService.Instance.Wallet;
