@@ -8,6 +8,7 @@ using Jalrivia.Shared.GameAPIService;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using ZalviDor.Common;
 
 /// <summary>
 /// The game started as the example starts it: the boot object from Resources, the backend
@@ -93,6 +94,30 @@ public static class GameStart
 	public static string Texts(GameObject root)
 	{
 		return string.Join("|", root.GetComponentsInChildren<Text>().Select(t => t.text));
+	}
+
+	/// <summary>
+	/// From the main menu to a story fight as the player goes there: the map, story mode, the act,
+	/// its first chapter, a team of the player's fighter, begin, then the tap on the chapter map's
+	/// first node and the fight button of its fighter selection. Returns once the fight runs.
+	/// </summary>
+	public static BindingService StoryFight()
+	{
+		const string Panels = MainMenuGame.Panels, Story = Panels + "pMap/StoryParent/StoryView(Clone)/";
+		foreach (var path in new[] { Panels + "pNavigation/MapButton", Panels + "pMap/StoryButton",
+			Story + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
+			Story + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
+			Story + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+			Story + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+			Story + "SelectTeamView/BeginChapterButton" })
+		{
+			Click(WaitFor(path, 15));
+		}
+		WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
+		Click(WaitFor(Story + "SelectFighterView/FightButton", 5));
+		var binding = BindingService.Instance;
+		Assert.True(Until(() => ZalviDor.ElbeTo.BattleCoreMain.instance != null && binding.Context.FightActive, 10));
+		return binding;
 	}
 }
 

@@ -109,7 +109,6 @@ public class StoryFightTests
 	}
 
 	const string Panels = MainMenuGame.Panels;
-	const string Story = "pMap/StoryParent/StoryView(Clone)/";
 
 	[Fact]
 	public void AStoryFightStartedFromTheMainMenuRunsToItsEndAndItsResultComesBackThroughFightingService()
@@ -120,22 +119,7 @@ public class StoryFightTests
 		Action<RewardInfo, int, Dictionary<string, int>, int> onRewards = (reward, origin, currency, xp) => rewarded = true;
 		try
 		{
-			// Map, story mode, the act, its first chapter, a team of the player's fighter, begin.
-			foreach (var path in new[] { "pNavigation/MapButton", "pMap/StoryButton",
-				Story + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
-				Story + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
-				Story + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-				Story + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-				Story + "SelectTeamView/BeginChapterButton" })
-			{
-				GameStart.Click(GameStart.WaitFor(Panels + path, 15));
-			}
-			// The tap on the chapter map's first node, then the fight button of its fighter selection.
-			GameStart.WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
-			GameStart.Click(GameStart.WaitFor(Panels + Story + "SelectFighterView/FightButton", 5));
-
-			var binding = BindingService.Instance;
-			Assert.True(GameStart.Until(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10));
+			var binding = GameStart.StoryFight();
 			var context = binding.Context;
 			Assert.Equal((int)BattleContext.FightOrigin.Story, context.Origin);
 			var player = context.Fighters[0].Fighter;

@@ -8,6 +8,7 @@ using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
+using Jalrivia.Shared.Managers;
 using Jalrivia.Shared.Utilities;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -142,11 +143,11 @@ public class StoryTests : IDisposable
 		Assert.True((bool)locked["isKnockedOut"]);
 	}
 
-	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
-	const string StoryView = Panels + "pMap/StoryParent/StoryView(Clone)/";
+	const string Panels = MainMenuGame.Panels;
 
-	// The screen's pixels (1280x720, y from the bottom) of the fight's touch areas: the special
-	// and the hand's first two cards in turn.
+	// Pixels on the 1280x720 screen (y from the bottom), as the fight's input manager maps them:
+	// the left half guards, the bottom centre is the special, the bottom right the hand's cards
+	// (of which the first two are played: a card played leaves its player unguarded a while).
 	static readonly float[][] SpecialAndCards = { new[] { 640f, 80f }, new[] { 983f, 70f }, new[] { 640f, 80f },
 		new[] { 1102f, 70f }, new[] { 640f, 80f }, new[] { 640f, 80f } };
 
@@ -158,19 +159,7 @@ public class StoryTests : IDisposable
 		GameStart.Boot(GameStart.NewDevice());
 		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
 		GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
-		foreach (var path in new[] { Panels + "pNavigation/MapButton", Panels + "pMap/StoryButton",
-			StoryView + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
-			StoryView + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
-			StoryView + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-			StoryView + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-			StoryView + "SelectTeamView/BeginChapterButton" })
-		{
-			GameStart.Click(GameStart.WaitFor(path, 15));
-		}
-		GameStart.WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
-		GameStart.Click(GameStart.WaitFor(StoryView + "SelectFighterView/FightButton", 5));
-		var binding = BindingService.Instance;
-		Assert.True(GameStart.Until(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10));
+		var binding = GameStart.StoryFight();
 		EngineHost.RealTime = false;
 
 		// Paused, the fight stands still; resumed, it goes on.
@@ -186,7 +175,10 @@ public class StoryTests : IDisposable
 		Assert.True(GameInfoInterface.GetBattleTime() < time);
 
 		// One finger holds the guard, the other taps the special and the hand's cards in turn,
-		// far more than the nine cards a hand can be dealt: the fight still reaches its result.
+		// far more than the nine cards a hand can be dealt: the fight still reaches its result,
+		// the rival's life gauge emptied.
+		var view = ViewManager.Instance.GetPanel("pBattleUI").GetComponent<BattleUIView>();
+		var rivalLife = view.Battle.Player_2p.transform.Find("LifeGauge/BaseImage").GetComponent<Image>();
 		EngineHost.Touch(320, 400, 100 * 60);
 		int cardTaps = 0;
 		for (int i = 0; i < 550 && binding.Results == null; i++)
@@ -197,7 +189,9 @@ public class StoryTests : IDisposable
 			EngineHost.Frames(11);
 		}
 		Assert.True(cardTaps > 9);
+		Assert.NotNull(binding.Results);
 		Assert.Equal(BattleResults.ResultType.Win, binding.Results.TypeOfResult);
+		Assert.Equal(0f, rivalLife.fillAmount);
 		var results = GameStart.WaitFor(Panels + "pMatchResults", 10);
 		Assert.True(GameStart.Until(() => GameStart.Texts(results).Contains("YOU WIN!") && GameStart.Texts(results).Contains("X50"), 20));
 
