@@ -9,11 +9,13 @@ using Jalrivia.Shared.Base;
 using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.PlayerAPI;
+using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
 using Jalrivia.Shared.GameAPIService.RemoteStorageAPI;
 using Jalrivia.Shared.GameAPIService.StoreAPI;
 using Jalrivia.Shared.GameAPIService.WalletAPI;
 using Jalrivia.Shared.Storage;
 using Jalrivia.Shared.Threading;
+using Newtonsoft.Json;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -108,6 +110,13 @@ public class BackendTests
 		call(r => result = r);
 		Assert.True(GameStart.Until(() => result != null, 10));
 		return result;
+	}
+
+	// A cloud-script call as the game's services make it, its answer read into the game's class.
+	internal static T CloudScript<T>(string function, object args = null)
+	{
+		var answer = Await<object>(done => ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams(function, args), done, e => Assert.Fail(e.ErrorMessage), NoRetry));
+		return JsonConvert.DeserializeObject<T>(answer.ToString());
 	}
 
 	internal static Inventory PlayerInventory()

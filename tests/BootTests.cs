@@ -53,6 +53,14 @@ public static class GameStart
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/SystemStartup")).name = "SystemStartup";
 	}
 
+	/// <summary>A device's first start, to the main menu: the terms of service accepted, the intro seen.</summary>
+	public static void FirstStart(string device)
+	{
+		Boot(device);
+		Click(WaitFor(MainMenuGame.Panels + "pTermsOfServicePanel/AcceptButton", 5));
+		Click(WaitFor(MainMenuGame.Panels + "Intro", 60));
+	}
+
 	/// <summary>
 	/// Runs frames, without real time, until the condition holds or that many seconds have passed
 	/// on the clock. The game's own rate limiter paces its backend calls by the clock: rather than
@@ -133,9 +141,7 @@ public sealed class MainMenuGame : IDisposable
 	public MainMenuGame()
 	{
 		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
-		GameStart.Boot(Device);
-		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-		GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+		GameStart.FirstStart(Device);
 		Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 15));
 	}
 
@@ -167,9 +173,7 @@ public class BootTests
 		try
 		{
 			string device = GameStart.NewDevice();
-			GameStart.Boot(device);
-			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+			GameStart.FirstStart(device);
 			var mainMenu = GameStart.WaitFor(Panels + "pMainMenu/LiveEventCarousel/Events/LiveEventCarouselItem(Clone)", 15);
 			Assert.NotNull(mainMenu);
 			Assert.True(ViewManager.Instance.IsPanelVisible("pMainMenu"));

@@ -11,10 +11,7 @@ public class DebugToolsTests
 {
 	static string SavedTutorial()
 	{
-		string state = null;
-		ServiceLocator.Get<IRemoteStorage>().GetUserData("Tutorial", s => state = s, e => state = "error: " + e.ErrorMessage, null);
-		Assert.True(GameStart.Until(() => state != null, 10));
-		return state;
+		return BackendTests.Await<string>(done => ServiceLocator.Get<IRemoteStorage>().GetUserData("Tutorial", done, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry));
 	}
 
 	// The backend of a debug start and the tutorial service as the boot chain joins them

@@ -6,8 +6,6 @@ using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
-using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 using static Jalrivia.GameSystem.Services.FightingService;
@@ -18,6 +16,14 @@ using static Jalrivia.GameSystem.Services.FightingService;
 /// </summary>
 public class DojoAndLiveEventTests
 {
+	// The game data loaded as the boot loads it; a server folder of the test's own.
+	public DojoAndLiveEventTests()
+	{
+		DataTests.Fresh();
+		Assert.True(DataTests.LoadLocal());
+		BackendTests.Fresh();
+	}
+
 	// A device's start on the test's server: the backend as the boot chain joins it, and the
 	// account check (starter pack, decks, dojo for a new player).
 	static void Start(string device)
@@ -26,41 +32,29 @@ public class DojoAndLiveEventTests
 		BackendTests.Start();
 	}
 
-	// A cloud-script call as the game's services make it, its answer read into the game's class.
-	static T Call<T>(string function, object args = null)
-	{
-		object answer = null;
-		ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams(function, args), r => answer = r, e => Assert.Fail(e.ErrorMessage));
-		Assert.True(GameStart.Until(() => answer != null, 10));
-		return JsonConvert.DeserializeObject<T>(answer.ToString());
-	}
-
 	// The arbitration of a fight as FightingService sends it: the player's fighter took (or not) all its HP, or dealt all the opponent's.
 	static ArbitrateResponse Fight(string fighter, bool won, ArbitrateInfo info)
 	{
 		info.matchResult = won ? 0 : 1;
 		info.fighterInstanceId = fighter;
 		info.health = new ArbitrateInfo.HealthArbitrateInfo { playerInitialHP = 1000, playerCurrentHp = won ? 1000 : 0, opponentInitialHp = 1000, opponentCurrentHp = won ? 0 : 1000 };
-		return Call<ArbitrateResponse>("arbitrateRoundNoPost", new { arbitrateInfo = info });
+		return BackendTests.CloudScript<ArbitrateResponse>("arbitrateRoundNoPost", new { arbitrateInfo = info });
 	}
 
 	[Fact]
 	public void ADojoChallengeRecordsEachFightAgainstTheOpponentsDefendersAndEndsWithItsChestARankAndTheDefendersKey()
 	{
-		DataTests.Fresh();
-		Assert.True(DataTests.LoadLocal());
-		BackendTests.Fresh();
 		// Another account sets its second fighter beside its first as its dojo's defenders.
 		Start("defender");
-		Call<object>("grantFighter", new { fighterId = "FIGH-2" });
-		Call<object>("updateDojo", new { fighterInstanceIds = Call<List<string>>("getCharacterIds") });
+		BackendTests.CloudScript<object>("grantFighter", new { fighterId = "FIGH-2" });
+		BackendTests.CloudScript<object>("updateDojo", new { fighterInstanceIds = BackendTests.CloudScript<List<string>>("getCharacterIds") });
 
 		Start("attacker");
-		Call<object>("grantFighter", new { fighterId = "FIGH-2" });
-		var attackers = Call<List<string>>("getCharacterIds");
-		Call<object>("lockAttackers", new { attackers = new AttackService.AttackersClient(attackers, null), mode = 1 });
-		Call<object>("getOpponents", new { refresh = false });
-		var candidate = Assert.Single(Call<List<DojoService.Candidate>>("getOpponentDojos"));
+		BackendTests.CloudScript<object>("grantFighter", new { fighterId = "FIGH-2" });
+		var attackers = BackendTests.CloudScript<List<string>>("getCharacterIds");
+		BackendTests.CloudScript<object>("lockAttackers", new { attackers = new AttackService.AttackersClient(attackers, null), mode = 1 });
+		BackendTests.CloudScript<object>("getOpponents", new { refresh = false });
+		var candidate = Assert.Single(BackendTests.CloudScript<List<DojoService.Candidate>>("getOpponentDojos"));
 		Assert.Equal(new[] { "FIGH-1", "FIGH-2" }, candidate.Dojo.Fighters.Select(f => f.FighterProductId));
 		Assert.All(candidate.Dojo.Fighters, f => Assert.NotEmpty(f.Decks));
 		Assert.All(candidate.Results, r => Assert.Equal(-1, r.Result));
@@ -83,26 +77,23 @@ public class DojoAndLiveEventTests
 		Assert.Equal(new[] { 0, 1 }, last.ChallengeArbitrateResponse.MatchResults.Select(r => r.Result));
 		Assert.Equal("CHEST-1", Assert.Single(last.Granted).ItemId);
 
-		var stats = Call<DojoService.DojoAttackingStatsResponse>("getAttackerStats");
+		var stats = BackendTests.CloudScript<DojoService.DojoAttackingStatsResponse>("getAttackerStats");
 		Assert.Equal(new[] { 1, 2, 1000 }, new[] { stats.GetAttackingVictories(), stats.GetAttackingFights(), stats.GetAttackingDamage() });
 		rank.Refresh(stats.GetAttackingFights(), stats.GetAttackingVictories(), stats.GetAttackingDamage(), candidate.DojoRating);
 		Assert.Equal("Silver", rank.RankName.text);
 
 		// The defenders dealt 1000 damage: the bar of a level-2 team is full, and its key is claimed once.
 		Start("defender");
-		var bar = Call<DojoService.DojoDefenseBarState>("getDefenseBarState");
+		var bar = BackendTests.CloudScript<DojoService.DojoDefenseBarState>("getDefenseBarState");
 		Assert.Equal(new[] { 1000, 1000, 1 }, new[] { bar.DamagePoints, bar.MaxPoints, bar.DefendingWins });
 		Assert.True(bar.IsMax);
-		Assert.Equal("KEY-1", Assert.Single(Call<DojoService.KeyResponse>("claimDefenseBarKey").Keys).ItemId);
-		Assert.False(Call<DojoService.DojoDefenseBarState>("getDefenseBarState").IsMax);
+		Assert.Equal("KEY-1", Assert.Single(BackendTests.CloudScript<DojoService.KeyResponse>("claimDefenseBarKey").Keys).ItemId);
+		Assert.False(BackendTests.CloudScript<DojoService.DojoDefenseBarState>("getDefenseBarState").IsMax);
 	}
 
 	[Fact]
 	public void ALiveEventRunGoesOnAfterALossAndItsWinGrantsTheEventsFighterBundle()
 	{
-		DataTests.Fresh();
-		Assert.True(DataTests.LoadLocal());
-		BackendTests.Fresh();
 		Start("player");
 		ServiceLocator.Add(new GameObject("Decks").AddComponent<DeckService>());
 		var events = new GameObject("LiveEvents").AddComponent<LiveEventsService>();
@@ -119,7 +110,7 @@ public class DojoAndLiveEventTests
 		Assert.Equal("BNDL-2", harbor.GetRewardDefinition().ProductId);
 		Assert.Null(events.ActiveEvent);
 
-		string fighter = Assert.Single(Call<List<string>>("getCharacterIds"));
+		string fighter = Assert.Single(BackendTests.CloudScript<List<string>>("getCharacterIds"));
 		var fight = new ArbitrateInfo { origin = 2, liveEvent = new ArbitrateInfo.LiveEventArbitrateInfo { liveEventId = harbor.Id, liveEventMetaId = harbor.Definition.Id } };
 		var lost = Fight(fighter, false, fight);
 		Assert.Empty(lost.LiveEventArbitrateResponse.Results);
@@ -134,8 +125,8 @@ public class DojoAndLiveEventTests
 		Assert.Equal(new[] { 0 }, won.LiveEventArbitrateResponse.Results);
 		Assert.Equal(new[] { "BNDL-2", "FIGH-2", "CARD-3", "CARD-4" }, won.Granted.Select(g => g.ItemId));
 		// The game's post-purchase makes the fighter a character of the player, with a deck of its own.
-		string brann = Call<List<GrantResponse>>("postPurchase", new { purchasedItems = won.Granted }).Single(g => g.ItemId == "FIGH-2").ItemInstanceId;
-		Assert.Contains(Call<DeckService.DeckData>("getDeckData").Decks, d => d.FighterInstanceId == brann);
+		string brann = BackendTests.CloudScript<List<GrantResponse>>("postPurchase", new { purchasedItems = won.Granted }).Single(g => g.ItemId == "FIGH-2").ItemInstanceId;
+		Assert.Contains(BackendTests.CloudScript<DeckService.DeckData>("getDeckData").Decks, d => d.FighterInstanceId == brann);
 		// The next run's win is the next tier's reward.
 		Assert.Equal("CBNDL-1", Fight(fighter, true, fight).Granted[0].ItemId);
 	}

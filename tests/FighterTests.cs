@@ -29,10 +29,7 @@ public class FighterTests : IDisposable
 	// The fighter's screen opens once its decks, cards and masteries are loaded.
 	static FighterInfo Open(FighterInfo fighter)
 	{
-		FighterInfo loaded = null;
-		FightingService.Instance.UpdateFighterFromBackend(fighter, f => loaded = f, e => Assert.Fail(e), true);
-		Assert.True(GameStart.Until(() => loaded != null, 10));
-		return loaded;
+		return BackendTests.Await<FighterInfo>(done => FightingService.Instance.UpdateFighterFromBackend(fighter, done, e => Assert.Fail(e), true));
 	}
 
 	static string Call(Action<Action, Action<string>> call)
@@ -54,9 +51,7 @@ public class FighterTests : IDisposable
 	static void OpenChest()
 	{
 		var offer = new Offer(ServiceLocator.Get<ICatalog>().FindProductWithId<Product>("CBNDL-1"), new Pricepoints(new Dictionary<string, uint> { { "SC", 300 } }));
-		List<GrantResponse> granted = null;
-		FightingService.Instance.PurchaseOffer(offer, "SC", RewardInfo.RewardOrigin.Store, true, g => granted = g, e => Assert.Fail(e), "store");
-		Assert.True(GameStart.Until(() => granted != null, 10));
+		BackendTests.Await<List<GrantResponse>>(done => FightingService.Instance.PurchaseOffer(offer, "SC", RewardInfo.RewardOrigin.Store, true, done, e => Assert.Fail(e), "store"));
 		var inventory = FightingService.Instance.PlayerInfo.Inventory.Value;
 		string chest = inventory.FindByType<TimeLockedContainerInventoryItem>()[0].InstanceId, key = inventory.FindByType<KeyContainerInventoryItem>()[0].InstanceId;
 		Assert.Null(Call((ok, fail) => FightingService.Instance.OpenChest(chest, key, "CHEST-1", ok, fail)));
@@ -125,10 +120,7 @@ public class FighterTests : IDisposable
 	public void AMasteryNodeCostsASkillPointAndARespecCostsShards()
 	{
 		var aiko = Open(BackendTests.StartServices().PlayerInfo.Fighters.Single());
-		string[] ids = null;
-		MasteryTreeService.Instance.UnlockMasteryNodePair(1, 2, aiko, r => ids = r, e => Assert.Fail(e));
-		Assert.True(GameStart.Until(() => ids != null, 10));
-		Assert.Equal(new[] { "1", "2" }, ids);
+		Assert.Equal(new[] { "1", "2" }, BackendTests.Await<string[]>(done => MasteryTreeService.Instance.UnlockMasteryNodePair(1, 2, aiko, done, e => Assert.Fail(e))));
 		Assert.Equal(0, aiko.SkillPoints);
 
 		string error = null;
@@ -139,10 +131,7 @@ public class FighterTests : IDisposable
 		// Power's other sub node takes Quick Hands' place for its cost in fire shards, no skill point.
 		OpenChest();
 		uint shards = Wallet("FC");
-		ids = null;
-		MasteryTreeService.Instance.UnlockMasteryNodePair(1, 5, aiko, r => ids = r, e => Assert.Fail(e));
-		Assert.True(GameStart.Until(() => ids != null, 10));
-		Assert.Equal(new[] { "1", "5" }, ids);
+		Assert.Equal(new[] { "1", "5" }, BackendTests.Await<string[]>(done => MasteryTreeService.Instance.UnlockMasteryNodePair(1, 5, aiko, done, e => Assert.Fail(e))));
 		Assert.Equal(shards - 50, Wallet("FC"));
 		Assert.Equal(0, aiko.SkillPoints);
 	}
@@ -190,9 +179,7 @@ public class FighterScreenTests
 		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
 		try
 		{
-			GameStart.Boot(GameStart.NewDevice());
-			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+			GameStart.FirstStart(GameStart.NewDevice());
 			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/FightersButton", 15));
 			Click(Builder + "SelectFighterGrid/GridTransform/CharacterGrid_Aiko_1/SelectItemButton");
 			var aiko = FightingService.Instance.PlayerInfo.Fighters.Single();

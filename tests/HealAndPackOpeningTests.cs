@@ -5,7 +5,6 @@ using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
 using Jalrivia.Shared.Managers;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -26,16 +25,10 @@ public class HealAndPackOpeningTests
 	{
 		// The fighter comes out of a fight with 500 HP, as the server arbitrates it.
 		var fighter = FightingService.Instance.PlayerInfo.Fighters[0];
-		bool arbitrated = false;
-		ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("arbitrateAttacker", new { origin = 0, instanceId = fighter.InstanceId, savedHP = 500 }), result =>
-		{
-			var health = JObject.Parse(result.ToString());
-			fighter.FighterHPCurrent = (int)health["SavedHP"];
-			fighter.FighterKnockedOut = (bool)health["IsKnockedOut"];
-			fighter.FighterTimeStamp = (double)health["TimeStamp"];
-			arbitrated = true;
-		}, e => Assert.Fail(e.ErrorMessage));
-		Assert.True(GameStart.Until(() => arbitrated, 20));
+		var health = BackendTests.CloudScript<JObject>("arbitrateAttacker", new { origin = 0, instanceId = fighter.InstanceId, savedHP = 500 });
+		fighter.FighterHPCurrent = (int)health["SavedHP"];
+		fighter.FighterKnockedOut = (bool)health["IsKnockedOut"];
+		fighter.FighterTimeStamp = (double)health["TimeStamp"];
 
 		// The heal dialog on that fighter, as a fighter grid's heal button opens it.
 		HealFighterView heal = null;

@@ -12,7 +12,6 @@ using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
 using Jalrivia.Shared.GameAPIService.PlayerAPI;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
 using Jalrivia.Shared.Managers;
 using UnityEngine;
 using Xunit;
@@ -47,17 +46,12 @@ public class InboxAndAchievementsTests
 		};
 		if (defender == null) info.story = new FightingService.ArbitrateInfo.StoryArbitrateInfo { chapterId = 1, nodeId = 1 };
 		else info.challenge = new FightingService.ArbitrateInfo.ChallengeArbitrateInfo { challengeId = defender };
-		bool done = false;
-		ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("arbitrateRoundNoPost", new { arbitrateInfo = info }), r => done = true, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
-		Assert.True(GameStart.Until(() => done, 10));
+		BackendTests.CloudScript<object>("arbitrateRoundNoPost", new { arbitrateInfo = info });
 	}
 
 	static T Request<T>(BeService be, BeMethod method, string path, object data = null) where T : class
 	{
-		T result = null;
-		be.TypedRequest<T>(method, path, null, data, r => result = r.Content.Response, r => Assert.Fail(path + ": " + r.ResponseCode));
-		Assert.True(GameStart.Until(() => result != null, 10));
-		return result;
+		return BackendTests.Await<T>(done => be.TypedRequest<T>(method, path, null, data, r => done(r.Content.Response), r => Assert.Fail(path + ": " + r.ResponseCode)));
 	}
 
 	static BeResponse Refused(BeService be, string path, object data)
@@ -123,9 +117,7 @@ public class InboxAndAchievementsTests
 
 	static void Name(string name)
 	{
-		string set = null;
-		ServiceLocator.Get<IPlayer>().SetUserName(name, n => set = n, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
-		Assert.True(GameStart.Until(() => set != null, 10));
+		BackendTests.Await<string>(done => ServiceLocator.Get<IPlayer>().SetUserName(name, done, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry));
 	}
 
 	[Fact]
@@ -152,9 +144,7 @@ public class InboxAndAchievementsTests
 			Assert.Equal("1 Alpha 0 FIGH-1", Rows(Leaderboard(be, "around", "DojoDefendingVictories", 1)));
 			// Friends: the player and the friends the backend service keeps.
 			Assert.Equal("0 Alpha 2 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
-			bool added = false;
-			ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams("addSuggestedFriend", new { friendId = bravo }), r => added = true, e => Assert.Fail(e.ErrorMessage), BackendTests.NoRetry);
-			Assert.True(GameStart.Until(() => added, 10));
+			BackendTests.CloudScript<object>("addSuggestedFriend", new { friendId = bravo });
 			Assert.Equal("0 Alpha 2 FIGH-1, 1 Bravo 0 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
 		}
 		finally { GameBackendServer.Stop(); }

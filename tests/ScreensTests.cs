@@ -36,9 +36,7 @@ public class ScreensTests
 		GameBackendServer.Start(GameStart.BackendPort);
 		try
 		{
-			GameStart.Boot(GameStart.NewDevice());
-			GameStart.Click(GameStart.WaitFor("SystemStartup/UI/UICanvas/Panels/pTermsOfServicePanel/AcceptButton", 5));
-			GameStart.Click(GameStart.WaitFor("SystemStartup/UI/UICanvas/Panels/Intro", 60));
+			GameStart.FirstStart(GameStart.NewDevice());
 			var views = ViewManager.Instance;
 			Assert.True(GameStart.Until(() => views.IsPanelVisible(PanelsConstants.MainMenuPanel), 5));
 

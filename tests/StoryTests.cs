@@ -5,9 +5,7 @@ using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.EventSystem;
-using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
 using Jalrivia.Shared.Managers;
 using Jalrivia.Shared.Utilities;
 using Newtonsoft.Json.Linq;
@@ -28,19 +26,6 @@ public class StoryTests : IDisposable
 	// The game's own backend answers the achievements that FightingService reads at its start.
 	public StoryTests() { GameBackend.GameBackendServer.Start(GameStart.BackendPort); }
 	public void Dispose() { GameBackend.GameBackendServer.Stop(); }
-
-	static T Call<T>(Action<Action<T>> call) where T : class
-	{
-		T result = null;
-		call(r => result = r);
-		Assert.True(GameStart.Until(() => result != null, 20));
-		return result;
-	}
-
-	static JToken Server(string function)
-	{
-		return JToken.Parse(Call<object>(done => ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams(function, null), r => done(r), e => Assert.Fail(e.ErrorMessage))).ToString());
-	}
 
 	// The player's fighter locked as the chapter's team, as the team view's begin button does it.
 	static FighterInfo Begin(ChapterInfo chapter)
@@ -108,7 +93,7 @@ public class StoryTests : IDisposable
 		Assert.False(next.Locked);
 		// The chapter's run is over: the team is let go, and the server's story moves on.
 		Assert.True(GameStart.Until(() => story.GetAttackers() == null, 10));
-		var record = Server("getStoryInfo");
+		var record = BackendTests.CloudScript<JToken>("getStoryInfo");
 		Assert.Equal(2, (int)record["activeChapter"]);
 		Assert.Empty(record["currentPath"]);
 		Assert.Equal(new[] { 101, 102 }, record["chapters"]["1"]["nodes"].Select(n => (int)n));
@@ -136,9 +121,9 @@ public class StoryTests : IDisposable
 		Assert.True(chapter.BossNode.Locked);
 		Assert.NotNull(story.GetAttackers());
 		// What a next start reads: the story's record and the locked team's fighter, knocked out.
-		var record = Server("getStoryInfo");
+		var record = BackendTests.CloudScript<JToken>("getStoryInfo");
 		Assert.Empty(record["chapters"]["1"]["nodes"]);
-		var locked = Server("getAttackers")["modes"]["0"]["playerTeam"]["attackers"][0]["characterInfo"]["health"];
+		var locked = BackendTests.CloudScript<JToken>("getAttackers")["modes"]["0"]["playerTeam"]["attackers"][0]["characterInfo"]["health"];
 		Assert.Equal(0, (int)locked["hp"]);
 		Assert.True((bool)locked["isKnockedOut"]);
 	}
@@ -156,9 +141,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void AStoryNodeWonByTouchesPastTheHandsNineCardsThroughAPauseShowsDoneOnTheMapAndPaysItsCoins()
 	{
-		GameStart.Boot(GameStart.NewDevice());
-		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-		GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+		GameStart.FirstStart(GameStart.NewDevice());
 		var binding = GameStart.StoryFight();
 		EngineHost.RealTime = false;
 

@@ -61,9 +61,7 @@ public class TutorialAndBluetoothTests
 		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
 		try
 		{
-			GameStart.Boot(GameStart.NewDevice());
-			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+			GameStart.FirstStart(GameStart.NewDevice());
 			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/MapButton", 10));
 			GameStart.Click(GameStart.WaitFor(Panels + "pMap/BluetoothButton", 5));
 
