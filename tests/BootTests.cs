@@ -8,6 +8,7 @@ using Jalrivia.Shared.GameAPIService;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using ZalviDor.Common;
 
 /// <summary>
 /// The game started as the example starts it: the boot object from Resources, the backend
@@ -22,19 +23,42 @@ public static class GameStart
 		return Path.Combine(Path.GetTempPath(), "boot-" + Path.GetRandomFileName());
 	}
 
+	/// <summary>
+	/// A device starts the game in a new process; these statics of the game's (the sound flag, the
+	/// listeners of an earlier start's controllers, the requests the rate limiter queued) would
+	/// outlive it in this test process.
+	/// </summary>
+	public static void NewProcess()
+	{
+		typeof(ZalviDor.Common.CriWareComponentControl).GetField("isInstantiated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		var queue = RateLimiterQueue();
+		queue.GetType().GetMethod("Clear").Invoke(queue, null);
+	}
+
+	static System.Collections.ICollection RateLimiterQueue()
+	{
+		return (System.Collections.ICollection)typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+	}
+
 	/// <summary>A device's start; devices given the same server folder (by default the device's own) meet on one server.</summary>
 	public static void Boot(string device, string server = null)
 	{
-		// A device starts the game in a new process; these statics of the game's (the sound flag,
-		// the listeners of an earlier start's controllers) would outlive it in this test process.
-		typeof(ZalviDor.Common.CriWareComponentControl).GetField("isInstantiated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		NewProcess();
 		EngineHost.Reset();
 		EngineHost.RealTime = false;
 		EngineHost.PersistentDataPath = device;
 		PlayFab.Internal.PlayFabServer.DataPath = server ?? device + "-server";
 		AndroidPermissionsManager.GrantedByHost.Add("android.permission.WRITE_EXTERNAL_STORAGE");
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/SystemStartup")).name = "SystemStartup";
+	}
+
+	/// <summary>A device's first start, to the main menu: the terms of service accepted, the intro seen.</summary>
+	public static void FirstStart(string device)
+	{
+		Boot(device);
+		Click(WaitFor(MainMenuGame.Panels + "pTermsOfServicePanel/AcceptButton", 5));
+		Click(WaitFor(MainMenuGame.Panels + "Intro", 60));
 	}
 
 	/// <summary>
@@ -46,7 +70,7 @@ public static class GameStart
 	public static bool Until(Func<bool> condition, int seconds)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		var queue = (System.Collections.ICollection)typeof(PlayfabRateLimitedClientAPI).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		var queue = RateLimiterQueue();
 		int refreshed = Time.frameCount;
 		while (!condition())
 		{
@@ -79,6 +103,30 @@ public static class GameStart
 	{
 		return string.Join("|", root.GetComponentsInChildren<Text>().Select(t => t.text));
 	}
+
+	/// <summary>
+	/// From the main menu to a story fight as the player goes there: the map, story mode, the act,
+	/// its first chapter, a team of the player's fighter, begin, then the tap on the chapter map's
+	/// first node and the fight button of its fighter selection. Returns once the fight runs.
+	/// </summary>
+	public static BindingService StoryFight()
+	{
+		const string Panels = MainMenuGame.Panels, Story = Panels + "pMap/StoryParent/StoryView(Clone)/";
+		foreach (var path in new[] { Panels + "pNavigation/MapButton", Panels + "pMap/StoryButton",
+			Story + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
+			Story + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
+			Story + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+			Story + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
+			Story + "SelectTeamView/BeginChapterButton" })
+		{
+			Click(WaitFor(path, 15));
+		}
+		WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
+		Click(WaitFor(Story + "SelectFighterView/FightButton", 5));
+		var binding = BindingService.Instance;
+		Assert.True(Until(() => ZalviDor.ElbeTo.BattleCoreMain.instance != null && binding.Context.FightActive, 10));
+		return binding;
+	}
 }
 
 /// <summary>
@@ -93,9 +141,7 @@ public sealed class MainMenuGame : IDisposable
 	public MainMenuGame()
 	{
 		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
-		GameStart.Boot(Device);
-		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-		GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+		GameStart.FirstStart(Device);
 		Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 15));
 	}
 
@@ -127,9 +173,7 @@ public class BootTests
 		try
 		{
 			string device = GameStart.NewDevice();
-			GameStart.Boot(device);
-			GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-			GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
+			GameStart.FirstStart(device);
 			var mainMenu = GameStart.WaitFor(Panels + "pMainMenu/LiveEventCarousel/Events/LiveEventCarouselItem(Clone)", 15);
 			Assert.NotNull(mainMenu);
 			Assert.True(ViewManager.Instance.IsPanelVisible("pMainMenu"));

@@ -1,22 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.EventSystem;
-using Jalrivia.Shared.GameAPIService;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
-using Jalrivia.Shared.GameAPIService.PlayerAPI;
-using Jalrivia.Shared.GameAPIService.RemoteCodeAPI;
+using Jalrivia.Shared.Managers;
 using Jalrivia.Shared.Utilities;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using ZalviDor.BattleCore;
-using ZalviDor.GameSystem.FighterCloning;
 using ZalviDor.Common;
 using ZalviDor.ElbeTo;
 
@@ -31,64 +27,13 @@ public class StoryTests : IDisposable
 	public StoryTests() { GameBackend.GameBackendServer.Start(GameStart.BackendPort); }
 	public void Dispose() { GameBackend.GameBackendServer.Stop(); }
 
-	// The metadata, the backend's account check, then the services of "Init Services" and the
-	// player's data that FightingService loads.
-	static FightingService Start()
-	{
-		DataTests.Fresh();
-		BackendTests.Fresh();
-		((System.Collections.IDictionary)typeof(Messenger).GetField("eventTable", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-		BackendTests.Start();
-		Assert.True(DataTests.LoadLocal());
-		// The backend's call budgets (five cloud-script calls in ten seconds...) count real time,
-		// which these frames don't take: they are lifted here, the calls still pass through them.
-		foreach (var limiter in typeof(PlayfabRateLimitedClientAPI).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.FieldType == typeof(RateLimiter)))
-			((RateLimiter)limiter.GetValue(null)).Requests = int.MaxValue;
-		var be = new GameObject("Be").AddComponent<BeService>();
-		ServiceLocator.Add(be);
-		be.Setup("http://127.0.0.1:" + GameStart.BackendPort, new AugmentedResponseService());
-		bool beReady = false;
-		be.Login(ServiceLocator.Get<IPlayer>().SessionTicket, () => beReady = true, again => false);
-		Assert.True(EngineHost.RunUntil(() => beReady, 10 * 60));
-
-		var game = new GameObject("Game");
-		ServiceLocator.Add(game.AddComponent<TaskService>());
-		ServiceLocator.Add(game.AddComponent<FighterCloningService>());
-		ServiceLocator.Add(game.AddComponent<StoryService>());
-		ServiceLocator.Add(game.AddComponent<LiveEventsService>());
-		ServiceLocator.Add(game.AddComponent<DojoService>());
-		ServiceLocator.Add(game.AddComponent<DeckService>());
-		ServiceLocator.Add(game.AddComponent<SocialService>());
-		ServiceLocator.Add(game.AddComponent<AttackService>());
-		ServiceLocator.Add(game.AddComponent<AchievementService>());
-		ServiceLocator.Add(game.AddComponent<UserAccountService>());
-		var fighting = game.AddComponent<FightingService>();
-		ServiceLocator.Add(fighting);
-		fighting.Initialize(false);
-		Assert.True(EngineHost.RunUntil(() => fighting.PlayerInfo.PlayerDataInitializationComplete.Value, 60 * 60));
-		return fighting;
-	}
-
-	static T Call<T>(Action<Action<T>> call) where T : class
-	{
-		T result = null;
-		call(r => result = r);
-		Assert.True(EngineHost.RunUntil(() => result != null, 20 * 60));
-		return result;
-	}
-
-	static JToken Server(string function)
-	{
-		return JToken.Parse(Call<object>(done => ServiceLocator.Get<IRemoteCode>().Execute(new PlayfabCloudScript.ExecuteParams(function, null), r => done(r), e => Assert.Fail(e.ErrorMessage))).ToString());
-	}
-
 	// The player's fighter locked as the chapter's team, as the team view's begin button does it.
 	static FighterInfo Begin(ChapterInfo chapter)
 	{
 		bool begun = false;
 		chapter.CreateAIFighters();
 		StoryService.Instance.BeginChapter(new List<FighterInfo> { FightingService.Instance.PlayerInfo.Fighters[0] }, chapter, () => begun = true, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => begun, 20 * 60));
+		Assert.True(GameStart.Until(() => begun, 20));
 		return StoryService.Instance.GetAttackers()[0];
 	}
 
@@ -103,14 +48,14 @@ public class StoryTests : IDisposable
 		var results = new BattleResults(context, new GamePlayLog()) { TypeOfResult = result };
 		bool settled = false;
 		FightingService.Instance.PublishMatchResults(results, () => settled = true, e => Assert.Fail(e));
-		Assert.True(EngineHost.RunUntil(() => settled, 30 * 60));
+		Assert.True(GameStart.Until(() => settled, 30));
 		return results;
 	}
 
 	[Fact]
 	public void AWonNodePaysItsFightAndTheBossWinCompletesTheChapterWithItsChestAndOpensTheNext()
 	{
-		var fighting = Start();
+		var fighting = BackendTests.StartServices();
 		var story = StoryService.Instance;
 		var chapter = story.Story.Acts[0].Chapters.First(c => c.Id == 1);
 		var next = story.Story.Acts[0].Chapters.First(c => c.Id == 2);
@@ -147,8 +92,8 @@ public class StoryTests : IDisposable
 		Assert.True(chapter.Completed);
 		Assert.False(next.Locked);
 		// The chapter's run is over: the team is let go, and the server's story moves on.
-		Assert.True(EngineHost.RunUntil(() => story.GetAttackers() == null, 10 * 60));
-		var record = Server("getStoryInfo");
+		Assert.True(GameStart.Until(() => story.GetAttackers() == null, 10));
+		var record = BackendTests.CloudScript<JToken>("getStoryInfo");
 		Assert.Equal(2, (int)record["activeChapter"]);
 		Assert.Empty(record["currentPath"]);
 		Assert.Equal(new[] { 101, 102 }, record["chapters"]["1"]["nodes"].Select(n => (int)n));
@@ -164,7 +109,7 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void ALostNodeStaysOpenPaysNothingAndTheLockedTeamKeepsItsFighterKnockedOut()
 	{
-		Start();
+		BackendTests.StartServices();
 		var story = StoryService.Instance;
 		var chapter = story.Story.Acts[0].Chapters.First(c => c.Id == 1);
 		var wallet = UserAccountService.Instance.Wallet;
@@ -176,18 +121,18 @@ public class StoryTests : IDisposable
 		Assert.True(chapter.BossNode.Locked);
 		Assert.NotNull(story.GetAttackers());
 		// What a next start reads: the story's record and the locked team's fighter, knocked out.
-		var record = Server("getStoryInfo");
+		var record = BackendTests.CloudScript<JToken>("getStoryInfo");
 		Assert.Empty(record["chapters"]["1"]["nodes"]);
-		var locked = Server("getAttackers")["modes"]["0"]["playerTeam"]["attackers"][0]["characterInfo"]["health"];
+		var locked = BackendTests.CloudScript<JToken>("getAttackers")["modes"]["0"]["playerTeam"]["attackers"][0]["characterInfo"]["health"];
 		Assert.Equal(0, (int)locked["hp"]);
 		Assert.True((bool)locked["isKnockedOut"]);
 	}
 
-	const string Panels = "SystemStartup/UI/UICanvas/Panels/";
-	const string StoryView = Panels + "pMap/StoryParent/StoryView(Clone)/";
+	const string Panels = MainMenuGame.Panels;
 
-	// The screen's pixels (1280x720, y from the bottom) of the fight's touch areas: the special
-	// and the hand's first two cards in turn.
+	// Pixels on the 1280x720 screen (y from the bottom), as the fight's input manager maps them:
+	// the left half guards, the bottom centre is the special, the bottom right the hand's cards
+	// (of which the first two are played: a card played leaves its player unguarded a while).
 	static readonly float[][] SpecialAndCards = { new[] { 640f, 80f }, new[] { 983f, 70f }, new[] { 640f, 80f },
 		new[] { 1102f, 70f }, new[] { 640f, 80f }, new[] { 640f, 80f } };
 
@@ -196,22 +141,8 @@ public class StoryTests : IDisposable
 	[Fact]
 	public void AStoryNodeWonByTouchesPastTheHandsNineCardsThroughAPauseShowsDoneOnTheMapAndPaysItsCoins()
 	{
-		GameStart.Boot(GameStart.NewDevice());
-		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-		GameStart.Click(GameStart.WaitFor(Panels + "Intro", 60));
-		foreach (var path in new[] { Panels + "pNavigation/MapButton", Panels + "pMap/StoryButton",
-			StoryView + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
-			StoryView + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
-			StoryView + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-			StoryView + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-			StoryView + "SelectTeamView/BeginChapterButton" })
-		{
-			GameStart.Click(GameStart.WaitFor(path, 15));
-		}
-		GameStart.WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
-		GameStart.Click(GameStart.WaitFor(StoryView + "SelectFighterView/FightButton", 5));
-		var binding = BindingService.Instance;
-		Assert.True(GameStart.Until(() => BattleCoreMain.instance != null && binding.Context.FightActive, 10));
+		GameStart.FirstStart(GameStart.NewDevice());
+		var binding = GameStart.StoryFight();
 		EngineHost.RealTime = false;
 
 		// Paused, the fight stands still; resumed, it goes on.
@@ -227,7 +158,10 @@ public class StoryTests : IDisposable
 		Assert.True(GameInfoInterface.GetBattleTime() < time);
 
 		// One finger holds the guard, the other taps the special and the hand's cards in turn,
-		// far more than the nine cards a hand can be dealt: the fight still reaches its result.
+		// far more than the nine cards a hand can be dealt: the fight still reaches its result,
+		// the rival's life gauge emptied.
+		var view = ViewManager.Instance.GetPanel("pBattleUI").GetComponent<BattleUIView>();
+		var rivalLife = view.Battle.Player_2p.transform.Find("LifeGauge/BaseImage").GetComponent<Image>();
 		EngineHost.Touch(320, 400, 100 * 60);
 		int cardTaps = 0;
 		for (int i = 0; i < 550 && binding.Results == null; i++)
@@ -238,7 +172,9 @@ public class StoryTests : IDisposable
 			EngineHost.Frames(11);
 		}
 		Assert.True(cardTaps > 9);
+		Assert.NotNull(binding.Results);
 		Assert.Equal(BattleResults.ResultType.Win, binding.Results.TypeOfResult);
+		Assert.Equal(0f, rivalLife.fillAmount);
 		var results = GameStart.WaitFor(Panels + "pMatchResults", 10);
 		Assert.True(GameStart.Until(() => GameStart.Texts(results).Contains("YOU WIN!") && GameStart.Texts(results).Contains("X50"), 20));
 
