@@ -126,6 +126,12 @@ public class StoryTests : IDisposable
 		var locked = BackendTests.CloudScript<JToken>("getAttackers")["modes"]["0"]["playerTeam"]["attackers"][0]["characterInfo"]["health"];
 		Assert.Equal(0, (int)locked["hp"]);
 		Assert.True((bool)locked["isKnockedOut"]);
+
+		// Once its rarity's knock-out time (60 s) is over, each whole minute gives back its regen rate (10).
+		PlayFab.Internal.PlayFabServer.Me.Characters.Single().Info["health"]["timeStamp"] = PlayFab.Internal.PlayFabServer.NowMs() - (60000 + 3 * 60000 + 1000);
+		locked = BackendTests.CloudScript<JToken>("getAttackers")["modes"]["0"]["playerTeam"]["attackers"][0]["characterInfo"]["health"];
+		Assert.False((bool)locked["isKnockedOut"]);
+		Assert.Equal(30, (int)locked["hp"]);
 	}
 
 	const string Panels = MainMenuGame.Panels;

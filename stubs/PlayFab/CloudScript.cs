@@ -65,7 +65,7 @@ namespace PlayFab.Internal
             { "lockAttackers", LockAttackers },
             { "clearAttackers", ClearAttackers },
             { "clearAttackInfo", (me, p) => { me.Script.Remove("attackers"); return new JObject(); } },
-            { "getAttackers", (me, p) => new JObject { ["modes"] = Modes(me).DeepClone() } },
+            { "getAttackers", (me, p) => { foreach (var c in me.Characters) Regenerate(me, c); return new JObject { ["modes"] = Modes(me).DeepClone() }; } },
             // ---- story, events, inbox, friends
             { "getStoryInfo", (me, p) => Story(me).DeepClone() },
             { "unlockStory", UnlockStory },
@@ -206,6 +206,7 @@ namespace PlayFab.Internal
         /// </summary>
         private static JObject Fighter(Account a, Character c)
         {
+            Regenerate(a, c);
             var decks = new JArray(Decks(a).Where(d => (string)d["fighter"] == c.CharacterId).Select(d => d.DeepClone()));
             foreach (var deck in decks)
                 deck["cards"] = new JArray(Ids(deck["cards"]).Select(id => c.Inventory.Where(i => i.ItemInstanceId == id).Select(i => i.ItemId).FirstOrDefault() ?? id));
