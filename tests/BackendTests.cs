@@ -136,7 +136,7 @@ public class BackendTests
 		return new Offer(ServiceLocator.Get<ICatalog>().FindProductWithId<Jalrivia.Shared.GameAPIService.StoreAPI.Product>(productId), new Pricepoints(new Dictionary<string, uint> { { currency, price } }));
 	}
 
-	static List<PurchaseResponse> Buy(string productId, string currency, uint price)
+	public static List<PurchaseResponse> Buy(string productId, string currency, uint price)
 	{
 		var offer = OfferOf(productId, currency, price);
 		return Await<List<PurchaseResponse>>(done => ServiceLocator.Get<IStoreAPI>().Purchase(offer, currency, done, e => Assert.Fail(e.ErrorMessage), NoRetry));

@@ -144,7 +144,8 @@ public class InboxAndAchievementsTests
 			Assert.Equal("1 Alpha 0 FIGH-1", Rows(Leaderboard(be, "around", "DojoDefendingVictories", 1)));
 			// Friends: the player and the friends the backend service keeps.
 			Assert.Equal("0 Alpha 2 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
-			BackendTests.CloudScript<object>("addSuggestedFriend", new { friendId = bravo });
+			BackendTests.Buy("FRIEND-1000", "HC", 50);
+			BackendTests.CloudScript<object>("addFriend", new { friendId = bravo });
 			Assert.Equal("0 Alpha 2 FIGH-1, 1 Bravo 0 FIGH-1", Rows(Leaderboard(be, "friend", "DojoAttackingVictories")));
 		}
 		finally { GameBackendServer.Stop(); }

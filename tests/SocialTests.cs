@@ -183,5 +183,10 @@ public class SocialTests : IClassFixture<SocialTests.OtherPlayer>
 		bar.LoadFriends();
 		GameStart.Click(GameStart.WaitFor(Friends + "FriendRow(Clone)/RemoveFriendButton", 5));
 		Assert.True(GameStart.Until(() => !PlayFabServer.Me.Script["friends"].Any(), 20));
+
+		// A dojo challenge's opponent is only suggested: it is no friend and takes no slot.
+		SocialService.Instance.AddSuggestedFriend(rival.Id);
+		Assert.True(GameStart.Until(() => PlayFabServer.Me.Script["suggestedFriends"] != null, 20));
+		Assert.False(PlayFabServer.Me.Script["friends"].Any());
 	}
 }

@@ -75,9 +75,9 @@ namespace PlayFab.Internal
             { "updateInboxMsgs", UpdateInbox },
             { "claimInboxReward", ClaimInboxReward },
             { "getFriendsList", (me, p) => new JArray(Friends(me).Select(id => PlayFabServer.State.Accounts[(string)id]).Where(a => a.Characters.Count > 0).Select(BackendFriend)) },
-            { "getSuggestedFriendsList", (me, p) => new JArray(PlayFabServer.State.Accounts.Values.Where(a => a != me && a.Characters.Count > 0 && !Friends(me).Any(f => (string)f == a.PlayFabId)).Select(BackendFriend)) },
-            { "addFriend", (me, p) => AddFriend(me, p, true) },
-            { "addSuggestedFriend", (me, p) => AddFriend(me, p, false) },
+            { "getSuggestedFriendsList", (me, p) => new JArray(PlayFabServer.State.Accounts.Values.Where(a => a != me && a.Characters.Count > 0 && !Friends(me).Any(f => (string)f == a.PlayFabId)).OrderBy(a => Suggested(me).Any(s => (string)s == a.PlayFabId) ? 0 : 1).Select(BackendFriend)) },
+            { "addFriend", AddFriend },
+            { "addSuggestedFriend", AddSuggestedFriend },
             { "removeFriend", RemoveFriend },
         };
 
@@ -590,20 +590,16 @@ namespace PlayFab.Internal
 
         /// <summary>
         /// {friendId}: another player of this service. The friend slot item's uses are one more
-        /// than the free slots (the game counts them so); a friend added from the friends list
-        /// takes one of them.
+        /// than the free slots (the game counts them so); a friend takes one of them.
         /// </summary>
-        private static JToken AddFriend(Account me, JToken p, bool takesSlot)
+        private static JToken AddFriend(Account me, JToken p)
         {
             string id = (string)p["friendId"];
             if (id == me.PlayFabId || !PlayFabServer.State.Accounts.ContainsKey(id)) throw new ServerException(PlayFabErrorCode.AccountNotFound, "Player not found: " + id);
             if (Friends(me).Any(f => (string)f == id)) return new JObject();
-            if (takesSlot)
-            {
-                var slots = me.Inventory.FirstOrDefault(i => i.ItemId == "FRIEND-1000");
-                if (slots == null || (slots.RemainingUses ?? 1) < 2) throw new ServerException(PlayFabErrorCode.NoRemainingUses, "No free friend slot");
-                PlayFabServer.Consume(me.Inventory, slots, 1);
-            }
+            var slots = me.Inventory.FirstOrDefault(i => i.ItemId == "FRIEND-1000");
+            if (slots == null || (slots.RemainingUses ?? 1) < 2) throw new ServerException(PlayFabErrorCode.NoRemainingUses, "No free friend slot");
+            PlayFabServer.Consume(me.Inventory, slots, 1);
             Friends(me).Add(id);
             return new JObject();
         }
