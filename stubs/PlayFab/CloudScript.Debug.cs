@@ -14,7 +14,7 @@ namespace PlayFab.Internal
         private static JToken UnlockStory(Account me, JToken p)
         {
             var chapters = (JObject)Story(me)["chapters"];
-            var nodes = JArray.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Data/MapNodes").text);
+            var nodes = Metadata("MapNodes");
             foreach (var chapter in nodes.GroupBy(n => (string)n["chapterId"]))
             {
                 if (!(chapters[chapter.Key] is JObject)) chapters[chapter.Key] = JObject.Parse("{\"numberPlays\":0,\"nodes\":[]}");

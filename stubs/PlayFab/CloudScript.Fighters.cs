@@ -25,12 +25,6 @@ namespace PlayFab.Internal
             c.Info["cachedInfo"]["maxHp"] = maxHp;
         }
 
-        /// <summary>The title's mastery nodes, as the game's metadata lists them.</summary>
-        private static JArray MasteryNodes()
-        {
-            return JArray.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Data/MasteryNodes").text);
-        }
-
         /// <summary>
         /// {productId}: a fragment item's "_count" uses make its "_fighter" a character of the
         /// player's (NewCharacter gives it its starter items and deck); answers the grant list.

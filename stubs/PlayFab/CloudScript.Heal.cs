@@ -34,7 +34,7 @@ namespace PlayFab.Internal
             if ((bool)health["isKnockedOut"])
             {
                 int rarity = CustomInt(PlayFabServer.Item(c.CharacterType), "_rarity", 0);
-                double knockOut = (int)StoryMetadata("FighterRarity").First(r => (int)r["_id"] == rarity)["knockedOutTime"] * 1000.0;
+                double knockOut = (int)Metadata("FighterRarity").First(r => (int)r["_id"] == rarity)["knockedOutTime"] * 1000.0;
                 if (now - stamp < knockOut) return;
                 stamp += knockOut;
                 health["isKnockedOut"] = false;

@@ -34,7 +34,7 @@ namespace PlayFab.Internal
             int result = (int)info["matchResult"];
             if (result == 0 || result == 2)
             {
-                var nodes = StoryMetadata("MapNodes").Where(n => (int)n["chapterId"] == chapterId).ToList();
+                var nodes = Metadata("MapNodes").Where(n => (int)n["chapterId"] == chapterId).ToList();
                 var node = nodes.FirstOrDefault(n => (int)n["_id"] == nodeId);
                 var fight = PlayFabServer.TitleData["StoryFightCurrency"]?[nodeId.ToString()];
                 var currency = fight != null ? fight.ToObject<Dictionary<string, uint>>() : new Dictionary<string, uint>();
@@ -47,7 +47,7 @@ namespace PlayFab.Internal
                 if (node != null && !node["nextNodes"].Any(next => nodes.Any(n => (int)n["_id"] == (int)next)))
                 {
                     answer["completed"] = true;
-                    nextChapters = (JArray)StoryMetadata("Chapters").First(ch => (int)ch["_id"] == chapterId)["nextChapters"].DeepClone();
+                    nextChapters = (JArray)Metadata("Chapters").First(ch => (int)ch["_id"] == chapterId)["nextChapters"].DeepClone();
                     record["currentPath"] = new JArray();
                     if (nextChapters.Count > 0) record["activeChapter"] = nextChapters[0];
                 }
@@ -75,7 +75,7 @@ namespace PlayFab.Internal
         }
 
         /// <summary>A table of the title's metadata, the one the game loads (its map nodes, chapters...).</summary>
-        private static JArray StoryMetadata(string table)
+        private static JArray Metadata(string table)
         {
             return JArray.Parse(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Data/" + table).text);
         }

@@ -471,10 +471,10 @@ namespace PlayFab.Internal
             var progression = c.Info["progression"];
             var ids = (JArray)c.Info["masteryIds"];
             string node = (string)p["Item2"], sub = (string)p["Item3"];
-            var others = ids.Where(t => (string)t != sub && MasteryNodes().Any(n => (string)n["_id"] == (string)t && n["nodeUnlockDependency"].Any(d => (string)d == node) && (string)n["nodeHierarchyType"] == "SubNode")).ToList();
+            var others = ids.Where(t => (string)t != sub && Metadata("MasteryNodes").Any(n => (string)n["_id"] == (string)t && n["nodeUnlockDependency"].Any(d => (string)d == node) && (string)n["nodeHierarchyType"] == "SubNode")).ToList();
             if (ids.Any(t => (string)t == node) && others.Count > 0)
             {
-                PlayFabServer.Spend(me, PlayFabServer.CustomValue(PlayFabServer.Item(c.CharacterType), "_elementCurrency"), (int)MasteryNodes().First(n => (string)n["_id"] == sub)["nodeCost"]);
+                PlayFabServer.Spend(me, PlayFabServer.CustomValue(PlayFabServer.Item(c.CharacterType), "_elementCurrency"), (int)Metadata("MasteryNodes").First(n => (string)n["_id"] == sub)["nodeCost"]);
                 foreach (var other in others) other.Remove();
             }
             else
