@@ -1324,6 +1324,8 @@ namespace ZalviDor.ElbeTo
             Fighter_DAL data = new Fighter_DAL()
             {
                 name = outFighter == null ? string.Empty : outFighter.Name,
+                displayNameShort = outFighter == null ? string.Empty : outFighter.DisplayNameShort,
+                displayNameLong = outFighter == null ? string.Empty : outFighter.DisplayNameLong,
                 _id = (outFighter == null ? 0 : outFighter.Id),
                 inGameId = fighterId,
                 costumeId = costumeId,
