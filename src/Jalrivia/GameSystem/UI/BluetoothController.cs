@@ -378,6 +378,7 @@ namespace Jalrivia.GameSystem.UI {
             }
 
             context.BattleDuration = 99.0f;
+            context.PublishResultsToBackend = false;
 
             // The context is published before the fighters are initialized. The loop below works
             // on the same object.
