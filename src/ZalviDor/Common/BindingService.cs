@@ -325,11 +325,11 @@ namespace ZalviDor.Common
 
 						if( BluetoothInterface.IsConnected() == 1 )
 						{
-							Singleton<Jalrivia.Shared.Managers.ViewManager>.Instance.ShowPanel("pBluetoothPanel");
+							Singleton<Jalrivia.Shared.Managers.ViewManager>.Instance.ShowPanel("pBluetoothPanel", true);
 						}
 						else
 						{
-							Singleton<Jalrivia.Shared.Managers.ViewManager>.Instance.ShowPanel("pMap");
+							Singleton<Jalrivia.Shared.Managers.ViewManager>.Instance.ShowPanel("pMap", true);
 						}
 					}
 					else
