@@ -94,7 +94,7 @@ namespace ZalviDor.BattleCore
 		/// <summary>Nothing is drawn, so the screen size changes nothing.</summary>
 		public static void SetResolution(int width, int height) { }
 
-		/// <summary>Starts a new sequence: models are released; players, rounds and results cleared.</summary>
+		/// <summary>Starts a new sequence: models are released; players (but their characters), rounds and results cleared.</summary>
 		public static void SetGameMode(GameMode mode)
 		{
 			ReleaseModels();
@@ -239,7 +239,8 @@ namespace ZalviDor.BattleCore
 			BattleCoreExtInterfaceDLLFuncs.Clear();
 			for (int i = 0; i < 2; i++)
 			{
-				s_players[i] = new Player(i);
+				// A player's character stays readable until the next one is set.
+				s_players[i] = new Player(i) { arg = s_players[i].arg };
 				s_players[i].x = i == 0 ? -1.5f : 1.5f;
 			}
 			s_phase = Phase.Idle;
@@ -301,7 +302,7 @@ namespace ZalviDor.BattleCore
 					if (s_match_over)
 					{
 						s_phase = Phase.End;
-						s_sequence_end = true;
+						s_sequence_end = LinkEnd();
 						Raise("evt_win_end", s_winner, EV_SEQUENCE);
 						Raise("evt_ui_hide", -1, EV_SEQUENCE);
 						Raise("gamesys_battle_bgm_end", -1, EV_SOUND);
@@ -316,6 +317,9 @@ namespace ZalviDor.BattleCore
 						Raise("gamesys_battle_next_round", -1, EV_SEQUENCE);
 					}
 				}
+				break;
+			case Phase.End:
+				s_sequence_end = s_sequence_end || LinkEnd();
 				break;
 			case Phase.Viewer:
 				foreach (Player p in s_players)

@@ -1,10 +1,15 @@
 // Stand-in for the native fighting engine's link play: a fight set up while the Bluetooth radio is
-// linked sends the local fighter's choice to the peer and fights the choice the peer sent.
+// linked sends the local fighter's choice to the peer and fights the choice the peer sent; at the
+// match's end the game is asked for a rematch, and the sequence ends once both players asked for
+// one or the link dropped.
 namespace ZalviDor.BattleCore
 {
 	public static partial class Engine
 	{
-		static bool s_link_wait, s_link_sent;
+		static bool s_link_wait, s_link_sent, s_link_play;
+
+		/// <summary>A link fight's match is over and its players answer the rematch question.</summary>
+		public static bool IsLinkMatchOver { get { return s_link_play && s_phase == Phase.End; } }
 
 		/// <summary>A fighter choice as it goes over the link: "chara_id,life,rarity".</summary>
 		public static string ChoicePacket(int chara_id, int life, int rarity)
@@ -15,8 +20,14 @@ namespace ZalviDor.BattleCore
 		// On SetGameMode: a Bluetooth fight set up while linked exchanges the choices before loading.
 		static void LinkSetup(GameMode mode)
 		{
-			s_link_wait = mode == GameMode.MODE_Bluetooth && GameInfoInterface.Bluetooth_IsConnected() == 1;
+			s_link_wait = s_link_play = mode == GameMode.MODE_Bluetooth && GameInfoInterface.Bluetooth_IsConnected() == 1;
 			s_link_sent = false;
+		}
+
+		// At the match's end: true once both players asked for a rematch or the link dropped.
+		static bool LinkEnd()
+		{
+			return !s_link_play || GameInfoInterface.Bluetooth_IsConnected() == 0 || GameInfoInterface.Bluetooth_IsRematch() == 1;
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the phone's Bluetooth radio behind the fighting engine's GameInfoInterface.Bluetooth_* calls: ends in this process that find each other, invite, link and pass messages.
+// Stand-in for the phone's Bluetooth radio behind the fighting engine's GameInfoInterface.Bluetooth_* calls: ends in this process that find each other, invite, link and pass messages and rematch answers.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -16,7 +16,7 @@ namespace Bluetooth
 		public BluetoothEnd Peer { get; private set; }
 		public BluetoothEnd InvitedBy { get; private set; }
 		public bool IsConnected { get { return Peer != null; } }
-		internal bool invitationRaised, peerLost;
+		internal bool invitationRaised, peerLost, rematchRaised, rematchSent, rematchHeard;
 		internal string choice;
 		readonly Queue<string> inbox = new Queue<string>();
 
@@ -59,6 +59,15 @@ namespace Bluetooth
 		{
 			if (Peer != null) Peer.inbox.Enqueue(message);
 		}
+
+		// The rematch answer goes to the peer; a rematch is agreed once each end sent one and heard the other's.
+		public void SendRematch()
+		{
+			rematchSent = true;
+			if (Peer != null) Peer.rematchHeard = true;
+		}
+
+		public bool IsRematch { get { return rematchSent && rematchHeard; } }
 
 		// The next message from the peer, or null.
 		public string Receive() { return inbox.Count > 0 ? inbox.Dequeue() : null; }
@@ -117,6 +126,8 @@ namespace Bluetooth
 			GameInfoInterface.Bluetooth_SendPacketHook = packet => Local.Send(packet);
 			GameInfoInterface.Bluetooth_GetPacketHook = () => Local.Receive();
 			GameInfoInterface.Bluetooth_CleanupHook = () => Local.Close();
+			GameInfoInterface.Bluetooth_SendRematchHook = () => Local.SendRematch();
+			GameInfoInterface.Bluetooth_IsRematchHook = () => Local.IsRematch ? 1 : 0;
 			GameInfoInterface.Bluetooth_OnRematchEndClickedHook = () => Local.Close();
 			GameInfoInterface.Bluetooth_OnErrorDialogClickedHook = () => Local.Close();
 			GameInfoInterface.Bluetooth_UpdateHook = Update;
@@ -126,8 +137,28 @@ namespace Bluetooth
 		static void Update()
 		{
 			// A playing peer answers an invitation on the frame after it came, as a device over the air.
+			// It answers a rematch the same way, its choice going with it for the next fight.
 			foreach (BluetoothEnd end in Ends)
+			{
 				if (end.choice != null && end.InvitedBy != null) end.Accept();
+				if (end.choice != null && end.rematchHeard && !end.rematchSent)
+				{
+					end.SendRematch();
+					end.Send(end.choice);
+				}
+			}
+			// At a link fight's end the game asks its player for a rematch; the answers count for that end only.
+			if (!Engine.IsLinkMatchOver)
+			{
+				Local.rematchRaised = false;
+				foreach (BluetoothEnd end in Ends)
+					end.rematchSent = end.rematchHeard = false;
+			}
+			else if (!Local.rematchRaised && GameInfoInterface.OnRematchDialogShown != null)
+			{
+				Local.rematchRaised = true;
+				GameInfoInterface.OnRematchDialogShown();
+			}
 			if (Local.InvitedBy != null && !Local.invitationRaised && GameInfoInterface.OnInvitationReceived != null)
 			{
 				Local.invitationRaised = true;

@@ -66,9 +66,6 @@ namespace Jalrivia.GameSystem.UI {
 
             // The test root is shown before base.OnEnable runs.
             base.OnEnable();
-
-            // 呼ばれる前にセットされてるはず
-            reservedPage = BattleContext.BluetoothMode.Top;
         }
 
         /// <summary>
@@ -112,6 +109,8 @@ namespace Jalrivia.GameSystem.UI {
             AudioService.Instance.PlayMusic("menu");
 
             View.SwitchPage(reservedPage,0);
+            // 呼ばれる前にセットされてるはず
+            reservedPage = BattleContext.BluetoothMode.Top;
 
             Singleton<ViewManager>.Instance.ShowPanel("pAccountInfo");
             Messenger.AddListener("BackPressedMsg", OnBackPressed);
