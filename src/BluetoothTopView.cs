@@ -22,6 +22,13 @@ public class BluetoothTopView : BluetoothViewBase {
         displayText = string.Empty;
     }
 
+    public override void OnFocused(int index)
+    {
+        // Set up again on every focus, so a message left in displayText shows.
+        Initialize(Controller);
+        base.OnFocused(index);
+    }
+
     void OnButtonClicked()
     {
         GotoDeviceList();
