@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using Bluetooth;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.GameAPIService.RemoteStorageAPI;
+using Jalrivia.Shared.Managers;
 using UnityEngine;
 using ZalviDor.Common;
 using ZalviDor.ElbeTo;
@@ -22,7 +25,7 @@ public class TutorialAndBluetoothTests
 	}
 
 	// The Bluetooth panel's bottom button (Search, Decide) once the page shows it.
-	static void Decide()
+	internal static void Decide()
 	{
 		GameStart.Click(GameStart.WaitFor(Bluetooth + "BluetoothBottomButton(Clone)/activeButton", 5));
 	}
@@ -88,6 +91,79 @@ public class TutorialAndBluetoothTests
 		{
 			GameBackend.GameBackendServer.Stop();
 			BluetoothRadio.Reset();
+		}
+	}
+}
+
+[Collection("Main menu")]
+public class BluetoothFightTests
+{
+	const string Panels = MainMenuGame.Panels, Bluetooth = Panels + "pBluetoothPanel/";
+
+	public BluetoothFightTests(MainMenuGame game)
+	{
+		game.Home();
+	}
+
+	// A fight's rounds run out while the context's time scale speeds up the engine; the match's end
+	// asks for a rematch.
+	static GameObject FightToTheRematchQuestion()
+	{
+		Assert.NotNull(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)", 20));
+		BindingService.Instance.Context.InGameTimeScale = 10;
+		return GameStart.WaitFor(Panels + "BluetoothRematchDialog", 30);
+	}
+
+	[Fact]
+	public void ABluetoothFightShowsItsResultKeepsItFromTheBackendAndGoesOnToARematchAndAnEnd()
+	{
+		BluetoothRadio.Reset();
+		BluetoothRadio.AddDevice("Rival_R1").Play(2, 800, 2);
+		var errors = new List<Exception>();
+		Action<Exception> onError = errors.Add;
+		EngineHost.OnException += onError;
+		try
+		{
+			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/MapButton", 10));
+			GameStart.Click(GameStart.WaitFor(Panels + "pMap/BluetoothButton", 5));
+			TutorialAndBluetoothTests.Decide();
+			GameStart.Click(GameStart.WaitFor(Bluetooth + "Pages/DeviceListPage(Clone)/Content/DeviceButton(Clone)", 5));
+			TutorialAndBluetoothTests.Decide();
+			GameStart.Click(GameStart.WaitFor(Bluetooth + "Pages/CharaSelectPage(Clone)/FighterGrid/Fighters/CharacterGrid_Aiko_1/SelectItemButton", 5));
+			TutorialAndBluetoothTests.Decide();
+			Assert.NotNull(GameStart.WaitFor(Bluetooth + "Pages/WazaSelectPage(Clone)", 20));
+			TutorialAndBluetoothTests.Decide();
+
+			// Each round's result reaches the results view, naming the rival, and stays off the
+			// backend; the fight's screen shows the match's result under the rematch question.
+			var rematch = FightToTheRematchQuestion();
+			Assert.NotNull(rematch);
+			Assert.False(BindingService.Instance.Context.PublishResultsToBackend);
+			var results = ViewManager.Instance.GetPanel("pMatchResults").GetComponent<MatchResultsView>();
+			Assert.Equal("RIVAL", results.OpponentWidget.Name.text);
+			Assert.NotNull(GameObject.Find(Panels + "pBattleUI/DrawPrefab(Clone)"));
+
+			// A rematch: the rival answers it, the battle screen goes and the next fight loads on
+			// the Bluetooth panel's prefighter page.
+			GameStart.Click(GameObject.Find(Panels + "BluetoothRematchDialog/RematchButton"));
+			Assert.NotNull(GameStart.WaitFor(Bluetooth + "Pages/PrefighterPage(Clone)", 10));
+			Assert.False(ViewManager.Instance.IsPanelVisible("pBattleUI"));
+
+			// The end: the link drops and the map shows, without the battle screen.
+			GameStart.Click(FightToTheRematchQuestion().transform.Find("EndButton").gameObject);
+			GameStart.Click(GameStart.WaitFor(Panels + "BluetoothEndDialog/OkButton", 5));
+			Assert.True(GameStart.Until(() => ViewManager.Instance.IsPanelVisible("pMap"), 10));
+			Assert.False(ViewManager.Instance.IsPanelVisible("pBattleUI"));
+			Assert.False(BluetoothRadio.Local.IsConnected);
+			Assert.True(GameStart.Until(() => results.Model.Results == BindingService.Instance.Results, 5));
+			Assert.Empty(errors);
+		}
+		finally
+		{
+			EngineHost.OnException -= onError;
+			BluetoothRadio.Reset();
+			// The next fight of the shared game waits for its own results.
+			BindingService.Instance.Results = null;
 		}
 	}
 }
