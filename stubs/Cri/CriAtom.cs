@@ -50,11 +50,16 @@ public static partial class CriAtomExCategory
 	public static void Mute(string name, bool mute)
 	{
 		if (mute) muted.Add(name); else muted.Remove(name);
+		Debug.Log("[Sound] mute " + name + " " + (mute ? "on" : "off"));
 	}
 
 	public static bool IsMuted(string name) { return muted.Contains(name); }
 
-	public static void SetVolume(string name, float volume) { volumes[name] = volume; }
+	public static void SetVolume(string name, float volume)
+	{
+		volumes[name] = volume;
+		Debug.Log("[Sound] volume " + name + " " + volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
+	}
 
 	public static float GetVolume(string name)
 	{
