@@ -16,6 +16,8 @@ public class SettingsView : BaseMonoBehaviour
 {
 	public Slider 	MusicSlider;
 	public Slider 	SFXSlider;
+	public Toggle	MusicToggle;
+	public Toggle	SFXToggle;
 	public Button 	CutscenesButton;
 	public Button 	LanguageButton;
 	public Button 	CreditsButton;
@@ -73,8 +75,13 @@ public class SettingsView : BaseMonoBehaviour
 		MusicSlider.value = AudioService.Instance.MusicVolume.Value;
 		SFXSlider.value = AudioService.Instance.SFXVolume.Value;
 
+		MusicToggle.isOn = AudioService.Instance.MusicEnabled.Value;
+		SFXToggle.isOn = AudioService.Instance.SFXEnabled.Value;
+
 		MusicSlider.onValueChanged.AddListener(OnMusicVolumeChanged);
 		SFXSlider.onValueChanged.AddListener(OnSFXVolumeChanged);
+		MusicToggle.onValueChanged.AddListener(AudioService.Instance.ToggleMusic);
+		SFXToggle.onValueChanged.AddListener(AudioService.Instance.ToggleSFX);
 	}
 
 	private void OnMusicVolumeChanged(float newValue)

@@ -107,4 +107,42 @@ public class SoundAndAnalyticsTests
 		Assert.Equal((int)(wallet.EarthCurrency + wallet.FireCurrency + wallet.WaterCurrency + wallet.LightningCurrency) + 5, (int)shards["shards_wallet"]);
 		Assert.DoesNotContain(AnalyticsKeeper.Events, e => ((string)e["parameters"]).Contains("COINS-NO-SOURCE"));
 	}
+
+	static void Settings(float music, bool sfx)
+	{
+		var settings = GameObject.Find(Panels + "pSettingsPanel/SettingsSubView").transform;
+		settings.Find("MusicSlider").GetComponent<UnityEngine.UI.Slider>().value = music;
+		settings.Find("SFXToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = sfx;
+	}
+
+	// The settings under the top bar: the music slider and the effects' toggle reach the sound
+	// device; a next start's audio service reads the saved values and applies them again.
+	[Fact]
+	public void SettingsVolumeAndMuteReachTheSoundDeviceAndTheNextStartAppliesThem()
+	{
+		AudioService next = null;
+		GameStart.Click(GameObject.Find(Panels + "pAccountInfo/SettingsButton"));
+		Assert.NotNull(GameStart.WaitFor(Panels + "pSettingsPanel/SettingsSubView", 5));
+		try
+		{
+			Settings(0.3f, false);
+			Assert.Equal(0.3f, CriAtom.GetCategoryVolume("BGM"));
+			Assert.True(CriAtomExCategory.IsMuted("SE") && CriAtomExCategory.IsMuted("VOICE"));
+			Assert.False(CriAtomExCategory.IsMuted("BGM"));
+
+			// The device of a new start knows nothing of them.
+			CriAtom.SetCategoryVolume("BGM", 1f);
+			CriAtomExCategory.Mute("SE", false);
+			CriAtomExCategory.Mute("VOICE", false);
+			next = new GameObject("AudioService").AddComponent<AudioService>();
+			next.Initialize();
+			Assert.Equal(0.3f, CriAtom.GetCategoryVolume("BGM"));
+			Assert.True(CriAtomExCategory.IsMuted("SE") && CriAtomExCategory.IsMuted("VOICE"));
+		}
+		finally
+		{
+			Settings(1f, true);
+			if (next != null) Object.Destroy(next.gameObject);
+		}
+	}
 }

@@ -53,6 +53,8 @@ namespace ZalviDor.Common
                 CriAtom.SetCategoryVolume("BGM", MusicVolume.Value);
                 CriAtom.SetCategoryVolume("SE", SFXVolume.Value);
                 CriAtom.SetCategoryVolume("VOICE", SFXVolume.Value);
+                ToggleMusic(MusicEnabled.Value);
+                ToggleSFX(SFXEnabled.Value);
 
                 // System sounds play through the CriAtomSource on the scene object named
                 // "CriAtom". If that object is not found, SoundSource stays null. PlaySystemSE,
