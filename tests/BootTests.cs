@@ -61,6 +61,18 @@ public static class GameStart
 		Click(WaitFor(MainMenuGame.Panels + "Intro", 60));
 	}
 
+	/// <summary>The boot's sound (the sound device's and the music's objects, then the audio service), for a test that shows panels without a boot: their buttons play tap sounds.</summary>
+	public static void Sound()
+	{
+		// What the boot has set up before it: the main-thread dispatcher and the device's storage.
+		if (GameObject.Find("MainThreadDispatcher") == null) new GameObject("MainThreadDispatcher").AddComponent<Jalrivia.Shared.Threading.MainThreadDispatcher>();
+		Jalrivia.Shared.Storage.KeyValueStorage.Init(Application.persistentDataPath);
+		foreach (var name in new[] { "CriAtom", "BGMController" })
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CriWare/" + name)).name = name;
+		EngineHost.Frame();
+		AudioService.Instance.Initialize();
+	}
+
 	/// <summary>
 	/// Runs frames, without real time, until the condition holds or that many seconds have passed
 	/// on the clock. The game's own rate limiter paces its backend calls by the clock: rather than

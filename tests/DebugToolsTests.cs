@@ -22,6 +22,7 @@ public class DebugToolsTests
 	{
 		BackendTests.Fresh();
 		BackendTests.Start(debugStart: true);
+		GameStart.Sound();
 
 		var game = new GameObject("SystemStartup");
 		game.AddComponent<Blackboard>().SetValue("IntroComplete", false);

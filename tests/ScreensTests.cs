@@ -195,6 +195,7 @@ public class ScreensTests
 	public void GenericOkDialogShowsOnlyItsOkButtonAndItsClickDismissesItAndCallsBackOnce()
 	{
 		Reset();
+		GameStart.Sound();
 		int calls = 0;
 		DialogModel.ShowGenericOkDialog("Title", "Text", "Fine", () => calls++);
 		var dialog = ViewManager.Instance.GetDialog("Dialogs/pGenericDialog");

@@ -76,7 +76,7 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
 		public void RemoveListener(UnityAction call) { RemoveCall(call); }
-		public void Invoke() { InvokePersistent(new object[0]); foreach (var c in Snapshot()) ((UnityAction)c)(); }
+		public void Invoke() { var calls = Snapshot(); InvokePersistent(new object[0]); foreach (var c in calls) ((UnityAction)c)(); }
 	}
 
 	[Serializable]
@@ -84,6 +84,6 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
 		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); foreach (var c in Snapshot()) ((UnityAction<T0>)c)(arg0); }
+		public void Invoke(T0 arg0) { var calls = Snapshot(); InvokePersistent(new object[] { arg0 }); foreach (var c in calls) ((UnityAction<T0>)c)(arg0); }
 	}
 }
