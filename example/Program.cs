@@ -109,6 +109,8 @@ static class Program
                 foreach (var root in EngineHost.RootObjects.ToList()) Print(root.transform, 0);
                 break;
             case "quit":
+                // The application quits as on the device: OnApplicationQuit, then the end.
+                Application.Quit();
                 return false;
             default:
                 Console.WriteLine("! unknown command: " + words[0]);

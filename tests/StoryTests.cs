@@ -134,6 +134,28 @@ public class StoryTests : IDisposable
 		Assert.Equal(30, (int)locked["hp"]);
 	}
 
+	// The begin event of a fight on the node, as the battle scene sends it when it loads.
+	static string FightUuid(FighterInfo attacker, ChapterNodeInfo node)
+	{
+		var context = new BattleContext { Origin = BattleContext.ContextOrigin.Story, ChapterNode = node };
+		context.Fighters.Add(new FighterContext { Fighter = attacker, FighterInitialHP = attacker.FighterHPCurrent });
+		Jalrivia.GameSystem.Analytics.ClydeEventBuilder.FightBeginSendEventCLYDE(context);
+		var sent = Jalrivia.Shared.Client.ClientSideAnalytics.Instance.LastEvent;
+		Assert.Equal("fight_begin", sent.event_name);
+		return (string)JObject.Parse(sent.parameters)["fight_uuid"];
+	}
+
+	[Fact]
+	public void AFightsUuidIsItsOwnNodesSoTheNodeAfterARetriedOneHasAnother()
+	{
+		BackendTests.StartServices();
+		var chapter = StoryService.Instance.Story.Acts[0].Chapters.First(c => c.Id == 1);
+		var attacker = Begin(chapter);
+		FightUuid(attacker, chapter.Nodes[0]);
+		string retried = FightUuid(attacker, chapter.Nodes[0]);
+		Assert.NotEqual(retried, FightUuid(attacker, chapter.BossNode));
+	}
+
 	const string Panels = MainMenuGame.Panels;
 
 	// Pixels on the 1280x720 screen (y from the bottom), as the fight's input manager maps them:

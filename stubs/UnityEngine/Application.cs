@@ -52,7 +52,9 @@ namespace UnityEngine
         {
             if (EngineHost.QuitRequested) return;
             EngineHost.QuitRequested = true;
+            EngineHost.SendQuit();
             try { quitting?.Invoke(); } catch (Exception e) { EngineHost.Report(e); }
+            EngineHost.DestroyAll();
             PlayerPrefs.Save();
         }
         public static void Quit(int exitCode) => Quit();

@@ -113,6 +113,18 @@ namespace UnityEngine
             Resetting?.Invoke();
         }
 
+        // The engine's OnApplicationQuit, to the behaviours of the active objects.
+        internal static void SendQuit()
+        {
+            foreach (var b in s_behaviours.ToArray())
+                if (!b.m_destroyed && b.gameObject.activeInHierarchy) CallMessage(b, "OnApplicationQuit");
+        }
+        // Then every object goes, with its OnDisable and OnDestroy.
+        internal static void DestroyAll()
+        {
+            foreach (var go in new List<GameObject>(RootObjects)) DestroyNow(go);
+        }
+
         // Runs an action at the start of the next frame (async operations complete there).
         internal static void NextFrame(Action a) => s_nextFrame.Add(a);
         // Runs an action on the main thread at the start of the next frame (from any thread).

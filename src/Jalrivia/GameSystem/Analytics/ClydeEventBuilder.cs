@@ -814,7 +814,6 @@ namespace Jalrivia.GameSystem.Analytics
             }
 
             FightBeginEvent.mode_uuid = AttackService.Instance.GetModeGuid(fightMode);
-            FightBeginEvent.fight_uuid = MD5.GenerateGuid(FightBeginEvent.step_id);
 
             switch (fightMode)
             {
@@ -860,10 +859,12 @@ namespace Jalrivia.GameSystem.Analytics
                     break;
                 }
                 default:
-                    // An unknown origin throws after mode_uuid and fight_uuid have already been
-                    // written to the shared event. No begin event is sent in that case.
+                    // An unknown origin throws after mode_uuid has already been written to the
+                    // shared event. No begin event is sent in that case.
                     throw new Exception("Invalid Fight Mode!");
             }
+
+            FightBeginEvent.fight_uuid = MD5.GenerateGuid(FightBeginEvent.step_id);
 
             // Index 0 of context.Fighters is taken as the local player.
             var player1 = context.Fighters[0].Fighter;
