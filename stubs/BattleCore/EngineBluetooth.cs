@@ -9,7 +9,7 @@ namespace ZalviDor.BattleCore
 		static bool s_link_wait, s_link_sent, s_link_play;
 
 		/// <summary>A link fight's match is over and its players answer the rematch question.</summary>
-		public static bool IsLinkMatchOver { get { return s_link_play && s_phase == Phase.End; } }
+		internal static bool IsLinkMatchOver { get { return s_link_play && s_phase == Phase.End; } }
 
 		/// <summary>A fighter choice as it goes over the link: "chara_id,life,rarity".</summary>
 		public static string ChoicePacket(int chara_id, int life, int rarity)
