@@ -99,8 +99,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var go in s_objects.ToArray())
-                if (!go.m_destroyed && go.m_transform.m_parent == null) DestroyNow(go);
+            DestroyAll();
             s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear();
             s_destroyQueue.Clear(); s_nextFrame.Clear();
             while (s_posted.TryDequeue(out _)) { }
