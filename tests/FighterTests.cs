@@ -173,6 +173,12 @@ public class FighterScreenTests
 		GameStart.Click(GameStart.WaitFor(path, 5));
 	}
 
+	// The generic dialog shows the text (a dialog's answer may open the next one a frame later).
+	static void Shows(string text)
+	{
+		Assert.True(GameStart.Until(() => GameObject.Find(Panels + "pGenericDialog") is GameObject dialog && GameStart.Texts(dialog).Contains(text), 5), text);
+	}
+
 	[Fact]
 	public void AikosHubRefusesALevelUpForItsCostCraftsACardAndBuysAMasteryNode()
 	{
@@ -194,10 +200,16 @@ public class FighterScreenTests
 			// The deck builder: the first craftable card, bought with essence.
 			Click(Hub + "WazaButton");
 			var crafting = GameStart.WaitFor(Decks + "SingleDeckView/CraftingCollection", 5).GetComponent<DeckBuilderCardCollection>();
-			Assert.True(GameStart.Until(() => crafting.GridItems.Any(c => c.CardInfo != null), 5));
+			Assert.True(GameStart.Until(() => crafting.GridItems.Count(c => c.CardInfo != null) == 2, 5));
 			Click(Decks + "SingleDeckView/ToCraftingButton");
 			var essence = TextAt(Decks + "CardDetailsView/TotalCraftingCurrency");
 			Assert.Equal("100", essence.text);
+			// The details' next card (Blaze Kick, 150) is the one the buy button asks for.
+			Click(Decks + "CardDetailsView/NextCardButton");
+			Click(Decks + "CardDetailsView/BuyButton");
+			Shows("NOT ENOUGH CRAFTING CURRENCY");
+			Click(Panels + "pGenericDialog/Ok");
+			Click(Decks + "CardDetailsView/PreviousCardButton");
 			Click(Decks + "CardDetailsView/BuyButton");
 			Assert.True(GameStart.Until(() => essence.text == "50", 30));
 			Assert.NotNull(GameStart.WaitFor(Decks + "SingleDeckView/InventoryCollection/ScrollRect/Viewport/GridTransform/WazaCard_Ember Rush_Ember Rush", 5));

@@ -153,7 +153,7 @@ namespace Jalrivia.GameSystem.UI
                 index = 0;
             }
             
-            CardSelected(Cards[index]);
+            Cards[index].ItemSelected();
         }
 
         public void PreviousCard()
@@ -166,7 +166,7 @@ namespace Jalrivia.GameSystem.UI
                 index = Cards.Count - 1;
             }
 
-            CardSelected(Cards[index]);
+            Cards[index].ItemSelected();
         }
 
         private int GetCurrentCardIndex()
