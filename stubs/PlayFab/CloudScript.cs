@@ -385,12 +385,17 @@ namespace PlayFab.Internal
             return Grants(PlayFabServer.Grant(me, c.Inventory, itemId));
         }
 
-        /// <summary>{ownerInstanceId, itemInstanceId}: takes one card from the fighter and pays its "_sellValue" in "CC".</summary>
+        /// <summary>
+        /// {ownerInstanceId, itemInstanceId}: takes one card from the fighter and pays its
+        /// "_sellValue" in "CC"; a card gone from the inventory leaves every deck that held it.
+        /// </summary>
         private static JToken SellWaza(Account me, JToken p)
         {
             var inventory = PlayFabServer.InventoryOf(me, (string)p["ownerInstanceId"]);
             var card = PlayFabServer.Find(inventory, (string)p["itemInstanceId"]);
-            PlayFabServer.Consume(inventory, card, 1);
+            if (PlayFabServer.Consume(inventory, card, 1) == 0)
+                foreach (var cards in Decks(me).Select(d => d["cards"]).OfType<JArray>())
+                    foreach (var held in cards.Where(t => (string)t == card.ItemInstanceId).ToList()) held.Remove();
             PlayFabServer.AddCurrency(me, new Dictionary<string, uint> { { "CC", (uint)CustomInt(PlayFabServer.Item(card.ItemId), "_sellValue", 0) } });
             return new JObject();
         }
