@@ -137,6 +137,26 @@ public class FighterTests : IDisposable
 	}
 
 	[Fact]
+	public void AMasteryNodesNextLevelCostsASkillPointAndRaisesItsEffect()
+	{
+		var aiko = Open(BackendTests.StartServices().PlayerInfo.Fighters.Single());
+		BackendTests.Await<string[]>(done => MasteryTreeService.Instance.UnlockMasteryNodePair(1, 2, aiko, done, e => Assert.Fail(e)));
+		OpenChest();
+		Assert.Null(Call((ok, fail) => FighterProgressionService.Instance.UnlockFighterLevel(aiko, ok, fail)));
+		var ids = BackendTests.Await<string[]>(done => MasteryTreeService.Instance.UnlockMasteryNodePair(1, 2, aiko, done, e => Assert.Fail(e)));
+		Assert.Equal(new[] { "1", "2", "1", "2" }, ids);
+		Assert.Equal(0, aiko.SkillPoints);
+		// Each level adds the node's effect once more: Power's 2, Quick Hands' 10%.
+		aiko.BuildMasteryInfos(ids.ToList());
+		Assert.Equal(2, aiko.MasteryNodes[2].Count);
+		Assert.Equal(4, aiko.MasteriesEffectCalculator.MasteryEffectMap[Jalrivia.GameSystem.Definitions.MasteryNodeDefinition.eEffectCategory.AllBasicAtk].Addition);
+		Assert.Equal(1.2f, aiko.MasteriesEffectCalculator.MasteryEffectMap[Jalrivia.GameSystem.Definitions.MasteryNodeDefinition.eEffectCategory.TapBasicAtk].Multiplication, 3);
+
+		// A re-spec keeps the levels.
+		Assert.Equal(new[] { "1", "5", "1", "5" }, BackendTests.Await<string[]>(done => MasteryTreeService.Instance.UnlockMasteryNodePair(1, 5, aiko, done, e => Assert.Fail(e))));
+	}
+
+	[Fact]
 	public void FragmentsUnlockTheirFighterWithItsDeck()
 	{
 		var player = BackendTests.StartServices().PlayerInfo;
@@ -222,6 +242,11 @@ public class FighterScreenTests
 			Click(Panels + "pGenericDialog/Yes");
 			Assert.True(GameStart.Until(() => TextAt(Tree + "DecisionScreen/SkillPoints").text == "0", 30));
 			Assert.Equal(new[] { 1, 2 }, aiko.MasteryNodes.Keys.OrderBy(id => id));
+			// Its next level needs another point.
+			Click(Tree + "DecisionScreen/SubNodeView/GridTransform/MasteryTreeSubNodeItem(Clone)/UpgradeButton");
+			Click(Panels + "pGenericDialog/Yes");
+			Shows("Not enough Skill Points");
+			Click(Panels + "pGenericDialog/Ok");
 			// Back closes the decision screen, then leaves the tree for the hub.
 			Click(Panels + "pAccountInfo/BackButton");
 			Assert.True(GameStart.Until(() => GameObject.Find(Tree + "DecisionScreen") == null, 5));

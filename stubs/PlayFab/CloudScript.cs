@@ -466,9 +466,11 @@ namespace PlayFab.Internal
         }
 
         /// <summary>
-        /// {Item1: fighter instance id, Item2: node id, Item3: sub node id}: costs one skill point;
-        /// a sub node of a node the fighter holds with another of its sub nodes is a re-spec: it
-        /// takes their place and costs its "nodeCost" in the fighter's shards (MasteryNodes).
+        /// {Item1: fighter instance id, Item2: node id, Item3: sub node id}: one level of the node
+        /// and its sub node (each level is their ids once more, up to the sub node's "nodeMax") for
+        /// one skill point; a sub node of a node the fighter holds with another of its sub nodes is
+        /// a re-spec: it takes their place, levels kept, and costs its "nodeCost" in the fighter's
+        /// shards (MasteryNodes).
         /// </summary>
         private static JToken GrantMastery(Account me, JToken p)
         {
@@ -476,19 +478,21 @@ namespace PlayFab.Internal
             var progression = c.Info["progression"];
             var ids = (JArray)c.Info["masteryIds"];
             string node = (string)p["Item2"], sub = (string)p["Item3"];
+            var subNode = Metadata("MasteryNodes").First(n => (string)n["_id"] == sub);
             var others = ids.Where(t => (string)t != sub && Metadata("MasteryNodes").Any(n => (string)n["_id"] == (string)t && n["nodeUnlockDependency"].Any(d => (string)d == node) && (string)n["nodeHierarchyType"] == "SubNode")).ToList();
             if (ids.Any(t => (string)t == node) && others.Count > 0)
             {
-                PlayFabServer.Spend(me, PlayFabServer.CustomValue(PlayFabServer.Item(c.CharacterType), "_elementCurrency"), (int)Metadata("MasteryNodes").First(n => (string)n["_id"] == sub)["nodeCost"]);
-                foreach (var other in others) other.Remove();
+                PlayFabServer.Spend(me, PlayFabServer.CustomValue(PlayFabServer.Item(c.CharacterType), "_elementCurrency"), (int)subNode["nodeCost"]);
+                foreach (var other in others) other.Replace(sub);
             }
             else
             {
+                if (ids.Count(t => (string)t == sub) >= (int)subNode["nodeMax"]) throw new ServerException(PlayFabErrorCode.InvalidParams, "Max level");
                 if ((int)progression["skillPoints"] < 1) throw new ServerException(PlayFabErrorCode.InsufficientFunds, "Not enough skill points");
                 progression["skillPoints"] = (int)progression["skillPoints"] - 1;
+                ids.Add(node);
+                ids.Add(sub);
             }
-            foreach (var id in new[] { node, sub })
-                if (!ids.Any(t => (string)t == id)) ids.Add(id);
             return new JObject { ["CharInfo"] = c.Info.DeepClone(), ["MasteryInfo"] = Masteries(c) };
         }
 
