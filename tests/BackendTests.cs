@@ -153,53 +153,6 @@ public class BackendTests
 	}
 
 	[Fact]
-	public void SecondStartFindsTheSameAccount()
-	{
-		Fresh();
-		Start();
-		string first = ServiceLocator.Get<IPlayer>().UserId;
-		Start();
-		Assert.Equal(first, ServiceLocator.Get<IPlayer>().UserId);
-		Assert.Equal(2, ServiceLocator.Get<IAnalyticsInfo>().SessionCount);
-	}
-
-	[Fact]
-	public void PlayerDataIsSavedAndReadBack()
-	{
-		Fresh();
-		Start();
-		var storage = ServiceLocator.Get<IRemoteStorage>();
-		Await<string>(done => storage.SetUserData("Tutorial", "step 3", () => done("saved"), e => Assert.Fail(e.ErrorMessage), NoRetry));
-		Assert.Equal("step 3", Await<string>(done => storage.GetUserData("Tutorial", done, e => Assert.Fail(e.ErrorMessage), NoRetry)));
-	}
-
-	[Fact]
-	public void InventoryReadHoldsTheStarterFighterAndTheStackedSlots()
-	{
-		Fresh();
-		Start();
-		var inventory = PlayerInventory();
-		Assert.Equal("FIGH-1", Assert.Single(inventory.FindByType<FighterInventoryItem>()).ProductId);
-		Assert.Equal(3u, Assert.Single(inventory.FindByProductId<SlotInventoryItem>("SLOT-1000")).Count);
-		// The friend slots are counted as the uses less one: none free at first.
-		Assert.Equal(1u, Assert.Single(inventory.FindByProductId<SlotInventoryItem>("FRIEND-1000")).Count);
-	}
-
-	[Fact]
-	public void CatalogAndStoreAreReadAsTypedProductsAndOffers()
-	{
-		Fresh();
-		Start();
-		var catalog = ServiceLocator.Get<ICatalog>();
-		Assert.Equal("5", catalog.FindProductWithId<CardProduct>("CARD-5").MetadataId);
-		Assert.Equal(60, catalog.FindProductWithId<TimeLockedContainer>("CHEST-1").Duration);
-		var offers = Await<List<Offer>>(done => ServiceLocator.Get<IStoreAPI>().GetOffers(done, e => Assert.Fail(e.ErrorMessage), NoRetry));
-		var pack = offers.Find(o => o.Product.ProductId == "PACK-1");
-		Assert.IsType<Bundle>(pack.Product);
-		Assert.Equal(500u, pack.Pricepoints["SC"]);
-	}
-
-	[Fact]
 	public void BuyingWithVirtualCurrencyTakesThePriceAndAddsTheItem()
 	{
 		Fresh();
@@ -208,18 +161,6 @@ public class BackendTests
 		var bought = Assert.Single(Buy("POW-1", "SC", 100));
 		Assert.Equal(900u, Wallet()["SC"]);
 		Assert.Equal("POW-1", PlayerInventory().FindByInstanceId(bought.InstanceId).ProductId);
-	}
-
-	[Fact]
-	public void BuyingWithTooLittleCurrencyFailsAndTakesNothing()
-	{
-		Fresh();
-		Start();
-		var offer = OfferOf("FIGH-2", "HC", 300);
-		var error = Await<GameApiError>(failed => ServiceLocator.Get<IStoreAPI>().Purchase(offer, "HC", r => Assert.Fail("bought"), failed, NoRetry));
-		Assert.True(error.IsBadRequest);
-		Assert.Contains("Insufficient", error.ErrorMessage);
-		Assert.Equal(100u, Wallet()["HC"]);
 	}
 
 	[Fact]

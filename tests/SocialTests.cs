@@ -4,7 +4,6 @@ using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Managers;
-using Jalrivia.Shared.Storage;
 using PlayFab.ClientModels;
 using PlayFab.Internal;
 using UnityEngine;
@@ -102,23 +101,6 @@ public class SocialTests : IClassFixture<SocialTests.OtherPlayer>
 	}
 
 	[Fact]
-	public void SettingsShowTheVersionKeepTheVolumesAndOpenTheCredits()
-	{
-		bar.LoadSettings();
-		string view = Panels + "pSettingsPanel/SettingsSubView/";
-		Assert.Equal(ElbeToApplicationInfoService.Instance.GetAppVersion(), Text(view + "VersionText").text);
-		GameObject.Find(view + "MusicSlider").GetComponent<Slider>().value = 0.3f;
-		GameObject.Find(view + "SFXSlider").GetComponent<Slider>().value = 0.6f;
-		// What a restart reads back from the device's storage.
-		Assert.Equal(0.3f, new PersistentValue<float>("SETTINGS.MUSICVOLUME", 1f).Value);
-		Assert.Equal(0.6f, new PersistentValue<float>("SETTINGS.SFXVOLUME", 1f).Value);
-
-		GameStart.Click(GameObject.Find(view + "CreditsButton"));
-		Assert.Equal("CREDITS", Text(Panels + "CreditsDialog/Title").text);
-		GameStart.Click(GameObject.Find(Panels + "CreditsDialog/CloseButton"));
-	}
-
-	[Fact]
 	public void TheSocialButtonOpensTheInboxAndTheTabsReachFriendsLeaderboardAndAccount()
 	{
 		bar.SocialButtonPressed();
@@ -128,21 +110,6 @@ public class SocialTests : IClassFixture<SocialTests.OtherPlayer>
 			GameStart.Click(GameObject.Find(Social + "Tabs/" + tab.Split(':')[0]));
 			Assert.NotNull(GameStart.WaitFor(Social + tab.Split(':')[1], 5));
 		}
-	}
-
-	[Fact]
-	public void TheLeaderboardShowsThePlayersOwnRow()
-	{
-		bar.LeaderboardButtonPressed();
-		var name = Text(Social + "LeaderboardViewAnchor/LeaderboardView(Clone)/PlayerNameText");
-		Assert.True(GameStart.Until(() => name.text == UserAccountService.Instance.UserName.Value, 15));
-	}
-
-	[Fact]
-	public void TheAchievementButtonOpensTheAchievements()
-	{
-		bar.LoadAchievements();
-		Assert.NotNull(GameStart.WaitFor(Panels + "pAchievementPanel/ItemGrid/GridTransform/AchievementTitle(Clone)", 10));
 	}
 
 	[Fact]

@@ -115,14 +115,18 @@ public class SoundAndAnalyticsTests
 		settings.Find("SFXToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = sfx;
 	}
 
-	// The settings under the top bar: the music slider and the effects' toggle reach the sound
+	// The settings under the top bar show the version and open the credits; the music slider and the effects' toggle reach the sound
 	// device; a next start's audio service reads the saved values and applies them again.
 	[Fact]
 	public void SettingsVolumeAndMuteReachTheSoundDeviceAndTheNextStartAppliesThem()
 	{
 		AudioService next = null;
 		GameStart.Click(GameObject.Find(Panels + "pAccountInfo/SettingsButton"));
-		Assert.NotNull(GameStart.WaitFor(Panels + "pSettingsPanel/SettingsSubView", 5));
+		var view = GameStart.WaitFor(Panels + "pSettingsPanel/SettingsSubView", 5);
+		Assert.Equal(ElbeToApplicationInfoService.Instance.GetAppVersion(), view.transform.Find("VersionText").GetComponent<UnityEngine.UI.Text>().text);
+		GameStart.Click(view.transform.Find("CreditsButton").gameObject);
+		Assert.Equal("CREDITS", GameStart.WaitFor(Panels + "CreditsDialog/Title", 10).GetComponent<UnityEngine.UI.Text>().text);
+		GameStart.Click(GameObject.Find(Panels + "CreditsDialog/CloseButton"));
 		try
 		{
 			Settings(0.3f, false);

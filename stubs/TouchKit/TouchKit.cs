@@ -4,9 +4,8 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
-// The game's own recognizers override the internal touch handlers (cserrs: the team's error-listing tool).
+// The game's own recognizers override the internal touch handlers.
 [assembly: InternalsVisibleTo("Game")]
-[assembly: InternalsVisibleTo("cserrs")]
 
 public enum TKGestureRecognizerState
 {

@@ -1,7 +1,11 @@
-// Stand-in for Unity IAP (the app store): initialises with the configured products, and answers every purchase unpaid unless the host says otherwise.
+// Stand-in for Unity IAP (the app store): initialises with the configured products, and answers every purchase unpaid.
+// Only the tests' own call may set a purchase to succeed: the switch is internal, seen by the test assembly alone.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
+
+[assembly: InternalsVisibleTo("Game.Tests")]
 
 namespace UnityEngine.Purchasing
 {
@@ -106,8 +110,8 @@ namespace UnityEngine.Purchasing
 
 	public static partial class UnityPurchasing
 	{
-		// Host-side switch (tests only): when true a purchase is paid and handed to ProcessPurchase.
-		public static bool PurchasesSucceed;
+		// Tests-only switch: when true a purchase is paid and handed to ProcessPurchase.
+		internal static bool PurchasesSucceed;
 
 		// Answers at once: OnInitialized with the products, or OnInitializeFailed when there are none.
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
@@ -148,7 +152,7 @@ namespace UnityEngine.Purchasing
 				this.products = new ProductCollection(products);
 			}
 
-			// Not paid: OnPurchaseFailed with PaymentDeclined; paid (host switch): a receipt and ProcessPurchase.
+			// Not paid: OnPurchaseFailed with PaymentDeclined; paid (the tests' switch): a receipt and ProcessPurchase.
 			public void InitiatePurchase(Product product)
 			{
 				product.transactionID = "T" + (++transactions);

@@ -5,8 +5,6 @@ using System.Threading;
 
 namespace Jalrivia.Shared.Threading
 {
-	using Thread = System.Threading.Thread;
-
 	public class MainThreadDispatcher : MonoBehaviour
 	{
 		private static MainThreadDispatcher _instance = null;
