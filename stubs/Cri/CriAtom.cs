@@ -162,8 +162,6 @@ public partial struct CriAtomExPlayback
 	// Plays until stopped (the device knows no cue lengths).
 	public Status GetStatus() { return state != null ? Status.Playing : Status.Removed; }
 
-	public bool IsPaused() { return state != null && state.paused; }
-
 	public void Stop() { playing.Remove(id); }
 
 	public void Pause() { if (state != null) state.paused = true; }
@@ -244,12 +242,6 @@ public partial class CriAtomSource : MonoBehaviour
 	public void Stop() { player.Stop(); }
 
 	public void SetAisac(string controlName, float value) { aisacs[controlName] = value; }
-
-	public float GetAisac(string controlName)
-	{
-		float v;
-		return aisacs.TryGetValue(controlName, out v) ? v : 0f;
-	}
 
 	void OnDestroy() { player.Stop(); }
 }

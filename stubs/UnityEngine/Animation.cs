@@ -15,7 +15,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => m_parameters[name] = value;
         // A trigger stays set until reset (no state machine consumes it here).
         public void SetTrigger(string name) => m_parameters[name] = true;
-        public void ResetTrigger(string name) => m_parameters.Remove(name);
     }
 
     public partial struct AnimatorStateInfo { }
@@ -57,7 +56,6 @@ namespace UnityEngine
         public AnimationClip clip { get; internal set; }
         public string name { get; set; }
         public float speed { get; set; } = 1f;
-        public float weight { get; set; } = 1f;
         public bool enabled { get => m_playing; set => m_playing = value; }
         public WrapMode wrapMode { get; set; }
         public float length => clip != null ? clip.length : 0f;

@@ -10,9 +10,6 @@ namespace UnityEngine
         LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20,
         PS4 = 25, XboxOne = 27, tvOS = 31, Switch = 32,
     }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { Japanese = 22, English = 10, Chinese = 6, Korean = 23, French = 14, German = 15, Spanish = 34, Unknown = 42 }
-    public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
 
     public static partial class Application
     {
@@ -20,31 +17,19 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
         public static event Action quitting;
-        public static event Action<bool> focusChanged;
 
         public static string persistentDataPath { get { Directory.CreateDirectory(EngineHost.PersistentDataPath); return EngineHost.PersistentDataPath; } }
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
         public static bool isPlaying => true;
         public static bool isFocused => true;
         public static bool genuine => true;
         public static bool genuineCheckAvailable => false;
         public static string unityVersion => "2018.4.0f1";
         public static string version { get; set; } = "1.0.0";
-        public static string productName => "Game";
-        public static string companyName => "";
         public static string identifier => "com.example.game";
-        public static string cloudProjectId => "";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static ApplicationInstallMode installMode => ApplicationInstallMode.DeveloperBuild;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
@@ -64,8 +49,5 @@ namespace UnityEngine
             logMessageReceived?.Invoke(text, "", type);
             logMessageReceivedThreaded?.Invoke(text, "", type);
         }
-        internal static void ClearEvents() { logMessageReceived = null; logMessageReceivedThreaded = null; quitting = null; focusChanged = null; }
     }
-
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 }

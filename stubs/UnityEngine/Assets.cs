@@ -5,7 +5,6 @@ using System.Text;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14, ETC_RGB4 = 34, ETC2_RGBA8 = 47 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum SpriteMeshType { FullRect, Tight }
 
@@ -25,11 +24,7 @@ namespace UnityEngine
         internal int m_width, m_height;
         public virtual int width { get => m_width; set => m_width = value; }
         public virtual int height { get => m_height; set => m_height = value; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public Vector2 texelSize => new Vector2(m_width > 0 ? 1f / m_width : 0f, m_height > 0 ? 1f / m_height : 0f);
     }
 
     public partial class Texture2D : Texture
@@ -43,26 +38,15 @@ namespace UnityEngine
         }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
         public TextureFormat format { get; private set; }
-        public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Fill(16, Color.white)); return t; } }
-        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Fill(16, Color.black)); return t; } }
         static Color[] Fill(int n, Color c) { var a = new Color[n]; for (int i = 0; i < n; i++) a[i] = c; return a; }
 
         public Color GetPixel(int x, int y) => m_pixels.Length == 0 ? Color.clear : m_pixels[Mathf.Clamp(y, 0, m_height - 1) * m_width + Mathf.Clamp(x, 0, m_width - 1)];
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color; }
-        public Color[] GetPixels() => (Color[])m_pixels.Clone();
-        public void SetPixels(Color[] colors) { Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length)); }
-        public Color32[] GetPixels32() { var a = new Color32[m_pixels.Length]; for (int i = 0; i < a.Length; i++) a[i] = m_pixels[i]; return a; }
-        public void SetPixels32(Color32[] colors) { for (int i = 0; i < colors.Length && i < m_pixels.Length; i++) m_pixels[i] = colors[i]; }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public bool Resize(int width, int height) { m_width = width; m_height = height; m_pixels = new Color[width * height]; return true; }
         // Image bytes are not decoded in this stand-in: the texture keeps its size.
         public bool LoadImage(byte[] data) => data != null && data.Length > 0;
         public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
-        public byte[] EncodeToPNG() => new byte[0];
-        public byte[] EncodeToJPG() => new byte[0];
-        public void ReadPixels(Rect source, int destX, int destY) { }
     }
 
     public sealed partial class Sprite : Object
@@ -78,11 +62,9 @@ namespace UnityEngine
             => Create(texture, rect, pivot, pixelsPerUnit);
         public Texture2D texture => m_texture;
         public Rect rect => m_rect;
-        public Rect textureRect => m_rect;
         public Vector2 pivot => m_pivot;
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(m_rect.width / pixelsPerUnit, m_rect.height / pixelsPerUnit, 0f));
-        public Vector4 border => Vector4.zero;
     }
 
     public partial class ScriptableObject : Object

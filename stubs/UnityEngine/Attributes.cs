@@ -4,21 +4,8 @@ using System;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public sealed partial class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed partial class SerializeReference : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed partial class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed partial class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed partial class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed partial class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed partial class SelectionBaseAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public partial class ContextMenuItemAttribute : Attribute
-    {
-        public ContextMenuItemAttribute(string name, string function) { }
-    }
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed partial class ContextMenu : Attribute
-    {
-        public ContextMenu(string itemName) { }
-        public ContextMenu(string itemName, bool isValidateFunction) { }
-    }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed partial class RequireComponent : Attribute
@@ -34,14 +21,6 @@ namespace UnityEngine
     {
         public AddComponentMenu(string menuName) { }
         public AddComponentMenu(string menuName, int order) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed partial class CreateAssetMenuAttribute : Attribute
-    {
-        public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -61,19 +40,6 @@ namespace UnityEngine
     }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed partial class MinAttribute : PropertyAttribute { public readonly float min; public MinAttribute(float min) { this.min = min; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed partial class TextAreaAttribute : PropertyAttribute
-    {
-        public readonly int minLines, maxLines;
-        public TextAreaAttribute() { minLines = 3; maxLines = 3; }
-        public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
-    }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed partial class MultilineAttribute : PropertyAttribute
-    {
-        public MultilineAttribute() { }
-        public MultilineAttribute(int lines) { }
-    }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public partial class SpaceAttribute : PropertyAttribute
     {
@@ -81,20 +47,4 @@ namespace UnityEngine
         public SpaceAttribute() { height = 8f; }
         public SpaceAttribute(float height) { this.height = height; }
     }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed partial class ColorUsageAttribute : PropertyAttribute
-    {
-        public ColorUsageAttribute(bool showAlpha) { }
-        public ColorUsageAttribute(bool showAlpha, bool hdr) { }
-    }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed partial class DelayedAttribute : PropertyAttribute { }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed partial class RuntimeInitializeOnLoadMethodAttribute : Attribute
-    {
-        public RuntimeInitializeOnLoadMethodAttribute() { }
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
-    }
-    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; m_direction = direction.normalized; }
         public Vector3 origin { get; set; }
         public Vector3 direction { get => m_direction; set => m_direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => origin + m_direction * distance;
         public override string ToString() => $"Origin: {origin}, Dir: {m_direction}";
     }
 

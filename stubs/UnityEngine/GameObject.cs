@@ -196,12 +196,6 @@ namespace UnityEngine
             foreach (var go in EngineHost.AllObjects) if (go.activeInHierarchy && go.name == name) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in EngineHost.AllObjects) if (go.activeInHierarchy && go.m_tag == tag) return go;
-            return null;
-        }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var l = new List<GameObject>();

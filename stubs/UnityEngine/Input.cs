@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
@@ -58,13 +57,7 @@ namespace UnityEngine
             }
             s_fingers.RemoveAll(f => f.shown > f.frames);
         }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static Vector3 mousePosition => Vector3.zero;
-        public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
     }
 }

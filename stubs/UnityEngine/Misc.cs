@@ -50,8 +50,6 @@ namespace UnityEngine
             ContractResolver = new FieldResolver(), ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
         };
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, s_settings);
-        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, s_settings);
-        public static string ToJson(object obj, bool prettyPrint) => JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
     }
 
     public sealed partial class AudioListener : Behaviour

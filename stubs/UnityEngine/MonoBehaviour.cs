@@ -9,7 +9,6 @@ namespace UnityEngine
         internal bool m_awoken, m_enableCalled, m_started;
 
         public bool useGUILayout { get; set; } = true;
-        public bool runInEditMode { get; set; }
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -19,19 +18,14 @@ namespace UnityEngine
             if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             return EngineHost.StartCoroutine(this, routine, methodName);
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
         public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, c => c.m_root == routine);
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, c => c == routine);
         public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, c => c.m_methodName == methodName);
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(this, c => true);
 
         public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => EngineHost.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
         public bool IsInvoking() => EngineHost.IsInvoking(this, null);
         public bool IsInvoking(string methodName) => EngineHost.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

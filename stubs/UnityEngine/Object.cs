@@ -23,7 +23,6 @@ namespace UnityEngine
         internal virtual string GetName() => m_name ?? "";
         internal virtual void SetName(string value) { m_name = value; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => m_id;
 
         // A destroyed object compares equal to null, as the engine's objects do.
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_destroyed;
@@ -96,11 +95,5 @@ namespace UnityEngine
             return list.ToArray();
         }
         public static Object[] FindObjectsOfType(Type type) => new List<Object>(EngineHost.FindObjects(type, false)).ToArray();
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var o in EngineHost.FindObjects(typeof(T), true)) list.Add((T)o);
-            return list.ToArray();
-        }
     }
 }

@@ -47,7 +47,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
         public static bool HasKey(string key) { lock (s_lock) return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (s_lock) Values.Remove(key); }
-        public static void DeleteAll() { lock (s_lock) Values.Clear(); }
 
         public static void Save()
         {

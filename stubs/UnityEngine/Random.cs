@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         static System.Random s_rng = new System.Random();
 
-        public static void InitState(int seed) { s_rng = new System.Random(seed); }
         public static float value => (float)s_rng.NextDouble();
         // float range is inclusive of both ends, int range excludes max (as the engine does).
         public static float Range(float min, float max) => min + (max - min) * (float)s_rng.NextDouble();
@@ -20,8 +19,6 @@ namespace UnityEngine
         {
             get { float z = Range(-1f, 1f), a = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(1f - z * z); return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z); }
         }
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
         public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-        public static Color ColorHSV() => Color.HSVToRGB(value, value, value);
     }
 }

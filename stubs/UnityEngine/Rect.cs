@@ -12,7 +12,6 @@ namespace UnityEngine
         public Rect(Rect source) : this(source.m_x, source.m_y, source.m_w, source.m_h) { }
 
         public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
         public float x { get => m_x; set => m_x = value; }
         public float y { get => m_y; set => m_y = value; }
@@ -30,7 +29,6 @@ namespace UnityEngine
 
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
-        public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
         public void Set(float x, float y, float width, float height) { m_x = x; m_y = y; m_w = width; m_h = height; }
 
         public static bool operator ==(Rect a, Rect b) => a.Equals(b);
@@ -48,6 +46,5 @@ namespace UnityEngine
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
         public int horizontal => left + right;
-        public int vertical => top + bottom;
     }
 }

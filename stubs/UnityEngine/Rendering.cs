@@ -94,7 +94,6 @@ namespace UnityEngine
         public Shader shader;
         public int renderQueue = 2000;
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         // A property exists once something has set it (the shaders have no property lists here).
         public bool HasProperty(string name) => m_props.m_values.ContainsKey(name);
@@ -105,7 +104,6 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) => m_props.m_values[name] = value;
         public Vector4 GetVector(string name) => m_props.Get(name, Vector4.zero);
         public void SetTexture(string name, Texture value) => m_props.m_values[name] = value;
-        public Texture GetTexture(string name) => m_props.Get<Texture>(name, null);
         // Shader keywords come with material assets, which the stand-in has none of.
         public bool IsKeywordEnabled(string keyword) => false;
     }
@@ -120,7 +118,6 @@ namespace UnityEngine
             m_props.m_values.Clear();
             if (source != null) foreach (var kv in source.m_props.m_values) m_props.m_values[kv.Key] = kv.Value;
         }
-        public bool isEmpty => m_props.m_values.Count == 0;
         public void Clear() => m_props.m_values.Clear();
         public void SetFloat(string name, float value) => m_props.m_values[name] = value;
         public float GetFloat(string name) => m_props.Get(name, 0f);
@@ -129,9 +126,7 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) => m_props.m_values[name] = value;
         public Vector4 GetVector(string name) => m_props.Get(name, Vector4.zero);
         public void SetTexture(string name, Texture value) => m_props.m_values[name] = value;
-        public Texture GetTexture(string name) => m_props.Get<Texture>(name, null);
         public void SetMatrix(string name, Matrix4x4 value) => m_props.m_values[name] = value;
-        public Matrix4x4 GetMatrix(string name) => m_props.Get(name, Matrix4x4.identity);
     }
 
     public sealed partial class Shader : Object
@@ -204,7 +199,6 @@ namespace UnityEngine
         public bool enabled = true;
         public int forcedLevel { get; private set; } = -1;
         public LOD[] GetLODs() => (LOD[])m_LODs.Clone();
-        public void SetLODs(LOD[] lods) { m_LODs = (LOD[])lods.Clone(); }
         public void ForceLOD(int index) { forcedLevel = index; }
     }
 
@@ -233,8 +227,6 @@ namespace UnityEngine
 
     public sealed partial class LightmapData
     {
-        public Texture2D lightmapColor { get; set; }
-        public Texture2D lightmapDir { get; set; }
     }
 
     public static partial class LightmapSettings

@@ -7,18 +7,12 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         internal static float levelLoadTime;
         public static float deltaTime => EngineHost.FrameStep * s_timeScale;
         public static float unscaledDeltaTime => EngineHost.FrameStep;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedTime => time;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float timeScale { get => s_timeScale; set => s_timeScale = value < 0f ? 0f : value; }
         public static int frameCount { get; internal set; }
-        public static int captureFramerate { get; set; }
 
         internal static void Advance()
         {

@@ -34,7 +34,6 @@ namespace UnityEngine
         public byte[] bytes => !isDone ? new byte[0] : m_request != null ? m_request.downloadHandler.data ?? new byte[0] : m_fileBytes;
         public string text => Encoding.UTF8.GetString(bytes);
         public int bytesDownloaded => bytes.Length;
-        public System.Collections.Generic.Dictionary<string, string> responseHeaders => m_request?.GetResponseHeaders();
 
         public static string EscapeURL(string s) => UnityWebRequest.EscapeURL(s);
         public static string UnEscapeURL(string s) => UnityWebRequest.UnEscapeURL(s);

@@ -40,27 +40,19 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public int timeout { get; set; }
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
-        public int redirectLimit { get; set; } = 32;
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
         public bool isDone => m_isDone;
-        public bool isModifiable => m_operation == null;
         public string error { get; private set; }
         public long responseCode { get; private set; }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
         public bool isError => isNetworkError;
-        public float downloadProgress => m_isDone ? 1f : 0f;
-        public float uploadProgress => m_operation != null ? 1f : 0f;
         public ulong downloadedBytes { get; private set; }
         public ulong uploadedBytes { get; private set; }
 
         public void SetRequestHeader(string name, string value) => m_requestHeaders[name] = value;
         public string GetRequestHeader(string name) => m_requestHeaders.TryGetValue(name, out var v) ? v : null;
-        public string GetResponseHeader(string name) => m_responseHeaders != null && m_responseHeaders.TryGetValue(name, out var v) ? v : null;
         public Dictionary<string, string> GetResponseHeaders() => m_responseHeaders;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
@@ -76,7 +68,6 @@ namespace UnityEngine.Networking
         public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "").Replace("%20", "+");
         public static string UnEscapeURL(string s) => Uri.UnescapeDataString((s ?? "").Replace('+', ' '));
 
-        public UnityWebRequestAsyncOperation SendWebRequest() => (UnityWebRequestAsyncOperation)Send();
         public AsyncOperation Send()
         {
             if (m_operation != null) { Debug.LogError("UnityWebRequest has already been sent; it can't be sent again."); return m_operation; }
@@ -170,7 +161,6 @@ namespace UnityEngine.Networking
     public sealed partial class DownloadHandlerBuffer : DownloadHandler
     {
         public DownloadHandlerBuffer() { }
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
     }
 
     public abstract partial class UploadHandler : IDisposable

@@ -28,7 +28,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => m_data?.buildIndex ?? -1;
         public bool isLoaded => m_data != null && m_data.isLoaded;
         public bool IsValid() => m_data != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             var list = new List<GameObject>();
@@ -63,7 +62,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount { get { _ = ActiveSceneData; return s_loaded.Count; } }
-        public static int sceneCountInBuildSettings => 1;
         public static Scene GetActiveScene() => new Scene(ActiveSceneData);
         public static bool SetActiveScene(Scene scene)
         {
@@ -160,18 +158,6 @@ namespace UnityEngine.SceneManagement
         }
         public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options) => UnloadSceneAsync(scene);
         public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options) => UnloadSceneAsync(sceneName);
-
-        public static Scene CreateScene(string sceneName)
-        {
-            var s = new SceneData { name = sceneName, buildIndex = -1, isLoaded = true };
-            _ = ActiveSceneData;
-            s_loaded.Add(s);
-            return new Scene(s);
-        }
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go.transform.parent == null && scene.isLoaded) go.m_scene = scene.data;
-        }
 
         internal static void MoveToDontDestroyOnLoad(GameObject root)
         {

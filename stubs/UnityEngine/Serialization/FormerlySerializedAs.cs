@@ -1,12 +1,8 @@
-// Stand-in for the Unity engine: the renamed-field attribute of UnityEngine.Serialization.
+// Stand-in for the Unity engine: UnityEngine.Serialization (src imports the namespace; a namespace needs a type to exist).
 using System;
 
 namespace UnityEngine.Serialization
 {
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public partial class FormerlySerializedAsAttribute : Attribute
-    {
-        public string oldName { get; }
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-    }
+    public partial class FormerlySerializedAsAttribute : Attribute { }
 }

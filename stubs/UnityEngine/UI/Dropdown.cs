@@ -32,13 +32,10 @@ namespace UnityEngine.UI
 		[SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 		private GameObject m_Dropdown;
 
-		public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-		public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
 		public List<OptionData> options { get { return m_Options ?? (m_Options = new List<OptionData>()); } set { m_Options = value; RefreshShownValue(); } }
 		public DropdownEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new DropdownEvent()); } set { m_OnValueChanged = value; } }
 
 		public int value { get { return m_Value; } set { Set(value, true); } }
-		public void SetValueWithoutNotify(int input) { Set(input, false); }
 
 		private void Set(int input, bool sendCallback)
 		{
@@ -77,13 +74,6 @@ namespace UnityEngine.UI
 			if (!IsActive() || !IsInteractable() || m_Dropdown != null) return;
 			m_Dropdown = new GameObject("Dropdown List");
 			m_Dropdown.transform.SetParent(transform, false);
-		}
-
-		public void Hide()
-		{
-			if (m_Dropdown == null) return;
-			DestroyDropdownList(m_Dropdown);
-			m_Dropdown = null;
 		}
 
 		protected virtual void DestroyDropdownList(GameObject dropdownList) { Destroy(dropdownList); }

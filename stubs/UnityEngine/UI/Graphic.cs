@@ -8,10 +8,8 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] protected Material m_Material;
 		[SerializeField] private Color m_Color = Color.white;
-		[SerializeField] private bool m_RaycastTarget = true;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 
 		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
 
@@ -28,18 +26,10 @@ namespace UnityEngine.UI
 		}
 
 		// Nothing animates: the target is reached at once.
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-		{
-			if (!useAlpha) targetColor.a = canvasRenderer.GetAlpha();
-			canvasRenderer.SetColor(targetColor);
-		}
-
 		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
 		{
 			canvasRenderer.SetAlpha(alpha);
 		}
-
-		public virtual void SetNativeSize() { }
 	}
 
 	public abstract partial class MaskableGraphic : Graphic { }

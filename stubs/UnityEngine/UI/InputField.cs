@@ -16,9 +16,7 @@ namespace UnityEngine.UI
 		[SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 		[SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
-		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
 		public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
-		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new OnChangeEvent()); } set { m_OnValueChanged = value; } }
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit ?? (m_OnEndEdit = new SubmitEvent()); } set { m_OnEndEdit = value; } }
 		public bool isFocused { get; private set; }

@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 		[SerializeField] private Graphic m_TargetGraphic;
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
 		// Interactable unless a CanvasGroup above turns interaction off (up to one that ignores its parents).
@@ -141,17 +140,7 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
 		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn).ToList(); }
-
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			bool allow = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (var t in m_Toggles.ToArray())
-				if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-			m_AllowSwitchOff = allow;
-		}
 	}
 
 	public partial class Slider : Selectable
@@ -166,12 +155,9 @@ namespace UnityEngine.UI
 
 		public SliderEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new SliderEvent()); } set { m_OnValueChanged = value; } }
 
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
 
 		public virtual float value { get { return m_Value; } set { Set(value, true); } }
-		public void SetValueWithoutNotify(float input) { Set(input, false); }
 
 		public float normalizedValue
 		{
@@ -187,31 +173,5 @@ namespace UnityEngine.UI
 			m_Value = v;
 			if (sendCallback) onValueChanged.Invoke(v);
 		}
-	}
-
-	public partial class Scrollbar : Selectable
-	{
-		[Serializable] public class ScrollEvent : UnityEvent<float> { }
-
-		[SerializeField] private float m_Value;
-		[SerializeField] private float m_Size = 0.2f;
-		[SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-		public ScrollEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new ScrollEvent()); } set { m_OnValueChanged = value; } }
-		public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-
-		public float value
-		{
-			get { return m_Value; }
-			set
-			{
-				float v = Mathf.Clamp01(value);
-				if (m_Value == v) return;
-				m_Value = v;
-				onValueChanged.Invoke(v);
-			}
-		}
-
-		public void SetValueWithoutNotify(float input) { m_Value = Mathf.Clamp01(input); }
 	}
 }
