@@ -212,3 +212,33 @@ public class ScreensTests
 		Assert.Empty(ViewManager.Instance.GetActiveDialogs());
 	}
 }
+
+[Collection("Main menu")]
+public class StoreTabsTests
+{
+	const string Store = MainMenuGame.Panels + "pStorePanel/";
+
+	public StoreTabsTests(MainMenuGame game)
+	{
+		game.Home();
+	}
+
+	[Fact]
+	public void EachStoreTabIsReachedByATapOnItsToggleAndShowsItsOffers()
+	{
+		GameStart.Click(GameStart.WaitFor(MainMenuGame.Panels + "pMainMenu/StoreButton", 5));
+		var view = GameStart.WaitFor(Store, 5).GetComponent<StoreView>();
+		foreach (var tab in new[] { "BundleToggle PackBundleItemPrefab Chest Bundle", "PackToggle BundleItemPrefab Card Pack", "GemToggle PremiumItemPrefab 100 Gems" })
+		{
+			var words = tab.Split(' ', 3);
+			// The toggles take taps again once the grid has refilled.
+			GameStart.Click(GameStart.WaitFor(Store + words[0], 5));
+			Assert.True(GameStart.Until(() => view.GemToggle.enabled, 5));
+			var cell = GameStart.WaitFor(Store + "ItemGrid/GridTransform/" + words[1] + "(Clone)", 5);
+			Assert.Equal(words[2], cell.GetComponent<StoreItem>().ItemName.text);
+		}
+		GameStart.Click(GameStart.WaitFor(Store + "FeatureToggle", 5));
+		Assert.True(GameStart.WaitFor(Store + "StoreFeature", 5).activeInHierarchy);
+		Assert.False(view.ItemGrid.gameObject.activeInHierarchy);
+	}
+}
