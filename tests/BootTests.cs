@@ -5,6 +5,7 @@ using System.Reflection;
 using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.Managers;
 using Jalrivia.Shared.GameAPIService;
+using Jalrivia.Shared.Views.Components;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -205,12 +206,33 @@ public class BootTests
 		}
 	}
 
+	static GameObject RetryDialog()
+	{
+		MessageDialog dialog = null;
+		Assert.True(GameStart.Until(() => (dialog = ViewManager.Instance.GetActiveDialogs().OfType<MessageDialog>().FirstOrDefault(d => d.message.text == "Check network and try again")) != null, 20));
+		return dialog.gameObject;
+	}
+
 	[Fact]
-	public void WithTheCustomBackendNotAnsweringTheBootShowsTheRetryDialog()
+	public void WithTheCustomBackendNotAnsweringTheBootShowsTheRetryDialogWhoseRetryLogsInOnceItAnswers()
 	{
 		GameStart.Boot(GameStart.NewDevice());
 		GameStart.Click(GameStart.WaitFor(Panels + "pTermsOfServicePanel/AcceptButton", 5));
-		Assert.True(GameStart.Until(() => ViewManager.Instance.GetActiveDialogs().Any(d => GameStart.Texts(d.gameObject).Contains("Check network and try again")), 20));
+		var dialog = RetryDialog();
 		Assert.Null(GameObject.Find(Panels + "pMainMenu"));
+
+		// The sound is not loaded yet: the dialog's Retry tries the login again, refused again.
+		GameStart.Click(dialog.transform.Find("Ok").gameObject);
+		EngineHost.Frame();
+		Assert.True(dialog == null);
+		dialog = RetryDialog();
+
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			GameStart.Click(dialog.transform.Find("Ok").gameObject);
+			Assert.NotNull(GameStart.WaitFor(Panels + "Intro", 60));
+		}
+		finally { GameBackend.GameBackendServer.Stop(); }
 	}
 }
