@@ -359,11 +359,21 @@ namespace PlayFab.Internal
             return Process(me, Grants(granted));
         }
 
-        /// <summary>{featuredStoreId, amount (the price), purchaseCurrencyCode, productId}: the featured price is the one the game shows.</summary>
+        /// <summary>
+        /// {featuredStoreId, amount (the price), purchaseCurrencyCode, productId}: the featured price is the one the game shows.
+        /// A featured store of the title data with a purchaseLimit sells its item that many times to a player.
+        /// </summary>
         private static JToken PurchaseFeaturedStoreItem(Account me, JToken p)
         {
             PlayFabServer.Item((string)p["productId"]);
+            string storeId = (string)p["featuredStoreId"];
+            var store = (PlayFabServer.TitleData.SelectToken("FeaturedStores.activeFeaturedStores") ?? new JArray()).FirstOrDefault(s => (string)s["metadataId"] == storeId);
+            var bought = Section(me, "featuredPurchases", "{}");
+            int limit = (int?)store?["purchaseLimit"] ?? -1;
+            if (limit != -1 && ((int?)bought[storeId] ?? 0) >= limit)
+                throw new ServerException(PlayFabErrorCode.InvalidParams, "The purchase limit (" + limit + ") of featured store " + storeId + " is reached");
             PlayFabServer.Spend(me, (string)p["purchaseCurrencyCode"], (int)p["amount"]);
+            bought[storeId] = ((int?)bought[storeId] ?? 0) + 1;
             return Grants(PlayFabServer.Grant(me, me.Inventory, (string)p["productId"]));
         }
 
