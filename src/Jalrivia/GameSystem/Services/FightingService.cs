@@ -480,7 +480,7 @@ namespace Jalrivia.GameSystem.Services
                         System.Action<System.Collections.Generic.List<Jalrivia.Shared.GameAPIService.InventoryAPI.GrantResponse>> everyoneKnowsClydeWouldWork = (granted) =>
                         {
                             OnSuccess(granted);
-                            ClydeEventBuilder.CurrencyOutSendEventCLYDE(offer, (int)offer.Pricepoints[currencyType], source);
+                            ClydeEventBuilder.CurrencyOutSendEventCLYDE(offer, 1, source);
                         };
 
                         UpdateInventoryFromGrantResponse(postResult, rewardOrigin, everyoneKnowsClydeWouldWork, OnFail);
