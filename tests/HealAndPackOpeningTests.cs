@@ -63,10 +63,9 @@ public class HealAndPackOpeningTests
 	[Fact]
 	public void APackBoughtInThePacksTabOpensOnTheUsersTapsToItsSummary()
 	{
-		// The store's Packs tab (as its toggle calls it) and its card pack, bought for coins.
+		// The store's Packs tab, tapped, and its card pack, bought for coins.
 		GameStart.Click(GameObject.Find(Panels + "pMainMenu/StoreButton"));
-		var store = GameStart.WaitFor(Panels + "pStorePanel", 5).GetComponent<StoreController>();
-		store.DisplayPacks();
+		GameStart.Click(GameStart.WaitFor(Panels + "pStorePanel/PackToggle", 5));
 		var cell = GameStart.WaitFor(Panels + "pStorePanel/ItemGrid/GridTransform/BundleItemPrefab(Clone)", 5).GetComponent<StoreItem>();
 		Assert.Equal("Card Pack", cell.ItemName.text);
 		cell.OnSoftCurrencyButtonPressed();

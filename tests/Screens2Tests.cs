@@ -43,8 +43,14 @@ public class Screens2Tests
 		Assert.True(panel.gameObject.activeSelf);
 		Assert.Equal("ACCEPT", panel.AcceptText.text);
 
-		// Declining keeps the panel up and nothing accepted.
+		// The button labelled TERMS opens the terms; the panel stays up and nothing is accepted.
+		string opened = null;
+		Application.LogCallback log = (text, trace, type) => { if (text.StartsWith("Application.OpenURL: ")) opened = text; };
+		Application.logMessageReceived += log;
 		Click(panel.gameObject, "DeclineButton");
+		Application.logMessageReceived -= log;
+		Assert.Equal("TERMS", panel.DeclineText.text);
+		Assert.Equal("Application.OpenURL: http://publisher.example/mobiletou", opened);
 		EngineHost.Frames(60);
 		Assert.True(panel.gameObject.activeSelf);
 		Assert.False(panel.IsAccepted.Value);

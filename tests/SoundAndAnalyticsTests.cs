@@ -22,13 +22,12 @@ public class SoundAndAnalyticsTests
 		game.Home();
 	}
 
-	// The main menu's Store button, the tab as its toggle calls it, then a price button of the tab's
-	// first cell: the purchase dialog.
+	// The main menu's Store button, the tab's toggle, then a price button of the tab's first cell:
+	// the purchase dialog.
 	static GameObject PurchaseDialog(string tab, string cell, System.Action<StoreItem> press, string button)
 	{
 		GameStart.Click(GameObject.Find(Panels + "pMainMenu/StoreButton"));
-		var store = GameStart.WaitFor(Panels + "pStorePanel", 5).GetComponent<StoreController>();
-		typeof(StoreController).GetMethod(tab).Invoke(store, null);
+		GameStart.Click(GameStart.WaitFor(Panels + "pStorePanel/" + tab, 5));
 		press(GameStart.WaitFor(Panels + "pStorePanel/ItemGrid/GridTransform/" + cell + "(Clone)", 5).GetComponent<StoreItem>());
 		return GameStart.WaitFor(Panels + "pPurchaseItemDialog/" + button, 5);
 	}
@@ -44,7 +43,7 @@ public class SoundAndAnalyticsTests
 		try
 		{
 			var menu = Assert.Single(Playing("rm_Bgm_menu"));
-			var buy = PurchaseDialog("DisplayContainerBundles", "PackBundleItemPrefab", item => item.OnSoftCurrencyButtonPressed(), "SoftCurrencyButton");
+			var buy = PurchaseDialog("BundleToggle", "PackBundleItemPrefab", item => item.OnSoftCurrencyButtonPressed(), "SoftCurrencyButton");
 			Assert.Equal(menu.id, Assert.Single(Playing("rm_Bgm_menu")).id);
 
 			int sounds = Playing("se_Aly_Basic").Length;
@@ -76,7 +75,7 @@ public class SoundAndAnalyticsTests
 		try
 		{
 			int before = AnalyticsKeeper.Events.Count;
-			var pay = PurchaseDialog("DisplayPremium", "PremiumItemPrefab", item => item.OnIAPButtonPressed(), "RealCurrencyButton");
+			var pay = PurchaseDialog("GemToggle", "PremiumItemPrefab", item => item.OnIAPButtonPressed(), "RealCurrencyButton");
 			// The app store answers unpaid unless a test says otherwise.
 			UnityPurchasing.PurchasesSucceed = true;
 			GameStart.Click(pay);
