@@ -118,20 +118,25 @@ public static class GameStart
 
 	/// <summary>
 	/// From the main menu to a story fight as the player goes there: the map, story mode, the act,
-	/// its first chapter, a team of the player's fighter, begin, then the tap on the chapter map's
-	/// first node and the fight button of its fighter selection. Returns once the fight runs.
+	/// its first chapter, a team of the player's fighter (or the team select's taps given, under
+	/// its SelectTeamView), begin, then the tap on the chapter map's first node and the fight
+	/// button of its fighter selection. Returns once the fight runs.
 	/// </summary>
-	public static BindingService StoryFight()
+	public static BindingService StoryFight(params string[] team)
 	{
-		const string Panels = MainMenuGame.Panels, Story = Panels + "pMap/StoryParent/StoryView(Clone)/";
+		const string Panels = MainMenuGame.Panels, Story = Panels + "pMap/StoryParent/StoryView(Clone)/", Team = Story + "SelectTeamView/";
 		foreach (var path in new[] { Panels + "pNavigation/MapButton", Panels + "pMap/StoryButton",
 			Story + "ActView/ActGrid/GridTransform/GridItemPrefab(Clone)/SelectItemButton",
-			Story + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton",
-			Story + "SelectTeamView/SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-			Story + "SelectTeamView/LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton",
-			Story + "SelectTeamView/BeginChapterButton" })
+			Story + "ActView/ChapterGrid/GridTransform/ChapterTile(Clone)/SelectItemButton" })
 		{
 			Click(WaitFor(path, 15));
+		}
+		// The team's grids fill once the friends who may lend a fighter are known.
+		Assert.NotNull(WaitFor(Team + "LocalFightersGrid/GridTransform/SelectFighterWidget_0", 15));
+		foreach (var path in new[] { "SelectedFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton" }
+			.Concat(team.Length > 0 ? team : new[] { "LocalFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton" }).Concat(new[] { "BeginChapterButton" }))
+		{
+			Click(WaitFor(Team + path, 15));
 		}
 		WaitFor("ThirdDPrefab(Clone)/NodeParent/ChapterNode(Clone)_0", 10).SendMessage("OnMouseUpAsButton");
 		Click(WaitFor(Story + "SelectFighterView/FightButton", 5));

@@ -36,8 +36,8 @@ public class SocialTests : IClassFixture<SocialTests.OtherPlayer>
 
 	/// <summary>
 	/// Another player's first start on the same server ("Rival"): an account with its starter
-	/// fighter. The server then serves this device's player again, keeping the inventories it had
-	/// read; the other account goes when these tests end.
+	/// fighter and its deck. The server then serves this device's player again, keeping the
+	/// inventories it had read; the other account goes when these tests end.
 	/// </summary>
 	public sealed class OtherPlayer : IDisposable
 	{
@@ -50,6 +50,7 @@ public class SocialTests : IClassFixture<SocialTests.OtherPlayer>
 			PlayFabServer.Login("T", "rival", true, null);
 			PlayFabServer.SetDisplayName("Rival");
 			CloudScript.Execute(new ExecuteCloudScriptRequest { FunctionName = "openStarterPack" });
+			CloudScript.Execute(new ExecuteCloudScriptRequest { FunctionName = "createStarterDecks" });
 			Id = PlayFabServer.Me.PlayFabId;
 			PlayFabServer.Login("T", me.CustomId, false, null);
 			PlayFabServer.InventoriesRead.UnionWith(read);

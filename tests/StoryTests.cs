@@ -213,4 +213,28 @@ public class StoryTests : IDisposable
 		var coins = GameObject.Find(Panels + "pAccountInfo/SoftCurrencyText").GetComponent<Text>();
 		Assert.True(GameStart.Until(() => coins.text == "1050", 10));
 	}
+
+	// A friend's fighter, borrowed in the story's team select, fights the chapter's first node;
+	// given up, the fight knocks out the team's copy, which a next start reads, and the friend
+	// keeps its fighter's health.
+	[Fact]
+	public void AFriendsFighterBorrowedInTheTeamSelectFightsANodeAndTheFriendKeepsItsHealth()
+	{
+		GameStart.FirstStart(GameStart.NewDevice());
+		Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 15));
+		using (var friend = new SocialTests.OtherPlayer())
+		{
+			PlayFab.Internal.PlayFabServer.Me.Script["friends"] = new JArray(friend.Id);
+			var binding = GameStart.StoryFight("BorrowFightersButton", "BorrowFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton");
+			Assert.Equal(friend.Id, binding.Context.Fighters[0].Fighter.OwnerId);
+
+			GameStart.Click(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)/PauseButton", 5));
+			GameStart.Click(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)/PauseMenu/GiveUpButton", 5));
+			Assert.True(GameStart.Until(() => (bool)PlayFab.Internal.PlayFabServer.Me.Script["attackers"]["0"]["friendTeam"]["attackers"][0]["characterInfo"]["health"]["isKnockedOut"], 30));
+			Assert.Equal(0, (int)BackendTests.CloudScript<JToken>("getAttackers")["modes"]["0"]["friendTeam"]["attackers"][0]["characterInfo"]["health"]["hp"]);
+			var health = PlayFab.Internal.PlayFabServer.State.Accounts[friend.Id].Characters[0].Info["health"];
+			Assert.Equal(1000, (int)health["hp"]);
+			Assert.False((bool)health["isKnockedOut"]);
+		}
+	}
 }

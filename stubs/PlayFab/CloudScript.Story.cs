@@ -81,13 +81,13 @@ namespace PlayFab.Internal
         }
 
         /// <summary>
-        /// Every locked team's copy of the player's character (what getAttackers answers) takes
-        /// the character's sheet whenever its health changes (a fight, a heal), so that health
-        /// survives a restart.
+        /// Every locked team's copy of the player's character, or of the friend's fighter it
+        /// borrowed (what getAttackers answers), takes the character's sheet whenever its health
+        /// changes (a fight, a heal), so that health survives a restart.
         /// </summary>
         private static void LockedCopiesInStep(Account me, Character c)
         {
-            foreach (var team in Modes(me).Properties().Select(m => m.Value["playerTeam"]).Where(t => t != null))
+            foreach (var team in Modes(me).Properties().SelectMany(m => new[] { m.Value["playerTeam"], m.Value["friendTeam"] }).OfType<JObject>())
                 foreach (var attacker in team["attackers"].Where(a => (string)a["instanceid"] == c.CharacterId))
                     attacker["characterInfo"] = c.Info.DeepClone();
         }
