@@ -383,11 +383,11 @@ namespace Jalrivia.GameSystem.UI {
             // on the same object.
             BindingService.Instance.Context = context;
 
-            // FighterIndex matches list position, and each deck comes from that fighter's
-            // ActiveDeck.
+            // FighterIndex matches list position; the local player's deck is the one picked on
+            // the deck page, the opponent's its fighter's ActiveDeck.
             for (int i = 0; i < context.Fighters.Count; i++) {
                 context.Fighters[i].FighterIndex = i;
-                context.Fighters[i].Deck = context.Fighters[i].Fighter.ActiveDeck;
+                context.Fighters[i].Deck = i == 0 ? selectedDeck : context.Fighters[i].Fighter.ActiveDeck;
                 context.Fighters[i].Initialize ();
             }
 
