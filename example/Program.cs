@@ -46,9 +46,9 @@ static class Program
         foreach (var permission in settings["allowPermissions"] ?? new JArray())
             AndroidPermissionsManager.GrantedByHost.Add((string)permission);
         if (backend) GameBackend.GameBackendServer.Start((int)settings["backendPort"]);
-        // A Bluetooth device near the phone: the game on it answers an invitation with its player's fighter.
+        // A Bluetooth device near the phone: the game on it answers an invitation with its player's fighter ("invites": it invites the phone).
         var peer = settings["bluetoothPeer"];
-        if (peer != null) Bluetooth.BluetoothRadio.AddDevice((string)peer["name"]).Play((int)peer["charaId"], (int)peer["life"], (int)peer["rarity"]);
+        if (peer != null) Bluetooth.BluetoothRadio.AddDevice((string)peer["name"]).Play((int)peer["charaId"], (int)peer["life"], (int)peer["rarity"], (bool?)peer["invites"] ?? false);
         Boot(settings);
 
         // A terminal gets a running loop; piped input advances only on "frames N".

@@ -6,6 +6,8 @@ using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.GameAPIService.RemoteStorageAPI;
 using Jalrivia.Shared.Managers;
+using Newtonsoft.Json.Linq;
+using PlayFab.Internal;
 using UnityEngine;
 using ZalviDor.Common;
 using ZalviDor.ElbeTo;
@@ -86,6 +88,53 @@ public class TutorialAndBluetoothTests
 			Assert.Equal(2, opponent.getCharacterID());
 			Assert.Equal(800f, opponent.getLifeMax());
 			Assert.NotNull(GameObject.Find("Char_2(Clone)"));
+		}
+		finally
+		{
+			GameBackend.GameBackendServer.Stop();
+			BluetoothRadio.Reset();
+		}
+	}
+
+	// The peer invites the phone once it searches: declined, the panel is back on its top page;
+	// searched again and accepted, the link comes up, and the fight deals the deck picked on the
+	// deck page (the first of the fighter's two, not the active one) against the peer's fighter.
+	[Fact]
+	public void AnInvitationFromThePeerIsDeclinedThenAcceptedIntoAFightThatDealsTheDeckPicked()
+	{
+		BluetoothRadio.Reset();
+		BluetoothRadio.AddDevice("Rival_R1").Play(2, 800, 2, true);
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			GameStart.FirstStart(GameStart.NewDevice());
+			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/MapButton", 10));
+			var decks = (JArray)PlayFabServer.Me.Script["decks"];
+			var second = (JObject)decks[0].DeepClone();
+			second["id"] = 2;
+			second["name"] = "Second";
+			decks[0]["active"] = false;
+			decks.Add(second);
+			GameStart.Click(GameStart.WaitFor(Panels + "pMap/BluetoothButton", 5));
+
+			Decide();
+			Assert.Contains("Invite to Fight from Rival_R1", GameStart.Texts(GameStart.WaitFor(Panels + "pGenericDialog", 5)));
+			GameStart.Click(GameObject.Find(Panels + "pGenericDialog/No"));
+			Assert.True(GameStart.Until(() => GameObject.Find(Panels + "pGenericDialog") == null && GameObject.Find(Bluetooth + "Pages/TopPage(Clone)") != null, 5));
+			Assert.False(BluetoothRadio.Local.IsConnected);
+
+			Decide();
+			GameStart.Click(GameStart.WaitFor(Panels + "pGenericDialog/Yes", 5));
+			GameStart.Click(GameStart.WaitFor(Bluetooth + "Pages/CharaSelectPage(Clone)/FighterGrid/Fighters/CharacterGrid_Aiko_1/SelectItemButton", 5));
+			Decide();
+			var page = GameStart.WaitFor(Bluetooth + "Pages/WazaSelectPage(Clone)", 20);
+			Assert.True(GameStart.Until(() => page.GetComponent<BluetoothWazaSelectView>().mainDeckTextUI.text == "Second", 10));
+			GameStart.Click(page.transform.Find("DeckPanels/Deck1").gameObject);
+			Decide();
+
+			Assert.NotNull(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)", 20));
+			Assert.Equal("Deck 1", BindingService.Instance.Context.Fighters[0].Deck.DeckName);
+			Assert.Equal(2, BattleCoreMain.instance.getPlayerInterface(1).getCharacterID());
 		}
 		finally
 		{

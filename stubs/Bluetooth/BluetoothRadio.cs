@@ -16,7 +16,7 @@ namespace Bluetooth
 		public BluetoothEnd Peer { get; private set; }
 		public BluetoothEnd InvitedBy { get; private set; }
 		public bool IsConnected { get { return Peer != null; } }
-		internal bool invitationRaised, peerLost, rematchRaised, rematchSent, rematchHeard;
+		internal bool invitationRaised, peerLost, rematchRaised, rematchSent, rematchHeard, invites, accepted;
 		internal string choice;
 		readonly Queue<string> inbox = new Queue<string>();
 
@@ -29,10 +29,12 @@ namespace Bluetooth
 		public void Search() { Searching = true; }
 
 		// The end acts as the game on another device whose player picked this fighter: it searches,
-		// accepts an invitation and, once linked, sends its choice as that device's engine does.
-		public void Play(int charaId, int life, int rarity)
+		// accepts an invitation (or, if it invites, invites the device it sees) and, once linked,
+		// sends its choice as that device's engine does.
+		public void Play(int charaId, int life, int rarity, bool invites = false)
 		{
 			choice = Engine.ChoicePacket(charaId, life, rarity);
+			this.invites = invites;
 			Search();
 		}
 
@@ -41,7 +43,7 @@ namespace Bluetooth
 		{
 			if (other.Name == null) return;
 			other.InvitedBy = this;
-			other.invitationRaised = false;
+			other.invitationRaised = other.accepted = false;
 		}
 
 		public void Accept()
@@ -51,6 +53,7 @@ namespace Bluetooth
 			Peer.Peer = this;
 			InvitedBy = null;
 			if (choice != null) Send(choice);
+			if (Peer.choice != null) Peer.Send(Peer.choice);
 		}
 
 		public void Deny() { InvitedBy = null; }
@@ -120,7 +123,7 @@ namespace Bluetooth
 			GameInfoInterface.Bluetooth_GetDeviceInfoNumHook = () => Local.Found.Count;
 			GameInfoInterface.Bluetooth_GetDeviceInfoHook = i => Local.Found[i].Name;
 			GameInfoInterface.Bluetooth_SendInvitationToChildHook = i => Local.Invite(Local.Found[i]);
-			GameInfoInterface.Bluetooth_AcceptInvitationHook = () => Local.Accept();
+			GameInfoInterface.Bluetooth_AcceptInvitationHook = () => Local.accepted = true;
 			GameInfoInterface.Bluetooth_DenayInvitationHook = () => Local.Deny();
 			GameInfoInterface.Bluetooth_IsConnectedHook = () => Local.IsConnected ? 1 : 0;
 			GameInfoInterface.Bluetooth_SendPacketHook = packet => Local.Send(packet);
@@ -136,11 +139,14 @@ namespace Bluetooth
 		// The game's callbacks come on its own Update, as the native side queues them.
 		static void Update()
 		{
-			// A playing peer answers an invitation on the frame after it came, as a device over the air.
-			// It answers a rematch the same way, its choice going with it for the next fight.
+			// A playing peer answers an invitation on the frame after it came, as a device over the air;
+			// the phone's own accept links the same way. A peer answers a rematch so too, its choice
+			// going with it for the next fight.
 			foreach (BluetoothEnd end in Ends)
 			{
-				if (end.choice != null && end.InvitedBy != null) end.Accept();
+				if ((end.choice != null || end.accepted) && end.InvitedBy != null) end.Accept();
+				// An inviting peer invites the phone once it sees it advertising, unlinked and not invited yet.
+				if (end.invites && !end.IsConnected && !Local.IsConnected && Local.InvitedBy == null && end.Found.Contains(Local)) end.Invite(Local);
 				if (end.choice != null && end.rematchHeard && !end.rematchSent)
 				{
 					end.SendRematch();
