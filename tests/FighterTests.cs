@@ -221,6 +221,17 @@ public class FighterScreenTests
 			Click(Hub + "WazaButton");
 			var crafting = GameStart.WaitFor(Decks + "SingleDeckView/CraftingCollection", 5).GetComponent<DeckBuilderCardCollection>();
 			Assert.True(GameStart.Until(() => crafting.GridItems.Count(c => c.CardInfo != null) == 2, 5));
+			// A new deck, filled by dragging three of the fighter's cards into it, is saved.
+			Click(Decks + "AddDeckButton");
+			var single = GameStart.WaitFor(Decks + "SingleDeckView", 5).GetComponent<DeckBuilderSingleDeckView>();
+			Assert.True(GameStart.Until(() => single.ActiveDeckCollection.GridItems.Count == 0 && single.InventoryCollection.GridItems.Count(c => c.CardInfo != null) == 3, 15));
+			EngineHost.Frames(5);
+			foreach (var card in single.InventoryCollection.GridItems.Take(3).ToList())
+				EngineHost.Drag(card.gameObject, single.ActiveDeckCollection.GridTransform.gameObject);
+			Click(Decks + "SaveButton");
+			var decks = (Newtonsoft.Json.Linq.JArray)PlayFab.Internal.PlayFabServer.Me.Script["decks"];
+			Assert.True(GameStart.Until(() => decks.Count == 2 && decks.All(d => d["cards"].Count() == 3), 30));
+
 			Click(Decks + "SingleDeckView/ToCraftingButton");
 			var essence = TextAt(Decks + "CardDetailsView/TotalCraftingCurrency");
 			Assert.Equal("100", essence.text);

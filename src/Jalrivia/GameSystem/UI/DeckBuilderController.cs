@@ -171,14 +171,15 @@ namespace Jalrivia.GameSystem.UI {
 		}
 
 		/// <summary>
-		/// Every deck of the active fighter must hold exactly MaxNumItemsInDeck cards. One short or
-		/// one over fails the check.
+		/// Every deck of the active fighter must hold exactly MaxNumItemsInDeck cards, the deck being
+		/// edited as its grid shows it. One short or one over fails the check.
 		/// </summary>
 		private bool AreDecksFull() {
 			var decks = Model.ActiveFighter.Decks;
 
 			foreach (var deck in decks) {
-				if (deck.Cards.Count != Model.MaxNumItemsInDeck) {
+				int count = deck == View.SingleDeckView.ActiveDeck ? View.SingleDeckView.ActiveDeckCollection.GridItems.Count : deck.Cards.Count;
+				if (count != Model.MaxNumItemsInDeck) {
 					return false;
 				}
 			}
