@@ -36,7 +36,7 @@ public class InboxAndAchievementsTests
 
 	// A fight's result as FightingService hands it to the backend: with Aiko (fighter 1), a story
 	// node's, or a dojo challenge's of the defender's dojo.
-	static void Fight(BattleResults.ResultType result, string fighterInstanceId, string defender = null)
+	static void Fight(BattleResults.ResultType result, string fighterInstanceId, string defender = null, int node = 1)
 	{
 		var info = new FightingService.ArbitrateInfo
 		{
@@ -44,7 +44,7 @@ public class InboxAndAchievementsTests
 			health = new FightingService.ArbitrateInfo.HealthArbitrateInfo { playerFighterId = 1, playerInitialHP = 1000, playerCurrentHp = 600, opponentFighterId = 2, opponentInitialHp = 1000 },
 			achievements = new FightingService.ArbitrateInfo.AchievementsArbitrateInfo { maxCombo = 3 },
 		};
-		if (defender == null) info.story = new FightingService.ArbitrateInfo.StoryArbitrateInfo { chapterId = 1, nodeId = 1 };
+		if (defender == null) info.story = new FightingService.ArbitrateInfo.StoryArbitrateInfo { chapterId = 1, nodeId = node };
 		else info.challenge = new FightingService.ArbitrateInfo.ChallengeArbitrateInfo { challengeId = defender };
 		BackendTests.CloudScript<object>("arbitrateRoundNoPost", new { arbitrateInfo = info });
 	}
@@ -102,6 +102,42 @@ public class InboxAndAchievementsTests
 			Messenger.RemoveListener(AugmentedResponseService.AugmentedResponseMessage, onSideData);
 			GameBackendServer.Stop();
 		}
+	}
+
+	[Fact]
+	public void ALevelUpMessageOpensWithItsFighterFragmentPagesWithTheWelcomeOneAndIsClaimedThenDeleted()
+	{
+		const string Panels = MainMenuGame.Panels, Message = Panels + "pSocialPanel/InboxViewAnchor/InboxView(Clone)/InboxMessage(Clone)/";
+		GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			GameStart.FirstStart(GameStart.NewDevice());
+			Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 15));
+			// A story win worth 160 XP (the title data's node 502) reaches level 2: its answer brings the level's message.
+			Fight(BattleResults.ResultType.Win, Fighter(), null, 502);
+			Assert.True(GameStart.Until(() => InboxService.Instance.InboxList.Count == 2, 5));
+			GameStart.Click(GameObject.Find(Panels + "pAccountInfo/SocialButton"));
+			var list = GameStart.WaitFor(Panels + "pSocialPanel/InboxViewAnchor/InboxView(Clone)/InboxListPanelAnchor/InboxList(Clone)/GridTransform", 5).transform;
+			Assert.True(GameStart.Until(() => list.childCount == 2, 5));
+			GameStart.Click(list.GetChild(1).Find("OpenMailButton").gameObject);
+			string levelUp = "Level up|You reached a new level. Here is your reward.|2 / 2|x1";
+			Assert.True(GameStart.Until(() => GameStart.Texts(GameObject.Find(Message)) == levelUp, 5));
+			Assert.Equal("portrait_s_1", GameObject.Find(Message + "RewardAreaContainer/Rewards/FragmentInboxReward(Clone)/AssetImage").GetComponent<UnityEngine.UI.Image>().sprite.name);
+			GameStart.Click(GameObject.Find(Message + "PreviousBtn"));
+			Assert.True(GameStart.Until(() => GameStart.Texts(GameObject.Find(Message)) == "Welcome|Welcome, fighter! Here is a gift to start.|1 / 2|x100", 5));
+			GameStart.Click(GameObject.Find(Message + "NextBtn"));
+			Assert.True(GameStart.Until(() => GameStart.Texts(GameObject.Find(Message)) == levelUp, 5));
+
+			// Claimed, the fragment shows on the reward panel; the message comes back read, and only then may go.
+			GameStart.Click(GameObject.Find(Message + "RewardAreaContainer/ClaimBtn"));
+			Assert.True(GameStart.Until(() => ViewManager.Instance.IsPanelVisible("pRewardInfoPanel") && InboxService.Instance.InboxList[1].IsRead, 15));
+			ViewManager.Instance.GetPanel("pRewardInfoPanel").GetComponent<PackOpeningController>().CompleteOpening();
+			GameStart.Click(GameStart.WaitFor(Message + "DeleteBtn", 5));
+			Assert.True(GameStart.Until(() => GameObject.Find(Message) == null && list.childCount == 1, 5));
+			// The server keeps the welcome message alone (once the rate limiter lets the update through).
+			Assert.True(GameStart.Until(() => BackendTests.CloudScript<Dictionary<string, InboxMessageData>>("getInboxMsgs").Values.Select(m => m.MetadataId).SequenceEqual(new[] { "MSG_WELCOME" }), 30));
+		}
+		finally { GameBackendServer.Stop(); }
 	}
 
 	static List<LeaderboardPlayer> Leaderboard(BeService be, string scope, string statistic, int count = 100)
