@@ -139,7 +139,8 @@ static class Program
     {
         int dot = typeAndMethod.LastIndexOf('.');
         string typeName = typeAndMethod.Substring(0, dot), methodName = typeAndMethod.Substring(dot + 1);
-        var component = target.GetComponents<Component>().First(c => c.GetType().Name == typeName || c.GetType().FullName == typeName);
+        // The type the user names may be the component's own or a base of it (Dropdown for a DeckSelectorDropdown).
+        var component = target.GetComponents<Component>().First(c => Is(c.GetType(), typeName));
         // The method may be declared on a base class, privately (an engine message such as OnMouseUpAsButton).
         MethodInfo method = null;
         for (var type = component.GetType(); method == null && type != null; type = type.BaseType)
@@ -149,6 +150,8 @@ static class Program
         var parameters = arg == null ? null : new[] { JToken.FromObject(arg).ToObject(method.GetParameters()[0].ParameterType) };
         method.Invoke(component, parameters);
     }
+
+    static bool Is(Type type, string name) => type != null && (type.Name == name || type.FullName == name || Is(type.BaseType, name));
 
     // The exception a call threw inside the game: its type, message and the game's frame where it was thrown.
     static string Describe(Exception e)
