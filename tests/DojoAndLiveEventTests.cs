@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Jalrivia.GameSystem;
 using Jalrivia.GameSystem.Arbitration;
 using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
@@ -127,8 +128,45 @@ public class DojoAndLiveEventTests
 		// The game's post-purchase makes the fighter a character of the player, with a deck of its own.
 		string brann = BackendTests.CloudScript<List<GrantResponse>>("postPurchase", new { purchasedItems = won.Granted }).Single(g => g.ItemId == "FIGH-2").ItemInstanceId;
 		Assert.Contains(BackendTests.CloudScript<DeckService.DeckData>("getDeckData").Decks, d => d.FighterInstanceId == brann);
-		// The next run's win is the next tier's reward.
-		Assert.Equal("CBNDL-1", Fight(fighter, true, fight).Granted[0].ItemId);
+	}
+
+	[Fact]
+	public void TheLiveEventsSecondRunHasTheNextTiersRewardTheChestBundleWhosePackOpeningListsItsChestAndKey()
+	{
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			BackendTests.StartServices();
+			var events = LiveEventsService.Instance;
+			Action sync = () =>
+			{
+				events.SyncLiveEvents();
+				Assert.True(GameStart.Until(() => !events.FetchingLiveEvents.Value, 10));
+			};
+			sync();
+			var harbor = events.LiveEvents[0];
+			string fighter = Assert.Single(BackendTests.CloudScript<List<string>>("getCharacterIds"));
+			var fight = new ArbitrateInfo { origin = 2, liveEvent = new ArbitrateInfo.LiveEventArbitrateInfo { liveEventId = harbor.Id, liveEventMetaId = harbor.Definition.Id } };
+			Assert.True(Fight(fighter, true, fight).Completed);
+
+			// The second run, once the backend has it, is at the next tier: its reward the Chest Bundle.
+			Fight(fighter, false, fight);
+			sync();
+			Assert.Equal("Chest Bundle", events.ActiveEvent.GetRewardDefinition().DisplayName);
+
+			// Its win grants that bundle, which the completion screen names, and the pack opening
+			// lists the chest and the key it holds.
+			var reward = new RewardInfo();
+			reward.Initialize(Fight(fighter, true, fight).Granted);
+			Assert.Equal(events.ActiveEvent.GetRewardDefinition().ProductId, Assert.Single(reward.Bundles).ProductID);
+			var pack = new PackOpeningPreProcesser();
+			pack.Initalize(reward, null);
+			Assert.Equal(new[] { "CHEST-1", "KEY-1" }, pack.RewardItems.Select(r => ((IExchangeable)r).ProductID));
+		}
+		finally
+		{
+			GameBackend.GameBackendServer.Stop();
+		}
 	}
 }
 
@@ -165,7 +203,7 @@ public class DojoAndLiveEventScreensTests
 		var node = GameStart.WaitFor(LiveEvent + "LiveEventHub/SelectedEvent", 5);
 		Assert.True(GameStart.Until(() => GameStart.Texts(node).Contains("Harbor Rumble"), 5));
 		string details = GameStart.Texts(node);
-		foreach (var text in new[] { "Win a fight at the harbor.", "BRANN" }) Assert.Contains(text, details);
+		foreach (var text in new[] { "Win a fight at the harbor.", "BRANN", "Chest Bundle", "Brann Bundle" }) Assert.Contains(text, details);
 		GameStart.Click(GameStart.WaitFor(LiveEvent + "LiveEventHub/StartFightButton", 5));
 		GameStart.Click(GameStart.WaitFor(LiveEvent + "SelectFighterView/FightButton", 5));
 		Dialog("No fighter selected");

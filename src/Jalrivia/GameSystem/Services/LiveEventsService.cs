@@ -292,6 +292,7 @@ namespace Jalrivia.GameSystem.Services
                 // Results must be non-null here. For example, a Results array of length 2 puts the
                 // event at fight index 2.
                 ActiveEvent.ActiveFightIndex = backendActiveLiveEvent.Results.Length;
+                ActiveEvent.NumberOfPlays = backendActiveLiveEvent.NumberPlays;
                 ActiveEvent.IsComplete = false;
             }
         }
