@@ -183,6 +183,8 @@ public class SocialTests : IClassFixture<SocialTests.OtherPlayer>
 		bar.LoadFriends();
 		GameStart.Click(GameStart.WaitFor(Friends + "FriendRow(Clone)/RemoveFriendButton", 5));
 		Assert.True(GameStart.Until(() => !PlayFabServer.Me.Script["friends"].Any(), 20));
+		// Removed, the player is suggested again.
+		Assert.NotNull(GameStart.WaitFor(Friends + "FriendRow(Clone)/AddFriendButton", 20));
 
 		// A dojo challenge's opponent is only suggested: it is no friend and takes no slot.
 		SocialService.Instance.AddSuggestedFriend(rival.Id);

@@ -155,6 +155,7 @@ namespace Jalrivia.GameSystem.Services
                 GetFriendsCall((friends) =>
                 {
                     friendsCached = friends;
+                    suggestedFriendsCached = null;
                     // Removing a friend frees a slot, so the free count rises even when it was
                     // read as 0.
                     availableSlots++;
