@@ -113,9 +113,15 @@ public class InboxAndAchievementsTests
 		{
 			GameStart.FirstStart(GameStart.NewDevice());
 			Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 15));
+			Assert.Equal(1, UserAccountService.Instance.Level.Value);
 			// A story win worth 160 XP (the title data's node 502) reaches level 2: its answer brings the level's message.
 			Fight(BattleResults.ResultType.Win, Fighter(), null, 502);
 			Assert.True(GameStart.Until(() => InboxService.Instance.InboxList.Count == 2, 5));
+			// The account, read again as after a fight's results, is at that level.
+			bool updated = false;
+			UserAccountService.Instance.UpdateAccount(() => updated = true, e => Assert.Fail(e));
+			Assert.True(GameStart.Until(() => updated, 10));
+			Assert.Equal(2, UserAccountService.Instance.Level.Value);
 			GameStart.Click(GameObject.Find(Panels + "pAccountInfo/SocialButton"));
 			var list = GameStart.WaitFor(Panels + "pSocialPanel/InboxViewAnchor/InboxView(Clone)/InboxListPanelAnchor/InboxList(Clone)/GridTransform", 5).transform;
 			Assert.True(GameStart.Until(() => list.childCount == 2, 5));

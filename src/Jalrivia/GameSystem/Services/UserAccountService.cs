@@ -176,10 +176,10 @@ namespace Jalrivia.GameSystem.Services
                 nextLevelXPFloor = allLevels[i].XPMin;
                 if (allLevels[i].XPMin > Wallet.XP)
                 {
-                    currentLevel = allLevels[i].Value;
                     break;
                 }
 
+                currentLevel = allLevels[i].Value;
                 currentLevelXPFloor = allLevels[i].XPMin;
                 if (i == 0)
                 {
