@@ -477,10 +477,9 @@ namespace PlayFab.Internal
 
         /// <summary>
         /// {Item1: fighter instance id, Item2: node id, Item3: sub node id}: one level of the node
-        /// and its sub node (each level is their ids once more, up to the sub node's "nodeMax") for
-        /// one skill point; a sub node of a node the fighter holds with another of its sub nodes is
-        /// a re-spec: it takes their place, levels kept, and costs its "nodeCost" in the fighter's
-        /// shards (MasteryNodes).
+        /// and its sub node (each level is their ids once more) for one skill point; a sub node of
+        /// a node the fighter holds with another of its sub nodes is a re-spec: it takes their
+        /// place, levels kept, and costs its "nodeCost" in the fighter's shards (MasteryNodes).
         /// </summary>
         private static JToken GrantMastery(Account me, JToken p)
         {
@@ -497,7 +496,6 @@ namespace PlayFab.Internal
             }
             else
             {
-                if (ids.Count(t => (string)t == sub) >= (int)subNode["nodeMax"]) throw new ServerException(PlayFabErrorCode.InvalidParams, "Max level");
                 if ((int)progression["skillPoints"] < 1) throw new ServerException(PlayFabErrorCode.InsufficientFunds, "Not enough skill points");
                 progression["skillPoints"] = (int)progression["skillPoints"] - 1;
                 ids.Add(node);
