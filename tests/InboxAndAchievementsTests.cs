@@ -114,6 +114,8 @@ public class InboxAndAchievementsTests
 			GameStart.FirstStart(GameStart.NewDevice());
 			Assert.NotNull(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 15));
 			Assert.Equal(1, UserAccountService.Instance.Level.Value);
+			GameStart.Click(GameObject.Find(Panels + "pAccountInfo/UserAccountButton"));
+			var account = GameStart.WaitFor(Panels + "pSocialPanel/AccountViewAnchor/AccountView(Clone)", 5);
 			// A story win worth 160 XP (the title data's node 502) reaches level 2: its answer brings the level's message.
 			Fight(BattleResults.ResultType.Win, Fighter(), null, 502);
 			Assert.True(GameStart.Until(() => InboxService.Instance.InboxList.Count == 2, 5));
@@ -122,6 +124,9 @@ public class InboxAndAchievementsTests
 			UserAccountService.Instance.UpdateAccount(() => updated = true, e => Assert.Fail(e));
 			Assert.True(GameStart.Until(() => updated, 10));
 			Assert.Equal(2, UserAccountService.Instance.Level.Value);
+			// The account panel opened before the fight shows the new level and its bounds.
+			Assert.Equal("LvL: 2|160XP|Next LvL: 300", string.Join("|", new[] { "AccountLevelText", "UserXP", "UserNextXP" }.Select(t => GameStart.Texts(account.transform.Find(t).gameObject))));
+			GameStart.Click(GameObject.Find(Panels + "pAccountInfo/HomeButton"));
 			GameStart.Click(GameObject.Find(Panels + "pAccountInfo/SocialButton"));
 			var list = GameStart.WaitFor(Panels + "pSocialPanel/InboxViewAnchor/InboxView(Clone)/InboxListPanelAnchor/InboxList(Clone)/GridTransform", 5).transform;
 			Assert.True(GameStart.Until(() => list.childCount == 2, 5));

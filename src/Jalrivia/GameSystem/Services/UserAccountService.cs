@@ -160,9 +160,9 @@ namespace Jalrivia.GameSystem.Services
         #endregion
 
         /// <summary>
-        /// Treats allLevels as sorted by ascending XPMin. The level is the Value of the first entry
-        /// whose XPMin exceeds XP. Example: with XPMin 0, 100 and 250 and XP 120, the result is the
-        /// 250 entry's Value, with current floor 100, next floor 250 and previous floor 0.
+        /// Treats allLevels as sorted by ascending XPMin. The level is the Value of the last entry
+        /// whose XPMin XP reaches. Example: with XPMin 0, 100 and 250 and XP 120, the result is the
+        /// 100 entry's Value, with current floor 100, next floor 250 and previous floor 0.
         /// </summary>
         private void CalculateLevel()
         {

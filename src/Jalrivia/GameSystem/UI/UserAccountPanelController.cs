@@ -62,6 +62,7 @@ namespace Jalrivia.GameSystem.UI
 
 			Model.AccountService.UserName.Disconnect( UserNameSet );
 			Model.AccountService.Wallet.Currencies.Disconnect( WalletUpdated );
+			Model.AccountService.Level.Disconnect( LevelUpdated );
 
 			View.UserNameText.onEndEdit.RemoveListener( AccountNameChanged );
 			View.FBButton.onClick.RemoveListener( OnConnectToFacebook );
@@ -89,6 +90,7 @@ namespace Jalrivia.GameSystem.UI
 			{
 				Model.AccountService.UserName.Connect( UserNameSet, true );
 				Model.AccountService.Wallet.Currencies.Connect( WalletUpdated, true );
+				Model.AccountService.Level.Connect( LevelUpdated );
 
 				Model.ActivatedOnce = true;
 			}
@@ -165,6 +167,12 @@ namespace Jalrivia.GameSystem.UI
 			View.AccountLevelText.text	= string.Format( "LvL: {0}", Model.AccountService.Level.Value.ToString() );
 			View.UserXP.text			= string.Format( "{0}XP", Model.AccountService.Wallet.XP.ToString() );
 			View.UserNextXP.text		= string.Format( "Next LvL: {0}", levelMax.ToString() );
+		}
+
+		// The wallet announces new XP before the account computes its level, so a new level shows again.
+		private void LevelUpdated( int level )
+		{
+			WalletUpdated( null );
 		}
 
 		private void UserNameSet( string name )
