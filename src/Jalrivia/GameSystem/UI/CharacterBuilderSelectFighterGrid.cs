@@ -134,14 +134,14 @@ namespace Jalrivia.GameSystem.UI
                 }
             }
 
-            /////// Make hash set out of owned fighter ids  ///////
-            HashSet<int> setToRemove = new HashSet<int>(playerFighters.Select((CharacterBuilderSelectFighterWidget.SelectFighterData f) =>
+            /////// Make hash set out of owned fighter ids and the ones listed for their fragments  ///////
+            HashSet<int> setToRemove = new HashSet<int>(playerFighters.Concat(lockedFighters).Select((CharacterBuilderSelectFighterWidget.SelectFighterData f) =>
             {
                 return f.FighterInfo.FighterId;
             }));
 
-            // Keys are copied, so RemoveAll does not modify FighterMap. Only playerFighters ids
-            // are removed, and those have already passed the element and Unlockable filters.
+            // Keys are copied, so RemoveAll does not modify FighterMap. The ids of playerFighters
+            // and lockedFighters are removed, so no fighter is listed twice.
             List<int> masterAllFighterIdList = GameDataStore.Instance.FighterMap.Keys.ToList();
             masterAllFighterIdList.RemoveAll((int id) =>
             {
