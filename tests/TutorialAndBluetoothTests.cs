@@ -113,6 +113,7 @@ public class TutorialAndBluetoothTests
 			var second = (JObject)decks[0].DeepClone();
 			second["id"] = 2;
 			second["name"] = "Second";
+			second["guid"] = "second-deck";
 			decks[0]["active"] = false;
 			decks.Add(second);
 			GameStart.Click(GameStart.WaitFor(Panels + "pMap/BluetoothButton", 5));
@@ -133,7 +134,11 @@ public class TutorialAndBluetoothTests
 			Decide();
 
 			Assert.NotNull(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)", 20));
-			Assert.Equal("Deck 1", BindingService.Instance.Context.Fighters[0].Deck.DeckName);
+			var dealt = BindingService.Instance.Context.Fighters[0];
+			Assert.Equal("Deck 1", dealt.Deck.DeckName);
+			// fight_begin names the deck dealt, not the fighter's active one.
+			Assert.Equal(dealt.Deck.Guid, Jalrivia.GameSystem.Analytics.ClydeEventBuilder.FightBeginEvent.deck_uuid);
+			Assert.NotEqual(dealt.Fighter.ActiveDeck.Guid, dealt.Deck.Guid);
 			Assert.Equal(2, BattleCoreMain.instance.getPlayerInterface(1).getCharacterID());
 		}
 		finally

@@ -871,7 +871,7 @@ namespace Jalrivia.GameSystem.Analytics
             // The float cast prevents integer division. For example, 450 of 600 HP gives 0.75;
             // without the cast it would give 0.
             FightBeginEvent.starting_health = player1.FighterHPCurrent / (float)player1.FighterHPMax;
-            FightBeginEvent.deck_uuid = player1.ActiveDeck.Guid;
+            FightBeginEvent.deck_uuid = context.Fighters[0].Deck.Guid;
 
             ClientSideAnalytics.Instance.CreateEvent(FightBeginEvent);
         }
