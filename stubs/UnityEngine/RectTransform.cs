@@ -6,7 +6,6 @@ namespace UnityEngine
     public sealed partial class RectTransform : Transform
     {
         public enum Edge { Left, Right, Top, Bottom }
-        public delegate void ReapplyDrivenProperties(RectTransform driven);
 
         Vector2 m_anchorMin = new Vector2(0.5f, 0.5f), m_anchorMax = new Vector2(0.5f, 0.5f), m_pivot = new Vector2(0.5f, 0.5f);
         Vector2 m_sizeDelta = new Vector2(100f, 100f);
