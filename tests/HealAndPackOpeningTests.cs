@@ -99,4 +99,51 @@ public class HealAndPackOpeningTests
 		GameStart.Click(GameStart.WaitFor(Panels + "pRewardInfoPanel/RewardSummarySubpanel/CloseButton", 5));
 		Assert.True(GameStart.Until(() => ViewManager.Instance.IsPanelVisible("pStorePanel") && !ViewManager.Instance.IsPanelVisible("pRewardInfoPanel"), 5));
 	}
+
+	[Fact]
+	public void APackFromAContainerBundleIsListedByTheDialogsOkAndATapOpensItAndDropsItFromTheList()
+	{
+		// The bundles tab's pack bundle, bought twice for coins: a dialog for each purchase.
+		GameStart.Click(GameObject.Find(Panels + "pMainMenu/StoreButton"));
+		GameStart.Click(GameStart.WaitFor(Panels + "pStorePanel/BundleToggle", 5));
+		var store = GameObject.Find(Panels + "pStorePanel").GetComponent<StoreView>();
+		StoreItem cell = null;
+		Assert.True(GameStart.Until(() => (cell = store.ItemGrid.GridItems.FirstOrDefault(c => c.ItemName.text == "Pack Bundle")) != null, 5));
+		for (int i = 1; i <= 2; i++)
+		{
+			GameStart.Click(cell.transform.Find("SoftCurrencyButton").gameObject);
+			GameStart.Click(GameStart.WaitFor(Panels + "pPurchaseItemDialog/SoftCurrencyButton", 5));
+			Assert.True(GameStart.Until(() => ViewManager.Instance.GetActiveDialogs().Count(d => d.name == "VaultConfirmDialog") == i, 20));
+		}
+
+		// OK in the first: the store's pack list holds the pack, two of it.
+		var dialogs = ViewManager.Instance.GetActiveDialogs();
+		GameStart.Click(dialogs[0].transform.Find("OkButton").gameObject);
+		var pack = Assert.Single(store.VaultPackItemGrid.GridItems);
+		Assert.True(pack.gameObject.activeInHierarchy);
+		Assert.Equal("SEALED PACK 2", pack.ChestNameText.text + " " + pack.QuantityText.text);
+
+		// Its tap opens it: the chest's tap, then each of its three cards', to the summary.
+		GameStart.Click(pack.transform.Find("PackButton").gameObject);
+		PackOpeningDirector director = null;
+		Assert.True(GameStart.Until(() => (director = UnityEngine.Object.FindObjectOfType<PackOpeningDirector>()) != null && director.PackRoot.childCount == 1, 20));
+		director.PackRoot.GetChild(0).gameObject.SendMessage("OnMouseUpAsButton");
+		PackRewardItemView card = null;
+		for (int i = 0; i < 3; i++)
+		{
+			var tapped = card;
+			Assert.True(GameStart.Until(() => director.RewardDisplayController.CurrentItemInstances != null
+				&& (card = director.RewardDisplayController.CurrentItemInstances.FirstOrDefault()) != tapped && card != null && card.boxCollider.enabled, 10));
+			card.gameObject.SendMessage("OnMouseUpAsButton");
+		}
+		var view = ViewManager.Instance.GetPanel("pRewardInfoPanel").GetComponent<PackOpeningView>();
+		Assert.True(GameStart.Until(() => view.RewardSummarySubpanel.gameObject.activeSelf, 5));
+		Assert.Equal(3, view.RewardSummarySubpanel.Content.GetComponentsInChildren<RewardSummaryItem>().Length);
+		GameStart.Click(GameStart.WaitFor(Panels + "pRewardInfoPanel/RewardSummarySubpanel/CloseButton", 5));
+
+		// Back in the store, the second purchase's OK: the list has dropped the pack opened.
+		Assert.True(GameStart.Until(() => ViewManager.Instance.IsPanelVisible("pStorePanel"), 5));
+		GameStart.Click(dialogs[1].transform.Find("OkButton").gameObject);
+		Assert.Equal("1", Assert.Single(store.VaultPackItemGrid.GridItems).QuantityText.text);
+	}
 }
