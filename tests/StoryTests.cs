@@ -205,6 +205,7 @@ public class StoryTests : IDisposable
 		Assert.Equal(0f, rivalLife.fillAmount);
 		var results = GameStart.WaitFor(Panels + "pMatchResults", 10);
 		Assert.True(GameStart.Until(() => GameStart.Texts(results).Contains("YOU WIN!") && GameStart.Texts(results).Contains("X50"), 20));
+		Assert.Contains(CriAtomExPlayback.Playing, p => p.cueName == "compl_win");
 
 		// Back on the map the node is done and the boss's node is open; the coins show on the bar.
 		GameStart.Click(GameStart.WaitFor(Panels + "pMatchResults/NextButton", 5));

@@ -23,7 +23,9 @@ namespace ZalviDor.BattleCore
 		const float FRAME = 1f / 60f;
 		const int MODEL_RESOURCE = 0x10000000;
 		const float STAGE_HALF = 5f;
-		const int CHAIN_FRAMES = 90, HOLD_FRAMES = 30, INTRO_FRAMES = 90, ROUND_END_FRAMES = 120, WIN_POSE_FRAMES = 120;
+		// The KO and the winner's pose take 6 s: the game publishes a fight's results 5 s after its
+		// KO (POST_KO_RESULT_COUNTDOWN_DURATION), before the sequence's end shows them.
+		const int CHAIN_FRAMES = 90, HOLD_FRAMES = 30, INTRO_FRAMES = 90, ROUND_END_FRAMES = 120, WIN_POSE_FRAMES = 240;
 		const KeyValueEnum ATTACK_KEYS = KeyValueEnum.kAtack1 | KeyValueEnum.kCharging;
 		const KeyValueEnum SPECIAL_KEY = KeyValueEnum.CHANGE_VIEW;
 		static readonly KeyValueEnum[] CARD_KEYS = { KeyValueEnum.kBigAttack1, KeyValueEnum.kBigAttack2,
