@@ -42,7 +42,7 @@ public class StoryTests : IDisposable
 	static BattleResults Fight(FighterInfo attacker, ChapterNodeInfo node, BattleResults.ResultType result, int hpLeft)
 	{
 		var context = new BattleContext { Origin = BattleContext.ContextOrigin.Story, ChapterNode = node };
-		context.Fighters.Add(new FighterContext { Fighter = attacker, FighterInitialHP = attacker.FighterHPCurrent });
+		context.Fighters.Add(new FighterContext { Fighter = attacker, FighterInitialHP = attacker.FighterHPCurrent, Deck = attacker.ActiveDeck });
 		context.Fighters.Add(new FighterContext { Fighter = node.FighterInfo, FighterInitialHP = node.FighterInfo.FighterHPCurrent });
 		attacker.FighterHPCurrent = hpLeft;
 		var results = new BattleResults(context, new GamePlayLog()) { TypeOfResult = result };
@@ -138,7 +138,7 @@ public class StoryTests : IDisposable
 	static string FightUuid(FighterInfo attacker, ChapterNodeInfo node)
 	{
 		var context = new BattleContext { Origin = BattleContext.ContextOrigin.Story, ChapterNode = node };
-		context.Fighters.Add(new FighterContext { Fighter = attacker, FighterInitialHP = attacker.FighterHPCurrent });
+		context.Fighters.Add(new FighterContext { Fighter = attacker, FighterInitialHP = attacker.FighterHPCurrent, Deck = attacker.ActiveDeck });
 		Jalrivia.GameSystem.Analytics.ClydeEventBuilder.FightBeginSendEventCLYDE(context);
 		var sent = Jalrivia.Shared.Client.ClientSideAnalytics.Instance.LastEvent;
 		Assert.Equal("fight_begin", sent.event_name);
