@@ -151,6 +151,25 @@ public class InboxAndAchievementsTests
 		finally { GameBackendServer.Stop(); }
 	}
 
+	[Fact]
+	public void TheInboxBadgeCountsTheWelcomeMessageAtAFirstStartAndHidesOnceItIsRead()
+	{
+		const string Panels = MainMenuGame.Panels, Inbox = Panels + "pSocialPanel/InboxViewAnchor/InboxView(Clone)/";
+		GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			GameStart.FirstStart(GameStart.NewDevice());
+			var badge = GameStart.WaitFor(Panels + "pAccountInfo/SocialButton/Breadcrumb(Clone)", 15);
+			Assert.Equal("1", GameStart.Texts(badge));
+			// Read as the player reads it: opened, its gift claimed.
+			GameStart.Click(GameObject.Find(Panels + "pAccountInfo/SocialButton"));
+			GameStart.Click(GameStart.WaitFor(Inbox + "InboxListPanelAnchor/InboxList(Clone)/GridTransform/InboxListElement(Clone)/OpenMailButton", 5));
+			GameStart.Click(GameStart.WaitFor(Inbox + "InboxMessage(Clone)/RewardAreaContainer/ClaimBtn", 5));
+			Assert.True(GameStart.Until(() => !badge.activeSelf, 15));
+		}
+		finally { GameBackendServer.Stop(); }
+	}
+
 	static List<LeaderboardPlayer> Leaderboard(BeService be, string scope, string statistic, int count = 100)
 	{
 		var data = new Dictionary<string, object> { { "statistic_name", statistic }, { "max_results_count", count }, { "start_position", 0 } };
