@@ -56,6 +56,8 @@ namespace Jalrivia.GameSystem.Services
                 () =>
                 {
                     D.Log("Successfully pulled achievements at Game Load!");
+                    // Whatever counts claimable achievements (the badge) counts again on the list.
+                    AchievementsUpdated.Value = true;
                 },
                 (string error) =>
                 {
