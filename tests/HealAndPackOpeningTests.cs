@@ -15,8 +15,11 @@ public class HealAndPackOpeningTests
 {
 	const string Panels = MainMenuGame.Panels;
 
+	readonly MainMenuGame Game;
+
 	public HealAndPackOpeningTests(MainMenuGame game)
 	{
+		Game = game;
 		game.Home();
 	}
 
@@ -101,7 +104,7 @@ public class HealAndPackOpeningTests
 	}
 
 	[Fact]
-	public void APackFromAContainerBundleIsListedByTheDialogsOkAndATapOpensItAndDropsItFromTheList()
+	public void APackFromAContainerBundleIsListedByTheDialogsOkAndTheStoresButtonAlsoAfterARestartAndATapOpensIt()
 	{
 		// The bundles tab's pack bundle, bought twice for coins: a dialog for each purchase.
 		GameStart.Click(GameObject.Find(Panels + "pMainMenu/StoreButton"));
@@ -109,6 +112,8 @@ public class HealAndPackOpeningTests
 		var store = GameObject.Find(Panels + "pStorePanel").GetComponent<StoreView>();
 		StoreItem cell = null;
 		Assert.True(GameStart.Until(() => (cell = store.ItemGrid.GridItems.FirstOrDefault(c => c.ItemName.text == "Pack Bundle")) != null, 5));
+		// The store shows the grid's items alone, not the templates it copies.
+		Assert.All(store.GetComponentsInChildren<StoreItem>(), item => Assert.Contains(item, store.ItemGrid.GridItems));
 		for (int i = 1; i <= 2; i++)
 		{
 			GameStart.Click(cell.transform.Find("SoftCurrencyButton").gameObject);
@@ -116,14 +121,30 @@ public class HealAndPackOpeningTests
 			Assert.True(GameStart.Until(() => ViewManager.Instance.GetActiveDialogs().Count(d => d.name == "VaultConfirmDialog") == i, 20));
 		}
 
-		// OK in the first: the store's pack list holds the pack, two of it.
-		var dialogs = ViewManager.Instance.GetActiveDialogs();
-		GameStart.Click(dialogs[0].transform.Find("OkButton").gameObject);
+		// OK in the first dismisses it and lists the pack, two of it; its tap opens one.
+		GameStart.Click(ViewManager.Instance.GetActiveDialogs()[0].transform.Find("OkButton").gameObject);
+		Assert.Single(ViewManager.Instance.GetActiveDialogs(), d => d != null && d.name == "VaultConfirmDialog");
+		Assert.Equal("SEALED PACK 2", OpenListedPack(store));
+
+		// Back in the store, the list closed: the store's own button lists the pack left.
+		Assert.True(GameStart.Until(() => ViewManager.Instance.IsPanelVisible("pStorePanel") && !store.PacksContainer.activeSelf, 5));
+		GameStart.Click(GameObject.Find(Panels + "pStorePanel/PacksButton"));
+		Assert.Equal("1", Assert.Single(store.VaultPackItemGrid.GridItems).QuantityText.text);
+
+		// After a restart too, and its tap opens it.
+		GameStart.Boot(Game.Device);
+		GameStart.Click(GameStart.WaitFor(Panels + "pMainMenu/StoreButton", 60));
+		GameStart.Click(GameStart.WaitFor(Panels + "pStorePanel/PacksButton", 5));
+		store = GameObject.Find(Panels + "pStorePanel").GetComponent<StoreView>();
+		Assert.Equal("SEALED PACK 1", OpenListedPack(store));
+	}
+
+	/// <summary>The pack list's only row tapped: the chest's tap, then each of its three cards', to the summary, closed. The row's name and count.</summary>
+	static string OpenListedPack(StoreView store)
+	{
 		var pack = Assert.Single(store.VaultPackItemGrid.GridItems);
 		Assert.True(pack.gameObject.activeInHierarchy);
-		Assert.Equal("SEALED PACK 2", pack.ChestNameText.text + " " + pack.QuantityText.text);
-
-		// Its tap opens it: the chest's tap, then each of its three cards', to the summary.
+		string shown = pack.ChestNameText.text + " " + pack.QuantityText.text;
 		GameStart.Click(pack.transform.Find("PackButton").gameObject);
 		PackOpeningDirector director = null;
 		Assert.True(GameStart.Until(() => (director = UnityEngine.Object.FindObjectOfType<PackOpeningDirector>()) != null && director.PackRoot.childCount == 1, 20));
@@ -140,10 +161,6 @@ public class HealAndPackOpeningTests
 		Assert.True(GameStart.Until(() => view.RewardSummarySubpanel.gameObject.activeSelf, 5));
 		Assert.Equal(3, view.RewardSummarySubpanel.Content.GetComponentsInChildren<RewardSummaryItem>().Length);
 		GameStart.Click(GameStart.WaitFor(Panels + "pRewardInfoPanel/RewardSummarySubpanel/CloseButton", 5));
-
-		// Back in the store, the second purchase's OK: the list has dropped the pack opened.
-		Assert.True(GameStart.Until(() => ViewManager.Instance.IsPanelVisible("pStorePanel"), 5));
-		GameStart.Click(dialogs[1].transform.Find("OkButton").gameObject);
-		Assert.Equal("1", Assert.Single(store.VaultPackItemGrid.GridItems).QuantityText.text);
+		return shown;
 	}
 }

@@ -12,7 +12,8 @@ namespace GameBackend
     /// GET /analytics/login opens a session: a _session_id cookie and the config
     /// {authenticity_token, time (Unix seconds), batch_frequency (seconds)}. POST /analytics/events
     /// takes a JSON array of events with that session's cookie and its token in X-CSRF-TOKEN and
-    /// keeps them in arrival order; an unknown session or token answers 422.
+    /// keeps them in arrival order; an unknown session or token answers 422, a body that is no such
+    /// array 400.
     /// </summary>
     public static class AnalyticsKeeper
     {
@@ -49,11 +50,17 @@ namespace GameBackend
                     if (cookie == null || !tokens.TryGetValue(cookie.Value, out token) || token != context.Request.Headers["X-CSRF-TOKEN"])
                         code = 422;
                     else
-                        foreach (JObject e in JArray.Parse(new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd()))
-                        {
-                            events.Add(e);
-                            Console.WriteLine("[Analytics] " + e["event_name"] + " " + e["parameters"]);
-                        }
+                    {
+                        JArray batch = null;
+                        try { batch = JArray.Parse(new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd()); }
+                        catch (Exception e) when (e is Newtonsoft.Json.JsonException || e is IOException) { code = 400; answer = "{\"error\":\"not a JSON array of events\"}"; }
+                        if (batch != null)
+                            foreach (JObject e in batch)
+                            {
+                                events.Add(e);
+                                Console.WriteLine("[Analytics] " + e["event_name"] + " " + e["parameters"]);
+                            }
+                    }
                 }
                 else code = 404;
             }

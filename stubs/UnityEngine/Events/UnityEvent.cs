@@ -36,16 +36,17 @@ namespace UnityEngine.Events
 
 	public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
 
-	// The constant argument an inspector-wired call passes in the Int mode.
+	// The constant argument an inspector-wired call passes in the Int or Bool mode.
 	[Serializable]
 	public class ArgumentCache
 	{
 		public int m_IntArgument;
+		public bool m_BoolArgument;
 	}
 
 	// One inspector-wired call: a method of m_Target (or, when m_Target is a GameObject, of its
 	// component named m_TargetAssemblyTypeName), with no parameter, the event's argument, or the
-	// constant argument of the Int mode.
+	// constant argument of the Int or Bool mode.
 	[Serializable]
 	public partial class PersistentCall
 	{
@@ -62,6 +63,7 @@ namespace UnityEngine.Events
 				target = Array.Find(go.GetComponents<Component>(), c => c.GetType().Name == m_TargetAssemblyTypeName || c.GetType().FullName == m_TargetAssemblyTypeName);
 			if (target == null || (target is Object o && o == null)) return;
 			if (m_Mode == PersistentListenerMode.Int) args = new object[] { m_Arguments.m_IntArgument };
+			if (m_Mode == PersistentListenerMode.Bool) args = new object[] { m_Arguments.m_BoolArgument };
 			foreach (var m in target.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
 			{
 				if (m.Name != m_MethodName) continue;
