@@ -7,6 +7,7 @@ using Jalrivia.GameSystem.Services;
 using Jalrivia.GameSystem.UI;
 using Jalrivia.Shared.Base;
 using Jalrivia.Shared.GameAPIService.InventoryAPI;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using static Jalrivia.GameSystem.Services.FightingService;
@@ -162,6 +163,52 @@ public class DojoAndLiveEventTests
 			var pack = new PackOpeningPreProcesser();
 			pack.Initalize(reward, null);
 			Assert.Equal(new[] { "CHEST-1", "KEY-1" }, pack.RewardItems.Select(r => ((IExchangeable)r).ProductID));
+		}
+		finally
+		{
+			GameBackend.GameBackendServer.Stop();
+		}
+	}
+
+	// A friend's fighter, offered in the live event's fighter pick once its owner is a friend, is
+	// locked as the event's team and fights the event.
+	[Fact]
+	public void AFriendsFighterLockedForALiveEvent()
+	{
+		const string Panels = MainMenuGame.Panels, Pick = Panels + "pMap/LiveEventParent/LiveEventView(Clone)/SelectFighterView/";
+		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
+		try
+		{
+			GameStart.FirstStart(GameStart.NewDevice());
+			using (var friend = new SocialTests.OtherPlayer())
+			{
+				PlayFab.Internal.PlayFabServer.Me.Script["friends"] = new JArray(friend.Id);
+				int before = GameBackend.AnalyticsKeeper.Events.Count;
+				foreach (var path in new[] { Panels + "pMainMenu/LiveEventCarousel/Events/LiveEventCarouselItem(Clone)/SelectItemButton", Panels + "pMap/LiveEventParent/LiveEventView(Clone)/LiveEventHub/StartFightButton" })
+				{
+					GameStart.Click(GameStart.WaitFor(path, 15));
+				}
+				// The pick asks for the friends as it opens; a slot's tap lists those that have come.
+				bool known = false;
+				SocialService.Instance.GetFriends(list => known = true, e => Assert.Fail(e));
+				Assert.True(GameStart.Until(() => known, 10));
+				foreach (var path in new[] { "TeammateGrid/GridTransform/SelectFighterWidget_0/SelectItemButton", "BorrowFightersButton", "BorrowFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton" })
+				{
+					GameStart.Click(GameStart.WaitFor(Pick + path, 5));
+				}
+				Assert.True(GameStart.Until(() => GameBackend.AnalyticsKeeper.Events.Skip(before).Any(e => (string)e["event_name"] == "mode_lock_character" && (bool)JObject.Parse((string)e["parameters"])["is_friend"]), 20));
+				Assert.Equal(friend.Id, (string)BackendTests.CloudScript<JToken>("getAttackers")["modes"]["2"]["friendTeam"]["playerId"]);
+
+				GameStart.Click(GameStart.WaitFor(Pick + "FightButton", 5));
+				var binding = ZalviDor.Common.BindingService.Instance;
+				Assert.True(GameStart.Until(() => ZalviDor.ElbeTo.BattleCoreMain.instance != null && binding.Context.FightActive, 10));
+				Assert.Equal(friend.Id, binding.Context.Fighters[0].Fighter.OwnerId);
+				GameStart.Click(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)/PauseButton", 5));
+				GameStart.Click(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)/PauseMenu/GiveUpButton", 5));
+				Assert.True(GameStart.Until(() => binding.Results != null, 30));
+				var results = GameStart.WaitFor(Panels + "pMatchResults", 10);
+				Assert.True(GameStart.Until(() => GameStart.Texts(results).Contains("YOU LOSE!"), 20));
+			}
 		}
 		finally
 		{
