@@ -171,31 +171,36 @@ public class DojoAndLiveEventTests
 	}
 
 	// A friend's fighter, offered in the live event's fighter pick once its owner is a friend, is
-	// locked as the event's team and fights the event.
+	// locked as the event's team and fights the event; then its owner is on cooldown.
 	[Fact]
-	public void AFriendsFighterLockedForALiveEvent()
+	public void AFriendsFighterLockedForALiveEventFightsItAndThenRestsOnCooldown()
 	{
 		const string Panels = MainMenuGame.Panels, Pick = Panels + "pMap/LiveEventParent/LiveEventView(Clone)/SelectFighterView/";
 		GameBackend.GameBackendServer.Start(GameStart.BackendPort);
 		try
 		{
-			GameStart.FirstStart(GameStart.NewDevice());
+			string device = GameStart.NewDevice();
+			GameStart.FirstStart(device);
 			using (var friend = new SocialTests.OtherPlayer())
 			{
 				PlayFab.Internal.PlayFabServer.Me.Script["friends"] = new JArray(friend.Id);
 				int before = GameBackend.AnalyticsKeeper.Events.Count;
-				foreach (var path in new[] { Panels + "pMainMenu/LiveEventCarousel/Events/LiveEventCarouselItem(Clone)/SelectItemButton", Panels + "pMap/LiveEventParent/LiveEventView(Clone)/LiveEventHub/StartFightButton" })
+				void PickFriendsFighter()
 				{
-					GameStart.Click(GameStart.WaitFor(path, 15));
+					foreach (var path in new[] { Panels + "pMainMenu/LiveEventCarousel/Events/LiveEventCarouselItem(Clone)/SelectItemButton", Panels + "pMap/LiveEventParent/LiveEventView(Clone)/LiveEventHub/StartFightButton" })
+					{
+						GameStart.Click(GameStart.WaitFor(path, 60));
+					}
+					// The pick asks for the friends as it opens; a slot's tap lists those that have come.
+					bool known = false;
+					SocialService.Instance.GetFriends(list => known = true, e => Assert.Fail(e));
+					Assert.True(GameStart.Until(() => known, 10));
+					foreach (var path in new[] { "TeammateGrid/GridTransform/SelectFighterWidget_0/SelectItemButton", "BorrowFightersButton", "BorrowFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton" })
+					{
+						GameStart.Click(GameStart.WaitFor(Pick + path, 5));
+					}
 				}
-				// The pick asks for the friends as it opens; a slot's tap lists those that have come.
-				bool known = false;
-				SocialService.Instance.GetFriends(list => known = true, e => Assert.Fail(e));
-				Assert.True(GameStart.Until(() => known, 10));
-				foreach (var path in new[] { "TeammateGrid/GridTransform/SelectFighterWidget_0/SelectItemButton", "BorrowFightersButton", "BorrowFightersGrid/GridTransform/SelectFighterWidget_0/SelectItemButton" })
-				{
-					GameStart.Click(GameStart.WaitFor(Pick + path, 5));
-				}
+				PickFriendsFighter();
 				Assert.True(GameStart.Until(() => GameBackend.AnalyticsKeeper.Events.Skip(before).Any(e => (string)e["event_name"] == "mode_lock_character" && (bool)JObject.Parse((string)e["parameters"])["is_friend"]), 20));
 				Assert.Equal(friend.Id, (string)BackendTests.CloudScript<JToken>("getAttackers")["modes"]["2"]["friendTeam"]["playerId"]);
 
@@ -208,6 +213,11 @@ public class DojoAndLiveEventTests
 				Assert.True(GameStart.Until(() => binding.Results != null, 30));
 				var results = GameStart.WaitFor(Panels + "pMatchResults", 10);
 				Assert.True(GameStart.Until(() => GameStart.Texts(results).Contains("YOU LOSE!"), 20));
+
+				// At the next start the friend's fighter is still offered, but its pick gets the cooldown's dialog.
+				GameStart.Boot(device);
+				PickFriendsFighter();
+				Assert.Contains("Can't borrow a Friend Fighter while in Cooldown!", GameStart.Texts(GameStart.WaitFor(Panels + "pGenericDialog", 5)));
 			}
 		}
 		finally

@@ -23,17 +23,25 @@ namespace PlayFab.Internal
         }
 
         /// <summary>
+        /// When each friend's fighter may be borrowed again (Unix ms): a borrowed fighter that has
+        /// fought rests for the title data's FriendCooldownMinutes.
+        /// </summary>
+        private static JObject Cooldowns(Account me) { return Section(me, "friendCooldowns", "{}"); }
+
+        /// <summary>
         /// The fighter a fight was fought with: one of the player's characters, or the fighter the
         /// player borrowed from one of its friends. A borrowed fighter is answered from a copy of
-        /// its sheet: its owner keeps its own fighter's health.
+        /// its sheet: its owner keeps its own fighter's health, and its cooldown starts.
         /// </summary>
         private static Character AttackerCharacter(Account me, string characterId)
         {
             var own = me.Characters.FirstOrDefault(c => c.CharacterId == characterId);
             if (own != null) return own;
-            var borrowed = Friends(me).Select(f => (string)f).Where(PlayFabServer.State.Accounts.ContainsKey)
-                .SelectMany(id => PlayFabServer.State.Accounts[id].Characters).FirstOrDefault(c => c.CharacterId == characterId);
-            if (borrowed == null) throw new ServerException(PlayFabErrorCode.InvalidParams, "Character not found: " + characterId);
+            var owner = Friends(me).Select(f => (string)f).Where(PlayFabServer.State.Accounts.ContainsKey).Select(id => PlayFabServer.State.Accounts[id])
+                .FirstOrDefault(a => a.Characters.Any(c => c.CharacterId == characterId));
+            if (owner == null) throw new ServerException(PlayFabErrorCode.InvalidParams, "Character not found: " + characterId);
+            Cooldowns(me)[owner.PlayFabId] = (long)PlayFabServer.NowMs() + 60000L * ((long?)PlayFabServer.TitleData["FriendCooldownMinutes"] ?? 0);
+            var borrowed = owner.Characters.First(c => c.CharacterId == characterId);
             return new Character { CharacterId = borrowed.CharacterId, CharacterName = borrowed.CharacterName, CharacterType = borrowed.CharacterType, Info = (JObject)borrowed.Info.DeepClone() };
         }
     }

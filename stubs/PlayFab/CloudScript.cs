@@ -74,8 +74,8 @@ namespace PlayFab.Internal
             { "getInboxMsgs", (me, p) => Inbox(me).DeepClone() },
             { "updateInboxMsgs", UpdateInbox },
             { "claimInboxReward", ClaimInboxReward },
-            { "getFriendsList", (me, p) => new JArray(Friends(me).Select(id => PlayFabServer.State.Accounts[(string)id]).Where(a => a.Characters.Count > 0).Select(BackendFriend)) },
-            { "getSuggestedFriendsList", (me, p) => new JArray(PlayFabServer.State.Accounts.Values.Where(a => a != me && a.Characters.Count > 0 && !Friends(me).Any(f => (string)f == a.PlayFabId)).OrderBy(a => Suggested(me).Any(s => (string)s == a.PlayFabId) ? 0 : 1).Select(BackendFriend)) },
+            { "getFriendsList", (me, p) => new JArray(Friends(me).Select(id => PlayFabServer.State.Accounts[(string)id]).Where(a => a.Characters.Count > 0).Select(a => BackendFriend(me, a))) },
+            { "getSuggestedFriendsList", (me, p) => new JArray(PlayFabServer.State.Accounts.Values.Where(a => a != me && a.Characters.Count > 0 && !Friends(me).Any(f => (string)f == a.PlayFabId)).OrderBy(a => Suggested(me).Any(s => (string)s == a.PlayFabId) ? 0 : 1).Select(a => BackendFriend(me, a))) },
             { "addFriend", AddFriend },
             { "addSuggestedFriend", AddSuggestedFriend },
             { "removeFriend", RemoveFriend },
@@ -600,9 +600,9 @@ namespace PlayFab.Internal
             return new JObject();
         }
 
-        private static JToken BackendFriend(Account a)
+        private static JToken BackendFriend(Account me, Account a)
         {
-            return new JObject { ["playerId"] = a.PlayFabId, ["name"] = a.DisplayName ?? a.PlayFabId, ["level"] = 1, ["coolDownEnd"] = 0, ["fighter"] = Fighter(a, a.Characters[0]) };
+            return new JObject { ["playerId"] = a.PlayFabId, ["name"] = a.DisplayName ?? a.PlayFabId, ["level"] = 1, ["coolDownEnd"] = (long?)Cooldowns(me)[a.PlayFabId] ?? 0, ["fighter"] = Fighter(a, a.Characters[0]) };
         }
 
         /// <summary>
