@@ -254,6 +254,7 @@ public class BattleUIView : BaseUIView
         // every later component from being built.
         Subtitle = AddUIComponent(SubtitlePrefab.gameObject, BattleUIComponent.Subtitle).GetComponent<UI_Subtitle>();
         Battle = AddUIComponent(BattlePrefab.gameObject, BattleUIComponent.Battle).GetComponent<UI_Battle>();
+        Makuai = AddUIComponent(MakuaiPrefab, BattleUIComponent.Makuai);
         WazaCardDeck = AddUIComponent(DeckPrefab.gameObject, BattleUIComponent.Deck).GetComponent<UI_WazaCardDeck>();
         RivalWazaCardDeck = AddUIComponent(RivalDeckPrefab.gameObject, BattleUIComponent.RivalDeck).GetComponent<UI_RivalWazaCardDeck>();
         Rage = AddUIComponent(RagePrefab, BattleUIComponent.Rage);
