@@ -80,7 +80,7 @@ public class BluetoothInterface
 	}
 
 	//エラーダイアログを表示
-	[MonoPInvokeCallback(typeof(GameInfoInterface.onRematchDialogShownDelegate))]
+	[MonoPInvokeCallback(typeof(GameInfoInterface.onErrorDialogShownDelegate))]
 	public static void OnErrorDialogShown(int errorCode)
 	{
 		if (errorDialogShownFunc_Unity != null)
