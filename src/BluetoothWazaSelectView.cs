@@ -78,7 +78,7 @@ public class BluetoothWazaSelectView : BluetoothViewBase
 					// リストをUIに更新.
 					if(cardList.Count == 0)
 					{
-						// Card views are created only on the first focus, one per card of the
+						// Card views are created on the first focus, one per card of the
 						// active deck, and are reused afterwards.
 						foreach (var fighterCardInfo in fighterCardInfos)
 						{
@@ -89,6 +89,7 @@ public class BluetoothWazaSelectView : BluetoothViewBase
 						}
 					}
 					UpdateDeckCardPanel();
+					deckButtonRoot.SetActive(callbackFighter.Decks.Count > 1);
 				},
 				(errorMsg) => {});
 		}
@@ -121,7 +122,7 @@ public class BluetoothWazaSelectView : BluetoothViewBase
 			// リストをUIに更新.
 			if(cardList.Count == 0)
 			{
-				// Same one-time creation as the backend path. Later focuses reuse these views.
+				// Same first-focus creation as the backend path. Later focuses reuse these views.
 				foreach (var fighterCardInfo in fighterCardInfos)
 				{
 					var cardObj = GameObject.Instantiate(cardPrefab) as GameObject;
@@ -134,7 +135,8 @@ public class BluetoothWazaSelectView : BluetoothViewBase
 		}
 
 		// The deck list toggle is shown only when there is more than one deck to choose from.
-		deckButtonRoot.SetActive(fighter.Decks.Count > 1);
+		if(fighter != null)
+			deckButtonRoot.SetActive(fighter.Decks.Count > 1);
 		base.OnFocused(index);
 	}
 
@@ -157,11 +159,17 @@ public class BluetoothWazaSelectView : BluetoothViewBase
 
 	void UpdateDeckCardPanel()
 	{
-		// Needs SelectedDeckPanel set. cardList must hold at least as many views as the selected
-		// deck has cards.
+		// Needs SelectedDeckPanel set. Missing card views are created for the selected deck's
+		// cards.
 		mainDeckTextUI.text = SelectedDeckPanel.deckTextUI.text;
 		
 		// リストをUIに更新.
+		while(cardList.Count < fighter.Decks[SelectedDeckPanel.Index].Cards.Count)
+		{
+			var cardObj = GameObject.Instantiate(cardPrefab) as GameObject;
+			cardObj.transform.SetParent(deckCardRoot.transform, false);
+			cardList.Add(cardObj.GetComponent<CardView>());
+		}
 		for(int i = 0; i < fighter.Decks[SelectedDeckPanel.Index].Cards.Count; ++i)
 		{
 			var cardInfo = fighter.Decks[SelectedDeckPanel.Index].Cards[i];
@@ -177,7 +185,8 @@ public class BluetoothWazaSelectView : BluetoothViewBase
 
 	public void GotoBattle()
 	{
-		Controller.selectedDeck = fighter.Decks[SelectedDeckPanel.Index];
+		// Before the backend callback has filled the page, the fighter's active deck is taken.
+		Controller.selectedDeck = fighter != null && SelectedDeckPanel != null ? fighter.Decks[SelectedDeckPanel.Index] : Controller.selectedFighter.ActiveDeck;
 		// Stopping the countdown keeps its expiry from calling GotoBattle a second time after a
 		// manual decide.
 		Controller.View.bluetoothFrame.StopCountDown();
