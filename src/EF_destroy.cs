@@ -69,6 +69,7 @@ public class EF_destroy : MonoBehaviour {
     /// </summary>
     void Awake() {
         ps = GetComponent<ParticleSystem>();
+        if( ps == null ) ps = GetComponentInChildren<ParticleSystem>();
 
 		m_effectFloor = GetComponent< EffectFloor >();
 		m_hasEffectFloor = m_effectFloor != null;
@@ -115,7 +116,12 @@ public class EF_destroy : MonoBehaviour {
 	                        anim.speed = 0.0f;
 	                    }
                     }
-	                else ps.Play();
+	                else {
+	                    ps.Play();
+	                    foreach( Animator anim in arrayAnim ) {
+	                        anim.speed = current_speed;
+	                    }
+	                }
 	            }
 
                 {
