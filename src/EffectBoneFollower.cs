@@ -32,6 +32,8 @@ public class EffectBoneFollower : MonoBehaviour {
 		MidPointRate = midRate;
 		DetachFrame = detach_frame;
 		KeepDetachedSpeed = keepspeed;
+		TotalTime = 0.0f;
+		Detached = false;
 
 		bDestroy = false;
 
