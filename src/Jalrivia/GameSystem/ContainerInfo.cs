@@ -80,10 +80,12 @@ namespace Jalrivia.GameSystem
             if (containerImage != null)
                 return containerImage;
 
-            // Keyed by the inventory item's ProductId rather than the ProductID property, and the
-            // indexer needs that id in CatalogMetaMap.
-            containerImage = UIResourceService.Instance.GetItemImage(
-                GameDataStore.Instance.CatalogMetaMap[this.InventoryItem.ProductId].SpriteName);
+            // Keyed by the inventory item's ProductId rather than the ProductID property, and there
+            // is no image unless that id is in CatalogMetaMap.
+            CatalogMetadataDefinition meta;
+            if (!GameDataStore.Instance.CatalogMetaMap.TryGetValue(this.InventoryItem.ProductId, out meta))
+                return null;
+            containerImage = UIResourceService.Instance.GetItemImage(meta.SpriteName);
 
             return containerImage;
         }
