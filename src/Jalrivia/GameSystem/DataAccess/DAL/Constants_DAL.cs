@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Jalrivia.Shared.DataAccess;
 using Jalrivia.GameSystem.Definitions;
@@ -29,8 +30,8 @@ namespace Jalrivia.GameSystem.DataAccess.DAL
                 {
                     float result = 0.0f;
                     // Unparsable cells are skipped, so {"1.5","x","2"} yields two floats. Parsing
-                    // uses the current culture.
-                    if (float.TryParse(_value[i], out result))
+                    // uses the invariant culture.
+                    if (float.TryParse(_value[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         values.Add(result);
                     }
