@@ -130,11 +130,11 @@ namespace Jalrivia.GameSystem
 
             // Attempt to fill with their own fighter cards
             var fighter = gameData.FighterMap.Values.FirstOrDefault(f => f.Name == this.FighterName);
-            var cards = gameData.CardMap.Values.Where(c => c.FighterId == fighter.Id).ToList();
+            var cards = gameData.CardMap.Values.Where(c => fighter != null && c.FighterId == fighter.Id).ToList();
 
             if (cards.Any())
             {
-                for (int i = 0; i < cards.Count() && i < numCards; i++)
+                for (int i = 0; i < cards.Count() && i < cardsToFill; i++)
                 {
                     Cards.Add(new CardInfo(cards[i]));
                 }
