@@ -14,8 +14,8 @@ namespace Jalrivia.GameSystem
         private static List<Action> retryCallbacks = new List<Action>();
         /// <summary>
         /// A failure that arrives while the retry dialog is open only queues its callback, so one
-        /// dialog serves them all. Pressing Retry runs every queued callback in order, then clears
-        /// the queue and the flag. The error text is neither shown nor logged.
+        /// dialog serves them all. Pressing Retry clears the queue and the flag, then runs every
+        /// queued callback in order. The error text is neither shown nor logged.
         /// </summary>
         public static void ShowTryAgainDialog(string error, Action RetryCallback)
         {
@@ -28,12 +28,13 @@ namespace Jalrivia.GameSystem
                 string buttonText = "Retry";
                 DialogModel.ShowGenericOkDialog(title, message, buttonText, () =>
                 {
-                    foreach (Action callback in retryCallbacks)
+                    List<Action> pending = new List<Action>(retryCallbacks);
+                    retryCallbacks.Clear();
+                    retryInProgress = false;
+                    foreach (Action callback in pending)
                     {
                         callback.Invoke();
                     }
-                    retryCallbacks.Clear();
-                    retryInProgress = false;
                 });
             }
         }
