@@ -94,7 +94,8 @@ namespace Jalrivia.GameSystem
                     try
                     {
                         FighterInfo aiFighter = CreateDojoAI(catalog, candidate.Dojo.Fighters[j]);
-                        defenders.Add(aiFighter);
+                        if (aiFighter != null)
+                            defenders.Add(aiFighter);
                     }
                     catch(Exception error)
                     {
