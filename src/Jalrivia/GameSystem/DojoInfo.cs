@@ -83,7 +83,7 @@ namespace Jalrivia.GameSystem {
 
             int numFighters = (int)GameDataStore.Instance.ConstantsFloatMap["DOJO_NUM_FIGHTERS_PER_DOJO"].Value;
 
-            for (int i = Fighters.Count; i < numFighters && i < fighters.Count; i++) {
+            for (int i = 0; Fighters.Count < numFighters && i < fighters.Count; i++) {
 
                 // Matches by FighterId, so a different FighterInfo for the same fighter is not
                 // added twice; AddFighter still enforces the cap.
