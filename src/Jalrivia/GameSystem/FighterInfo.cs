@@ -624,7 +624,7 @@ namespace Jalrivia.GameSystem
 
         public void ResetActiveDeck()
         {
-            if (Decks != null)
+            if (Decks != null && Decks.Count > 0)
             {
                 foreach(var v in Decks)
                 {
