@@ -158,6 +158,14 @@ namespace Jalrivia.GameSystem
 			TapRecognizer = new TKTapRecognizer ();
 			PinchRecognizer = new TKPinchRecognizer ();
 			LongPressRecognizer = new TKLongPressRecognizer ();
+
+			TapRecognizer.gestureRecognizedEvent += OnTap;
+			PanRecognizer.gestureRecognizedEvent += OnPan;
+			PanRecognizer.gestureCompleteEvent += OnPanCompleted;
+			PinchRecognizer.gestureRecognizedEvent += OnPinch;
+			PinchRecognizer.gestureCompleteEvent += OnPinchCompleted;
+			LongPressRecognizer.gestureRecognizedEvent += OnLongPress;
+			LongPressRecognizer.gestureCompleteEvent += OnLongCompleted;
 		}
 		#endregion
 
