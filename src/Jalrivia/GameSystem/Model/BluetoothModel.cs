@@ -3,6 +3,8 @@ namespace Jalrivia.GameSystem.Model
     using static ZalviDor.Common.BattleContext;
     using Definitions;
     using Services;
+    using Shared.Base;
+    using Shared.GameAPIService.PlayerAPI;
     using Shared.GameAPIService.InventoryAPI;
     using Shared.Utilities;
     using System.Collections.Generic;
@@ -49,7 +51,7 @@ namespace Jalrivia.GameSystem.Model
                 return PlayerPrefs.GetString(InputBluetoothDebugName.BLUETOOTH_DEBUG_USER_ID_KEY);
             }
 
-            return UserAccountService.Instance.UserName.Value;
+            return ServiceLocator.Get<IPlayer>().UserId;
         }
 
         /// <summary>
