@@ -38,7 +38,7 @@ namespace Jalrivia.GameSystem
             /*
              * If the activeFighterId has never been set, set as default meta data id.
              */
-            ActiveFighterId.Value = ActiveFighterId.Value != 0 ? ActiveFighterId.Value : GameDataStore.Instance.FighterMap.Keys.First();
+            ActiveFighterId.Value = ActiveFighterId.Value != -1 ? ActiveFighterId.Value : GameDataStore.Instance.FighterMap.Keys.First();
         }
 
         public ObservableValue<bool> PlayerDataInitializationComplete {get; set;}
