@@ -57,7 +57,7 @@ namespace Jalrivia.GameSystem.Services
             {
                 mAppGuardClientUnityBridge = new AndroidJavaClass("com.inca.security.AppGuard.AppGuardClientUnityBridge");
             }
-            mAppGuardClientUnityBridge.Call("setUserId", userid);
+            mAppGuardClientUnityBridge.CallStatic("setUserId", userid);
         }
 
 
@@ -69,7 +69,7 @@ namespace Jalrivia.GameSystem.Services
             }
             // retryTimeSec is narrowed to int here; values above int.MaxValue do not survive the
             // cast unchanged.
-            mAppGuardClientUnityBridge.Call("setUniqueClientID", uniqueId, (int)retryTimeSec);
+            mAppGuardClientUnityBridge.CallStatic("setUniqueClientID", uniqueId, (int)retryTimeSec);
         }
     }
 }
