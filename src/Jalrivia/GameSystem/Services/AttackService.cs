@@ -230,13 +230,13 @@ namespace Jalrivia.GameSystem.Services
                 (error) =>
                 {
                     // A failed lock clears all attack info on the server and locally before the
-                    // original error is reported. If that clear also fails, OnFail is never
-                    // called.
+                    // original error is reported. If that clear also fails, the original error is
+                    // still reported.
                     ClearAttackInfo(() =>
                         {
                             OnFail(error.ErrorMessage);
                         }, 
-                        (clearError) => {} 
+                        (clearError) => { OnFail(error.ErrorMessage); } 
                     );
                 },
                 (error, retryCallback) =>
