@@ -279,6 +279,7 @@ namespace Jalrivia.GameSystem.Services
             if (this.DojoDataModel.DefensiveDojo.Fighters == null || this.DojoDataModel.DefensiveDojo.Fighters.Count == 0)
             {
                 OnFail("No Defenders found!");
+                return;
             }
 
             this.GetKeyProgressCall((DojoDefenseBarState response) =>
