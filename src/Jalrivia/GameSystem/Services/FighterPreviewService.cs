@@ -169,8 +169,9 @@ namespace Jalrivia.GameSystem.Services
 
                     if (this.isUnloadingFinishedCallback != null)
                     {
-                        this.isUnloadingFinishedCallback();
+                        Action deferredCallback = this.isUnloadingFinishedCallback;
                         this.isUnloadingFinishedCallback = null;
+                        deferredCallback();
                     }
 
                     onComplete();
@@ -182,8 +183,9 @@ namespace Jalrivia.GameSystem.Services
 
                 if (this.isUnloadingFinishedCallback != null)
                 {
-                    this.isUnloadingFinishedCallback();
+                    Action deferredCallback = this.isUnloadingFinishedCallback;
                     this.isUnloadingFinishedCallback = null;
+                    deferredCallback();
                 }
 
                 onComplete();
