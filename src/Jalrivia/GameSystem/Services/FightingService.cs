@@ -414,7 +414,7 @@ namespace Jalrivia.GameSystem.Services
             },
             error =>
             {
-                DialogModel.ShowTryAgainLaterDialog(error.Text);
+                OnFail(error.Text);
             },
             retryCallback =>
             {
