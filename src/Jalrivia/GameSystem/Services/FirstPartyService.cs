@@ -78,10 +78,9 @@ namespace Jalrivia.GameSystem.Services
 
 			bool signInAttempted = false;
 
-			// An explicit sign-in is attempted only if the player has never refused and has
-			// accepted sign-in. In every other case, including every launch after a refusal, the
-			// silent path below runs instead.
-			if (!RefusedToSignIn.Value)
+			// An explicit sign-in is attempted whenever the player has accepted sign-in, even
+			// after an earlier refusal. In every other case the silent path below runs instead.
+			if (!RefusedToSignIn.Value || PlayerService.Instance.DidAcceptSignIn())
 			{
 				if (PlayerService.Instance.DidAcceptSignIn())
 				{
@@ -99,8 +98,7 @@ namespace Jalrivia.GameSystem.Services
 				}
 				else
 				{
-					// Stored so that later launches skip the PlayerService check and go straight
-					// to silent sign-in.
+					// Stored; an acceptance on a later launch still takes the explicit path above.
 					RefusedToSignIn.Value = true;
 				}
 			}
