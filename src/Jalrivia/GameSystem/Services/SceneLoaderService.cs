@@ -104,9 +104,8 @@ namespace Jalrivia.GameSystem.Services
             }
             else
             {
-                // Single mode loads synchronously and never runs action, so callback is not
-                // called, the state is not reset and the transition screen is not hidden.
-                SceneManager.LoadScene(scene.ToString());
+                // Single mode loads asynchronously with the given mode and runs action when done.
+                StartCoroutine(LoadScene(scene.ToString(), action, sceneMode));
             }
        
         }
