@@ -114,7 +114,7 @@ namespace Jalrivia.GameSystem.Services
         /// </summary>
         public void AddFriend(string playerId, Action<bool> OnSuccess, Action<string> OnFail)
         {
-            if (friendsCached.Count > MAX_FRIENDS || availableSlots == 0)
+            if (friendsCached.Count >= MAX_FRIENDS || availableSlots == 0)
             {
                 OnSuccess.Invoke(false);
                 return;
@@ -130,7 +130,7 @@ namespace Jalrivia.GameSystem.Services
                     // The suggestions cache is dropped so the next GetSuggestedFriends reloads
                     // from the backend after the list changed.
                     suggestedFriendsCached = null;
-                    availableSlots--;
+                    availableSlots = GetAvailableFriendSlot() - 1;
 
                     // The second argument tells analytics whether the friend slots are now used
                     // up.
@@ -158,7 +158,7 @@ namespace Jalrivia.GameSystem.Services
                     suggestedFriendsCached = null;
                     // Removing a friend frees a slot, so the free count rises even when it was
                     // read as 0.
-                    availableSlots++;
+                    availableSlots = GetAvailableFriendSlot() + 1;
 
                     ClydeEventBuilder.SocialSendEventCLYDE(
                         friendsCached.Count,
