@@ -546,7 +546,7 @@ namespace Jalrivia.GameSystem.Startup
                     {
                         areUIBundlesLoaded = true;
                         Benchmarker.End("GameLoadController_UIPreload");
-                    }, error => { D.Log(error); });
+                    }, error => { D.Log(error); areUIBundlesLoaded = true; });
                     
                     if (bootCtr != null){bootCtr.AssetBundleLoadingCallback(string.Empty, totalLoadingJobNum - 11, totalLoadingJobNum);}
                 }
