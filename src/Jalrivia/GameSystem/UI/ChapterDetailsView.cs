@@ -139,18 +139,22 @@ namespace Jalrivia.GameSystem.UI
 			for(int i = activeNodes.Count - 1; i >= 0; --i)
 			{
 				ChapterNodeInfo curNode = activeNodes[i].NodeInfo;
+				bool removed = false;
 
-				for(int nodeParent = 0; nodeParent < curNode.Definition.Parents.Count; ++nodeParent)
+				for(int nodeParent = 0; !removed && nodeParent < curNode.Definition.Parents.Count; ++nodeParent)
 				{
 					ChapterNodeInfo parent = ChapterInfo.GetNodeById((curNode.Definition.Parents[nodeParent] as MapNodeDefinition).Id);
 					if (parent != null && parent.Completed)
 					{
-						for (int siblingIndex = 0; siblingIndex < parent.Definition.Children.Count; ++siblingIndex)
+						for (int siblingIndex = 0; !removed && siblingIndex < parent.Definition.Children.Count; ++siblingIndex)
 						{
 							ChapterNodeInfo sibling  = ChapterInfo.GetNodeById((parent.Definition.Children[siblingIndex] as MapNodeDefinition).Id);
 
 							if (sibling.Id != curNode.Id && sibling.Completed)
+							{
 								activeNodes.Remove(activeNodes[i]);
+								removed = true;
+							}
 						}
 					}
 				}
