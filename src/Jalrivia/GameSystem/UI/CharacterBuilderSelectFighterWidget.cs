@@ -129,7 +129,8 @@ namespace Jalrivia.GameSystem.UI
 
             // Runs after the branches above and overrides their container visibility, so a locked
             // fighter hides shards even when it has some.
-            FragmentContainer.gameObject.SetActiveSafe(hasFragmentInfo && !FighterInfo.IsLockedFighter);
+            FragmentContainer.gameObject.SetActiveSafe(hasFragmentInfo && !FighterInfo.IsLockedFighter &&
+                (!isOwnedFighter || count > 0));
 
             ExtraFragmentIcon.gameObject.SetActiveSafe(hasFragmentInfo & isOwnedFighter);
             FragmentIcon.gameObject.SetActiveSafe(hasFragmentInfo && !isOwnedFighter);
