@@ -78,6 +78,7 @@ namespace Jalrivia.GameSystem.UI
 				{
 					fighterInfo.FighterInfoUpdated.Disconnect(OnFighterInfoUpdated);
 					fighterInfo.FighterDynamicInfoUpdated.Disconnect(OnFighterDynamicInfoUpdated);
+					fighterInfo.Clone.Disconnect(OnFighterCloneUpdated);
 				}
 
 				fighterInfo = value;
@@ -141,6 +142,7 @@ namespace Jalrivia.GameSystem.UI
 			{
 				fighterInfo.FighterInfoUpdated.Disconnect(OnFighterInfoUpdated);
 				fighterInfo.FighterDynamicInfoUpdated.Disconnect(OnFighterDynamicInfoUpdated);
+				fighterInfo.Clone.Disconnect(OnFighterCloneUpdated);
 			}
 			if(ShowAIButton != null)
 			{
@@ -442,12 +444,13 @@ namespace Jalrivia.GameSystem.UI
 		            {
 					    OwnerName.gameObject.SetActiveSafe(true);
 
+						var ownerId = fighterInfo.OwnerId;
 						SocialService.Instance.GetFriends(
 			                friends =>
 		                    {
 		                        for (var i = 0; i < friends.Count; ++i)
 		                        {
-		                            if (friends[i].fighter.OwnerId == fighterInfo.OwnerId)
+		                            if (friends[i].fighter.OwnerId == ownerId)
 		                            {
 		                                OwnerName.text = friends[i].name;
 		                                break;
@@ -468,14 +471,17 @@ namespace Jalrivia.GameSystem.UI
 				bool showCooldown = false;
 					if(fighterInfo.OwnerId != "LocalFighter")
 					{
+						var ownerId = fighterInfo.OwnerId;
 						SocialService.Instance.OnCooldownFriends(
 							friends =>
 							{
 								for(int i = 0; i < friends.Count; i++)
 								{
-									if(friends[i].fighter.OwnerId == fighterInfo.OwnerId)
+									if(friends[i].fighter.OwnerId == ownerId)
 									{
 										showCooldown = true;
+										BorrowCooldownContainer.gameObject.SetActiveSafe(true);
+										CooldownText.gameObject.SetActiveSafe(true);
 										// Remaining cooldown is coolDownEnd minus DateTime.UtcNow,
 										// so coolDownEnd has to be in UTC for the difference to be
 										// correct.
@@ -718,7 +724,7 @@ namespace Jalrivia.GameSystem.UI
 			}
 			if(LossOverlay != null)
 			{
-				LossOverlay.gameObject.SetActiveSafe(false);
+				LossOverlay.gameObject.SetActiveSafe(true);
 			}
 
 			bool showOverlay = resultType != ZalviDor.Common.BattleResults.ResultType.None;
