@@ -46,14 +46,18 @@ namespace Jalrivia.GameSystem.UI {
 		}
 
 		/// <summary>
-		/// DeckInfo and the input field take the new name only after the save succeeds. On failure
-		/// both keep the old name.
+		/// DeckInfo takes the new name before the save and the input field after it succeeds. On failure
+		/// both return to the old name.
 		/// </summary>
 		public void NameChanged(String newName) {
-			FighterForDeck.PersistDecks(() => {
-				DeckInfo.DeckName = newName;
+			var fighter = FighterForDeck;
+			var oldName = DeckInfo.DeckName;
+			DeckInfo.DeckName = newName;
+			fighter.PersistDecks(() => {
 				DeckName.text = newName;
 			}, (error) => {
+				DeckInfo.DeckName = oldName;
+				DeckName.text = oldName;
 				DialogModel.ShowTryAgainLaterDialog(error);
 			});
 		}
