@@ -180,7 +180,7 @@ namespace Jalrivia.GameSystem.UI
 
         /// <summary>
         /// Cards without CardInfo are dropped, so the details view pages only through real cards.
-        /// The layout follows fromState because Model.DeckBuilderState is not changed here.
+        /// Model.DeckBuilderState is set to fromState and the layout follows it.
         /// </summary>
         private void CardSelected(CardView selectedCard, DeckBuilderCardCollection cardsForDisplay, DeckBuilderModel.eDeckBuilderState fromState)
         {
@@ -189,19 +189,7 @@ namespace Jalrivia.GameSystem.UI
 
             this.CraftingController.OnSetCurrentCard(cardsForDisplay, selectedCard, Model.FighterForDeck);
 
-            switch (fromState)
-            {
-                case DeckBuilderModel.eDeckBuilderState.ActiveDeckCardSelected:
-                    ActiveDeckCardSelectedChoreo.Animate(false);
-                    break;
-                case DeckBuilderModel.eDeckBuilderState.InventoryCardSelected:
-                    InventoryCardSelectedChoreo.Animate(false);
-                    break;
-                case DeckBuilderModel.eDeckBuilderState.CraftingCardSelected:
-                    CraftingCardSelectedChoreo.Animate(false);
-                    break;
-
-            }    
+            this.Model.DeckBuilderState = fromState;
         }
 
         private void Model_BuilderFighterSet(FighterInfo fighter)
