@@ -21,6 +21,8 @@ namespace Jalrivia.GameSystem.UI
     {
     }
 
+    private bool deckListenerAdded;
+
     public DojoChallengeInfo ChallengeInfo { get; set; }
 
     public BattleResults Results { get; set; }
@@ -35,7 +37,11 @@ namespace Jalrivia.GameSystem.UI
         UpdateFightCompletionState();
         Results = null;
       }
-      Jalrivia.Shared.EventSystem.Messenger.AddListener("NewDeckSelectedMsg", OnNewDeckSelected);
+      if (!deckListenerAdded)
+      {
+        Jalrivia.Shared.EventSystem.Messenger.AddListener("NewDeckSelectedMsg", OnNewDeckSelected);
+        deckListenerAdded = true;
+      }
     }
 
     protected override void OnDestroy()
