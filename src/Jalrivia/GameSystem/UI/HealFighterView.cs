@@ -124,7 +124,7 @@ namespace Jalrivia.GameSystem.UI
                 foreach (var widget in FighterSelectionGrid.GridItems)
                 {
                     FighterInfo f = (widget as CharacterInfoWidget).FighterInfo;
-                    if (!f.FighterKnockedOut)
+                    if (f != null && !f.FighterKnockedOut)
                     {
                         var healed = (int)f.MasteriesEffectCalculator.GetBonusEffectForValue(consumableView.ConsumableInfo.ConsumableDefinition.ConsumableValue, MasteryNodeDefinition.eEffectCategory.ItemEffect) * consumableView.UseCount;
                         var predictedHealth = f.FighterHPCurrent + healed;
@@ -340,7 +340,7 @@ namespace Jalrivia.GameSystem.UI
                         foreach (var widget in FighterSelectionGrid.GridItems)
                         {
                             FighterInfo f = (widget as CharacterInfoWidget).FighterInfo;
-                            if (!f.FighterKnockedOut && f.FighterHPCurrent < f.FighterHPMax)
+                            if (f != null && !f.FighterKnockedOut && f.FighterHPCurrent < f.FighterHPMax)
                             {
                                 this.ConsumeHealItemOnBackend(consumable);
                                 atLeastOneValidFighter = true;
