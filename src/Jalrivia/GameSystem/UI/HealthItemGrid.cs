@@ -50,6 +50,8 @@ namespace Jalrivia.GameSystem.UI
                             }
                         }
                     }
+                    if (consumable == null)
+                        continue;
                     consumable.ConsumableOffer = offer;
                     consumables.Add(consumable);
                 }
