@@ -131,6 +131,12 @@ namespace Jalrivia.GameSystem.UI
         /// </summary>
         private void OnDeckSelected()
         {
+            for (int i = 0; i < Model.Cards.Count; i++)
+            {
+                Destroy(Model.Cards[i].gameObject);
+            }
+            Model.Cards.Clear();
+
             for (int i = 0; i < Model.ActiveDeck.Cards.Count; i++)
             {
                 InGameCard newCard = Instantiate(CardPrefab);
