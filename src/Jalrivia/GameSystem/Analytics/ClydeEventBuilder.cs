@@ -844,8 +844,11 @@ namespace Jalrivia.GameSystem.Analytics
                     var liveEvent = context.LiveEvent;
                     if (liveEvent != null)
                     {
-                        FightBeginEvent.step_id = liveEvent.ActiveDetails.Definition.Id.ToString();
-                        FightBeginEvent.step_name = liveEvent.ActiveDetails.FighterInfo.FighterDefinition.Name;
+                        if (liveEvent.ActiveDetails != null)
+                        {
+                            FightBeginEvent.step_id = liveEvent.ActiveDetails.Definition.Id.ToString();
+                            FightBeginEvent.step_name = liveEvent.ActiveDetails.FighterInfo.FighterDefinition.Name;
+                        }
                         {
                             var rewardDefinition = liveEvent.GetRewardDefinition();
                             // If the live event has no reward definition, reward is not written

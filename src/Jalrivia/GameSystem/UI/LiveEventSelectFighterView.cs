@@ -267,8 +267,11 @@ namespace Jalrivia.GameSystem.UI
         {
             // Clamped to 0..1, e.g. 1.4 becomes 1 and -0.2 becomes 0.
             context.Fighters[1].OutGameDifficultyNormalized = Mathf.Clamp01(SelectedNode.LiveEvent.Definition.AIDifficultyNormalized);
-            context.Fighters[1].AIActionOverride = SelectedNode.LiveEvent.ActiveDetails.Definition.ClassicAIActionId;
-            context.Fighters[1].AIManagementOverride = SelectedNode.LiveEvent.ActiveDetails.Definition.ClassicAIManageId;
+            if (SelectedNode.LiveEvent.ActiveDetails != null)
+            {
+                context.Fighters[1].AIActionOverride = SelectedNode.LiveEvent.ActiveDetails.Definition.ClassicAIActionId;
+                context.Fighters[1].AIManagementOverride = SelectedNode.LiveEvent.ActiveDetails.Definition.ClassicAIManageId;
+            }
         }
 
         /// <summary>
