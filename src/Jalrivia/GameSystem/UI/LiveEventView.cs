@@ -232,6 +232,7 @@ namespace Jalrivia.GameSystem.UI
                 case eViewState.Hub:
                 {
                     LiveEventHub.SetActiveSafe(true);
+                    ObjectiveComplete.gameObject.SetActiveSafe(false);
                     SelectFighterView.gameObject.SetActiveSafe(false);
                     EventCompleteView.gameObject.SetActiveSafe(false);
                     break;
