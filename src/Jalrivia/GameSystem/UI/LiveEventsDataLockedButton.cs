@@ -51,7 +51,7 @@ namespace Jalrivia.GameSystem.UI
             base.Awake();
 
             LiveEventsService.Instance.FetchingLiveEvents.Connect(OnFetch, false);
-            if (!IsLocked())
+            if (IsLocked())
             {
                 Lock();
             }
