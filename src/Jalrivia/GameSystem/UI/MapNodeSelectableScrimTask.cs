@@ -39,9 +39,13 @@ namespace Jalrivia.GameSystem.UI
 
         protected override void CheckCreateScrim()
         {
-            FindMapNode();
+            // Searched once; the scroll it starts creates the scrim when it completes.
+            if (SelectableObject == null && scrimDialog != null)
+            {
+                FindMapNode();
+            }
 
-            if (SelectableObject != null)
+            if (SelectableObject != null && mapNode == null)
             {
                 CreateScrim(ViewManager.Instance.GUICamera);
             }
