@@ -74,11 +74,10 @@ namespace Jalrivia.GameSystem.UI
 
             // The edge from the parent is shown only when both ends are unlocked. Roots pass null
             // and have no incoming edge.
-            if (unlocked && fromParent != null)
+            if (fromParent != null)
             {
                 var parentInfo = masteryService.NodeIsUnlocked(fromParent.Definition.Id, fighterInfo);
 
-                if (parentInfo != null)
                 {
                     for (int i = 0; i < fromParent.Edges.Count; i++)
                     {
@@ -86,7 +85,7 @@ namespace Jalrivia.GameSystem.UI
                         // to its siblings.
                         if (fromParent.Edges[i].End == this)
                         {
-                            fromParent.Edges[i].gameObject.SetActiveSafe(true);
+                            fromParent.Edges[i].gameObject.SetActiveSafe(unlocked && parentInfo != null);
                         }
                     }
                 }
