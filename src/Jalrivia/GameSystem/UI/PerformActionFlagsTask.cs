@@ -31,6 +31,10 @@ namespace Jalrivia.GameSystem.UI
             if(RequiredActions.Length == 0)
             {
                 FindContext();
+                if (context == null || context.Fighters == null || context.Fighters[0] == null)
+                {
+                    return;
+                }
 
                 var fighterContext2 = context.Fighters[(int)PlayerType.Player2];
                 fighterContext2.ForceAIBehaviour(AIManagementId, AIActionId);

@@ -38,6 +38,10 @@ namespace Jalrivia.GameSystem.UI
 
             // Subclasses rely on context being set here before the rest of setup runs.
             FindContext();
+            if (context == null || context.Fighters == null || context.Fighters[0] == null)
+            {
+                return;
+            }
 
             // One counter per required action, in the same order as RequiredActions.
             completedActionCounts = new int[RequiredActions.Length];
@@ -123,8 +127,11 @@ namespace Jalrivia.GameSystem.UI
             }
 
             //Revert player inputs back to normal
-            context.Fighters[(int)PlayerType.Player1].UseInputMask = false;
-            context.Fighters[(int)PlayerType.Player1].ActiveInputMask = ZalviDor.BattleCore.CharacterInput.KeyValueEnum.NONE;
+            if (context != null && context.Fighters != null && context.Fighters[0] != null)
+            {
+                context.Fighters[(int)PlayerType.Player1].UseInputMask = false;
+                context.Fighters[(int)PlayerType.Player1].ActiveInputMask = ZalviDor.BattleCore.CharacterInput.KeyValueEnum.NONE;
+            }
         }
 
         /// <summary>
@@ -158,7 +165,8 @@ namespace Jalrivia.GameSystem.UI
 
                 for (int i = 0; i < RequiredActions.Length; ++i)
                 {
-                    if (CheckActionComplete(RequiredActions[i], activeInput, actionNotification))
+                    bool actionDone = CheckActionComplete(RequiredActions[i], activeInput, actionNotification);
+                    if (actionDone)
                     {
                         completedActionCounts[i] += 1;
 
@@ -170,7 +178,7 @@ namespace Jalrivia.GameSystem.UI
                         }
                     }
 
-                    if(completedActionCounts[i] >= NumExecutionsRequired)
+                    if(actionDone && completedActionCounts[i] == NumExecutionsRequired)
                     {
                         actionsCompleted -= 1;
                     }
