@@ -24,10 +24,8 @@ namespace Jalrivia.GameSystem.UI
 		{
 			OnFinishedDisplay = onClickFinished;
 
-			View.ContinueButton.onClick.AddListener(() => 
-				{
-					FinishDisplay();
-				});
+			View.ContinueButton.onClick.RemoveListener(FinishDisplay);
+			View.ContinueButton.onClick.AddListener(FinishDisplay);
 		}
 
 		private void FinishDisplay()
