@@ -141,6 +141,7 @@ namespace UnityEngine.UI
 		}
 
 		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn).ToList(); }
+		public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
 	}
 
 	public partial class Slider : Selectable

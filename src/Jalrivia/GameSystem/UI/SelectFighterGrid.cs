@@ -44,12 +44,12 @@ namespace Jalrivia.GameSystem.UI {
 				filter.Toggle.isOn = false;
 				filter.Toggle.onValueChanged.AddListener(value => {
 					// When a group switches from one element to another, the old toggle's event
-					// sees its own element as current and returns, so only the new toggle rebuilds
-					// the grid.
-					if (filter.ElementType == CurrentFilter) {
+					// sees its own element as current with another toggle on and returns, so only
+					// the new toggle rebuilds the grid.
+					if (filter.ElementType == CurrentFilter && ElementFilterGroup.AnyTogglesOn()) {
 						return;
 					}
-					CurrentFilter = filter.ElementType;
+					CurrentFilter = (filter.Toggle.isOn) ? filter.ElementType : ElementDefinition.ElementType.None;
 					// Rebuilds from the full list with every fighter required. A toggle that is
 					// off passes None, which keeps every fighter.
 					Initialize(unfilteredFighterList, unfilteredFighterList.Count, () => { }, (filter.Toggle.isOn) ? filter.ElementType : ElementDefinition.ElementType.None);
