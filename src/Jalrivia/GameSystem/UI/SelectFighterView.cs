@@ -106,7 +106,7 @@ namespace Jalrivia.GameSystem.UI {
 		protected virtual void SetContext(Action OnSuccess, Action<string> OnFail) {
 			// A KOed player fighter aborts the fight. A KOed opponent is restored to full HP and
 			// the fight goes ahead.
-			if (!selectedFighter.IsHealthy) {
+			if (selectedFighter == null || !selectedFighter.IsHealthy) {
 				OnFail("Player fighters is KO! We can't let the fight go through!");
 				return;
 			}
