@@ -118,8 +118,8 @@ namespace Jalrivia.GameSystem.UI
 				if (AllowBorrowFighter)
 				{
 					socialService = SocialService.Instance;
-					// Two chained requests. The grids are filled only after both succeed; on
-					// either error the message is only logged and the grids stay unfilled.
+					// Two chained requests; the grids are filled once they end. An error is logged
+					// and leaves out the friends that its request would have brought.
 					socialService.AvailableToBorrow(friends => //get every friend of the player that is available to borrow
 					{
 						friendsAvailable = friends;
@@ -135,11 +135,18 @@ namespace Jalrivia.GameSystem.UI
 						}, error =>
 						{
 							D.Error(error);
+							friendsOnCooldown = new List<SocialService.Friend>();
+							this.PopulateLocalFighterGrid();
+							FightersSelected();
 							return;
 						});
 					}, error => 
 					{
 						D.Error(error);
+						friendsAvailable = new List<SocialService.Friend>();
+						friendsOnCooldown = new List<SocialService.Friend>();
+						this.PopulateLocalFighterGrid();
+						FightersSelected();
 						return;
 					});
 				}
