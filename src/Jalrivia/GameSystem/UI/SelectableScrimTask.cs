@@ -45,6 +45,7 @@ namespace Jalrivia.GameSystem.UI
         /// </summary>
         private Vector3 outroTargetScale = new Vector3(2, 2, 2);
         private const float outroDuration = 0.75f;
+        private bool outroStarted = false;
 
         protected override void OnExecute()
         {
@@ -113,6 +114,21 @@ namespace Jalrivia.GameSystem.UI
                     dismissablePanel.DismissButton.onClick.RemoveListener(Selected);
                 }
             }
+            if (!outroStarted && scrimDialog != null)
+            {
+                if (scrimCreated)
+                {
+                    if (SelectableObject != null)
+                    {
+                        TutorialService.Instance.HighlightGameObject(SelectableObject, false);
+                    }
+                    scrimDialog.ReparentChildren(scrimDialog.transform, true);
+                }
+                GameObject.Destroy(scrimDialog.gameObject);
+            }
+            scrimDialog = null;
+            outroStarted = false;
+            SelectableObject = null;
             // Reset so that running the task again rebuilds the scrim.
             scrimCreated = false;
         }
@@ -121,7 +137,7 @@ namespace Jalrivia.GameSystem.UI
         {
             // Looked up by name only until found. Finding it wires the listener and starts the
             // tap-delay timer.
-            if (SelectableObject == null)
+            if (SelectableObject == null && scrimDialog != null)
             {
                 SelectableObject = GameObject.Find(SelectableName);
                 if (SelectableObject != null)
@@ -246,6 +262,7 @@ namespace Jalrivia.GameSystem.UI
 
             if (scrim != null)
             {
+                outroStarted = true;
                 if (scrimDialog != null)
                 {
                     scrimDialog.ReparentChildren(scrimDialog.transform, true);
