@@ -60,7 +60,7 @@ namespace Jalrivia.GameSystem.UI
         #region Initialization
         private void UpdateFeatureItem()
         {
-            // Button actions are added on every Initialize.
+            // Each Initialize wires the button actions anew, one handler per press.
             RefreshPurchaseButtonActions();
             SetItemInfo();
         }
@@ -152,14 +152,23 @@ namespace Jalrivia.GameSystem.UI
 
         private void RefreshPurchaseButtonActions()
         {
+            CurrencyBundleItem.SoftCurrencyButtonAction -= SoftCurrencyButtonPressed;
+            CurrencyBundleItem.HardCurrencyButtonAction -= HardCurrencyButtonPressed;
+            CurrencyBundleItem.IAPButtonAction -= IAPButtonPressed;
             CurrencyBundleItem.SoftCurrencyButtonAction += SoftCurrencyButtonPressed;
             CurrencyBundleItem.HardCurrencyButtonAction += HardCurrencyButtonPressed;
             CurrencyBundleItem.IAPButtonAction += IAPButtonPressed;
 
+            BundleItem.SoftCurrencyButtonAction -= SoftCurrencyButtonPressed;
+            BundleItem.HardCurrencyButtonAction -= HardCurrencyButtonPressed;
+            BundleItem.IAPButtonAction -= IAPButtonPressed;
             BundleItem.SoftCurrencyButtonAction += SoftCurrencyButtonPressed;
             BundleItem.HardCurrencyButtonAction += HardCurrencyButtonPressed;
             BundleItem.IAPButtonAction += IAPButtonPressed;
 
+            ContainerBundleItem.SoftCurrencyButtonAction -= SoftCurrencyButtonPressed;
+            ContainerBundleItem.HardCurrencyButtonAction -= HardCurrencyButtonPressed;
+            ContainerBundleItem.IAPButtonAction -= IAPButtonPressed;
             ContainerBundleItem.SoftCurrencyButtonAction += SoftCurrencyButtonPressed;
             ContainerBundleItem.HardCurrencyButtonAction += HardCurrencyButtonPressed;
             ContainerBundleItem.IAPButtonAction += IAPButtonPressed;
