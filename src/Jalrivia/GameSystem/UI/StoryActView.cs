@@ -167,7 +167,7 @@ namespace Jalrivia.GameSystem.UI
 					if (ChapterGrid.GridItems[i].ChapterInfo.Locked)
 					{
 						found = false;
-						selectedScrollIndex = i - 1;
+						selectedScrollIndex = Math.Max(0, i - 1);
 					}
 					else if (i == ChapterGrid.GridItems.Count - 1)
 					{
