@@ -162,6 +162,10 @@ namespace Jalrivia.GameSystem.UI
         /// </summary>
         private bool ValidateFund(string currencyString, Offer offer)
         {
+            if (offer == null)
+            {
+                return false;
+            }
             return UserAccountService.Instance.Wallet.Currencies[currencyString] >= offer.Pricepoints[currencyString];
         }
            #endregion
