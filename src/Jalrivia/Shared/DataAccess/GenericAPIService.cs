@@ -200,6 +200,10 @@ namespace Jalrivia.Shared.DataAccess
                                         }
                                     } while (0 < num);
                                 }
+                                if (File.Exists(responseSavePath))
+                                {
+                                    File.Delete(responseSavePath);
+                                }
                                 File.Move(responseSavePath + "_SAVING", responseSavePath);
 
 
