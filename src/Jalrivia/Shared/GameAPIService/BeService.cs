@@ -116,7 +116,16 @@ namespace Jalrivia.Shared.GameAPIService {
                 D.Log($"Error response code received: {code}");
                 onError(new BeResponse(request));
             } else {
-                var resp = new TypedBeResponse<T>(request);
+                TypedBeResponse<T> resp = null;
+                try {
+                    resp = new TypedBeResponse<T>(request);
+                } catch (JsonException e) {
+                    D.Log($"Malformed response body: {e.Message}");
+                }
+                if (resp == null || resp.Content == null) {
+                    onError(new BeResponse(request));
+                    yield break;
+                }
                 // Auxiliary content reaches the dispatcher before onSuccess runs, so its effects
                 // are in place when the caller sees the response.
                 if (dispatcher != null) {
