@@ -381,6 +381,7 @@ namespace Jalrivia.Shared.GameAPIService.InventoryAPI
             inventoryInstanceMap.Clear();
             inventoryProductIdMap.Clear();
             inventoryTypeMap.Clear();
+            inventoryItemList.Clear();
         }
 
         public abstract class InventoryTypeList
