@@ -291,16 +291,21 @@ namespace Jalrivia.Shared.GameAPIService
 				
 				if (initCallback != null)
 				{
-					initCallback(true);
+					var callback = initCallback;
 					initializationComplete = true;
 					initCallback = null;
 					CreateIInventory (player, cloudScriptService, pConfig.InventoryUpdater);
+					callback(true);
 				}
 			}, (GameApiError error) =>{
-				// Only exception errors show the update dialog. Other failures leave
-				// initialization pending with no callback.
+				// Only exception errors show the update dialog. Other failures report false
+				// to the caller.
 				if(error.IsException) {
 					DialogModel.ShowUpdateClientDialog();
+				} else if (initCallback != null) {
+					var callback = initCallback;
+					initCallback = null;
+					callback(false);
 				}
 			}, (GameApiError error, Action retryCallback) => {
                 DialogModel.ShowTryAgainDialog(error.ErrorMessage, retryCallback);
