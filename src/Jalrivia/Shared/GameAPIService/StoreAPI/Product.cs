@@ -76,6 +76,7 @@ namespace Jalrivia.Shared.GameAPIService.StoreAPI
             }
 
             DisplayName = displayName;
+            Tags = tags;
             CustomData = customData;
         }
 
