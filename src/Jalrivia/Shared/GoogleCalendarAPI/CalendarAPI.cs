@@ -2,6 +2,7 @@ namespace Jalrivia.Shared.GoogleCalendarAPI
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
 
     using Newtonsoft.Json;
 
@@ -108,9 +109,9 @@ namespace Jalrivia.Shared.GoogleCalendarAPI
             // Returns at most 100 events. No further pages are requested.
             queryDict["maxResults"] = "100";
             queryDict["orderBy"] = "startTime";
-            // Local clock time with a fixed -11:00 offset appended. Only events at or after that
+            // Current UTC time in round-trip format. Only events at or after that
             // instant come back.
-            queryDict["timeMin"] = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss-11:00");
+            queryDict["timeMin"] = DateTime.UtcNow.ToString("o");
 
             List<string> queryList = new List<string>();
             foreach (KeyValuePair<string, string> kvp in queryDict)
@@ -164,7 +165,7 @@ namespace Jalrivia.Shared.GoogleCalendarAPI
 
         /// <summary>
         /// metadataId holds the event description. Start and end are stored as strings of the
-        /// shifted time.
+        /// UTC time.
         /// </summary>
         public class Event
         {
@@ -180,14 +181,13 @@ namespace Jalrivia.Shared.GoogleCalendarAPI
             public string end { get; private set; }
 
             /// <summary>
-            /// Parse uses the current culture and converts strings that carry an offset to local
-            /// time. The result is moved seven hours later, so 10:00 becomes 17:00. The implicit
-            /// conversion to DateTimeOffset attaches the local offset.
+            /// Parse uses the current culture and converts strings that carry an offset to UTC.
+            /// Strings without an offset are taken as UTC. The implicit
+            /// conversion to DateTimeOffset attaches a zero offset.
             /// </summary>
             private DateTimeOffset ParseDateUTC(string dateTime)
             {
-                DateTime parsed = DateTime.Parse(dateTime);
-                parsed = parsed.AddHours(7);
+                DateTime parsed = DateTime.Parse(dateTime, null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
                 return parsed;
             }
         }
