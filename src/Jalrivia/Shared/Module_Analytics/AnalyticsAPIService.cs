@@ -361,8 +361,12 @@ namespace Jalrivia.Shared.Module_Analytics
                         analyticsSessionID = sessionIDCookie.Substring(12);
                     }
 
-                    StreamReader streamReader = new StreamReader(responseStream);
-                    string serverResponse = streamReader.ReadToEnd();
+                    string serverResponse;
+                    using (StreamReader streamReader = new StreamReader(responseStream))
+                    {
+                        serverResponse = streamReader.ReadToEnd();
+                    }
+                    result.webResponse.Close();
 
                     if (successCallback != null)
                     {
