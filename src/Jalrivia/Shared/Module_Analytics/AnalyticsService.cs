@@ -113,7 +113,7 @@ namespace Jalrivia.Shared.Module_Analytics
 
         /// <summary>
         /// Once the cache is flagged full, every new event is dropped until a batch is sent
-        /// successfully.
+        /// successfully or the queue is cleared.
         /// </summary>
         public void LogEvent(AnalyticsBaseEvent thisEvent)
         {
@@ -320,6 +320,7 @@ namespace Jalrivia.Shared.Module_Analytics
                         if (!isDevelopment)
                         {
                             eventList.Clear();
+                            eventCacheFull = false;
                         }
                         else
                         {
