@@ -26,6 +26,7 @@ namespace Jalrivia.Shared.Storage
         private bool isInitialized;
         private Dictionary<string, string> data;
         private object myLock = new object();
+        private object fileLock = new object();
         private bool isDirty;
         bool saveImmediate;
 
@@ -173,6 +174,7 @@ namespace Jalrivia.Shared.Storage
             lock (myLock)
             {
                 this.data = newData;
+                isDirty = true;
                 Save();
             }
         }
@@ -285,31 +287,39 @@ namespace Jalrivia.Shared.Storage
                 {
                     Task.Run(() => 
                     {
-                        var fs = File.Create(fullPath);
-                        using (var writer = new BinaryWriter(fs))
-                        {
-                            writer.Write(clientVersion);
-                            StringBuilder sb = new StringBuilder();
-
-                            lock (myLock)
-                            {
-                                writer.Write(data.Count);
-
-                                foreach (var kvp in data)
-                                {
-                                    sb.Append(kvp.Key).Append(kvp.Value);
-                                    writer.Write(EncryptDecrypt(kvp.Key));
-                                    writer.Write(EncryptDecrypt(kvp.Value));
-                                }
-                            }
-
-                            byte[] hashData = Hash(sb.ToString());
-                            writer.Write(hashData.Length);
-                            writer.Write(hashData);
-                        }
+                        WriteFile();
                     });
 
                     this.isDirty = false;
+                }
+            }
+        }
+
+        private void WriteFile()
+        {
+            lock (fileLock)
+            {
+                var fs = File.Create(fullPath);
+                using (var writer = new BinaryWriter(fs))
+                {
+                    writer.Write(clientVersion);
+                    StringBuilder sb = new StringBuilder();
+
+                    lock (myLock)
+                    {
+                        writer.Write(data.Count);
+
+                        foreach (var kvp in data)
+                        {
+                            sb.Append(kvp.Key).Append(kvp.Value);
+                            writer.Write(EncryptDecrypt(kvp.Key));
+                            writer.Write(EncryptDecrypt(kvp.Value));
+                        }
+                    }
+
+                    byte[] hashData = Hash(sb.ToString());
+                    writer.Write(hashData.Length);
+                    writer.Write(hashData);
                 }
             }
         }
@@ -385,7 +395,11 @@ namespace Jalrivia.Shared.Storage
         private void OnApplicationQuit()
         {
             // Always try to Save on Quit
-            Save();
+            lock (myLock)
+            {
+                this.isDirty = false;
+            }
+            WriteFile();
             saveImmediate = true;
         }
     }
