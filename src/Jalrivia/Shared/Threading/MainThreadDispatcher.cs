@@ -67,7 +67,10 @@ namespace Jalrivia.Shared.Threading
 		void OnDestroy()
 		{
 			// Enqueue and IsMainThread throw until another dispatcher wakes.
-			_instance = null;
+			if (_instance == this)
+			{
+				_instance = null;
+			}
 		}
 
 		public static void Enqueue(Action action)
