@@ -39,12 +39,15 @@ namespace Jalrivia.Shared.UI
 		}
 
 		/// <summary>
-		/// Invoked on every pointer down, after the base Button updates its visual state; onClick
+		/// Invoked on every left-button pointer down while the button is active and interactable,
+		/// after the base Button updates its visual state; onClick
 		/// still fires separately on release.
 		/// </summary>
 		public override void OnPointerDown( PointerEventData eventData )
 		{
 			base.OnPointerDown( eventData );
+			if ( eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable() )
+				return;
 			_onDown.Invoke();
 		}
 
