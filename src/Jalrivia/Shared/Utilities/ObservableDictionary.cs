@@ -190,7 +190,7 @@ namespace Jalrivia.Shared.Utilities
                 }
                 else
                 {
-                    if (!item.Value.Equals(internalDict[item.Key]))
+                    if (!object.Equals(item.Value, internalDict[item.Key]))
                     {
                         changed = true;
                     }
