@@ -40,7 +40,7 @@ namespace Jalrivia.Shared.Views.Components
 					SequenceMap.Add(PanelParams[i].TargetPanel, PanelParams[i]);
 			}
 
-			// One completion flag per mapped panel. Its length is only set here.
+			// One completion flag per mapped panel. Animate resizes it when the map has changed.
 			completionList = new bool[SequenceMap.Count];
 		}
 
@@ -49,6 +49,8 @@ namespace Jalrivia.Shared.Views.Components
 			// Replaces any callback still waiting from an earlier call. With an empty map no child
 			// reports back, so the callback never fires.
 			OnAllComplete = onAllComplete;
+			if (completionList == null || completionList.Length != SequenceMap.Count)
+				completionList = new bool[SequenceMap.Count];
 			var i = 0;
 			foreach (var pair in SequenceMap)
 			{
@@ -107,7 +109,7 @@ namespace Jalrivia.Shared.Views.Components
 			// With no callback pending, completions are not recorded.
 			if (OnAllComplete == null) return;
 
-			var childIndex = PanelParams.IndexOf(childPanel.Parameters);
+			var childIndex = new List<AnimatablePanel>(SequenceMap.Keys).IndexOf(childPanel);
 			if (childIndex < 0) return;
 
 			completionList[childIndex] = true;
