@@ -62,6 +62,8 @@ namespace UnityEngine
             => Create(texture, rect, pivot, pixelsPerUnit);
         public Texture2D texture => m_texture;
         public Rect rect => m_rect;
+        // Sprites here are not packed into an atlas, so the sprite's area of its texture is its rect.
+        public Rect textureRect => m_rect;
         public Vector2 pivot => m_pivot;
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(m_rect.width / pixelsPerUnit, m_rect.height / pixelsPerUnit, 0f));

@@ -42,8 +42,9 @@ namespace Jalrivia.Shared.Views.Components
 			//Then we calculate which pixel we are hovering over px (percentage override)
 			Vector2 pixel;
 			var texture = image.sprite.texture;
-			pixel.x = (percentage.x * texture.width);
-			pixel.y = (percentage.y * texture.height);
+			var spriteRect = image.sprite.textureRect;
+			pixel.x = spriteRect.x + (percentage.x * spriteRect.width);
+			pixel.y = spriteRect.y + (percentage.y * spriteRect.height);
 
 			//Then we check the alpha of the pixel we are hoveing over in the texture at (px, py).
 			return texture.GetPixel((int)pixel.x, (int)pixel.y).a > 0;
