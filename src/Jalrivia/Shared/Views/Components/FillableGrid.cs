@@ -291,6 +291,7 @@ namespace Jalrivia.Shared.Views.Components
 				// its Selected value, because InitializeObservable only creates the observable
 				// when it is null.
 				gridItemInstance = this.InactiveContainer.transform.GetChild(0).GetComponent<T>();
+				this.ParentGridObject(gridItemInstance);
 				gridItemInstance.gameObject.SetActive(true);
 			}
 
@@ -337,6 +338,7 @@ namespace Jalrivia.Shared.Views.Components
 				this.AddDraggable(gridItemInstance);
 			}
 
+			gridItemInstance.GridItemSelectedEvent -= GridItemInstance_GridItemSelectedEvent;
 			gridItemInstance.GridItemSelectedEvent += GridItemInstance_GridItemSelectedEvent;
 
 			this.NameItem(gridItemInstance);
@@ -618,9 +620,10 @@ namespace Jalrivia.Shared.Views.Components
 		private void AddDraggable(T gridItem)
 		{
 			DraggableObject d = gridItem.gameObject.GetOrAddComponent<DraggableObject>();
-			// The item prefab needs a CanvasGroup on its root, because CanvasGroup is only fetched
-			// in the item's Awake.
-			gridItem.CanvasGroup.blocksRaycasts = true;
+			// The item prefab needs a CanvasGroup on its root. An item made under an inactive parent
+			// has not run its Awake, which fetches CanvasGroup, so it is fetched here then.
+			CanvasGroup canvasGroup = gridItem.CanvasGroup != null ? gridItem.CanvasGroup : gridItem.GetComponent<CanvasGroup>();
+			canvasGroup.blocksRaycasts = true;
 
 			d.OnDropped = this.OnGridItemDropped;
 			d.OnDragged = this.OnGridItemDragged;
