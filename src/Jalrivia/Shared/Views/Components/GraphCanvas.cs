@@ -547,7 +547,7 @@ namespace Jalrivia.Shared.Views.Components
 
 				// Depth 0 is placed at Vertical/2 from the bottom, the deepest row at 1 -
 				// Vertical/2.
-				float depthScalar = (float)node.GraphObject.Depth / (float)Depth;
+				float depthScalar = Depth > 0 ? (float)node.GraphObject.Depth / (float)Depth : 0.0f;
 
 				float verticalSpace = Vertical * 0.50f;
 
