@@ -21,6 +21,7 @@ namespace NodeCanvas.Tasks
                 // receives the inverse of the key's stored bool.
                 ownerBlackboard.GetVariable<AnimatablePanel>(PanelNames[i]).value.Animate(!PanelDictionary.value[PanelNames[i]], null);
             }
+            EndAction();
         }
     }
 }
