@@ -23,6 +23,8 @@ public class SortOrderManager
 			SortableParents.Add(parent, siblings);
 		}
 
+		if (siblings.Contains(sort)) return; // Already registered
+
 		// Find where to put this in the list
 		int insertIndex = 0;
 		for (; insertIndex < siblings.Count; insertIndex++)
