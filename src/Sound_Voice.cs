@@ -63,16 +63,16 @@ public class Sound_Voice : MonoBehaviour {
 			  ret_str =  tone_yarare_s[ Random.Range(0,tone_yarare_s.Length)];
 			break;
 		  case 2:
-			  ret_str =  tone_yarare_m[ Random.Range(0,tone_yarare_m.Length)];
+			  if(tone_yarare_m.Length > 0) ret_str =  tone_yarare_m[ Random.Range(0,tone_yarare_m.Length)];
 			break;
 		  case 3:
-			  ret_str =  tone_yarare_dead[ Random.Range(0,tone_yarare_dead.Length)];
+			  if(tone_yarare_dead.Length > 0) ret_str =  tone_yarare_dead[ Random.Range(0,tone_yarare_dead.Length)];
 			break;
 		  case 4:
-			  ret_str =  tone_attack_random_s[ Random.Range(0,tone_attack_random_s.Length)];
+			  if(tone_attack_random_s.Length > 0) ret_str =  tone_attack_random_s[ Random.Range(0,tone_attack_random_s.Length)];
 			break;
 		  case 5:
-			  ret_str =  tone_attack_random_m[ Random.Range(0,tone_attack_random_m.Length)];
+			  if(tone_attack_random_m.Length > 0) ret_str =  tone_attack_random_m[ Random.Range(0,tone_attack_random_m.Length)];
 			break;
 		  case 6:
 			  // 必殺
