@@ -62,9 +62,8 @@ public class TargetFollowUI : MonoBehaviour
 
             mTrans.position = newPos;
         }
-        else
+        else if (DestroyWithTarget)
         {
-            // Runs even when DestroyWithTarget is false.
             Destroy(gameObject);
         }
     }
