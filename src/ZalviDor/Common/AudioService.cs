@@ -45,7 +45,14 @@ namespace ZalviDor.Common
 
                 if (MusicEnabled.Value)
                 {
-                     PlayMusic("menu");
+                    try
+                    {
+                        PlayMusic("menu");
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
                 }
 
                 // The SFX volume drives both the SE and VOICE categories, so one setting covers
@@ -65,8 +72,9 @@ namespace ZalviDor.Common
                     SoundSource = objGameMain.GetComponent<CriAtomSource>();
                 }
             }
-            catch
+            catch (Exception e)
             {
+                Debug.LogException(e);
             }
         }
 
