@@ -69,9 +69,9 @@ namespace ZalviDor.Common
 
         public void CalculateResults()
         {
-            // The winner is the first fighter with strictly the highest HP. Ties keep the earlier
-            // index, and if no HP is above zero, index 0 wins. For example, 50 vs 50 gives Win.
-            int winnerIndex = 0;
+            // The winner is the fighter with strictly the highest HP. If the highest HP is shared,
+            // or no HP is above zero, the result is a draw. For example, 50 vs 50 gives Draw.
+            int winnerIndex = -1;
             int highestHP = 0;
 
             for (int i = 0; i < Context.Fighters.Count; i++)
@@ -82,6 +82,10 @@ namespace ZalviDor.Common
                 {
                     highestHP = fighter.FighterHPCurrent;
                     winnerIndex = i;
+                }
+                else if (fighter.FighterHPCurrent == highestHP)
+                {
+                    winnerIndex = -1;
                 }
             }
 
@@ -100,7 +104,7 @@ namespace ZalviDor.Common
             }
 			else
 			{
-                // Reached only when a fighter after index 1 has the highest HP.
+                // Reached when the highest HP is shared or not above zero, or a fighter after index 1 has it.
                 TypeOfResult = ResultType.Draw;
             }
         }
