@@ -262,7 +262,7 @@ namespace ZalviDor.Common
                     string atlasName = string.Format ("{0}_a", baseName);
                     LoadWazaSprites (bundleName, atlasName, () => {
                         // Callbacks run only if the sprite was found. Otherwise the pending entry
-                        // stays, so later requests for this card just queue.
+                        // is removed, so the next request for this card loads again.
                         if (wazaSprites != null && wazaSprites.ContainsKey (spriteName)) {
                             ImageRequest loadReq = null;
                             if (wazaLoadList.TryGetValue (cardDef.Id, out loadReq)) {
@@ -273,6 +273,7 @@ namespace ZalviDor.Common
                             }
                         } else {
                             D.Warn (string.Format ("Failed to load waza image {0}", spriteName));
+                            wazaLoadList.Remove (cardDef.Id);
                         }
                     });
 
