@@ -769,9 +769,9 @@ namespace ZalviDor.ElbeTo
 		}
 
 		/// <summary>
-		/// Tells the engine to stop issuing requests, sets the flag, and then runs the coroutine to
-		/// its end in this call. Afterwards every pending request has been answered. Later calls do
-		/// nothing.
+		/// Tells the engine to stop issuing requests, sets the flag, and then answers the queued
+		/// requests in this call. A request still waiting on an asynchronous load is finished over
+		/// later frames by the asset bundle service, which runs those loads. Later calls do nothing.
 		/// </summary>
 		public void StopFileManager()
 		{
@@ -782,8 +782,9 @@ namespace ZalviDor.ElbeTo
 				//ファイルマネージャ側の終了フラグを立て
 				this.m_stop_filemanager = true;
 				//ファイルマネージャに通知
-				while(m_filemanager.MoveNext())
+				if(m_filemanager.MoveNext() && AssetBundleService.Instance != null)
 				{
+					AssetBundleService.Instance.StartCoroutine(m_filemanager);
 				}
 			}
 		}
