@@ -242,7 +242,7 @@ namespace ZalviDor.ElbeTo
                 foreach (var lod in data.m_renderers)
                 {
                     // The first renderer's visibility stands for its whole LOD level.
-                    if (lod[0].isVisible == false) continue;
+                    if (lod.Count == 0 || lod[0].isVisible == false) continue;
 
                     foreach (var r in lod)
                     {
