@@ -341,8 +341,10 @@ namespace ZalviDor.ElbeTo
             if (BluetoothInterface.IsRematch() || 
                 (Jalrivia.GameSystem.UI.BluetoothController.Instance!=null && Jalrivia.GameSystem.UI.BluetoothController.Instance.IsRematchEndClicked))
             {
-                Jalrivia.GameSystem.UI.BluetoothController.Instance.IsRematchEndClicked = false;
-				ShiftToRematch();
+                if (Jalrivia.GameSystem.UI.BluetoothController.Instance != null) {
+                    Jalrivia.GameSystem.UI.BluetoothController.Instance.IsRematchEndClicked = false;
+                    ShiftToRematch();
+                }
             }
 			else
 			{
@@ -413,9 +415,14 @@ namespace ZalviDor.ElbeTo
 			if (m_is_battle_end_request)
 			{
 				if (m_current_scene != null && m_current_scene != string.Empty) {
+					if (m_current_scene != "BattleTestSelect" && m_current_scene != "BattleTestBluetooth" && IsActiveScene(m_current_scene)) {
+						SceneManager.UnloadSceneAsync(m_current_scene);
+					}
 					Resources.UnloadUnusedAssets();
-					// Only the name is set, so the later LoadScene("BattleTestSelect") from
-					// state_init takes the no-reload path when syanai_test is false.
+					// Any other loaded scene but the Bluetooth menu's, which a rematch shows
+					// again, is unloaded and the name is set, so the later
+					// LoadScene("BattleTestSelect") from state_init takes the no-reload path
+					// when syanai_test is false.
 					m_current_scene = "BattleTestSelect";
 				}
 
