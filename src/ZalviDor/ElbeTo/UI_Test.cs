@@ -134,7 +134,10 @@ namespace ZalviDor.ElbeTo
 			{
 				m_mode = 0;
 				m_ui_battle.gameObject.SetActive( true );
-				m_ui_deck.gameObject.SetActive( true );
+				if( m_ui_deck != null )
+				{
+					m_ui_deck.gameObject.SetActive( true );
+				}
 				if( m_ui_rival_deck != null )
 				{
 					m_ui_rival_deck.gameObject.SetActive( true );
