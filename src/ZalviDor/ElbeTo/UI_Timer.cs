@@ -24,6 +24,7 @@ namespace ZalviDor.ElbeTo
 		private float					m_time = 99.0f;
 		private bool					m_alert = false;
 		private bool					m_paused = false;
+		private bool					m_infinite = false;
 
 		public UI_Timer()
 		{
@@ -51,6 +52,7 @@ namespace ZalviDor.ElbeTo
 			if( time >= 0.0f )
 			{
 				m_time = time;
+				m_infinite = false;
 
 				// 10秒以下、アニメ止まってたら始める。
 				if( time <= 10.0f )
@@ -109,6 +111,7 @@ namespace ZalviDor.ElbeTo
 			}
 			else
 			{
+				m_infinite = true;
 				OnesPlace.SetActive( false );
 				TensPlace.SetActive( false );
 				Infinite.SetActive( !m_paused );
@@ -137,7 +140,7 @@ namespace ZalviDor.ElbeTo
 		{
 			m_paused = pause;
 			Pause.SetActive( m_paused );
-			SetTime( this.m_time );
+			SetTime( m_infinite ? -1.0f : this.m_time );
 		}
 	}
 }
