@@ -86,6 +86,18 @@ namespace ZalviDor.ElbeTo
 			{
 				if (m_card_slot[slot] == null)
 				{
+					if( m_pool_index >= 9 )
+					{
+						// The pool is used up, so another nine cards are created.
+						m_pool_index = 0;
+						for (int i = 0; i < 9; i++)
+						{
+							GameObject pool = GameObject.Instantiate<GameObject>(CardPrefab);
+							pool.transform.SetParent(this.transform, false);
+							pool.SetActive(false);
+							m_card_pool[i] = pool.GetComponent<UI_WazaCard>();
+						}
+					}
 					if( m_pool_index < 9 && m_card_pool[m_pool_index] != null )
 					{
 						RectTransform thisTransform = this.GetComponent<RectTransform>();
