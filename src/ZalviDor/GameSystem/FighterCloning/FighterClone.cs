@@ -382,7 +382,7 @@ namespace ZalviDor.GameSystem.FighterCloning
 
         private void DeckInfo_CardPlayedEvent(DeckInfo deck, CardInfo card)
         {
-            if (Mode != CloneMode.Record || recordBuffer == null || deck.ID != deck.ID)
+            if (Mode != CloneMode.Record || recordBuffer == null || deck.ID != InstanceId)
                 return;
 
             // register last card played
