@@ -121,6 +121,7 @@ public class FighterCloningService : Jalrivia.Shared.Base.BaseMonoBehaviour
             var playerInfo = FightingService.Instance.PlayerInfo;
             for (int i = 0; i < playerInfo.Fighters.Count; i++)
             {
+                new Jalrivia.Shared.Storage.PersistentValue<string>(DataStore.Secure, playerInfo.Fighters[i].GetCloneName(), "[]").Value = "[]";
                 CloneStorage.Remove(playerInfo.Fighters[i].GetCloneName());
                 playerInfo.Fighters[i].SetupClone();
             }
@@ -140,6 +141,7 @@ public class FighterCloningService : Jalrivia.Shared.Base.BaseMonoBehaviour
             {
                 if (clone.FighterId == playerInfo.Fighters[i].FighterId)
                 {
+                    new Jalrivia.Shared.Storage.PersistentValue<string>(DataStore.Secure, playerInfo.Fighters[i].GetCloneName(), "[]").Value = "[]";
                     CloneStorage.Remove(playerInfo.Fighters[i].GetCloneName());
                     playerInfo.Fighters[i].SetupClone();
                     break;
@@ -209,12 +211,14 @@ public class FighterCloningService : Jalrivia.Shared.Base.BaseMonoBehaviour
             catch (Exception ex)
             {
                 D.Log($"Error deserializing deck clones: {ex.Message}");
+                clone = CreateNewClone(fighter);
             }
         }
 
         clone.AssignCardDefinitions();
         clone.Initialize();
-        UserClones.Add(clone);
+        if (!UserClones.Contains(clone))
+            UserClones.Add(clone);
         return clone;
     }
 
