@@ -99,7 +99,7 @@ namespace ZalviDor.GameSystem.FighterCloning
 
         public void CalculateErrorPerFlag()
         {
-            if(Context.StateFlags == null || Context.StateFlags.Length == 0)
+            if(Context == null || Context.StateFlags == null || Context.StateFlags.Length == 0)
             {
                 errorPerFlag = 1f;
                 return;
