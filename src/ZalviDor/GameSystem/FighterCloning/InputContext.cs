@@ -18,18 +18,19 @@ namespace ZalviDor.GameSystem.FighterCloning
         { }
 
         /// <summary>
-        /// Array sizes are taken from other.StateFlags, so that array must be non-null.
+        /// Array sizes are taken from other.StateFlags and other.OpponentFlags, so both arrays must be non-null.
         /// </summary>
         public InputContext(InputContext other)
         {
             if (StateFlags == null)
             {
                 StateFlags = new bool[other.StateFlags.Length];
-                OpponentFlags = new bool[other.StateFlags.Length];
+                OpponentFlags = new bool[other.OpponentFlags.Length];
             }
 
             Distance = other.Distance;
             other.StateFlags.CopyTo(StateFlags, 0);
+            other.OpponentFlags.CopyTo(OpponentFlags, 0);
         }
 
         /// <summary>
