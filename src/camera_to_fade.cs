@@ -14,6 +14,11 @@ public class camera_to_fade : MonoBehaviour
 {
 	BCEventDispatcherUnity.RegisterHandle m_hEventRegister ;
 
+	void Awake()
+	{
+		OnAwake() ;
+	}
+
 	void OnAwake()
 	{
 		RegisterEventDelegate() ;
