@@ -114,6 +114,8 @@ public class TutorialAndBluetoothTests
 			second["id"] = 2;
 			second["name"] = "Second";
 			second["guid"] = "second-deck";
+			// The active deck, shown first, holds one card fewer than the deck picked.
+			((JArray)second["cards"]).RemoveAt(0);
 			decks[0]["active"] = false;
 			decks.Add(second);
 			GameStart.Click(GameStart.WaitFor(Panels + "pMap/BluetoothButton", 5));
@@ -131,6 +133,7 @@ public class TutorialAndBluetoothTests
 			var page = GameStart.WaitFor(Bluetooth + "Pages/WazaSelectPage(Clone)", 20);
 			Assert.True(GameStart.Until(() => page.GetComponent<BluetoothWazaSelectView>().mainDeckTextUI.text == "Second", 10));
 			GameStart.Click(page.transform.Find("DeckPanels/Deck1").gameObject);
+			Assert.Equal(((JArray)decks[0]["cards"]).Count, page.transform.Find("DeckCards").GetComponentsInChildren<CardView>().Length);
 			Decide();
 
 			Assert.NotNull(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)", 20));
