@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Jalrivia.GameSystem;
 using Jalrivia.Shared.EventSystem;
 using Jalrivia.Shared.Managers;
 using Jalrivia.Shared.GameAPIService;
@@ -239,5 +240,22 @@ public class BootTests
 			Assert.NotNull(GameStart.WaitFor(Panels + "Intro", 60));
 		}
 		finally { GameBackend.GameBackendServer.Stop(); }
+	}
+
+	// A retried request that fails again at once, while Retry runs the queued retries, shows the
+	// dialog again.
+	[Fact]
+	public void ARetryThatFailsAgainAtOnceShowsTheRetryDialogAgain()
+	{
+		EngineHost.Reset();
+		EngineHost.RealTime = false;
+		int tries = 0;
+		Action retry = null;
+		retry = () => { if (++tries == 1) DialogModel.ShowTryAgainDialog("refused", retry); };
+		DialogModel.ShowTryAgainDialog("refused", retry);
+		GameStart.Click(RetryDialog().transform.Find("Ok").gameObject);
+		EngineHost.Frame();
+		GameStart.Click(RetryDialog().transform.Find("Ok").gameObject);
+		Assert.Equal(2, tries);
 	}
 }
