@@ -67,6 +67,9 @@ public class TutorialAndBluetoothTests
 		try
 		{
 			GameStart.FirstStart(GameStart.NewDevice());
+			string named = null;
+			UserAccountService.Instance.AccountNameChanged("Kazumi", n => UserAccountService.Instance.UserName.Value = named = n, e => Assert.Fail(e));
+			Assert.True(GameStart.Until(() => named != null, 10));
 			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/MapButton", 10));
 			GameStart.Click(GameStart.WaitFor(Panels + "pMap/BluetoothButton", 5));
 
@@ -74,6 +77,8 @@ public class TutorialAndBluetoothTests
 			var device = GameStart.WaitFor(Bluetooth + "Pages/DeviceListPage(Clone)/Content/DeviceButton(Clone)", 5);
 			Assert.Equal("Rival_R1", device.GetComponent<BluetoothDeviceButton>().deviceName.text);
 			Assert.Equal(new[] { BluetoothRadio.Local }, rival.Found);
+			// The phone advertises its player's name and account id.
+			Assert.Equal("Kazumi_" + PlayFabServer.Me.PlayFabId, BluetoothRadio.Local.Name);
 			GameStart.Click(device);
 			Decide();
 
