@@ -78,6 +78,16 @@ public class FighterTests : IDisposable
 	{
 		var aiko = Open(BackendTests.StartServices().PlayerInfo.Fighters.Single());
 		var deck = aiko.ActiveDeck;
+		// A name typed into the deck's grid item is the one saved.
+		var item = new GameObject("Deck").AddComponent<DeckBuilderDeckGridItem>();
+		item.DeckName = item.gameObject.AddComponent<InputField>();
+		item.DefaultDeckToggle = new GameObject("Active").AddComponent<Toggle>();
+		item.DeckStatsObject = new GameObject("Stats");
+		item.EmptyDeckObject = new GameObject("Empty");
+		item.GridObject = deck;
+		item.NameChanged("Blaze Deck");
+		Assert.True(GameStart.Until(() => item.DeckName.text == "Blaze Deck", 10));
+		Assert.Equal("Blaze Deck", (string)((Newtonsoft.Json.Linq.JArray)PlayFab.Internal.PlayFabServer.Me.Script["decks"])[0]["name"]);
 		deck.DeckName = "Ember Deck";
 		Assert.Null(Call(aiko.PersistDecks));
 
