@@ -98,6 +98,27 @@ public class FightTests
 		Messenger.RemoveListener("MatchResultsPublishedMsg", onPublished);
 		Assert.Same(results, announced);
 	}
+
+	[Fact]
+	public void TheHandDealsACardIntoEachPlayedSlotPastTheNineItsDeckCreatedUpFront()
+	{
+		DataTests.Fresh();
+		var deck = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/BattleUI/Deck")).GetComponent<UI_WazaCardDeck>();
+		EngineHost.Frame();
+		deck.Create(0, 1, 3);
+		for (int card = 0; card < 12; card++)
+		{
+			deck.SetCardInfo(card % 3, card + 1, 1f);
+			deck.PutCard(card % 3);
+		}
+		for (int slot = 0; slot < 3; slot++)
+		{
+			deck.SetCardInfo(slot, slot + 1, 0.5f);
+		}
+		// The played cards go once their animation is over; the hand shows its three.
+		EngineHost.Frames(90);
+		Assert.Equal(3, deck.GetComponentsInChildren<UI_WazaCard>().Length);
+	}
 }
 
 [Collection("Main menu")]
