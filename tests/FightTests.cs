@@ -50,6 +50,16 @@ public class FightTests
 		results.CalculateResults();
 		Assert.Equal(BattleResults.ResultType.Draw, results.TypeOfResult);
 		Assert.Equal((int)BattleResults.ResultType.Draw, results.ResultAsInt);
+
+		// Equal health at time up, or both knocked out, is a draw.
+		context.ForcedResultType = BattleResults.ResultType.None;
+		context.Fighters[1].Fighter.FighterHPCurrent = 400;
+		results.CalculateResults();
+		Assert.Equal(BattleResults.ResultType.Draw, results.TypeOfResult);
+		context.Fighters[0].Fighter.FighterHPCurrent = 0;
+		context.Fighters[1].Fighter.FighterHPCurrent = 0;
+		results.CalculateResults();
+		Assert.Equal(BattleResults.ResultType.Draw, results.TypeOfResult);
 	}
 
 	[Fact]
