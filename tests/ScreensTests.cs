@@ -74,7 +74,7 @@ public class ScreensTests
 	public void FillableGridFillsOneItemAFrameToFillCountDropsARefreshWhileBusyAndKeepsOneSelected()
 	{
 		Reset();
-		var itemPrefab = new GameObject("Item", typeof(RectTransform)).AddComponent<FillableGridItem>();
+		var itemPrefab = new GameObject("Item", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<FillableGridItem>();
 		var gridObject = new GameObject("Grid", typeof(RectTransform));
 		var grid = gridObject.AddComponent<FillableGrid<FillableGridItem>>();
 		grid.GridItemPrefab = itemPrefab;
@@ -96,6 +96,14 @@ public class ScreensTests
 		grid.GridItems[2].ItemSelected();
 		grid.GridItems[2].ItemSelected();
 		Assert.Equal(new[] { false, false, true }, grid.GridItems.ConvertAll(i => i.Selected.Value));
+
+		// A drag-and-drop grid refreshed while inactive fills at once, each item draggable.
+		grid.CanDragDrop = true;
+		gridObject.SetActive(false);
+		grid.RefreshList(new List<string> { "d", "e" }, () => done++);
+		Assert.Equal(2, done);
+		Assert.Equal(new object[] { "d", "e" }, grid.GridItems.ConvertAll(i => i.GridObject));
+		Assert.All(grid.GridItems, i => Assert.NotNull(i.GetComponent<Jalrivia.Shared.Base.DraggableObject>()));
 	}
 
 	[Fact]
