@@ -50,6 +50,16 @@ public class FightTests
 		results.CalculateResults();
 		Assert.Equal(BattleResults.ResultType.Draw, results.TypeOfResult);
 		Assert.Equal((int)BattleResults.ResultType.Draw, results.ResultAsInt);
+
+		// Equal health at time up, or both knocked out, is a draw.
+		context.ForcedResultType = BattleResults.ResultType.None;
+		context.Fighters[1].Fighter.FighterHPCurrent = 400;
+		results.CalculateResults();
+		Assert.Equal(BattleResults.ResultType.Draw, results.TypeOfResult);
+		context.Fighters[0].Fighter.FighterHPCurrent = 0;
+		context.Fighters[1].Fighter.FighterHPCurrent = 0;
+		results.CalculateResults();
+		Assert.Equal(BattleResults.ResultType.Draw, results.TypeOfResult);
 	}
 
 	[Fact]
@@ -97,6 +107,27 @@ public class FightTests
 		fighting.PublishMatchResults(results, () => Assert.Fail("arbitrated"), e => Assert.Fail(e));
 		Messenger.RemoveListener("MatchResultsPublishedMsg", onPublished);
 		Assert.Same(results, announced);
+	}
+
+	[Fact]
+	public void TheHandDealsACardIntoEachPlayedSlotPastTheNineItsDeckCreatedUpFront()
+	{
+		DataTests.Fresh();
+		var deck = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/BattleUI/Deck")).GetComponent<UI_WazaCardDeck>();
+		EngineHost.Frame();
+		deck.Create(0, 1, 3);
+		for (int card = 0; card < 12; card++)
+		{
+			deck.SetCardInfo(card % 3, card + 1, 1f);
+			deck.PutCard(card % 3);
+		}
+		for (int slot = 0; slot < 3; slot++)
+		{
+			deck.SetCardInfo(slot, slot + 1, 0.5f);
+		}
+		// The played cards go once their animation is over; the hand shows its three.
+		EngineHost.Frames(90);
+		Assert.Equal(3, deck.GetComponentsInChildren<UI_WazaCard>().Length);
 	}
 }
 

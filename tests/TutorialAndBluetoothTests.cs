@@ -67,6 +67,9 @@ public class TutorialAndBluetoothTests
 		try
 		{
 			GameStart.FirstStart(GameStart.NewDevice());
+			string named = null;
+			UserAccountService.Instance.AccountNameChanged("Kazumi", n => UserAccountService.Instance.UserName.Value = named = n, e => Assert.Fail(e));
+			Assert.True(GameStart.Until(() => named != null, 10));
 			GameStart.Click(GameStart.WaitFor(Panels + "pNavigation/MapButton", 10));
 			GameStart.Click(GameStart.WaitFor(Panels + "pMap/BluetoothButton", 5));
 
@@ -74,6 +77,8 @@ public class TutorialAndBluetoothTests
 			var device = GameStart.WaitFor(Bluetooth + "Pages/DeviceListPage(Clone)/Content/DeviceButton(Clone)", 5);
 			Assert.Equal("Rival_R1", device.GetComponent<BluetoothDeviceButton>().deviceName.text);
 			Assert.Equal(new[] { BluetoothRadio.Local }, rival.Found);
+			// The phone advertises its player's name and account id.
+			Assert.Equal("Kazumi_" + PlayFabServer.Me.PlayFabId, BluetoothRadio.Local.Name);
 			GameStart.Click(device);
 			Decide();
 
@@ -114,6 +119,8 @@ public class TutorialAndBluetoothTests
 			second["id"] = 2;
 			second["name"] = "Second";
 			second["guid"] = "second-deck";
+			// The active deck, shown first, holds one card fewer than the deck picked.
+			((JArray)second["cards"]).RemoveAt(0);
 			decks[0]["active"] = false;
 			decks.Add(second);
 			GameStart.Click(GameStart.WaitFor(Panels + "pMap/BluetoothButton", 5));
@@ -131,6 +138,7 @@ public class TutorialAndBluetoothTests
 			var page = GameStart.WaitFor(Bluetooth + "Pages/WazaSelectPage(Clone)", 20);
 			Assert.True(GameStart.Until(() => page.GetComponent<BluetoothWazaSelectView>().mainDeckTextUI.text == "Second", 10));
 			GameStart.Click(page.transform.Find("DeckPanels/Deck1").gameObject);
+			Assert.Equal(((JArray)decks[0]["cards"]).Count, page.transform.Find("DeckCards").GetComponentsInChildren<CardView>().Length);
 			Decide();
 
 			Assert.NotNull(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)", 20));
