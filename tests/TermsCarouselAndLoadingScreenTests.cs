@@ -14,12 +14,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Screens2Tests
+public class TermsCarouselAndLoadingScreenTests
 {
 	static void Fresh()
 	{
 		EngineHost.Reset();
-		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "screens2-" + Path.GetRandomFileName());
+		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "terms-carousel-loading-" + Path.GetRandomFileName());
 	}
 
 	static void Click(GameObject panel, string button)
