@@ -78,15 +78,13 @@ namespace Jalrivia.GameSystem.UI
             {
                 var parentInfo = masteryService.NodeIsUnlocked(fromParent.Definition.Id, fighterInfo);
 
+                for (int i = 0; i < fromParent.Edges.Count; i++)
                 {
-                    for (int i = 0; i < fromParent.Edges.Count; i++)
+                    // Only the parent's edge that ends at this node is affected, not the edges
+                    // to its siblings.
+                    if (fromParent.Edges[i].End == this)
                     {
-                        // Only the parent's edge that ends at this node is affected, not the edges
-                        // to its siblings.
-                        if (fromParent.Edges[i].End == this)
-                        {
-                            fromParent.Edges[i].gameObject.SetActiveSafe(unlocked && parentInfo != null);
-                        }
+                        fromParent.Edges[i].gameObject.SetActiveSafe(unlocked && parentInfo != null);
                     }
                 }
             }
