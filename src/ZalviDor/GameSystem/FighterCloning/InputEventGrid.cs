@@ -96,7 +96,7 @@ namespace ZalviDor.GameSystem.FighterCloning
                 return;
             }
 
-            bool text = false;
+            bool actionFound = false;
             // Checks the first ten actions in enum order. The first action whose key bit overlaps
             // the event's key value names it, so combined keys show only the lowest action. If
             // none match, the raw number is shown.
@@ -106,12 +106,12 @@ namespace ZalviDor.GameSystem.FighterCloning
                 if ((buttonKey & InputEvent.KeyValue) != 0)
                 {
                     InputKey.text = ((FighterActionEnum.eAction)i).ToString();
-                    text = true;
+                    actionFound = true;
                     break;
                 }
             }
 
-            if (!text)
+            if (!actionFound)
             {
                 InputKey.text = InputEvent.KeyValue.ToString();
             }
