@@ -277,13 +277,13 @@ public class BattleTestBuletoothUIManager : MonoBehaviour
 	/// <summary>
 	/// Blocks repeat taps. It is never reset, so accept works once per manager instance.
 	/// </summary>
-	bool flag;//重複タップ防止用
+	bool invitationAccepted;//重複タップ防止用
 	public void OnInvitationAcceptClicked()
 	{
-		if (flag) {
+		if (invitationAccepted) {
 			return;
 		}
-		flag = true;
+		invitationAccepted = true;
 		BluetoothInterface.AcceptInvitation ();
 		// Only shows the wait page. The battle starts from CheckTransitionBattle once IsConnected
 		// reports 1.

@@ -2,16 +2,16 @@ using UnityEngine;
 
 public class BattleTestErrorDialog : MonoBehaviour
 {
-	bool flag = false;
+	bool clicked = false;
 
 	public void OnClicked()
 	{
 		// Keeps a double tap from reporting the click twice before the object is destroyed.
-		if (flag) {
+		if (clicked) {
 			return;
 		}
 
-		flag = true;
+		clicked = true;
 
 		BluetoothInterface.OnErrorDialogClicked ();
 		Destroy (gameObject);
