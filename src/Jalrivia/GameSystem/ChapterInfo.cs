@@ -236,11 +236,11 @@ namespace Jalrivia.GameSystem
                 {
                     // Only the first reward counts, and First() throws on an empty Rewards list. A
                     // "no_rewards" entry moves the search on to any later boss node.
-                    string tmpStr   = this.Nodes[ i ].Definition.Rewards.First();
+                    string bossReward   = this.Nodes[ i ].Definition.Rewards.First();
 
-                    if( tmpStr      != ChapterInfo.NoRewards)
+                    if( bossReward      != ChapterInfo.NoRewards)
                     {
-                        return tmpStr;
+                        return bossReward;
                     }
                 }
             }
