@@ -277,7 +277,7 @@ namespace Jalrivia.Shared.Module_Analytics
 
                 // parse the error code and message and print it out to the console
                 string unparsedServerResponse = null;
-                string parsedServerResponse1 = null;
+                string errorCodeText = null;
                 // If the code can't be parsed from the response, this defaults to
                 // InternalServerError, which means retry with backoff.
                 ServerErrorCode parsedServerResponse = ServerErrorCode.InternalServerError;
@@ -286,8 +286,8 @@ namespace Jalrivia.Shared.Module_Analytics
                 try
                 {
                     unparsedServerResponse = errorResponse.Substring(53);
-                    parsedServerResponse1 = unparsedServerResponse.Substring(0, 3);
-                    parsedServerResponse = (ServerErrorCode)Enum.Parse(typeof(ServerErrorCode), parsedServerResponse1);
+                    errorCodeText = unparsedServerResponse.Substring(0, 3);
+                    parsedServerResponse = (ServerErrorCode)Enum.Parse(typeof(ServerErrorCode), errorCodeText);
 
                 }
                 catch (Exception)
@@ -299,7 +299,7 @@ namespace Jalrivia.Shared.Module_Analytics
                 retryCount++;
                 dispatchFrequency = AnalyticsHelpers.DoEBA(retryCount);
 
-                Log("[CLYDE]::DispatchHits() - Error " + parsedServerResponse1 + " sending events: " + errorResponse + " queueing for retry, attempt : " + retryCount + " in " + dispatchFrequency + " seconds...");
+                Log("[CLYDE]::DispatchHits() - Error " + errorCodeText + " sending events: " + errorResponse + " queueing for retry, attempt : " + retryCount + " in " + dispatchFrequency + " seconds...");
 
                 // basic error handling
                 switch (parsedServerResponse)
