@@ -48,18 +48,18 @@ namespace Jalrivia.GameSystem.UI
             battleContext.BattleType = BattleContext.FightType.Tutorial;
 
             GameDataStore instance = GameDataStore.Instance;
-            FighterDefinition def = null;
+            FighterDefinition opponentDefinition = null;
             FighterInfo opponentFighter = null;
-            if (instance.FighterMap.TryGetValue(OpponentFighterId, out def))
+            if (instance.FighterMap.TryGetValue(OpponentFighterId, out opponentDefinition))
             {
                 // Only the user fighter gets MasteryTemplateId; the opponent is passed -1.
-                opponentFighter = FighterInfo.CreateFighterAI(def, OpponentDeckTemplateId, -1, 0);
+                opponentFighter = FighterInfo.CreateFighterAI(opponentDefinition, OpponentDeckTemplateId, -1, 0);
             }
             FighterInfo userFighter = null;
-            FighterDefinition def2 = null;
-            if (instance.FighterMap.TryGetValue(UserFighterId, out def2))
+            FighterDefinition userDefinition = null;
+            if (instance.FighterMap.TryGetValue(UserFighterId, out userDefinition))
             {
-                userFighter = FighterInfo.CreateFighterAI(def2, UserDeckTemplateId, MasteryTemplateId, 0);
+                userFighter = FighterInfo.CreateFighterAI(userDefinition, UserDeckTemplateId, MasteryTemplateId, 0);
             }
             // If either id is missing from FighterMap, the task logs and ends without setting a
             // new context or loading a scene.
