@@ -282,7 +282,7 @@ namespace Jalrivia.GameSystem.UI
         {
             for (int i = 0; i < widgets.Count; i += 1)
             {
-                var widget = (object)widgets[i] as LiveEventDetailsItem;
+                var widget = widgets[i] as LiveEventDetailsItem;
                 widget.Details = SelectedNode.LiveEvent.DetailsList[i].Definition;
             }
         }

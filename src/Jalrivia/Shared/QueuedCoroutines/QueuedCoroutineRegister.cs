@@ -41,7 +41,7 @@ namespace Jalrivia.Shared.QueuedCoroutines
                 for (int j = 0; j < curQr.Dependencies.Count; j++)
                 {
                     QueuedCoroutine dependency = curQr.Dependencies[j];
-                    if ((object)dependency == (object)qr)
+                    if (dependency == qr)
                     {
                         list.Add(curQr);
                     }
