@@ -26,10 +26,10 @@ public class BluetoothDeviceListView : BluetoothViewBase
     {
         base.OnFocused(index);
         Clear();
-        int num = BluetoothInterface.GetDeviceInfoNum();
-        if (deviceList.Count < num)
+        int deviceCount = BluetoothInterface.GetDeviceInfoNum();
+        if (deviceList.Count < deviceCount)
         {
-            for (int i = deviceList.Count; i < num; i++)
+            for (int i = deviceList.Count; i < deviceCount; i++)
             {
                 GameObject prefab = GameObject.Instantiate(devicePrefab);
                 prefab.transform.SetParent(contentRect.transform, false);
