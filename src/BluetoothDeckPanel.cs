@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// One deck entry in move selection. Index identifies it to the parent on click, and flag shows the
+/// One deck entry in move selection. Index identifies it to the parent on click, and isChecked shows the
 /// check mark.
 /// </summary>
 public class BluetoothDeckPanel : MonoBehaviour
@@ -13,12 +13,12 @@ public class BluetoothDeckPanel : MonoBehaviour
     public int Index;
     public BluetoothWazaSelectView Parent;
 
-    public void Setup(int index, BluetoothWazaSelectView parent, string text, bool flag)
+    public void Setup(int index, BluetoothWazaSelectView parent, string text, bool isChecked)
     {
         Index = index;
         Parent = parent;
         deckTextUI.text = text;
-        checkObject.SetActive(flag);
+        checkObject.SetActive(isChecked);
     }
 
     public void OnClicked()
