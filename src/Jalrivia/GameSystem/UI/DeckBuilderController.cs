@@ -196,8 +196,8 @@ namespace Jalrivia.GameSystem.UI {
 				return view.CardInfo;
 			}).ToList();
 
-			int num = cards.GroupBy((card) => { return card.CardId; }).Where((group) => { return group.Count() > 1; }).Count();
-			if (num > 0) {
+			int duplicateCount = cards.GroupBy((card) => { return card.CardId; }).Where((group) => { return group.Count() > 1; }).Count();
+			if (duplicateCount > 0) {
 				return true;
 			}
 			return false;
