@@ -36,8 +36,8 @@ namespace Jalrivia.GameSystem.UI
                     return;
                 }
 
-                var fighterContext2 = context.Fighters[(int)PlayerType.Player2];
-                fighterContext2.ForceAIBehaviour(AIManagementId, AIActionId);
+                var opponentContext = context.Fighters[(int)PlayerType.Player2];
+                opponentContext.ForceAIBehaviour(AIManagementId, AIActionId);
                 actionsCompleted = 1;
             }
             else
@@ -69,25 +69,25 @@ namespace Jalrivia.GameSystem.UI
 
         protected override bool CheckActionComplete(ZalviDor.Common.FighterActionEnum.eAction requiredAction, KeyValueEnum activeInput, ZalviDor.Common.FighterActionNotification actionNotification)
         {
-            bool[] flagArray1 = context.Fighters[(int)PlayerType.Player1].BattleCoreInterface.getFlagArray();
-            bool[] flagArray2 = context.Fighters[(int)PlayerType.Player2].BattleCoreInterface.getFlagArray();
+            bool[] playerFlags = context.Fighters[(int)PlayerType.Player1].BattleCoreInterface.getFlagArray();
+            bool[] opponentFlags = context.Fighters[(int)PlayerType.Player2].BattleCoreInterface.getFlagArray();
 
             // Returning here leaves flagsActive unchanged, so a player flag already counted is
             // still treated as counted.
-            if(RequireOpponentFlag && !flagArray2[(int)RequiredOpponentFlag])
+            if(RequireOpponentFlag && !opponentFlags[(int)RequiredOpponentFlag])
             {
                 return false;
             }
 
             // The flag is still on from a rise that has already been counted.
-            if(flagsActive && flagArray1[(int)RequiredFlag])
+            if(flagsActive && playerFlags[(int)RequiredFlag])
             {
                 return false;
             }
 
             flagsActive = false;
 
-            if(flagArray1[(int)RequiredFlag])
+            if(playerFlags[(int)RequiredFlag])
             {
                 flagsActive = true;
                 return true;
