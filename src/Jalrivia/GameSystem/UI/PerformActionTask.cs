@@ -80,8 +80,8 @@ namespace Jalrivia.GameSystem.UI
             //Init count down
             actionsCompleted = RequiredActions.Length;
 
-            var fighterContext2 = context.Fighters[(int)PlayerType.Player2];
-            fighterContext2.ForceAIBehaviour(AIManagementId, AIActionId);
+            var opponentContext = context.Fighters[(int)PlayerType.Player2];
+            opponentContext.ForceAIBehaviour(AIManagementId, AIActionId);
         }
 
         protected override void OnUpdate()
