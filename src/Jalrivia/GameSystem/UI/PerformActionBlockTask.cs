@@ -21,15 +21,15 @@ namespace Jalrivia.GameSystem.UI
 
         protected override bool CheckActionComplete(ZalviDor.Common.FighterActionEnum.eAction requiredAction, KeyValueEnum activeInput, ZalviDor.Common.FighterActionNotification actionNotification)
         {
-            bool[] flagArray = context.Fighters[(int)PlayerType.Player1].BattleCoreInterface.getFlagArray();
+            bool[] playerFlags = context.Fighters[(int)PlayerType.Player1].BattleCoreInterface.getFlagArray();
 
             // The flag is still set from a block that has already been counted.
-            if (blockedAttack && flagArray[(int)PlayerCharacterFlag.FLAG_BLOCK_IS_WAZA_PERFORMED])
+            if (blockedAttack && playerFlags[(int)PlayerCharacterFlag.FLAG_BLOCK_IS_WAZA_PERFORMED])
             {
                 return false;
             }
 
-            if (flagArray[(int)PlayerCharacterFlag.FLAG_BLOCK_IS_WAZA_PERFORMED])
+            if (playerFlags[(int)PlayerCharacterFlag.FLAG_BLOCK_IS_WAZA_PERFORMED])
             {
                 blockedAttack = true;
                 return true;
