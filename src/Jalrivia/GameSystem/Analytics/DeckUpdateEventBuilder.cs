@@ -96,9 +96,9 @@ namespace Jalrivia.GameSystem.Analytics
 			// D4 zero-pads the ids so the string sort matches numeric order. For example, 7 and 12
 			// become "0007" and "0012". An id of 10000 or more gets five digits and sorts as text,
 			// before "9999". Duplicate ids stay in the list.
-			string[] array = info.Cards.Select(item => item.CardId.ToString("D4")).ToArray();
-			Array.Sort(array);
-			return string.Join(",", array);
+			string[] cardIds = info.Cards.Select(item => item.CardId.ToString("D4")).ToArray();
+			Array.Sort(cardIds);
+			return string.Join(",", cardIds);
 		}
 
 		static int GetRarityOnCategory(CardInfo info, CardDefinition.CardCategory category)
