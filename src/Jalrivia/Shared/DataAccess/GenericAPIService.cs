@@ -187,18 +187,18 @@ namespace Jalrivia.Shared.DataAccess
                             }
                             else
                             {
-                                using (BinaryWriter sr = new BinaryWriter(File.Open(responseSavePath + "_SAVING", FileMode.Create)))
+                                using (BinaryWriter writer = new BinaryWriter(File.Open(responseSavePath + "_SAVING", FileMode.Create)))
                                 {
                                     var buffer = new byte[50 * 1024];
-                                    int num;
+                                    int bytesRead;
                                     do
                                     {
-                                        num = dataStream.Read(buffer, 0, buffer.Length);
-                                        if (0 < num)
+                                        bytesRead = dataStream.Read(buffer, 0, buffer.Length);
+                                        if (0 < bytesRead)
                                         {
-                                            sr.Write(buffer, 0, num);
+                                            writer.Write(buffer, 0, bytesRead);
                                         }
-                                    } while (0 < num);
+                                    } while (0 < bytesRead);
                                 }
                                 if (File.Exists(responseSavePath))
                                 {
