@@ -161,9 +161,9 @@ namespace Jalrivia.GameSystem.UI {
 
 
         }
-        private void OnInvitationDialogClicked(bool flag)
+        private void OnInvitationDialogClicked(bool accepted)
         {
-            if (flag)
+            if (accepted)
             {
                 OnInvitationAcceptClicked();
             }
