@@ -508,13 +508,13 @@ namespace Jalrivia.GameSystem.UI
                 var replacement = obj as CharacterInfoWidget;
 
                 //Check is posible to use friend fighter an confirm
-                var attackService = SocialService.Instance;
+                var socialService = SocialService.Instance;
                 var fighterList = new List<FighterInfo>();
                 fighterList.Add(replacement.FighterInfo);
 
                 // A fighter whose owner is on cooldown gets the dialog, and the team stays as it
                 // was.
-                attackService.FriendReadyToLock(fighterList, canBeLocked =>
+                socialService.FriendReadyToLock(fighterList, canBeLocked =>
                 {
                     if (!canBeLocked)
                     {
