@@ -192,7 +192,7 @@ namespace Jalrivia.Shared.Views.Components
 			{
 				// The placeholder is a transparent copy that holds the dragged item's slot in the
 				// layout. It exists only if reorder or drag-drop was on at refresh time.
-				this.draggingPlaceholder = (T)Instantiate(gridPrefab);
+				this.draggingPlaceholder = Instantiate(gridPrefab);
 
 				if (this.draggingPlaceholder.CanvasGroup != null)
 				{
@@ -283,7 +283,7 @@ namespace Jalrivia.Shared.Views.Components
 
 			if (this.InactiveContainer == null || this.InactiveContainer.childCount < 1)
 			{
-				gridItemInstance = (T)Instantiate<T>(gridItemPrefab, this.GridTransform, false);
+				gridItemInstance = Instantiate<T>(gridItemPrefab, this.GridTransform, false);
 			}
 			else
 			{
