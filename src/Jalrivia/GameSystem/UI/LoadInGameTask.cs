@@ -47,17 +47,17 @@ namespace Jalrivia.GameSystem.UI
             battleContext = new BattleContext();
             battleContext.BattleType = BattleContext.FightType.Tutorial;
 
-            GameDataStore instance = GameDataStore.Instance;
+            GameDataStore dataStore = GameDataStore.Instance;
             FighterDefinition opponentDefinition = null;
             FighterInfo opponentFighter = null;
-            if (instance.FighterMap.TryGetValue(OpponentFighterId, out opponentDefinition))
+            if (dataStore.FighterMap.TryGetValue(OpponentFighterId, out opponentDefinition))
             {
                 // Only the user fighter gets MasteryTemplateId; the opponent is passed -1.
                 opponentFighter = FighterInfo.CreateFighterAI(opponentDefinition, OpponentDeckTemplateId, -1, 0);
             }
             FighterInfo userFighter = null;
             FighterDefinition userDefinition = null;
-            if (instance.FighterMap.TryGetValue(UserFighterId, out userDefinition))
+            if (dataStore.FighterMap.TryGetValue(UserFighterId, out userDefinition))
             {
                 userFighter = FighterInfo.CreateFighterAI(userDefinition, UserDeckTemplateId, MasteryTemplateId, 0);
             }
