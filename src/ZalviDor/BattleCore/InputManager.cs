@@ -56,11 +56,11 @@ namespace ZalviDor.BattleCore
 		/// </summary>
 		private const float SWIPE_RANGE = 40f;
 
-		private bool[] m_touch_trigger = new bool[2];
+		private bool[] m_touch_trigger = new bool[MAX_FINGER];
 
-		private Touch[] touchBaseData = new Touch[2];
+		private Touch[] touchBaseData = new Touch[MAX_FINGER];
 
-		private bool[] enableTouchBaseData = new bool[2];
+		private bool[] enableTouchBaseData = new bool[MAX_FINGER];
 
 		private TouchData[] m_touch_data;
 
@@ -78,8 +78,8 @@ namespace ZalviDor.BattleCore
 
 		public InputManager()
 		{
-			m_touch_data = new TouchData[2];
-			for (int i = 0; i < 2; i++)
+			m_touch_data = new TouchData[MAX_FINGER];
+			for (int i = 0; i < MAX_FINGER; i++)
 			{
 				ref TouchData reference = ref m_touch_data[i];
 				TouchData touchData = default(TouchData);
@@ -140,7 +140,7 @@ namespace ZalviDor.BattleCore
 			for (int k = 0; k < Input.touchCount; k++)
 			{
 				Touch touch = Input.GetTouch(k);
-				if (touch.fingerId >= 2)
+				if (touch.fingerId >= MAX_FINGER)
 				{
 					continue;
 				}
@@ -150,7 +150,7 @@ namespace ZalviDor.BattleCore
 				reference = touch;
 				enableTouchBaseData[touch.fingerId] = true;
 			}
-			for (int l = 0; l < 2; l++)
+			for (int l = 0; l < MAX_FINGER; l++)
 			{
 				Touch touch = touchBaseData[l];
 				float x = touch.position.x;
@@ -191,7 +191,7 @@ namespace ZalviDor.BattleCore
 				}
 			}
 			CharacterInput.KeyValueEnum keyValueEnum = CharacterInput.KeyValueEnum.NULL;
-			for (int m = 0; m < 2; m++)
+			for (int m = 0; m < MAX_FINGER; m++)
 			{
 				if (m_touch_data[m].is_ignored)
 				{
