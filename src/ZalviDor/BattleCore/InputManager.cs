@@ -92,17 +92,17 @@ namespace ZalviDor.BattleCore
 		private ButtonArea[] getButtonArea()
 		{
 			// The layout is cached and rebuilt only when the screen size changes.
-			if (m_button_area != null && m_screensize_for_button_area.x == (float)Screen.width && m_screensize_for_button_area.y == (float)Screen.height)
+			if (m_button_area != null && m_screensize_for_button_area.x == Screen.width && m_screensize_for_button_area.y == Screen.height)
 			{
 				return m_button_area;
 			}
 			// At 1920x1080 the top margin is 120, half the width is 960, half the remaining height
 			// is 480 and the scale is 1.0. Buttons 1 to 3 are 178x214 at the bottom right, and
 			// CHANGE_VIEW is 256x256 at the bottom centre.
-			float num = (float)(80 * Screen.width) / 1280f;
-			float num2 = (float)Screen.width * 0.5f;
-			float num3 = ((float)Screen.height - num) * 0.5f;
-			float num4 = (float)Screen.width / 1920f;
+			float num = 80 * Screen.width / 1280f;
+			float num2 = Screen.width * 0.5f;
+			float num3 = (Screen.height - num) * 0.5f;
+			float num4 = Screen.width / 1920f;
 			float x = 178f * num4;
 			float num5 = 214f * num4;
 			float x2 = 256f * num4;
@@ -116,10 +116,10 @@ namespace ZalviDor.BattleCore
 				new ButtonArea(new Rect(num2, num + num3, num2, num3), CharacterInput.KeyValueEnum.BUTTON_6, CharacterInput.KeyValueEnum.BUTTON_4 | CharacterInput.KeyValueEnum.BUTTON_6),
 				new ButtonArea(new Rect(0f, num, num2, num3), CharacterInput.KeyValueEnum.START, CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT),
 				new ButtonArea(new Rect(0f, num + num3, num2, num3), CharacterInput.KeyValueEnum.SELECT, CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT),
-				new ButtonArea(new Rect((float)Screen.width - x * 3f, (float)Screen.height - y2, x, num5), CharacterInput.KeyValueEnum.BUTTON_1, CharacterInput.KeyValueEnum.NULL),
-				new ButtonArea(new Rect((float)Screen.width - x * 2f, (float)Screen.height - y2, x, num5), CharacterInput.KeyValueEnum.BUTTON_2, CharacterInput.KeyValueEnum.NULL),
-				new ButtonArea(new Rect((float)Screen.width - x, (float)Screen.height - y2, x, num5), CharacterInput.KeyValueEnum.BUTTON_3, CharacterInput.KeyValueEnum.NULL),
-				new ButtonArea(new Rect(num2 - x2 / 2f, (float)Screen.height - y, x2, y), CharacterInput.KeyValueEnum.CHANGE_VIEW, CharacterInput.KeyValueEnum.NULL)
+				new ButtonArea(new Rect(Screen.width - x * 3f, Screen.height - y2, x, num5), CharacterInput.KeyValueEnum.BUTTON_1, CharacterInput.KeyValueEnum.NULL),
+				new ButtonArea(new Rect(Screen.width - x * 2f, Screen.height - y2, x, num5), CharacterInput.KeyValueEnum.BUTTON_2, CharacterInput.KeyValueEnum.NULL),
+				new ButtonArea(new Rect(Screen.width - x, Screen.height - y2, x, num5), CharacterInput.KeyValueEnum.BUTTON_3, CharacterInput.KeyValueEnum.NULL),
+				new ButtonArea(new Rect(num2 - x2 / 2f, Screen.height - y, x2, y), CharacterInput.KeyValueEnum.CHANGE_VIEW, CharacterInput.KeyValueEnum.NULL)
 			};
 			m_screensize_for_button_area.x = Screen.width;
 			m_screensize_for_button_area.y = Screen.height;
@@ -155,7 +155,7 @@ namespace ZalviDor.BattleCore
 				Touch touch = touchBaseData[l];
 				float x = touch.position.x;
 				// Flips y so it grows downward, matching the Rect layout.
-				float num = (float)Screen.height - touch.position.y;
+				float num = Screen.height - touch.position.y;
 				bool flag = enableTouchBaseData[l] && (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary);
 				if (flag)
 				{
@@ -170,7 +170,7 @@ namespace ZalviDor.BattleCore
 						m_touch_data[l].start_x = x;
 						m_touch_data[l].start_y = num;
 						m_touch_data[l].is_ignored = false;
-						m_touch_data[l].is_left_side = x < (float)Screen.width * 0.5f;
+						m_touch_data[l].is_left_side = x < Screen.width * 0.5f;
 						m_touch_trigger[l] = true;
 					}
 					else
