@@ -81,9 +81,7 @@ namespace ZalviDor.BattleCore
 			m_touch_data = new TouchData[MAX_FINGER];
 			for (int i = 0; i < MAX_FINGER; i++)
 			{
-				ref TouchData reference = ref m_touch_data[i];
-				TouchData touchData = default(TouchData);
-				reference = touchData;
+				m_touch_data[i] = default(TouchData);
 				// Starts ignored, so no key is produced before the first fresh touch.
 				m_touch_data[i].is_ignored = true;
 			}
@@ -107,7 +105,6 @@ namespace ZalviDor.BattleCore
 			float num5 = 214f * num4;
 			float x2 = 256f * num4;
 			float y = 256f * num4;
-			float y2 = num5;
 			// A touch may hit several areas. If a key in an area's mask is already pressed this
 			// frame, the new touch is ignored.
 			m_button_area = new ButtonArea[8]
@@ -116,9 +113,9 @@ namespace ZalviDor.BattleCore
 				new ButtonArea(new Rect(num2, num + num3, num2, num3), CharacterInput.KeyValueEnum.BUTTON_6, CharacterInput.KeyValueEnum.BUTTON_4 | CharacterInput.KeyValueEnum.BUTTON_6),
 				new ButtonArea(new Rect(0f, num, num2, num3), CharacterInput.KeyValueEnum.START, CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT),
 				new ButtonArea(new Rect(0f, num + num3, num2, num3), CharacterInput.KeyValueEnum.SELECT, CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT),
-				new ButtonArea(new Rect(Screen.width - x * 3f, Screen.height - y2, x, num5), CharacterInput.KeyValueEnum.BUTTON_1, CharacterInput.KeyValueEnum.NULL),
-				new ButtonArea(new Rect(Screen.width - x * 2f, Screen.height - y2, x, num5), CharacterInput.KeyValueEnum.BUTTON_2, CharacterInput.KeyValueEnum.NULL),
-				new ButtonArea(new Rect(Screen.width - x, Screen.height - y2, x, num5), CharacterInput.KeyValueEnum.BUTTON_3, CharacterInput.KeyValueEnum.NULL),
+				new ButtonArea(new Rect(Screen.width - x * 3f, Screen.height - num5, x, num5), CharacterInput.KeyValueEnum.BUTTON_1, CharacterInput.KeyValueEnum.NULL),
+				new ButtonArea(new Rect(Screen.width - x * 2f, Screen.height - num5, x, num5), CharacterInput.KeyValueEnum.BUTTON_2, CharacterInput.KeyValueEnum.NULL),
+				new ButtonArea(new Rect(Screen.width - x, Screen.height - num5, x, num5), CharacterInput.KeyValueEnum.BUTTON_3, CharacterInput.KeyValueEnum.NULL),
 				new ButtonArea(new Rect(num2 - x2 / 2f, Screen.height - y, x2, y), CharacterInput.KeyValueEnum.CHANGE_VIEW, CharacterInput.KeyValueEnum.NULL)
 			};
 			m_screensize_for_button_area.x = Screen.width;
@@ -146,8 +143,7 @@ namespace ZalviDor.BattleCore
 				}
 				// Kept across frames. enableTouchBaseData marks whether this frame supplied fresh
 				// data.
-				ref Touch reference = ref touchBaseData[touch.fingerId];
-				reference = touch;
+				touchBaseData[touch.fingerId] = touch;
 				enableTouchBaseData[touch.fingerId] = true;
 			}
 			for (int l = 0; l < MAX_FINGER; l++)
@@ -163,9 +159,7 @@ namespace ZalviDor.BattleCore
 					// raises the trigger for this frame.
 					if (!m_touch_data[l].is_touched)
 					{
-						ref TouchData reference2 = ref m_touch_data[l];
-						TouchData touchData = default(TouchData);
-						reference2 = touchData;
+						m_touch_data[l] = default(TouchData);
 						m_touch_data[l].is_touched = true;
 						m_touch_data[l].start_x = x;
 						m_touch_data[l].start_y = num;
@@ -203,8 +197,7 @@ namespace ZalviDor.BattleCore
 					// key found then is repeated.
 					if (m_touch_trigger[m])
 					{
-						ButtonArea[] array2 = array;
-						foreach (ButtonArea buttonArea in array2)
+						foreach (ButtonArea buttonArea in array)
 						{
 							if (buttonArea.area.xMin <= m_touch_data[m].x && buttonArea.area.yMin <= m_touch_data[m].y && buttonArea.area.xMax > m_touch_data[m].x && buttonArea.area.yMax > m_touch_data[m].y)
 							{
@@ -218,8 +211,7 @@ namespace ZalviDor.BattleCore
 								else
 								{
 									keyValueEnum |= key;
-									ref TouchData reference3 = ref m_touch_data[m];
-									reference3.game_key = reference3.game_key | key;
+									m_touch_data[m].game_key |= key;
 								}
 							}
 						}
