@@ -97,26 +97,26 @@ namespace ZalviDor.BattleCore
 			// At 1920x1080 the top margin is 120, half the width is 960, half the remaining height
 			// is 480 and the scale is 1.0. Buttons 1 to 3 are 178x214 at the bottom right, and
 			// CHANGE_VIEW is 256x256 at the bottom centre.
-			float num = 80 * Screen.width / 1280f;
-			float num2 = Screen.width * 0.5f;
-			float num3 = (Screen.height - num) * 0.5f;
-			float num4 = Screen.width / 1920f;
-			float x = 178f * num4;
-			float num5 = 214f * num4;
-			float x2 = 256f * num4;
-			float y = 256f * num4;
+			float topMargin = 80 * Screen.width / 1280f;
+			float halfWidth = Screen.width * 0.5f;
+			float halfHeight = (Screen.height - topMargin) * 0.5f;
+			float scale = Screen.width / 1920f;
+			float buttonWidth = 178f * scale;
+			float buttonHeight = 214f * scale;
+			float viewButtonWidth = 256f * scale;
+			float viewButtonHeight = 256f * scale;
 			// A touch may hit several areas. If a key in an area's mask is already pressed this
 			// frame, the new touch is ignored.
 			m_button_area = new ButtonArea[8]
 			{
-				new ButtonArea(new Rect(num2, num, num2, num3), CharacterInput.KeyValueEnum.BUTTON_5, CharacterInput.KeyValueEnum.BUTTON_4 | CharacterInput.KeyValueEnum.BUTTON_6),
-				new ButtonArea(new Rect(num2, num + num3, num2, num3), CharacterInput.KeyValueEnum.BUTTON_6, CharacterInput.KeyValueEnum.BUTTON_4 | CharacterInput.KeyValueEnum.BUTTON_6),
-				new ButtonArea(new Rect(0f, num, num2, num3), CharacterInput.KeyValueEnum.START, CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT),
-				new ButtonArea(new Rect(0f, num + num3, num2, num3), CharacterInput.KeyValueEnum.SELECT, CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT),
-				new ButtonArea(new Rect(Screen.width - x * 3f, Screen.height - num5, x, num5), CharacterInput.KeyValueEnum.BUTTON_1, CharacterInput.KeyValueEnum.NULL),
-				new ButtonArea(new Rect(Screen.width - x * 2f, Screen.height - num5, x, num5), CharacterInput.KeyValueEnum.BUTTON_2, CharacterInput.KeyValueEnum.NULL),
-				new ButtonArea(new Rect(Screen.width - x, Screen.height - num5, x, num5), CharacterInput.KeyValueEnum.BUTTON_3, CharacterInput.KeyValueEnum.NULL),
-				new ButtonArea(new Rect(num2 - x2 / 2f, Screen.height - y, x2, y), CharacterInput.KeyValueEnum.CHANGE_VIEW, CharacterInput.KeyValueEnum.NULL)
+				new ButtonArea(new Rect(halfWidth, topMargin, halfWidth, halfHeight), CharacterInput.KeyValueEnum.BUTTON_5, CharacterInput.KeyValueEnum.BUTTON_4 | CharacterInput.KeyValueEnum.BUTTON_6),
+				new ButtonArea(new Rect(halfWidth, topMargin + halfHeight, halfWidth, halfHeight), CharacterInput.KeyValueEnum.BUTTON_6, CharacterInput.KeyValueEnum.BUTTON_4 | CharacterInput.KeyValueEnum.BUTTON_6),
+				new ButtonArea(new Rect(0f, topMargin, halfWidth, halfHeight), CharacterInput.KeyValueEnum.START, CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT),
+				new ButtonArea(new Rect(0f, topMargin + halfHeight, halfWidth, halfHeight), CharacterInput.KeyValueEnum.SELECT, CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT),
+				new ButtonArea(new Rect(Screen.width - buttonWidth * 3f, Screen.height - buttonHeight, buttonWidth, buttonHeight), CharacterInput.KeyValueEnum.BUTTON_1, CharacterInput.KeyValueEnum.NULL),
+				new ButtonArea(new Rect(Screen.width - buttonWidth * 2f, Screen.height - buttonHeight, buttonWidth, buttonHeight), CharacterInput.KeyValueEnum.BUTTON_2, CharacterInput.KeyValueEnum.NULL),
+				new ButtonArea(new Rect(Screen.width - buttonWidth, Screen.height - buttonHeight, buttonWidth, buttonHeight), CharacterInput.KeyValueEnum.BUTTON_3, CharacterInput.KeyValueEnum.NULL),
+				new ButtonArea(new Rect(halfWidth - viewButtonWidth / 2f, Screen.height - viewButtonHeight, viewButtonWidth, viewButtonHeight), CharacterInput.KeyValueEnum.CHANGE_VIEW, CharacterInput.KeyValueEnum.NULL)
 			};
 			m_screensize_for_button_area.x = Screen.width;
 			m_screensize_for_button_area.y = Screen.height;
@@ -125,7 +125,7 @@ namespace ZalviDor.BattleCore
 
 		public void update()
 		{
-			ButtonArea[] array = getButtonArea();
+			ButtonArea[] buttonAreas = getButtonArea();
 			for (int i = 0; i < m_touch_trigger.Length; i++)
 			{
 				m_touch_trigger[i] = false;
@@ -151,9 +151,9 @@ namespace ZalviDor.BattleCore
 				Touch touch = touchBaseData[l];
 				float x = touch.position.x;
 				// Flips y so it grows downward, matching the Rect layout.
-				float num = Screen.height - touch.position.y;
-				bool flag = enableTouchBaseData[l] && (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary);
-				if (flag)
+				float y = Screen.height - touch.position.y;
+				bool isPressed = enableTouchBaseData[l] && (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary);
+				if (isPressed)
 				{
 					// Fresh press: clears old state, records the start point and screen side, and
 					// raises the trigger for this frame.
@@ -162,7 +162,7 @@ namespace ZalviDor.BattleCore
 						m_touch_data[l] = default(TouchData);
 						m_touch_data[l].is_touched = true;
 						m_touch_data[l].start_x = x;
-						m_touch_data[l].start_y = num;
+						m_touch_data[l].start_y = y;
 						m_touch_data[l].is_ignored = false;
 						m_touch_data[l].is_left_side = x < Screen.width * 0.5f;
 						m_touch_trigger[l] = true;
@@ -172,7 +172,7 @@ namespace ZalviDor.BattleCore
 						m_touch_trigger[l] = false;
 					}
 					m_touch_data[l].x = x;
-					m_touch_data[l].y = num;
+					m_touch_data[l].y = y;
 				}
 				else if (m_touch_data[l].is_touched)
 				{
@@ -184,7 +184,7 @@ namespace ZalviDor.BattleCore
 					m_touch_trigger[l] = false;
 				}
 			}
-			CharacterInput.KeyValueEnum keyValueEnum = CharacterInput.KeyValueEnum.NULL;
+			CharacterInput.KeyValueEnum keyLevel = CharacterInput.KeyValueEnum.NULL;
 			for (int m = 0; m < MAX_FINGER; m++)
 			{
 				if (m_touch_data[m].is_ignored)
@@ -197,12 +197,12 @@ namespace ZalviDor.BattleCore
 					// key found then is repeated.
 					if (m_touch_trigger[m])
 					{
-						foreach (ButtonArea buttonArea in array)
+						foreach (ButtonArea buttonArea in buttonAreas)
 						{
 							if (buttonArea.area.xMin <= m_touch_data[m].x && buttonArea.area.yMin <= m_touch_data[m].y && buttonArea.area.xMax > m_touch_data[m].x && buttonArea.area.yMax > m_touch_data[m].y)
 							{
 								CharacterInput.KeyValueEnum key = buttonArea.key;
-								if ((keyValueEnum & buttonArea.mask) != 0)
+								if ((keyLevel & buttonArea.mask) != 0)
 								{
 									// The touch stays ignored until it is lifted and pressed
 									// again.
@@ -210,7 +210,7 @@ namespace ZalviDor.BattleCore
 								}
 								else
 								{
-									keyValueEnum |= key;
+									keyLevel |= key;
 									m_touch_data[m].game_key |= key;
 								}
 							}
@@ -218,38 +218,38 @@ namespace ZalviDor.BattleCore
 					}
 					else
 					{
-						keyValueEnum |= m_touch_data[m].game_key;
+						keyLevel |= m_touch_data[m].game_key;
 					}
 				}
 				// Allows at most one swipe per touch. Horizontal wins when both axes pass 40 px,
 				// because it is checked first.
 				if (!m_touch_data[m].is_swiped)
 				{
-					float num2 = m_touch_data[m].x - m_touch_data[m].start_x;
-					float num3 = m_touch_data[m].y - m_touch_data[m].start_y;
-					if (Mathf.Abs(num2) >= SWIPE_RANGE)
+					float dx = m_touch_data[m].x - m_touch_data[m].start_x;
+					float dy = m_touch_data[m].y - m_touch_data[m].start_y;
+					if (Mathf.Abs(dx) >= SWIPE_RANGE)
 					{
 						// The left half gives direction keys and the right half gives swipe keys.
 						// Negative dy means upward.
 						if (m_touch_data[m].is_left_side)
 						{
-							keyValueEnum |= ((num2 < 0f) ? CharacterInput.KeyValueEnum.DIRECT_LEFT : CharacterInput.KeyValueEnum.DIRECT_RIGHT);
+							keyLevel |= ((dx < 0f) ? CharacterInput.KeyValueEnum.DIRECT_LEFT : CharacterInput.KeyValueEnum.DIRECT_RIGHT);
 						}
 						else
 						{
-							keyValueEnum |= ((num2 < 0f) ? CharacterInput.KeyValueEnum.SWIPE_LEFT : CharacterInput.KeyValueEnum.SWIPE_RIGHT);
+							keyLevel |= ((dx < 0f) ? CharacterInput.KeyValueEnum.SWIPE_LEFT : CharacterInput.KeyValueEnum.SWIPE_RIGHT);
 						}
 						m_touch_data[m].is_swiped = true;
 					}
-					else if (Mathf.Abs(num3) >= SWIPE_RANGE)
+					else if (Mathf.Abs(dy) >= SWIPE_RANGE)
 					{
 						if (m_touch_data[m].is_left_side)
 						{
-							keyValueEnum |= ((num3 < 0f) ? CharacterInput.KeyValueEnum.DIRECT_UP : CharacterInput.KeyValueEnum.DIRECT_DOWN);
+							keyLevel |= ((dy < 0f) ? CharacterInput.KeyValueEnum.DIRECT_UP : CharacterInput.KeyValueEnum.DIRECT_DOWN);
 						}
 						else
 						{
-							keyValueEnum |= ((num3 < 0f) ? CharacterInput.KeyValueEnum.SWIPE_UP : CharacterInput.KeyValueEnum.SWIPE_DOWN);
+							keyLevel |= ((dy < 0f) ? CharacterInput.KeyValueEnum.SWIPE_UP : CharacterInput.KeyValueEnum.SWIPE_DOWN);
 						}
 						m_touch_data[m].is_swiped = true;
 					}
@@ -257,23 +257,23 @@ namespace ZalviDor.BattleCore
 			}
 			// START or SELECT also presses BUTTON_7 and BUTTON_9. BUTTON_4 to 6 also press
 			// BUTTON_8.
-			if ((keyValueEnum & (CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT)) != 0)
+			if ((keyLevel & (CharacterInput.KeyValueEnum.START | CharacterInput.KeyValueEnum.SELECT)) != 0)
 			{
-				keyValueEnum |= CharacterInput.KeyValueEnum.BUTTON_7 | CharacterInput.KeyValueEnum.BUTTON_9;
+				keyLevel |= CharacterInput.KeyValueEnum.BUTTON_7 | CharacterInput.KeyValueEnum.BUTTON_9;
 			}
-			if ((keyValueEnum & (CharacterInput.KeyValueEnum.BUTTON_4 | CharacterInput.KeyValueEnum.BUTTON_5 | CharacterInput.KeyValueEnum.BUTTON_6)) != 0)
+			if ((keyLevel & (CharacterInput.KeyValueEnum.BUTTON_4 | CharacterInput.KeyValueEnum.BUTTON_5 | CharacterInput.KeyValueEnum.BUTTON_6)) != 0)
 			{
-				keyValueEnum |= CharacterInput.KeyValueEnum.BUTTON_8;
+				keyLevel |= CharacterInput.KeyValueEnum.BUTTON_8;
 			}
 			m_button_level = CharacterInput.KeyValueEnum.NULL;
-			CharacterInput.KeyValueEnum keyValueEnum2 = CharacterInput.KeyValueEnum.BUTTON_1 | CharacterInput.KeyValueEnum.BUTTON_2 | CharacterInput.KeyValueEnum.BUTTON_3 | CharacterInput.KeyValueEnum.BUTTON_10 | CharacterInput.KeyValueEnum.BUTTON_11 | CharacterInput.KeyValueEnum.CHANGE_VIEW;
+			CharacterInput.KeyValueEnum exclusiveKeys = CharacterInput.KeyValueEnum.BUTTON_1 | CharacterInput.KeyValueEnum.BUTTON_2 | CharacterInput.KeyValueEnum.BUTTON_3 | CharacterInput.KeyValueEnum.BUTTON_10 | CharacterInput.KeyValueEnum.BUTTON_11 | CharacterInput.KeyValueEnum.CHANGE_VIEW;
 			// If any of these buttons is down, all other bits are dropped, including directions
 			// and swipes.
-			if ((keyValueEnum & keyValueEnum2) != 0)
+			if ((keyLevel & exclusiveKeys) != 0)
 			{
-				keyValueEnum &= keyValueEnum2;
+				keyLevel &= exclusiveKeys;
 			}
-			m_key_level = keyValueEnum;
+			m_key_level = keyLevel;
 		}
 
 		public uint GetKeyLevel(int playerIndex)
