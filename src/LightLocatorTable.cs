@@ -57,8 +57,7 @@ public class LightLocatorTable : ScriptableObject
 			// The cut index counts from 0 in list order.
 			m_currentParam.ApplyCutLightDirection(m_count);
 			m_count++;
-			bool flag = m_enmSceneCutInfo.MoveNext();
-			if (!flag)
+			if (!m_enmSceneCutInfo.MoveNext())
 			{
 				m_bIsScenePlaying = false;
 			}
@@ -172,8 +171,7 @@ public class LightLocatorTable : ScriptableObject
 			SceneCutInfo sceneCutInfo = default(SceneCutInfo);
 			sceneCutInfo.frame = item.frame;
 			sceneCutInfo.lightDirection = item.direction;
-			SceneCutInfo item2 = sceneCutInfo;
-			m_listSceneCutInfo.Add(item2);
+			m_listSceneCutInfo.Add(sceneCutInfo);
 		}
 		StartCutSequence();
 	}
