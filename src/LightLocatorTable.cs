@@ -51,8 +51,8 @@ public class LightLocatorTable : ScriptableObject
 		m_totalTime += deltaTime;
 		// Frames are counted at 60 per second, so a cut at frame 30 fires 0.5 s after the start.
 		// At most one cut fires per call, so cuts passed in the same step fire on later calls.
-		float num = m_totalTime / 0.0166666675f;
-		if (!(num < m_enmSceneCutInfo.Current.frame))
+		float frame = m_totalTime / 0.0166666675f;
+		if (!(frame < m_enmSceneCutInfo.Current.frame))
 		{
 			// The cut index counts from 0 in list order.
 			m_currentParam.ApplyCutLightDirection(m_count);
@@ -166,11 +166,11 @@ public class LightLocatorTable : ScriptableObject
 	private void SetupCutSequence(LightLocatorTableParam param)
 	{
 		m_listSceneCutInfo.Clear();
-		foreach (LightLocatorTableParam.SceneCutDirection item in param.m_listCutDirection)
+		foreach (LightLocatorTableParam.SceneCutDirection cutDirection in param.m_listCutDirection)
 		{
 			SceneCutInfo sceneCutInfo = default(SceneCutInfo);
-			sceneCutInfo.frame = item.frame;
-			sceneCutInfo.lightDirection = item.direction;
+			sceneCutInfo.frame = cutDirection.frame;
+			sceneCutInfo.lightDirection = cutDirection.direction;
 			m_listSceneCutInfo.Add(sceneCutInfo);
 		}
 		StartCutSequence();
