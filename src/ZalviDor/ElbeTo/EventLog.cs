@@ -39,9 +39,7 @@ namespace ZalviDor.ElbeTo
 
 		private static enEventType GetCurrentLogType()
 		{
-			enEventType result = enEventType.None;
-			result = (enEventType)ZalviDor.BattleCore.EngineEvent.GetDebugOption().battle_output_eventlog;
-			return result;
+			return (enEventType)ZalviDor.BattleCore.EngineEvent.GetDebugOption().battle_output_eventlog;
 		}
 	}
 }
