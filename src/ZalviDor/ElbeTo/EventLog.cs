@@ -21,17 +21,17 @@ namespace ZalviDor.ElbeTo
 		public static void Log(string strLog, enEventType type)
 		{
 			// Logs only when the option is All or equals the given type.
-			enEventType enEventType = GetCurrentLogType();
-			bool flag = false;
-			if (enEventType == enEventType.All)
+			enEventType currentType = GetCurrentLogType();
+			bool shouldLog = false;
+			if (currentType == enEventType.All)
 			{
-				flag = true;
+				shouldLog = true;
 			}
-			else if (type == enEventType)
+			else if (type == currentType)
 			{
-				flag = true;
+				shouldLog = true;
 			}
-			if (flag)
+			if (shouldLog)
 			{
 				UnityEngine.Debug.Log(strLog);
 			}
