@@ -120,8 +120,8 @@ namespace ZalviDor.ElbeTo
 		private void CheckFrame_Prepare()
 		{
 			// Frames are counted at 60 per second. FrameStart 90 shows the subtitle after 1.5 s.
-			float num = m_timeCurrent / 0.0166666675f;
-			if (!(num < (float)m_paramCurrent.FrameStart))
+			float frame = m_timeCurrent / 0.0166666675f;
+			if (!(frame < (float)m_paramCurrent.FrameStart))
 			{
 				ShowSubtitle(m_paramCurrent.SubtitleStringID);
 				m_state = enState.Play_Show;
@@ -132,8 +132,8 @@ namespace ZalviDor.ElbeTo
 		{
 			// FrameEnd counts from the same start as FrameStart, not from when the subtitle
 			// appeared.
-			float num = m_timeCurrent / 0.0166666675f;
-			if (!(num < (float)m_paramCurrent.FrameEnd))
+			float frame = m_timeCurrent / 0.0166666675f;
+			if (!(frame < (float)m_paramCurrent.FrameEnd))
 			{
 				HideSubtitle();
 				m_state = enState.Idle;
