@@ -121,7 +121,7 @@ namespace ZalviDor.ElbeTo
 		{
 			// Frames are counted at 60 per second. FrameStart 90 shows the subtitle after 1.5 s.
 			float frame = m_timeCurrent / 0.0166666675f;
-			if (!(frame < (float)m_paramCurrent.FrameStart))
+			if (!(frame < m_paramCurrent.FrameStart))
 			{
 				ShowSubtitle(m_paramCurrent.SubtitleStringID);
 				m_state = enState.Play_Show;
@@ -133,7 +133,7 @@ namespace ZalviDor.ElbeTo
 			// FrameEnd counts from the same start as FrameStart, not from when the subtitle
 			// appeared.
 			float frame = m_timeCurrent / 0.0166666675f;
-			if (!(frame < (float)m_paramCurrent.FrameEnd))
+			if (!(frame < m_paramCurrent.FrameEnd))
 			{
 				HideSubtitle();
 				m_state = enState.Idle;
