@@ -102,19 +102,19 @@ namespace ZalviDor.ElbeTo
 			// The reference forward looks along -z, tilted 5 degrees up. The rotation from it to
 			// the real camera forward is applied to the base direction, so at the reference pose
 			// the light equals the base.
-			Vector3 vector = new Vector3(0f, 0f, 1f);
-			Quaternion quaternion = Quaternion.Euler(-5f, 180f, 0f);
-			Vector3 lhs = quaternion * vector;
+			Vector3 baseForward = new Vector3(0f, 0f, 1f);
+			Quaternion referenceRotation = Quaternion.Euler(-5f, 180f, 0f);
+			Vector3 referenceForward = referenceRotation * baseForward;
 			Vector3 forward = m_refMainCamera.transform.forward;
-			Quaternion quaternion2 = default(Quaternion);
-			quaternion2.SetFromToRotation(lhs.normalized, forward.normalized);
+			Quaternion cameraRotation = default(Quaternion);
+			cameraRotation.SetFromToRotation(referenceForward.normalized, forward.normalized);
 			if (m_bUseArtsLightDirection)
 			{
-				m_lightDirection = quaternion2 * m_ArtsLightDirection;
+				m_lightDirection = cameraRotation * m_ArtsLightDirection;
 			}
 			else
 			{
-				m_lightDirection = quaternion2 * m_lightDirectionBase;
+				m_lightDirection = cameraRotation * m_lightDirectionBase;
 			}
 			m_lightDirection = m_lightDirection.normalized;
 			base.transform.forward = m_lightDirection;
