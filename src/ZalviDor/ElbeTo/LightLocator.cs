@@ -57,8 +57,7 @@ namespace ZalviDor.ElbeTo
 		public void SearchSetLight()
 		{
 			m_setLights = UnityEngine.Object.FindObjectsOfType<SetLight>();
-			SetLight[] setLights = m_setLights;
-			foreach (SetLight setLight in setLights)
+			foreach (SetLight setLight in m_setLights)
 			{
 				setLight.Initialize();
 			}
@@ -74,8 +73,7 @@ namespace ZalviDor.ElbeTo
 					return;
 				}
 			}
-			SetLight[] setLights = m_setLights;
-			foreach (SetLight setLight in setLights)
+			foreach (SetLight setLight in m_setLights)
 			{
 				if (setLight != null)
 				{
