@@ -46,8 +46,7 @@ public class CameraWallShowControl : MonoBehaviour
 		// back. For example, x 18 hides them and x 16 shows them.
 		if (m_bHideLeft)
 		{
-			Vector3 position = m_objMainCamera.transform.position;
-			if (position.x > 17f)
+			if (m_objMainCamera.transform.position.x > WALL_LIMIT)
 			{
 				foreach (GameObject item in listHideWallLeft)
 				{
@@ -73,7 +72,7 @@ public class CameraWallShowControl : MonoBehaviour
 		{
 			return;
 		}
-		if (m_objMainCamera.transform.position.x < -17f)
+		if (m_objMainCamera.transform.position.x < -WALL_LIMIT)
 		{
 			foreach (GameObject item3 in listHideWallRight)
 			{
