@@ -48,22 +48,22 @@ public class CameraWallShowControl : MonoBehaviour
 		{
 			if (m_objMainCamera.transform.position.x > WALL_LIMIT)
 			{
-				foreach (GameObject item in listHideWallLeft)
+				foreach (GameObject wall in listHideWallLeft)
 				{
 					// The activeSelf checks avoid calling SetActive on every frame.
-					if (item.activeSelf)
+					if (wall.activeSelf)
 					{
-						item.SetActive(value: false);
+						wall.SetActive(value: false);
 					}
 				}
 			}
 			else
 			{
-				foreach (GameObject item2 in listHideWallLeft)
+				foreach (GameObject wall in listHideWallLeft)
 				{
-					if (!item2.activeSelf)
+					if (!wall.activeSelf)
 					{
-						item2.SetActive(value: true);
+						wall.SetActive(value: true);
 					}
 				}
 			}
@@ -74,21 +74,21 @@ public class CameraWallShowControl : MonoBehaviour
 		}
 		if (m_objMainCamera.transform.position.x < -WALL_LIMIT)
 		{
-			foreach (GameObject item3 in listHideWallRight)
+			foreach (GameObject wall in listHideWallRight)
 			{
-				if (item3.activeSelf)
+				if (wall.activeSelf)
 				{
-					item3.SetActive(value: false);
+					wall.SetActive(value: false);
 				}
 			}
 		}
 		else
 		{
-			foreach (GameObject item4 in listHideWallRight)
+			foreach (GameObject wall in listHideWallRight)
 			{
-				if (!item4.activeSelf)
+				if (!wall.activeSelf)
 				{
-					item4.SetActive(value: true);
+					wall.SetActive(value: true);
 				}
 			}
 		}
@@ -132,16 +132,16 @@ public class CameraWallShowControl : MonoBehaviour
 		// them.
 		if (m_bHideLeft)
 		{
-			foreach (GameObject item in listHideWallLeft)
+			foreach (GameObject wall in listHideWallLeft)
 			{
-				item.SetActive(value: true);
+				wall.SetActive(value: true);
 			}
 		}
 		if (m_bHideRight)
 		{
-			foreach (GameObject item2 in listHideWallRight)
+			foreach (GameObject wall in listHideWallRight)
 			{
-				item2.SetActive(value: true);
+				wall.SetActive(value: true);
 			}
 		}
 		m_bHideLeft = false;
