@@ -122,21 +122,21 @@ public class CameraAnimationPlayerSpecial : MonoBehaviour
 		{
 			// Every state starts at raw game speed, even when the ignore flag is set. The PLAY
 			// branch applies the adjusted speed on the next frame if it differs.
-			IEnumerator enumerator2 = m_refAnimationPlayer.GetEnumerator();
+			IEnumerator enumerator = m_refAnimationPlayer.GetEnumerator();
 			try
 			{
-				while (enumerator2.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					AnimationState animationState2 = (AnimationState)enumerator2.Current;
-					animationState2.speed = BattleCoreMain.instance.GetGameSpeed();
+					AnimationState animationState = (AnimationState)enumerator.Current;
+					animationState.speed = BattleCoreMain.instance.GetGameSpeed();
 				}
 			}
 			finally
 			{
-				IDisposable disposable2;
-				if ((disposable2 = (enumerator2 as IDisposable)) != null)
+				IDisposable disposable;
+				if ((disposable = (enumerator as IDisposable)) != null)
 				{
-					disposable2.Dispose();
+					disposable.Dispose();
 				}
 			}
 			m_speed = BattleCoreMain.instance.GetGameSpeed();
@@ -162,9 +162,9 @@ public class CameraAnimationPlayerSpecial : MonoBehaviour
 		{
 			// Anchors at the midpoint of both players. For example, rig positions (4,0,0) and
 			// (-2,0,6) give (1,0,3).
-			ZalviDor.BattleCore.Transform[] playerTransform2 = BattleCoreMain.instance.getPlayerTransform((m_basePlayerNo != 0) ? 0 : 1);
-			Vector3 position2 = new Vector3((0f - playerTransform2[boneNo].pos.x) * 1f, 0f, playerTransform2[boneNo].pos.z * 1f);
-			base.gameObject.transform.position = new Vector3((base.gameObject.transform.position.x + position2.x) / 2f, (base.gameObject.transform.position.y + position2.y) / 2f, (base.gameObject.transform.position.z + position2.z) / 2f);
+			ZalviDor.BattleCore.Transform[] otherPlayerTransform = BattleCoreMain.instance.getPlayerTransform((m_basePlayerNo != 0) ? 0 : 1);
+			Vector3 otherPosition = new Vector3((0f - otherPlayerTransform[boneNo].pos.x) * 1f, 0f, otherPlayerTransform[boneNo].pos.z * 1f);
+			base.gameObject.transform.position = new Vector3((base.gameObject.transform.position.x + otherPosition.x) / 2f, (base.gameObject.transform.position.y + otherPosition.y) / 2f, (base.gameObject.transform.position.z + otherPosition.z) / 2f);
 			// The flag is consumed here, so the next Play anchors on one player unless PlayBetween
 			// is called again.
 			m_between = false;
