@@ -1353,7 +1353,7 @@ namespace ZalviDor.ElbeTo
 
             List<CardDefinition> fightermap = dataStore.CardMap.Values.Where(v => v.FighterId == outGameId).ToList();
 
-            // 5.2 #24106,#27093 対応版。fightermapが無い場合はデフォルトのカード非表示、すり抜けが発生したため、内部特殊対応
+            // fightermapが無い場合はデフォルトのカード非表示、すり抜けが発生したため、内部特殊対応
             if (!s_deck_data.ContainsKey(inGameId)
                 && fightermap.Count > 0)
             {
