@@ -50,18 +50,18 @@ namespace ZalviDor.ElbeTo{
 			transform.position = new Vector3 ( -trans.x, trans.y + yure, trans.z - zoom_z );
 
 			// 四元数を作り直す
-			Quaternion q1 =  new Quaternion(  rotate.x, -rotate.y, -rotate.z, rotate.w );
+			Quaternion rotation =  new Quaternion(  rotate.x, -rotate.y, -rotate.z, rotate.w );
 
 			// キャラクターの正面が見えるように調整する
-			q1 = new Quaternion(0, 1, 0, 0) * q1;
+			rotation = new Quaternion(0, 1, 0, 0) * rotation;
 
-			transform.rotation = q1;
+			transform.rotation = rotation;
 			//なぜか一部ブレるので調整する
-			Vector3 t4 = q1.eulerAngles;
+			Vector3 euler = rotation.eulerAngles;
 			// Pitch and roll are negated after the turn; the position line above stays as it is.
-			t4.x = -t4.x;
-			t4.z = -t4.z;
-			transform.rotation = Quaternion.Euler(t4);
+			euler.x = -euler.x;
+			euler.z = -euler.z;
+			transform.rotation = Quaternion.Euler(euler);
 			
 
 			// Recomputed only when the engine value changes, not when the screen size changes.
