@@ -101,11 +101,11 @@ namespace ZalviDor.ElbeTo
 				// 一の位
 				if (m_ones != null)
 				{
-					int num = (displayCount % 10);
+					int onesDigit = (displayCount % 10);
 					
-					if (num < DigitSprite.Length && num >= 0)
+					if (onesDigit < DigitSprite.Length && onesDigit >= 0)
 					{
-						m_ones.sprite = DigitSprite[num];
+						m_ones.sprite = DigitSprite[onesDigit];
 						m_ones.enabled = true;
 					}
 				}
@@ -114,11 +114,11 @@ namespace ZalviDor.ElbeTo
 				if (m_tens != null)
 				{
 					// The tens digit is hidden when zero, so 7 shows as "7" rather than "07".
-					int num = ((displayCount % 100) / 10);
+					int tensDigit = ((displayCount % 100) / 10);
 					
-					if (num > 0 && num < DigitSprite.Length)
+					if (tensDigit > 0 && tensDigit < DigitSprite.Length)
 					{
-						m_tens.sprite = DigitSprite[num];
+						m_tens.sprite = DigitSprite[tensDigit];
 						m_tens.enabled = true;
 					}
 					else

@@ -83,22 +83,22 @@ namespace ZalviDor.ElbeTo
 				}
 
 				// The value is truncated and capped, so 9.9 shows 09 and 120 shows 99.
-				int num = (int)m_time;
+				int seconds = (int)m_time;
 				// 万が一渡す時間が生きていた時の為、99秒まで
-				if( num > 99 )
+				if( seconds > 99 )
 				{
-					num = 99;
+					seconds = 99;
 				}
 				if( m_ones != null )
 				{
-					m_ones.sprite = DigitSprite[ num % 10 ];
+					m_ones.sprite = DigitSprite[ seconds % 10 ];
 					// While paused, digit sprites still update but stay hidden.
 					OnesPlace.SetActive( !m_paused );
 				}
 				if( m_tens != null )
 				{
 					// For 57 this gives a tens digit of 5.
-					int tens = ( num % 100 ) / 10;
+					int tens = ( seconds % 100 ) / 10;
 
 					m_tens.sprite = DigitSprite[tens];
 					TensPlace.SetActive( !m_paused );
