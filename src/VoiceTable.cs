@@ -45,8 +45,7 @@ public class VoiceTable : ScriptableObject
 	/// </summary>
 	public List<VoiceData> GetVoiceData(enFlagType type)
 	{
-		List<VoiceData> list = listVoiceData.FindAll(v => v.flag[(int)type] == true);
-		return list;
+		return listVoiceData.FindAll(v => v.flag[(int)type] == true);
 	}
 
 	void Awake()
