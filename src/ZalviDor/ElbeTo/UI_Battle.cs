@@ -35,11 +35,11 @@ namespace ZalviDor.ElbeTo
 		/// </summary>
 		private void Awake()
 		{
-			m_ui_player[0] = Player_1p.GetComponent<UI_Player>() as UI_Player;
-			m_ui_player[1] = Player_2p.GetComponent<UI_Player>() as UI_Player;
-			m_ui_timer = Timer.GetComponent<UI_Timer>() as UI_Timer;
-			m_ui_hbutton = HButton.GetComponent<UI_HButton>() as UI_HButton;
-			m_ui_damagepool = DamagePool.GetComponent<UI_DamagePool>() as UI_DamagePool;
+			m_ui_player[0] = Player_1p.GetComponent<UI_Player>();
+			m_ui_player[1] = Player_2p.GetComponent<UI_Player>();
+			m_ui_timer = Timer.GetComponent<UI_Timer>();
+			m_ui_hbutton = HButton.GetComponent<UI_HButton>();
+			m_ui_damagepool = DamagePool.GetComponent<UI_DamagePool>();
 			PauseMenu.SetActive(false);
 		}
 
