@@ -148,8 +148,8 @@ namespace ZalviDor.ElbeTo
                 }
                 //丸影
                 {
-                    var index = "MODEL_00/BODY_SCALE__group/BASE/Maru_kage_kun";
-                    var marukage = topObject.transform.Find(index);
+                    var path = "MODEL_00/BODY_SCALE__group/BASE/Maru_kage_kun";
+                    var marukage = topObject.transform.Find(path);
                     // The blob-shadow child is hidden when present, since this component draws the
                     // shadow instead.
                     if (marukage)
@@ -269,12 +269,12 @@ namespace ZalviDor.ElbeTo
                 // 2, so the shadow point lies 2 units along the light. A horizontal light makes
                 // dir.y zero.
                 var t = -Vector3.Dot(yPlaneVec, pos) / Vector3.Dot(yPlaneVec, dir);
-                var sadPos = pos + dir * t; //影になる位置
+                var shadowPos = pos + dir * t; //影になる位置
 
                 // A slab 0.1 tall with the character's x/z footprint, placed at the floor point,
                 // so the box also covers where the shadow lands.
                 var newSize = new Vector3(bounds.size.x, 0.1f, bounds.size.z);
-                bounds.Encapsulate(new Bounds(sadPos, newSize));
+                bounds.Encapsulate(new Bounds(shadowPos, newSize));
 
                 if (allBounds.size == Vector3.zero)
                     allBounds = bounds;
@@ -342,10 +342,10 @@ namespace ZalviDor.ElbeTo
             var viewPos = viewCamera.transform.position;
 
             //視野方向に対するライト方向の角度を求める
-            var costVal = Vector3.Dot(viewDir, lightDir);
+            var cosVal = Vector3.Dot(viewDir, lightDir);
             // View and light must not be parallel; at cos = ±1, sinVal is 0 and sinVal2 below is
             // infinite.
-            var sinVal = Mathf.Sqrt(1.0f - (costVal * costVal));
+            var sinVal = Mathf.Sqrt(1.0f - (cosVal * cosVal));
 
             //求めたsin値をもって、視点と水平に見える位置をさだめる(blurPosition)
             //視野を回転させて、正射影として計算する
@@ -431,16 +431,16 @@ namespace ZalviDor.ElbeTo
         Bounds TransformBounds(Bounds bounds, Matrix4x4 matrix)
         {
             var vertices = GetPointsFromBounds(bounds);
-            var num = vertices.Length;
-            var array = new Vector3[num];
+            var vertexCount = vertices.Length;
+            var transformed = new Vector3[vertexCount];
 
-            for (var i = 0; i < num; i++)
+            for (var i = 0; i < vertexCount; i++)
             {
-                array[i] = matrix.MultiplyPoint(vertices[i]);
+                transformed[i] = matrix.MultiplyPoint(vertices[i]);
             }
             // Starting at the first corner with a tiny size keeps the origin out of the result.
-            var newbounds = new Bounds(array[0], new Vector3(Mathf.Epsilon, Mathf.Epsilon, Mathf.Epsilon));
-            foreach (var vertex in array)
+            var newbounds = new Bounds(transformed[0], new Vector3(Mathf.Epsilon, Mathf.Epsilon, Mathf.Epsilon));
+            foreach (var vertex in transformed)
             {
                 newbounds.Encapsulate(vertex);
             }
@@ -522,13 +522,13 @@ namespace ZalviDor.ElbeTo
         /// </summary>
         Matrix4x4 ComputeFitMatrix(Vector3 min, Vector3 max)
         {
-            var invsize = max - min;
+            var size = max - min;
             var b = (max + min);
 
             var m = Matrix4x4.identity;
-            m.SetRow(0, new Vector4((2.0f / invsize.x), 0.0f, 0.0f, -b.x / invsize.x));
-            m.SetRow(1, new Vector4(0.0f, (2.0f / invsize.y), 0.0f, -b.y / invsize.y));
-            m.SetRow(2, new Vector4(0.0f, 0.0f, (2.0f / invsize.z), -b.z / invsize.z));
+            m.SetRow(0, new Vector4((2.0f / size.x), 0.0f, 0.0f, -b.x / size.x));
+            m.SetRow(1, new Vector4(0.0f, (2.0f / size.y), 0.0f, -b.y / size.y));
+            m.SetRow(2, new Vector4(0.0f, 0.0f, (2.0f / size.z), -b.z / size.z));
 
             return m;
         }
