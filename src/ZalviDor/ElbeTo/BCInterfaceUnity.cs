@@ -956,7 +956,7 @@ namespace ZalviDor.ElbeTo
 
 			s_system_event = new SystemEventData[]{
 				new SystemEventData("gamesys_instance_chara", delegate(int request_player_no, IntPtr data, uint data_size){
-							int handle_id = (int)Marshal.ReadInt32(data);
+							int handle_id = Marshal.ReadInt32(data);
 							var res = this.m_resource_bridge.GetObject(handle_id);
 							Debug.Log(string.Format("インスタンス化 {0}P : {1}", request_player_no+1, handle_id));
 							if(res != null)
@@ -985,7 +985,7 @@ namespace ZalviDor.ElbeTo
 								0 <= request_player_no &&
 								request_player_no < container.VoiceTable.Length)
 							{
-								int handle_id = (int)Marshal.ReadInt32(data);
+								int handle_id = Marshal.ReadInt32(data);
 								var res = this.m_resource_bridge.GetObject(handle_id);
 								if (res != null)
 								{
@@ -1037,7 +1037,7 @@ namespace ZalviDor.ElbeTo
 
 						}),
 				new SystemEventData("gamesys_use_card", s_gamesys_use_card_EventDelegateFunction ?? (s_gamesys_use_card_EventDelegateFunction = delegate(int request_player_no, IntPtr data, uint data_size){
-							int card_no = (int)Marshal.ReadInt32(data);
+							int card_no = Marshal.ReadInt32(data);
 							BattleCoreMain.instance.OnCardUsed(request_player_no, card_no);
 						})),
 				new SystemEventData("battle_player_end_mothead", s_battle_player_end_mothead_EventDelegateFunction ?? (s_battle_player_end_mothead_EventDelegateFunction = delegate(int request_player_no, IntPtr data, uint data_size){
