@@ -541,14 +541,14 @@ namespace ZalviDor.ElbeTo
 							if( req.asset == null &&
 								!m_stop_filemanager)
 							{
-								string array_type;
+								string extension;
 
 								// 拡張子テーブルにない場合は、ファイルなしで返す
-								if(s_extdata.TryGetValue((uint)type, out array_type) == false)
+								if(s_extdata.TryGetValue((uint)type, out extension) == false)
 									continue;
 
 								//まずは通るはずのファイルでロードを試す
-								file_path = TrimPath(target_dir + name + "." + array_type);
+								file_path = TrimPath(target_dir + name + "." + extension);
 								if(!is_manage_resource)
 								{
 									req = Resources.LoadAsync(file_path, typeof(TextAsset));
@@ -615,9 +615,9 @@ namespace ZalviDor.ElbeTo
 						//エラーはロードに失敗したということなので　ゲーム内に対象がない
 						if(is_error)
 						{
-							string error_type;
-							s_extdata.TryGetValue((uint)type, out error_type);
-							Debug.Log("Load Error : " + name + " (" + error_type + ")");
+							string extension;
+							s_extdata.TryGetValue((uint)type, out extension);
+							Debug.Log("Load Error : " + name + " (" + extension + ")");
 
 							BattleCoreExtInterfaceDLLFuncs.SetLoadResourceResult(req_no, true, null, 0);
 						}
