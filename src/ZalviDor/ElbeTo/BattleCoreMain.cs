@@ -650,7 +650,7 @@ namespace ZalviDor.ElbeTo
                 // category.
                 if (!s_deck_data.ContainsKey(chara_id))
                 {
-                    int jdi = 0;
+                    int slot = 0;
 
                     /* 追加 */
                     s_deck_data.Add(chara_id, new int[,]
@@ -663,12 +663,12 @@ namespace ZalviDor.ElbeTo
                     {
                         if (chara_slot_id == c.Value.FighterId)
                         {
-                            s_deck_data[chara_id][0, jdi] = c.Value.InGameId;
-                            s_deck_data[chara_id][1, jdi] = (int)c.Value.Category;
+                            s_deck_data[chara_id][0, slot] = c.Value.InGameId;
+                            s_deck_data[chara_id][1, slot] = (int)c.Value.Category;
                             // At most 9 cards are taken, in the order CardMap enumerates them.
                             // Slots past the fighter's card count keep the placeholder ids 1..9
                             // and category -1.
-                            jdi += 1; if (jdi >= 9) { break; }
+                            slot += 1; if (slot >= 9) { break; }
                         }
                     }
                 }
