@@ -137,12 +137,12 @@ namespace ZalviDor.ElbeTo
 		{
 			if (TensPlace != null)
 			{
-				m_tens = TensPlace.GetComponent<Image>() as Image;
+				m_tens = TensPlace.GetComponent<Image>();
 			}
 			
 			if (OnesPlace != null)
 			{
-				m_ones = OnesPlace.GetComponent<Image>() as Image;
+				m_ones = OnesPlace.GetComponent<Image>();
 			}
 		}
 	}
