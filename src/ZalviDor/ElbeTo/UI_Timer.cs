@@ -17,7 +17,7 @@ namespace ZalviDor.ElbeTo
 		public GameObject				OnesPlace;
 		public GameObject				Play;
 		public GameObject				Pause;
-		public GameObject				Infinite;	// ver24 対戦モードで 0 になってない時に 0 とかって表示してるから。
+		public GameObject				Infinite;	// 対戦モードで 0 になってない時に 0 とかって表示してるから。
 		private Image					m_tens;
 		private Image					m_ones;
 		public Sprite[]					DigitSprite = new Sprite[10];
