@@ -241,15 +241,18 @@ public class BCEventDispatcherUnity {
 		}
 
 		// Actions run in registration order. An action must not register or unregister under this
-		// same ID here, because the foreach throws when the list changes.
-		foreach(EventAssignInfo assignInfo in listAssignInfo) {
-			// nullチェック
-			if(assignInfo.m_eventAction == null) {
-				continue;
-			}
+		// same ID here, because the foreach throws when the list changes. The lock keeps a handle's
+		// finalizer, on the collector's thread, from changing the list meanwhile.
+		lock(this.dicEventAssign) {
+			foreach(EventAssignInfo assignInfo in listAssignInfo) {
+				// nullチェック
+				if(assignInfo.m_eventAction == null) {
+					continue;
+				}
 
-			// アクション実行
-			assignInfo.m_eventAction.ExecuteAction(request_player_no, data, data_size);
+				// アクション実行
+				assignInfo.m_eventAction.ExecuteAction(request_player_no, data, data_size);
+			}
 		}
 	}
 
@@ -299,15 +302,17 @@ public class BCEventDispatcherUnity {
 		assignInfo.m_UID = uid;
 
 		// ディクショナリへの登録
-		List<EventAssignInfo> list;
-		bool result = this.dicEventAssign.TryGetValue(strEventID, out list);
-		// A list is created on the first registration for an ID and is never removed, even when it
-		// becomes empty.
-		if(result == false) {
-			list = new List<EventAssignInfo>();
-			this.dicEventAssign.Add(strEventID, list);
+		lock(this.dicEventAssign) {
+			List<EventAssignInfo> list;
+			bool result = this.dicEventAssign.TryGetValue(strEventID, out list);
+			// A list is created on the first registration for an ID and is never removed, even when it
+			// becomes empty.
+			if(result == false) {
+				list = new List<EventAssignInfo>();
+				this.dicEventAssign.Add(strEventID, list);
+			}
+			list.Add(assignInfo);
 		}
-		list.Add(assignInfo);
 	}
 
 	/// <summary>
@@ -316,19 +321,21 @@ public class BCEventDispatcherUnity {
 	/// <param name="uid">UID</param>
 	/// <param name="strEventID">イベントID</param>
 	private void UnregisterFromDictionary(int uid, string strEventID) {
-		List<EventAssignInfo> list;
-		bool result = this.dicEventAssign.TryGetValue(strEventID, out list);
-		if(result == true) {
-			// リストを取得できたらUIDが一致するアクションを削除
-			System.Predicate<EventAssignInfo> finder = (EventAssignInfo info) => {
-				return (info.m_UID == uid);
-			};
-			// Removes every entry with this UID under this ID, including duplicates from a list
-			// registration.
-			list.RemoveAll(finder);
-		} else {
-			// A missing ID only logs a message; nothing is thrown.
-			Debug.Log("Warning: BCEventDispatcher unregister event not found: " + strEventID);
+		lock(this.dicEventAssign) {
+			List<EventAssignInfo> list;
+			bool result = this.dicEventAssign.TryGetValue(strEventID, out list);
+			if(result == true) {
+				// リストを取得できたらUIDが一致するアクションを削除
+				System.Predicate<EventAssignInfo> finder = (EventAssignInfo info) => {
+					return (info.m_UID == uid);
+				};
+				// Removes every entry with this UID under this ID, including duplicates from a list
+				// registration.
+				list.RemoveAll(finder);
+			} else {
+				// A missing ID only logs a message; nothing is thrown.
+				Debug.Log("Warning: BCEventDispatcher unregister event not found: " + strEventID);
+			}
 		}
 	}
 
@@ -342,8 +349,10 @@ public class BCEventDispatcherUnity {
 		};
 
 		// Only the lists change, not the dictionary, so enumerating the dictionary stays valid.
-		foreach(KeyValuePair<string, List<EventAssignInfo>> item in this.dicEventAssign) {
-			item.Value.RemoveAll(finder);
+		lock(this.dicEventAssign) {
+			foreach(KeyValuePair<string, List<EventAssignInfo>> item in this.dicEventAssign) {
+				item.Value.RemoveAll(finder);
+			}
 		}
 	}
 
