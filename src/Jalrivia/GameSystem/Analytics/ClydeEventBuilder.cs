@@ -1303,7 +1303,7 @@ namespace Jalrivia.GameSystem.Analytics
         /// </summary>
         private static void ItemsOutCreateEventCLYDE()
         {
-            Event_Items_In itemOutEvent = new Event_Items_In();
+            Event_Items_Out itemOutEvent = new Event_Items_Out();
             {
                 itemOutEvent.item_id = itemsOutValues.item_id;
                 itemOutEvent.item_name = itemsOutValues.item_name;
