@@ -129,6 +129,19 @@ public class DojoAndLiveEventTests
 		// The game's post-purchase makes the fighter a character of the player, with a deck of its own.
 		string brann = BackendTests.CloudScript<List<GrantResponse>>("postPurchase", new { purchasedItems = won.Granted }).Single(g => g.ItemId == "FIGH-2").ItemInstanceId;
 		Assert.Contains(BackendTests.CloudScript<DeckService.DeckData>("getDeckData").Decks, d => d.FighterInstanceId == brann);
+
+		// An event that starts tomorrow is listed too, not yet active.
+		var titleEvents = (JArray)PlayFab.Internal.PlayFabServer.TitleData["LiveEvents"]["liveEvents"];
+		titleEvents.Add(new JObject { ["liveEventId"] = "LE-NEXT", ["metadataId"] = 1, ["start"] = DateTime.UtcNow.AddDays(1).ToString("o"), ["end"] = "2035-01-01T00:00:00Z" });
+		try
+		{
+			sync();
+			Assert.False(events.LiveEvents.Single(e => e.Id == "LE-NEXT").IsActive);
+		}
+		finally
+		{
+			titleEvents.RemoveAt(titleEvents.Count - 1);
+		}
 	}
 
 	[Fact]

@@ -128,11 +128,11 @@ namespace Jalrivia.GameSystem.Services
 					LiveEvents.Clear();
                     for(int i = 0; i < mergedLiveEvents.Count; ++i)
                     {
-                        // An event whose Start equals the current UTC time counts as started and
-                        // goes into LiveEvents.
+                        // Events that have not started yet are listed too; their nodes stay locked
+                        // until Start.
                         if(mergedLiveEvents[i].Start > DateTime.UtcNow)
                         {
-							ActiveAndUpcoming.Add(mergedLiveEvents[i]);
+							LiveEvents.Add(mergedLiveEvents[i]);
                         }
                         else
                         {
@@ -151,6 +151,7 @@ namespace Jalrivia.GameSystem.Services
 				(error) =>
 				{
 					D.Error("Error: " + error);
+					FetchingLiveEvents.Value = false;
 				});
 		}
 
