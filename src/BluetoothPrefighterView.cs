@@ -76,8 +76,11 @@ public class BluetoothPrefighterView : BluetoothViewBase
                 0, "User");
             UIResourceService.Instance.GetFighterFullPortrait(fighter.FighterDefinition.Id, OnLoadPlayer2CharacterFinished);
 
-            // The enemy panel is built with a level of 0 and the player's own selectedDeck.
-            enemyPrefighter.Setup(fighter, Controller.selectedDeck);
+            // The enemy panel is built with a level of 0 and the deck the game builds for the
+            // rival's character; the link carries no deck name.
+            var rivalDeck = BattleCoreMain.BuildDeck(playerInterface.getCharacterID());
+            rivalDeck.FighterName = fighter.FighterDefinition.Name;
+            enemyPrefighter.Setup(fighter, rivalDeck);
             isPrepareFinished = true;
         }
     }

@@ -140,6 +140,8 @@ public class TutorialAndBluetoothTests
 			GameStart.Click(page.transform.Find("DeckPanels/Deck1").gameObject);
 			Assert.Equal(((JArray)decks[0]["cards"]).Count, page.transform.Find("DeckCards").GetComponentsInChildren<CardView>().Length);
 			Decide();
+			// The prefighter page's rival panel names the peer's fighter, not the player's.
+			Assert.True(GameStart.Until(() => GameObject.Find(Bluetooth + "Pages/PrefighterPage(Clone)/Enemy/charaNameUI")?.GetComponent<UnityEngine.UI.Text>().text == "Brann", 20));
 
 			Assert.NotNull(GameStart.WaitFor(Panels + "pBattleUI/Battle(Clone)", 20));
 			var dealt = BindingService.Instance.Context.Fighters[0];
