@@ -83,9 +83,8 @@ namespace Jalrivia.GameSystem.UI
 			case eEdgeState.NotTaken:
 				newMaterial = NotTakenMaterial;
 				break;
-			// InActive edges share the not-taken material.
 			case eEdgeState.InActive:
-				newMaterial = NotTakenMaterial;
+				newMaterial = InActiveMaterial;
 				break;
 			case eEdgeState.PreviouslyTaken:
 				newMaterial = PreviouslyTakenMaterial;

@@ -266,7 +266,7 @@ namespace Jalrivia.Shared.DataAccess
                 }
                 paramString.Append(kvp.Key);
                 paramString.Append("=");
-                paramString.Append(kvp.Value);
+                paramString.Append(Uri.EscapeDataString(kvp.Value));
             }
             return paramString.ToString();
         }
