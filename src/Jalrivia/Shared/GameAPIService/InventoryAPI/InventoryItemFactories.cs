@@ -94,13 +94,13 @@ namespace Jalrivia.Shared.GameAPIService.InventoryAPI
 
 		public override void Initialize(InventoryItem input, ItemInstance item, ICatalog catalog)
 		{
-			// The product is requested as PowerupProduct, so the argument's static type decides
-			// which Initialize overload is chosen.
+			// The product is requested as TimedPowerupProduct, so the overload that also sets the
+			// duration is chosen.
 			TimedPowerupInventoryItem powerupItem = input as TimedPowerupInventoryItem;
 			powerupItem.Initialize(item.ItemInstanceId,
 			                       GetRemainingUses(item),
 			                       GetCustomData(item),
-			                       catalog.FindProductWithId<PowerupProduct>(item.ItemId));
+			                       catalog.FindProductWithId<TimedPowerupProduct>(item.ItemId));
 		}
 	}
 
