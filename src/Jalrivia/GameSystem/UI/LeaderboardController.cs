@@ -170,7 +170,8 @@ namespace Jalrivia.GameSystem.UI
                     result) =>
                 {
                     D.Log(string.Format("Retrieve Leaderboard Success! {0}", result.ResponseCode));
-                    // A response that cannot be read still hides the load icon.
+                    // A response that cannot be read still hides the load icon and reopens the
+                    // refresh gate.
                     try
                     {
                         GetLeaderboardOnSuccess(result.Content.Response.LeaderboardValue, maxResultCount == 1, result.Content.Response.NextReset);
@@ -178,12 +179,15 @@ namespace Jalrivia.GameSystem.UI
                     catch(Exception e)
                     {
                         View.UpdateLoadIcon(false);
+                        EnableLeaderboard(true);
                         D.Log(e.Message);
                     }
                 },
                 (BeResponse errResp) =>
                 {
                     D.Log(string.Format("Server Responded, But Leaderboard Not Found")); 
+                    View.UpdateLoadIcon(false);
+                    EnableLeaderboard(true);
                 },
                 (System.Action retryCallback) =>
                 {
