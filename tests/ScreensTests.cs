@@ -197,6 +197,12 @@ public class ScreensTests
 		EngineHost.Frames(60);
 		Assert.Equal(2, done);
 		Assert.All(panels, p => Assert.Equal(new Vector2(-1f, 0f), p.RectTransform.anchorMin));
+
+		// A panel added with no parameters of its own stays where it is; its new parameters go
+		// under the choreographer.
+		var added = new GameObject("Added", typeof(RectTransform)).AddComponent<AnimatablePanel>();
+		Assert.Same(choreographer.transform, choreographer.AddAnimation(added).transform.parent);
+		Assert.Null(added.transform.parent);
 	}
 
 	[Fact]

@@ -78,9 +78,9 @@ namespace Jalrivia.Shared.Views.Components
 		        newSequence = panelToAnimate.Parameters;
 			if (newSequence == null)
 			{
-				newSequence = panelToAnimate.gameObject.AddComponent<AnimatablePanelParameters>();
-				// The new component sits on the panel's own GameObject, so this reparents the
-				// panel under the choreographer.
+				newSequence = new GameObject(panelToAnimate.name).AddComponent<AnimatablePanelParameters>();
+				// The new component sits on an object of its own under the choreographer; the
+				// panel stays where it is.
 				newSequence.transform.SetParent(transform);
 			}
 
