@@ -149,9 +149,11 @@ public class ScreensTests
 		Assert.Same(nodes[2], picked);
 		Assert.False(nodes[1].Selected.Value);
 
-		// A drag upward past the bottom edge stops where the graph still covers the view; the
-		// locked x axis stays.
-		graph.OnDrag(new PointerEventData(null) { delta = new Vector2(3f, 1f) });
+		// A drag pans by its share of the screen times the drag speed; one upward past the bottom
+		// edge stops where the graph still covers the view; the locked x axis stays.
+		graph.OnDrag(new PointerEventData(null) { delta = new Vector2(3f, 36f) });
+		Assert.Equal(-0.5f, graph.GraphTransform.anchorMin.y, 4);
+		graph.OnDrag(new PointerEventData(null) { delta = new Vector2(3f, 72f) });
 		Assert.Equal(new Vector2(0f, 0f), graph.GraphTransform.anchorMin);
 		Assert.Equal(new Vector2(1f, 3f), graph.GraphTransform.anchorMax);
 	}

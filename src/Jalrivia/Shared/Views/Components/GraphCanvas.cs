@@ -142,7 +142,9 @@ namespace Jalrivia.Shared.Views.Components
 		{
 			// Drag pans at once with no tween, starting from activeCenter, so each frame adds to
 			// the last; bounds are enforced in JumpByDeltaAmount. ScrollComplete is not raised.
-			JumpByDeltaAmount( activeCenter, data.delta * DragSpeed );
+			// The delta is in screen pixels and the anchors in fractions of the view, so it is
+			// scaled by the screen's size first.
+			JumpByDeltaAmount( activeCenter, new Vector2( data.delta.x / Screen.width, data.delta.y / Screen.height ) * DragSpeed );
 		}
 
 		public void OnEndDrag( PointerEventData eventData )
